@@ -1,0 +1,78 @@
+using System;
+using UnityEngine;
+
+public partial class PostEffectMgr : MonoBehaviour
+{
+	public static TELSAVANTweenNum PostEffectTwirl(bool reverse = false, float fSec = 0.7f, Action onEnd = null)
+	{
+		TELSAVANTweenNum tween = null;
+		if (PlayerControlManager.CurCamera != null)
+		{
+			TwirlEffect te = null; 
+            
+            GameObject go = PlayerControlManager.CurCamera;
+			te = go.GetComponent<TwirlEffect>();
+			if (te == null)
+			{
+				te = go.AddComponent<TwirlEffect>();
+				te.shader = Shader.Find("TELSAVAN/Twirl Effect Shader");
+				te.radius.x = 0.6f;
+				te.radius.y = 0.6f;
+            }
+			else
+			{
+				te.enabled = true;
+			}
+			
+			tween = TELSAVANTweenNum.Begin(go, fSec, 0, 1.0f);
+			tween.method = TELSAVANTweener.Method.EaseIn;
+			tween.AddCallback(delegate(float val)
+                              {
+                                  if (reverse)
+                                  {
+                                      te.angle = 180 + 180*val;
+                                  }
+                                  else
+                                  {
+                                      te.angle = 180*val;
+                                  }
+                                  
+                                  if (val == 1.0f && onEnd != null)
+                                  {
+                                      onEnd();
+                                  }
+			});
+		}
+		
+		return tween;
+	}
+	
+	public static void PostEffectTwirlOff()
+	{
+		PostEffectOff<TwirlEffect>(PlayerControlManager.CurCamera);
+    }
+	
+	public static void PostEffectMotionBlurOn()
+	{
+        var obj = PostEffectOn<MotionBlur>(PlayerControlManager.CurCamera, "Hidden/MotionBlur");
+        if(obj != null)
+            obj.blurAmount = 1.0f;
+	}
+	
+	public static void PostEffectMotionBlurOff()
+	{
+        PostEffectOff<MotionBlur>(PlayerControlManager.CurCamera);
+	}
+	
+	public static void PostEffectGrayscaleOn()
+	{
+		PostEffectOn<GrayscaleEffect>(PlayerControlManager.BattleCamera, "TELSAVAN/Grayscale Effect");
+        PostEffectOn<GrayscaleEffect>(PlayerControlManager.MainCamera, "TELSAVAN/Grayscale Effect");
+    }
+	
+	public static void PostEffectGrayscaleOff()
+	{
+		PostEffectOff<GrayscaleEffect>(PlayerControlManager.BattleCamera);
+        PostEffectOff<GrayscaleEffect>(PlayerControlManager.MainCamera);
+    }
+}
