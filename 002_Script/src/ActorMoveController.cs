@@ -21,7 +21,7 @@ public class ActorMoveController
         {
             if (!SamplePosition(agentStartPos, out hit, 10.0f, NavMesh.AllAreas))
             {
-                TELSAVAN.LogError("SamplePosition start error!");
+                A2X.LogError("SamplePosition start error!");
                 navPositions.Add(agentStartPos);
                 navPositions.Add(targetPos);
                 // On every failure a straight two-point path is returned, so callers can always
@@ -33,7 +33,7 @@ public class ActorMoveController
 
             if (!SamplePosition(targetPos, out hit, 10.0f, NavMesh.AllAreas))
             {
-                TELSAVAN.LogError("SamplePosition targetPos error!");
+                A2X.LogError("SamplePosition targetPos error!");
                 navPositions.Add(agentStartPos);
                 navPositions.Add(targetPos);
                 return navPositions;
@@ -43,7 +43,7 @@ public class ActorMoveController
 
             if (!IsLinkedRotue(agentStartPos, targetPos))
             {
-                TELSAVAN.LogError("SamplePosition link error!");
+                A2X.LogError("SamplePosition link error!");
                 navPositions.Add(agentStartPos);
                 navPositions.Add(targetPos);
                 return navPositions;
@@ -53,7 +53,7 @@ public class ActorMoveController
         NavMeshPath path = new NavMeshPath();
         if (!NavMesh.CalculatePath(agentStartPos, targetPos, NavMesh.AllAreas, path))
         {
-            TELSAVAN.LogError("SamplePosition unkown error 1!" + startPos + " ~ " + targetPos);
+            A2X.LogError("SamplePosition unkown error 1!" + startPos + " ~ " + targetPos);
             navPositions.Add(agentStartPos);
             navPositions.Add(targetPos);
             return navPositions; 
@@ -64,7 +64,7 @@ public class ActorMoveController
         if (path.corners.Length < 2)
         {
             isResonable = true;
-            TELSAVAN.Log("SamplePosition unkown error 2! " + startPos + " ~ " + targetPos);
+            A2X.Log("SamplePosition unkown error 2! " + startPos + " ~ " + targetPos);
             navPositions.Add(agentStartPos);
             navPositions.Add(targetPos);
             return navPositions;
@@ -134,7 +134,7 @@ public class ActorMoveController
 
                 if (max_dis > 100.0f)
                 {
-                    TELSAVAN.LogError("SamplePosition error!!! " + sourcePosition);
+                    A2X.LogError("SamplePosition error!!! " + sourcePosition);
                     return false;
                 }
             }
@@ -154,7 +154,7 @@ public class ActorMoveController
         }
         else
         {
-            TELSAVAN.LogError("CalibratePositionOnNavMesh failed!!");
+            A2X.LogError("CalibratePositionOnNavMesh failed!!");
         }
 
         pos = CActor.GetGroundY(pos);

@@ -107,10 +107,10 @@ public class AssetBundleManager : MonoSingleton<AssetBundleManager>
 			if (findPrefabAssetBundleNames.ContainsKey(assetNames[i]))
 			{
 				string fieName = name.Substring(name.LastIndexOf(".") + 1).ToLower();
-				TELSAVAN.LogError("already contain asset: " + assetNames[i] + " in " + bundleName + "  " + fieName);
+				A2X.LogError("already contain asset: " + assetNames[i] + " in " + bundleName + "  " + fieName);
 				if (fieName == "prefab")
 				{
-					TELSAVAN.LogError("already contain asset: " + assetNames[i] + " in " + findPrefabAssetBundleNames[assetNames[i]].BundleName);
+					A2X.LogError("already contain asset: " + assetNames[i] + " in " + findPrefabAssetBundleNames[assetNames[i]].BundleName);
 				}
 			}
 			else
@@ -121,12 +121,12 @@ public class AssetBundleManager : MonoSingleton<AssetBundleManager>
 		
 		if (!assetBundles.ContainsKey(bundleName))
 		{
-			TELSAVAN.Log("AddBundle : " + bundleName);
+			A2X.Log("AddBundle : " + bundleName);
 			assetBundles.Add(bundleName, cont);
 		}
 		else
 		{
-			TELSAVAN.Log("AddBundle update : " + bundleName);
+			A2X.Log("AddBundle update : " + bundleName);
 			assetBundles[bundleName] = cont;
 		}
    }
@@ -155,7 +155,7 @@ public class AssetBundleManager : MonoSingleton<AssetBundleManager>
 			assetData = assetBundle.GetObject(assetName) as T;
 			if (assetData == null)
 			{
-				TELSAVAN.Log("load : " + assetName);
+				A2X.Log("load : " + assetName);
 
 				assetData = assetBundle.ThisAssetBundle.LoadAsset<T>(assetName);
 				
@@ -166,12 +166,12 @@ public class AssetBundleManager : MonoSingleton<AssetBundleManager>
 			}
 			if (assetData == null)
 			{
-				TELSAVAN.Log("load failed! asset : " + assetName);
+				A2X.Log("load failed! asset : " + assetName);
 			}
 		}
 		else
 		{
-			TELSAVAN.Log("not found assetBundle! : " + bundleName);
+			A2X.Log("not found assetBundle! : " + bundleName);
 		}
 		return assetData;
 	}
@@ -187,7 +187,7 @@ public class AssetBundleManager : MonoSingleton<AssetBundleManager>
 			assetData = assetBundle.GetObject(assetName) as T; 
 			if (assetData == null)
 			{
-				TELSAVAN.Log("load : " + assetName);
+				A2X.Log("load : " + assetName);
 				assetData = assetBundle.ThisAssetBundle.LoadAsset<T>(assetName);
 				if (cache)
 				{
@@ -197,7 +197,7 @@ public class AssetBundleManager : MonoSingleton<AssetBundleManager>
 		}
 		if (assetData == null)
 		{
-			TELSAVAN.LogError("Asset 없다~ : " + assetName);
+			A2X.LogError("Asset 없다~ : " + assetName);
 		}
 		return assetData;
 	}
@@ -219,7 +219,7 @@ public class AssetBundleManager : MonoSingleton<AssetBundleManager>
 		findPrefabAssetBundleNames.TryGetValue(assetName.ToLower(), out assetBundle);
 		if(assetBundle == null)
 		{
-			TELSAVAN.LogError("can't find AssetBundleContainer : " + assetName);
+			A2X.LogError("can't find AssetBundleContainer : " + assetName);
 
 			foreach(var item in assetBundles.Values)
 			{
@@ -234,7 +234,7 @@ public class AssetBundleManager : MonoSingleton<AssetBundleManager>
 
 		if (assetBundle == null)
 		{
-			TELSAVAN.LogError("cont == null " + assetName);
+			A2X.LogError("cont == null " + assetName);
 		}
 		return assetBundle;
 	}
@@ -269,7 +269,7 @@ public class AssetBundleManager : MonoSingleton<AssetBundleManager>
 		T obj = req.asset as T;
 		if (obj == null)
 		{
-			TELSAVAN.LogError("eLoadAsync Asset 없다~ : " + assetName);
+			A2X.LogError("eLoadAsync Asset 없다~ : " + assetName);
 			onLoad(obj);
 			yield break;
 		}
@@ -302,7 +302,7 @@ public class AssetBundleManager : MonoSingleton<AssetBundleManager>
 					}
 					else
 					{
-						TELSAVAN.LogWarning("shader not found!!! - " + name);
+						A2X.LogWarning("shader not found!!! - " + name);
 					}
 				}
 			}

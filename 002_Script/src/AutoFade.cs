@@ -126,12 +126,12 @@ public class AutoFade : MonoBehaviour
             PostEffectMgr.PostEffectTwirlOff();
         }
 
-        TELSAVAN.LogWarning("GC Start in Auto fade !!");
+        A2X.LogWarning("GC Start in Auto fade !!");
         Resources.UnloadUnusedAssets();
         yield return null;
-        TELSAVAN.LogWarning("GC End in Auto fade !!");
+        A2X.LogWarning("GC End in Auto fade !!");
 
-        TELSAVAN.LogWarning("OnFade Start in Auto fade !!");
+        A2X.LogWarning("OnFade Start in Auto fade !!");
         if (onFade != null)
         {
             onFade.Invoke();
@@ -144,7 +144,7 @@ public class AutoFade : MonoBehaviour
             onFade2 = null;
         }
         yield return null;
-        TELSAVAN.LogWarning("OnFade End in Auto fade !!");
+        A2X.LogWarning("OnFade End in Auto fade !!");
 
         if (onLevelLoad != null)
         {

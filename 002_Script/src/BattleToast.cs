@@ -13,7 +13,7 @@ public class BattleToast : Panel
 	/// </summary>
 	public override void Show (System.Func<IEnumerator> onHide_Complete)
 	{
-		TELSAVAN.Log("Show BattleToast");
+		A2X.Log("Show BattleToast");
 
 		this.onHide_Complete = onHide_Complete;
 		
@@ -25,7 +25,7 @@ public class BattleToast : Panel
 	/// </summary>
 	public override void Show (System.Func<IEnumerator> onShow_Complete, System.Func<IEnumerator> onHide_Complete)
 	{
-		TELSAVAN.Log("Show BattleToast");
+		A2X.Log("Show BattleToast");
 
 		this.onShow_Complete = onShow_Complete;
 		this.onHide_Complete = onHide_Complete;

@@ -42,7 +42,7 @@ public class CPlayer : CHero
     /// 외형 보기 Ally
     /// </summary>
     private CActorModel m_VisualAllyModel;
-    public string VisualAllyId { get { return PlayerHeros.partyGroup.viewer_id; } set { PlayerHeros.partyGroup.viewer_id = value; TELSAVAN.Log("[visualId] " + PlayerHeros.partyGroup.viewer_id); } }
+    public string VisualAllyId { get { return PlayerHeros.partyGroup.viewer_id; } set { PlayerHeros.partyGroup.viewer_id = value; A2X.Log("[visualId] " + PlayerHeros.partyGroup.viewer_id); } }
     public CActorModel VisualAllyModel { get { return m_VisualAllyModel; } }
     public override CActorModel VisualModel
     {
@@ -197,7 +197,7 @@ public class CPlayer : CHero
                 // 해당 게임오브젝트가 아니라 이동중에 다른놈을 쳤으면
                 else if (m_lastCollider != hit.collider.gameObject)
                 {
-                    TELSAVAN.Log("NavMesh 재설정..!!");
+                    A2X.Log("NavMesh 재설정..!!");
 
                     // 타겟오브젝트로 이동중.. ( 타겟 탭으로 선택한경우 )
                     AutoMoveManager.EnableNavMeshObstacleField(true, m_TouchTarget);
@@ -272,7 +272,7 @@ public class CPlayer : CHero
 
         if (npc == null)
         {
-            TELSAVAN.LogError(npcName);
+            A2X.LogError(npcName);
             yield break;
         }
 
@@ -606,7 +606,7 @@ public class CPlayer : CHero
 
         if (ally == null)
         {
-            TELSAVAN.LogError("SetAllyModel ally == null : " + charID);
+            A2X.LogError("SetAllyModel ally == null : " + charID);
             return;
         }
 
@@ -673,10 +673,10 @@ public class CPlayer : CHero
         PlayerControlManager.Pause();
         executeState = State_GetFieldItem;
 
-        TELSAVAN.Log("WaitHitObject A = " + itemObj.name);
+        A2X.Log("WaitHitObject A = " + itemObj.name);
     }
 
-    public void OnUI_Pop(TELSAVAN_UI_Base ui)
+    public void OnUI_Pop(A2X_UI_Base ui)
     {
         // Opening a popup stops automatic movement, except when standing, in battle, or for the
         // popups listed below.
@@ -687,7 +687,7 @@ public class CPlayer : CHero
             return;
 
         // 회신함 열기
-        if (UI_Utill.GetTELSAVANComponent<PopOpenField>() != null)
+        if (UI_Utill.GetA2XComponent<PopOpenField>() != null)
             return;
         
         // 파티관리에서는 작동하면 안됨.
@@ -725,7 +725,7 @@ public class CPlayer : CHero
 		// While the info screen or a 3D UI camera is present, no stop packet is sent, but the base
 		// stand still runs.
 		if (MyInfo.m_Instance != null || transform.FindChild("ui3D_Camera") != null) {
-			TELSAVAN.Log ("UI에서 작업중 이동패킷 안보냄");
+			A2X.Log ("UI에서 작업중 이동패킷 안보냄");
         } else
         {
             bool isAlreadyState = executeState == State_StandIdle;
@@ -738,11 +738,11 @@ public class CPlayer : CHero
                     // FieldStand.
                     if (BattleManager.IsBattle)
                     {
-                        TELSAVAN.LogError("[귀신탐색] 이 사람은 왜 전투중인데 이동패킷을 보내나?");
+                        A2X.LogError("[귀신탐색] 이 사람은 왜 전투중인데 이동패킷을 보내나?");
                         return;
                     }
 
-                    TELSAVAN.Log("Send stop packet!!");
+                    A2X.Log("Send stop packet!!");
                     PlayerHeros.SendStopPacket();
                 }
             }
@@ -759,7 +759,7 @@ public class CPlayer : CHero
 
             if (ally == null)
             {
-                TELSAVAN.LogError("SetAllyModel ally == null : " + VisualAllyId);
+                A2X.LogError("SetAllyModel ally == null : " + VisualAllyId);
                 return;
             }
 

@@ -15,7 +15,7 @@ public class CViewerModel : CActorModel
 
         if (go == null)
         {
-            TELSAVAN.Log("Can't find resoure : " + id);
+            A2X.Log("Can't find resoure : " + id);
             return null;
         }
 
@@ -48,7 +48,7 @@ public class CViewerModel : CActorModel
         {
             if (go == null)
             {
-                TELSAVAN.Log("Can't find resoure : " + id);
+                A2X.Log("Can't find resoure : " + id);
                 // The callback is still invoked with null when loading fails, so callers must
                 // check for it.
                 onAsyncLoad(null);

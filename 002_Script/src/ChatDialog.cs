@@ -148,7 +148,7 @@ public partial class ChatDialog : MonoBehaviour
 		else
 		{
 			Dalsanex.Net.Constants.ChatTypes chatType = m_CurrentInputChatType;
-			TELSAVAN.Log("Chat - Send to Server : " + chatMsg);
+			A2X.Log("Chat - Send to Server : " + chatMsg);
 
 			// Chat is sent only while the socket is connected; otherwise the message is dropped
 			// without notice.

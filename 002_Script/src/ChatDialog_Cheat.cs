@@ -43,7 +43,7 @@ public partial class ChatDialog : MonoBehaviour
 				{
 					if (sprites[i].atlas != null)
 					{
-						TELSAVAN.Log(sprites[i].atlas.name + " : " + sprites[i].gameObject.name);
+						A2X.Log(sprites[i].atlas.name + " : " + sprites[i].gameObject.name);
 					}
 				}
 			}

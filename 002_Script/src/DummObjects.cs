@@ -46,7 +46,7 @@ public class DummObjects
             }
             catch (Exception ex)
             {
-                TELSAVAN.Log(key + " = parent(" + thisObj.parent.name + ")  : " + ex.ToString());
+                A2X.Log(key + " = parent(" + thisObj.parent.name + ")  : " + ex.ToString());
             }
         }
 
@@ -60,7 +60,7 @@ public class DummObjects
         Transform dummy;
         // An unknown name logs and returns null, so callers must check.
         dummyObjects.TryGetValue(dummyName, out dummy);
-        if (null == dummy) TELSAVAN.Log("dummy not found!!! : " + dummyName);
+        if (null == dummy) A2X.Log("dummy not found!!! : " + dummyName);
         return dummy;
     }
 }

@@ -68,7 +68,7 @@ public class DungeonDataPreLoading : MonoBehaviour, LoadingInterface
 
 	static public void Clear()
 	{
-		TELSAVAN.Log("DungeonDataPreLoading Clear!");
+		A2X.Log("DungeonDataPreLoading Clear!");
 		
 		ms_RateFunctions.Clear();
 
@@ -97,7 +97,7 @@ public class DungeonDataPreLoading : MonoBehaviour, LoadingInterface
 
 		if(RandomTile.ms_MapDataJson == null)
 		{
-			TELSAVAN.LogError("RandomTile.ms_MapDataJson == null");
+			A2X.LogError("RandomTile.ms_MapDataJson == null");
 			return count;
 		}
 
@@ -209,7 +209,7 @@ public class DungeonDataPreLoading : MonoBehaviour, LoadingInterface
 				// A monster that fails to create is removed from the total so the object rate can
 				// still reach 1.
 				ObjectCount--; // 몬스터 생성에 실패했으니 총 갯수에서 제거해준다.
-				TELSAVAN.LogError(aMob.GetString("id") + " Can't be created");
+				A2X.LogError(aMob.GetString("id") + " Can't be created");
 				yield return null;
 			}
 			else
@@ -399,7 +399,7 @@ public class DungeonDataPreLoading : MonoBehaviour, LoadingInterface
 			return ms_Monsters[index].GetComponent<CFieldMonster>();
 		}
 		
-		TELSAVAN.LogError(string.Format("CFieldMonster GetMonster : {0} count{1}", index, ms_Monsters.Count));
+		A2X.LogError(string.Format("CFieldMonster GetMonster : {0} count{1}", index, ms_Monsters.Count));
 		return null;
 	}
 

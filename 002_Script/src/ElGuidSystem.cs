@@ -24,8 +24,8 @@ public class ElGuidSystem : MonoBehaviour
         if (m_isStop) return false;
         if (TutorialManager.isMainTutorialInprogress()) return false;
         if (PlayerHeros.Player.m_TouchTarget != null) return false;
-        if (UI_Utill.GetTELSAVANComponent<TELSAVAN_Full_Popup>() != null) return false;
-        if (TELSAVAN_PopupBase.isDimmed()) return false;
+        if (UI_Utill.GetA2XComponent<A2X_Full_Popup>() != null) return false;
+        if (A2X_PopupBase.isDimmed()) return false;
         if (BattleManager.IsBattle) return false;
         if ( LobbyScene.Instance == null
             && QuestManager.m_progressQuestInfo != null
@@ -62,7 +62,7 @@ public class ElGuidSystem : MonoBehaviour
             });
         }, "ElGuidSystem");
 
-        TELSAVAN.Log("ElGuidSystem init !!");
+        A2X.Log("ElGuidSystem init !!");
         // Ticks each second. It hides the guide when it may not show, shows it after more than 5
         // seconds without a touch, and counts down while it is visible.
         EventManager.addEventListener("SecTimer", (e) =>
@@ -128,7 +128,7 @@ public class ElGuidSystem : MonoBehaviour
 
     void OnDestroy()
     {
-        TELSAVAN.Log("ElGuidSystem destroy !!");
+        A2X.Log("ElGuidSystem destroy !!");
         EventManager.removeEventListenerByTag("ElGuidSystem");
         instance = null;
     }
@@ -144,7 +144,7 @@ public class ElGuidSystem : MonoBehaviour
     public void Stop(bool isStop)
     {
         m_isStop = isStop;
-        TELSAVAN.Log("ElGuidSystem is stoped : " + m_isStop);
+        A2X.Log("ElGuidSystem is stoped : " + m_isStop);
         if (this.gameObject.activeSelf)
         {
             UI_Utill.SetMonoBehaviourEnable<UIButton>(this.gameObject, false);
@@ -157,7 +157,7 @@ public class ElGuidSystem : MonoBehaviour
 
     public void Show( Action onComplete = null)
     {
-        TELSAVAN.Log("El guide Show!!");
+        A2X.Log("El guide Show!!");
         _Show(true, onComplete);
     }
 
@@ -175,13 +175,13 @@ public class ElGuidSystem : MonoBehaviour
 
         if (UI_Utill.IsDestroyed(instance.gameObject) )
         {
-            TELSAVAN.LogError("ElGuidSystem IsDestroyed !!");
+            A2X.LogError("ElGuidSystem IsDestroyed !!");
             return;
         }
 
         if (m_isStop)
         {
-            TELSAVAN.Log("El guide is stoped!!");
+            A2X.Log("El guide is stoped!!");
             return;
         }
 
@@ -206,14 +206,14 @@ public class ElGuidSystem : MonoBehaviour
 			if (isShowState() == false)
 				return;
             
-			TELSAVAN.Log("El guide Show2!!");
+			A2X.Log("El guide Show2!!");
 
             TouchMgr.instance.LastTouchTime = DateTime.Now;
             m_gInfo = null;
 
             // The quest result popup takes priority over the scene; with none of these present, no
             // guide is shown.
-            if (UI_Utill.GetTELSAVANComponent<PopQuestResult>() != null)
+            if (UI_Utill.GetA2XComponent<PopQuestResult>() != null)
                 m_gInfo = GuideData.Get("Result");
             else if (LobbyScene.Instance != null)
                 m_gInfo = GuideData.Get("Town");
@@ -239,7 +239,7 @@ public class ElGuidSystem : MonoBehaviour
             // Seconds of display before the SecTimer countdown hides it again.
             nCounter = 10;
             m_lblMsg.text = m_gInfo.Desc;
-            if (TELSAVAN.isLog())
+            if (A2X.isLog())
                 m_lblMsg.text += "\n" + m_gInfo.Id;
         }
     }

@@ -10,7 +10,7 @@ using UnityEngine;
 /// Single panel for quest-clear notices, help and party-invite requests, tutorial messages and the
 /// guide. SetCurrentWindow keeps only one window visible at a time.
 /// </summary>
-public class ElNotifyPanel : TELSAVAN_UI_Base
+public class ElNotifyPanel : A2X_UI_Base
 {
     public GameObject          m_CurrentWindow;
     public GameObject          m_QuestClearWindow;
@@ -141,7 +141,7 @@ public class ElNotifyPanel : TELSAVAN_UI_Base
         if (this.gameObject.activeInHierarchy == false)
         {
             RequestManager.RemoveFirstRequest();
-            TELSAVAN.Log("창이 닫혀있어서 Request 무시합니다.");
+            A2X.Log("창이 닫혀있어서 Request 무시합니다.");
             return;
         }
 
@@ -150,7 +150,7 @@ public class ElNotifyPanel : TELSAVAN_UI_Base
         if(this.m_QuestClearWindow.activeSelf == true)
         {
             RequestManager.RemoveFirstRequest();
-            TELSAVAN.Log("퀘스트 클리어창이 떠 있어서 Request 무시합니다.");
+            A2X.Log("퀘스트 클리어창이 떠 있어서 Request 무시합니다.");
             return;
         }
 
@@ -281,7 +281,7 @@ public class ElNotifyPanel : TELSAVAN_UI_Base
     {
         if (rcode == 0)
         {
-            TELSAVAN.LogWarning("파티 참여 성공 : " + data.ToDecodeString());
+            A2X.LogWarning("파티 참여 성공 : " + data.ToDecodeString());
             MonoSingleton<PartyGameManager>.instance.JoinPartyRoom(data);
 
             Color color = Color.black;
@@ -289,7 +289,7 @@ public class ElNotifyPanel : TELSAVAN_UI_Base
         }
         else
         {
-            TELSAVAN.LogWarning("파티 참여 실패 : " + data.ToDecodeString());
+            A2X.LogWarning("파티 참여 실패 : " + data.ToDecodeString());
             ClientNet.popErrorMsgBox(rcode);
         }
         WaitPrgs.hide();

@@ -1,6 +1,6 @@
 using UnityEngine;
 
-public class InstanceDungeonExitTimer : TELSAVAN_CountDown
+public class InstanceDungeonExitTimer : A2X_CountDown
 {
 	public static InstanceDungeonExitTimer Inst = null;
 	

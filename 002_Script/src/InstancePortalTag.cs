@@ -106,6 +106,6 @@ public class InstancePortalTag : HasParent<int, InstancePortalTag>
 
 	public void OnClickGoThere()
 	{
-		PlayerHeros.Player.MoveToTouch( m_FollowObject, ()=>{ TELSAVAN.Log( "automove arrive"); }, -1f );
+		PlayerHeros.Player.MoveToTouch( m_FollowObject, ()=>{ A2X.Log( "automove arrive"); }, -1f );
 	}
 }

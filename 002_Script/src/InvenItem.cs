@@ -262,7 +262,7 @@ public class WeaponItem : EquipInvenItem
 
         if (m_Info == null)
         {
-            TELSAVAN.LogError("m_Info == null " + Id);
+            A2X.LogError("m_Info == null " + Id);
         }
 
 		return m_Info;
@@ -288,7 +288,7 @@ public class ArmorItem : EquipInvenItem
 
         if (m_Info == null)
         {
-            TELSAVAN.LogError("m_Info == null " + Id);
+            A2X.LogError("m_Info == null " + Id);
         }
 
 		return m_Info;
@@ -314,7 +314,7 @@ public class AccessoryItem : EquipInvenItem
 
         if (m_Info == null)
         {
-            TELSAVAN.LogError("m_Info == null " + Id);
+            A2X.LogError("m_Info == null " + Id);
         }
 
 		return m_Info;
@@ -340,7 +340,7 @@ public class MaterialItem : InvenItem
 
         if (m_Info == null)
         {
-            TELSAVAN.LogError("m_Info == null " + Id);
+            A2X.LogError("m_Info == null " + Id);
         }
 
         return m_Info;

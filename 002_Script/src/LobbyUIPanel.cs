@@ -10,7 +10,7 @@ using fastJSON;
 /// Lobby HUD. The static instance is set in Awake and cleared in OnDestroy, so the static helpers
 /// do nothing while no panel exists.
 /// </summary>
-public class LobbyUIPanel : TELSAVAN_UI_Base
+public class LobbyUIPanel : A2X_UI_Base
 {
 	public static LobbyUIPanel instance = null;
 
@@ -64,7 +64,7 @@ public class LobbyUIPanel : TELSAVAN_UI_Base
         LobbyUIPanel.instance = this;
         UseBackKey = false;
 
-        if (TELSAVAN.isLog())
+        if (A2X.isLog())
         {
             m_globalTimeUI.gameObject.SetActive(true);
         }
@@ -195,7 +195,7 @@ public class LobbyUIPanel : TELSAVAN_UI_Base
                 {
                     if (produceBtn != null)
                         Destroy(produceBtn);
-                    TELSAVAN.Log(string.Format("getProduceCount : {0} = {1}", pIfo.Id, nCount));
+                    A2X.Log(string.Format("getProduceCount : {0} = {1}", pIfo.Id, nCount));
                     continue;
                 }
 
@@ -248,7 +248,7 @@ public class LobbyUIPanel : TELSAVAN_UI_Base
             }
             catch(Exception e)
             {
-	            TELSAVAN.LogError("m_npcProduceBtnGrid.Reposition " + e.ToString());
+	            A2X.LogError("m_npcProduceBtnGrid.Reposition " + e.ToString());
             }
         });
 
@@ -274,7 +274,7 @@ public class LobbyUIPanel : TELSAVAN_UI_Base
                     {
                         int interval = 0;
                         int n = RedDotMgr.getProduceCount(pIfo, PlayerHeros.Account.item_produces[i].last_at, ref interval);
-                        if(TELSAVAN.isLog() && m_produceLog != null)
+                        if(A2X.isLog() && m_produceLog != null)
                         {
                             if(i == 0)
                             {
@@ -297,7 +297,7 @@ public class LobbyUIPanel : TELSAVAN_UI_Base
                 // number of buttons shown.
                 if (pc != gridChildCount)
                 {
-                    TELSAVAN.Log("refresh NpcProduce");
+                    A2X.Log("refresh NpcProduce");
                     SetNpcProduce();
                 }
             }

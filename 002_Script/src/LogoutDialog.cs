@@ -3,7 +3,7 @@ using UnityEngine;
 /// <summary>
 /// Two pages. Page 2 logs out only after the player types the shown code.
 /// </summary>
-public class LogOutDialog : TELSAVAN_PopupBase
+public class LogOutDialog : A2X_PopupBase
 {
     public GameObject m_Page1;
     public GameObject m_Page2;

@@ -31,7 +31,7 @@ public class MonsterGroup : BattleGroup
             if (battleHP != null)
                 battleHP.UpdateTurn(current_turn_count);
             else
-                TELSAVAN.LogError("없는 몬스터의 HP는 왜 찾아? - " + member.BattleObjectId);
+                A2X.LogError("없는 몬스터의 HP는 왜 찾아? - " + member.BattleObjectId);
         }
     }
 
@@ -124,7 +124,7 @@ public class MonsterGroup : BattleGroup
                     MonsterEnemyInfo mInfo = GameData_EX<MonsterEnemyData, MonsterEnemyInfo>.GetData(monster.Status.ID);
                     if (mInfo == null)
                     {
-                        TELSAVAN.LogError("mInfo == null  " + monster.Status.ID);
+                        A2X.LogError("mInfo == null  " + monster.Status.ID);
                         continue;
                     }
 

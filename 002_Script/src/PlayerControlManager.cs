@@ -99,7 +99,7 @@ public class PlayerControlManager : MonoSingleton<PlayerControlManager>
                     }
                     else
                     {
-                        TELSAVAN.Log("네비매쉬 없다");
+                        A2X.Log("네비매쉬 없다");
                         return false;
                     }
 
@@ -152,7 +152,7 @@ public class PlayerControlManager : MonoSingleton<PlayerControlManager>
             }
         }
         else
-            TELSAVAN.Log("failed!!! raycast");
+            A2X.Log("failed!!! raycast");
 
         return false;
     }
@@ -162,12 +162,12 @@ public class PlayerControlManager : MonoSingleton<PlayerControlManager>
         
         if (setting != null)
         {
-            TELSAVAN.Log("Camera Setting data");
+            A2X.Log("Camera Setting data");
             followControls.SetTargetview(setting);
         }
         else
         {
-            TELSAVAN.Log("Camera Setting is null");
+            A2X.Log("Camera Setting is null");
         }
     }
     /// <summary>
@@ -188,7 +188,7 @@ public class PlayerControlManager : MonoSingleton<PlayerControlManager>
 
             if (fieldCamera == null)
             {
-                TELSAVAN.Log("F_Camera not found!!!");
+                A2X.Log("F_Camera not found!!!");
             }
             else
             {
@@ -209,7 +209,7 @@ public class PlayerControlManager : MonoSingleton<PlayerControlManager>
         {
             if (Camera.main == null)
             {
-                TELSAVAN.LogError("Camera.main == null");
+                A2X.LogError("Camera.main == null");
             }
             else
             {
@@ -267,7 +267,7 @@ public class PlayerControlManager : MonoSingleton<PlayerControlManager>
         GameObject battle = GameObject.Find("Battle");
         if (battle == null)
         {
-            TELSAVAN.LogError("battle not found!!!");
+            A2X.LogError("battle not found!!!");
         }
 
         p_Dummy = battle.transform.Find("P_Dummy").gameObject;
@@ -304,7 +304,7 @@ public class PlayerControlManager : MonoSingleton<PlayerControlManager>
             return;
         }
 
-        TELSAVAN.Log("Player START CONTROL!!!");
+        A2X.Log("Player START CONTROL!!!");
 
         InitFieldCamera();
         Resume();
@@ -414,7 +414,7 @@ public class PlayerControlManager : MonoSingleton<PlayerControlManager>
             return;
         }
 
-        TELSAVAN.Log("PlayerControlManager Pause");
+        A2X.Log("PlayerControlManager Pause");
         IsControl = false;
         
         
@@ -428,7 +428,7 @@ public class PlayerControlManager : MonoSingleton<PlayerControlManager>
             return;
         }
 
-        TELSAVAN.Log("PlayerControlManager Resume");
+        A2X.Log("PlayerControlManager Resume");
         IsControl = true;
 
         MonoSingleton<PlayerControlManager>.instance.SubscribeEvent();
@@ -536,7 +536,7 @@ public class PlayerControlManager : MonoSingleton<PlayerControlManager>
                         }
                         else
                         {
-                            TELSAVAN.Log("네비매쉬 없다");
+                            A2X.Log("네비매쉬 없다");
                             return;
                         }
 

@@ -339,7 +339,7 @@ public class PlayerInventory : MonoSingleton<PlayerInventory> {
         int nCount = item.Count;
         if (nCount == 999)
         {
-            TELSAVAN.LogError("nRecvCount == 999");
+            A2X.LogError("nRecvCount == 999");
         }
 
         var currMatItem = GetItemByUID(item.UID);
@@ -352,7 +352,7 @@ public class PlayerInventory : MonoSingleton<PlayerInventory> {
             // nor cached.
             if (nCount <= 0)
             {
-                TELSAVAN.LogError("nCount <= 0");
+                A2X.LogError("nCount <= 0");
                 return;
             }
         }
@@ -370,7 +370,7 @@ public class PlayerInventory : MonoSingleton<PlayerInventory> {
     {
         if (id.IsNullOrEmpty())
         {
-            TELSAVAN.LogError("id.IsNullOrEmpty()");
+            A2X.LogError("id.IsNullOrEmpty()");
             return;
         }
 

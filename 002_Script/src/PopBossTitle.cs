@@ -1,6 +1,6 @@
 using UnityEngine;
 
-public class PopBossTitle : TELSAVAN_PopupBase
+public class PopBossTitle : A2X_PopupBase
 {
 	public UILabel m_lblTitle;
 	public static PopBossTitle Pop( string title, MonoBehaviour goUnder = null )

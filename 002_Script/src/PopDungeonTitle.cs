@@ -1,6 +1,6 @@
 using UnityEngine;
 
-public class PopDungeonTitle : TELSAVAN_PopupBase
+public class PopDungeonTitle : A2X_PopupBase
 {
 	public UILabel m_lblTitle;
 	public static PopDungeonTitle Pop( string title, MonoBehaviour goUnder = null )

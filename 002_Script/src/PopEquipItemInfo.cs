@@ -7,7 +7,7 @@ using Dalsanex.Net.Constants;
 /// Detail window for one equipment item; the open type decides placement, dimming and which buttons
 /// show.
 /// </summary>
-public class PopEquipItemInfo : TELSAVAN_PopupBase
+public class PopEquipItemInfo : A2X_PopupBase
 {
 	public UISprite m_sprBG;
 	public EquipIcon m_icon;
@@ -93,7 +93,7 @@ public class PopEquipItemInfo : TELSAVAN_PopupBase
 
 	public void OnClickEquip()
 	{
-		TELSAVAN.Log("PopEquipItemInfo :: OnClickEquip");
+		A2X.Log("PopEquipItemInfo :: OnClickEquip");
 
 		// 캐릭터 상세보기가 아니라면 아무것도 하지 않는다.
 		if (PopMyDetailInfo.m_Instance == null)
@@ -140,7 +140,7 @@ public class PopEquipItemInfo : TELSAVAN_PopupBase
 
 	public void OnClickSell()
 	{
-		TELSAVAN.Log("PopEquipItemInfo :: OnClickSell");
+		A2X.Log("PopEquipItemInfo :: OnClickSell");
 
 		// Sale runs after the optional confirm; on a nonzero rcode nothing changes locally and the
 		// popup stays open.
@@ -200,7 +200,7 @@ public class PopEquipItemInfo : TELSAVAN_PopupBase
 
 	public void OnClickReinforce()
 	{
-		TELSAVAN.Log("PopEquipItemInfo :: OnClickReinforce");
+		A2X.Log("PopEquipItemInfo :: OnClickReinforce");
 
 		PopItemReinforce.Pop(m_item, gameObject, pop =>
 		{
@@ -215,17 +215,17 @@ public class PopEquipItemInfo : TELSAVAN_PopupBase
 
 	public void OnClickLeft()
 	{
-		TELSAVAN.Log("PopEquipItemInfo :: OnClickLeft");
+		A2X.Log("PopEquipItemInfo :: OnClickLeft");
 	}
 
 	public void OnClickRight()
 	{
-		TELSAVAN.Log("PopEquipItemInfo :: OnClickRight");
+		A2X.Log("PopEquipItemInfo :: OnClickRight");
 	}
 
 	public void OnToggleLock()
 	{
-		TELSAVAN.Log("PopEquipItemInfo :: OnToggleLock");
+		A2X.Log("PopEquipItemInfo :: OnToggleLock");
 
 		// Setting m_togLock.value in SetData fires this handler too; matching values mean no user
 		// change, so no request is sent.
@@ -244,7 +244,7 @@ public class PopEquipItemInfo : TELSAVAN_PopupBase
 			type = "Accessory";
 		else
 		{
-			TELSAVAN.LogError("type :: " + m_item.Type);
+			A2X.LogError("type :: " + m_item.Type);
 			return;
 		}
 
@@ -265,12 +265,12 @@ public class PopEquipItemInfo : TELSAVAN_PopupBase
 				UI_Utill.ButtonEnable(this.m_btnSell, true, Color.white);
 			}
 
-			PopInvenItemList itemList = UI_Utill.GetTELSAVANComponent<PopInvenItemList>();
+			PopInvenItemList itemList = UI_Utill.GetA2XComponent<PopInvenItemList>();
 			if (itemList != null)
 			{
 				itemList.m_itemList.Refresh(true);
 			}
-			PopMyDetailInfo detailInfo = UI_Utill.GetTELSAVANComponent<PopMyDetailInfo>();
+			PopMyDetailInfo detailInfo = UI_Utill.GetA2XComponent<PopMyDetailInfo>();
 			if (detailInfo != null)
 			{
 				detailInfo.m_EquipInfo.m_ListView.Refresh(true);

@@ -3,7 +3,7 @@ using UnityEngine;
 /// <summary>
 /// Tells the player where a material comes from, linking to quests and the shop.
 /// </summary>
-public class PopGetMaterialItem : TELSAVAN_PopupBase
+public class PopGetMaterialItem : A2X_PopupBase
 {
 	public MaterialIcon m_materialIcon;
 	public UILabel m_lblTitle;
@@ -39,7 +39,7 @@ public class PopGetMaterialItem : TELSAVAN_PopupBase
 
 	public void OnClickQuest()
 	{
-		TELSAVAN.Log("PopGetMaterialItem : OnClickQuest");
+		A2X.Log("PopGetMaterialItem : OnClickQuest");
 
 		// Goes back to the lobby before opening quests so the quest popup opens there.
 		MyInfo.ToLobby(false);
@@ -49,7 +49,7 @@ public class PopGetMaterialItem : TELSAVAN_PopupBase
 
 	public void OnClickBuy()
 	{
-		TELSAVAN.Log("PopGetMaterialItem : OnClickBuy");
+		A2X.Log("PopGetMaterialItem : OnClickBuy");
 
 		// The shop is opened before this popup closes, with this popup passed to PopShop.Pop.
 		PopShop.Pop(this);

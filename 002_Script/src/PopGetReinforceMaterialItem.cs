@@ -3,7 +3,7 @@ using UnityEngine;
 /// <summary>
 /// Same as the material hint popup but with only the quest link.
 /// </summary>
-public class PopGetReinforceMaterialItem : TELSAVAN_PopupBase
+public class PopGetReinforceMaterialItem : A2X_PopupBase
 {
 	public MaterialIcon m_materialIcon;
 	public UILabel m_lblTitle;
@@ -36,7 +36,7 @@ public class PopGetReinforceMaterialItem : TELSAVAN_PopupBase
 
 	public void OnClickQuest()
 	{
-		TELSAVAN.Log("PopGetReinforceMaterialItem : OnClickQuest");
+		A2X.Log("PopGetReinforceMaterialItem : OnClickQuest");
 
 		// Returns to the lobby first, then opens quests and closes this popup.
 		MyInfo.ToLobby(false);

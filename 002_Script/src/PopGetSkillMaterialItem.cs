@@ -1,6 +1,6 @@
 using UnityEngine;
 
-public class PopGetSkillMaterialItem : TELSAVAN_PopupBase
+public class PopGetSkillMaterialItem : A2X_PopupBase
 {
 	public MaterialIcon m_materialIcon;
 	public UILabel m_lblTitle;
@@ -21,7 +21,7 @@ public class PopGetSkillMaterialItem : TELSAVAN_PopupBase
 		var tInfo = TradeData.GetMakeInfo(mInfo.Id);
 		if (tInfo == null)
 		{
-			TELSAVAN.LogError("교환 정보 없음. " + mInfo.Id);
+			A2X.LogError("교환 정보 없음. " + mInfo.Id);
 			return null;
 		}
 
@@ -85,7 +85,7 @@ public class PopGetSkillMaterialItem : TELSAVAN_PopupBase
 
 	public void OnClickExchangeAll()
 	{
-		TELSAVAN.Log("PopGetSkillMaterialItem : OnClickExchangeAll");
+		A2X.Log("PopGetSkillMaterialItem : OnClickExchangeAll");
 
 		PopExchangeShop.Pop(null, true);
 

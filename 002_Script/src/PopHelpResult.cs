@@ -2,7 +2,7 @@ using UnityEngine;
 using fastJSON;
 using System.Collections.Generic;
 
-public class PopHelpResult : TELSAVAN_PopupBase
+public class PopHelpResult : A2X_PopupBase
 {
 	public GameObject SelectPanel;
 	public GameObject GetPanel;
@@ -60,7 +60,7 @@ public class PopHelpResult : TELSAVAN_PopupBase
 		ProductInfo pi = GameData_EX<ProductData,ProductInfo>.GetData( product_id );
 		if( pi == null )
 		{
-			TELSAVAN.LogError("ProductData : "+product_id);
+			A2X.LogError("ProductData : "+product_id);
 			return null;
 		}
 

@@ -8,7 +8,7 @@ using Dalsanex.Net.Constants;
 /// <summary>
 /// Full-screen collection book with ally, weapon and armour tabs.
 /// </summary>
-public class PopIllustBook : TELSAVAN_Full_Popup
+public class PopIllustBook : A2X_Full_Popup
 {
 	public IllustBookChar m_bookChar;
 	public IllustBookWeapon m_bookWeapon;

@@ -2,7 +2,7 @@
 /// Popup that shows one item won from a draw: rarity text, a star for its grade and a "new" mark.
 /// m_onEnd runs when the popup is destroyed.
 /// </summary>
-public class PopItemGachaResult : TELSAVAN_PopupBase
+public class PopItemGachaResult : A2X_PopupBase
 {
 	private System.Action m_onEnd;
 
@@ -30,7 +30,7 @@ public class PopItemGachaResult : TELSAVAN_PopupBase
 	/// </summary>
 	public static PopItemGachaResult Pop(EquipInvenItem item, string subType, System.Action onEnd, UnityEngine.GameObject goUnder = null)
 	{
-		PopItemGachaResult popup = TELSAVAN_UI_Base.AddUI<PopItemGachaResult>("Prefabs/In_Asset/NGUI/Gacha/PopItemGachaResult", true);
+		PopItemGachaResult popup = A2X_UI_Base.AddUI<PopItemGachaResult>("Prefabs/In_Asset/NGUI/Gacha/PopItemGachaResult", true);
 		m_Instance = popup;
 		m_Instance.SetData(item, subType, onEnd);
 		if (goUnder != null)
@@ -42,7 +42,7 @@ public class PopItemGachaResult : TELSAVAN_PopupBase
 
 	public static PopItemGachaResult Pop(EquipInvenItem item, bool isNew, string subType, System.Action onEnd, UnityEngine.GameObject goUnder = null)
 	{
-		PopItemGachaResult popup = TELSAVAN_UI_Base.AddUI<PopItemGachaResult>("Prefabs/In_Asset/NGUI/Gacha/PopItemGachaResult", true);
+		PopItemGachaResult popup = A2X_UI_Base.AddUI<PopItemGachaResult>("Prefabs/In_Asset/NGUI/Gacha/PopItemGachaResult", true);
 		m_Instance = popup;
 		m_Instance.SetData(item, subType, isNew, onEnd);
 		if (goUnder != null)

@@ -2,7 +2,7 @@
 /// Popup that plays an enhancement. It shows the item at its old level and quality, then switches
 /// to the new ones.
 /// </summary>
-public class PopItemReinforceResult : TELSAVAN_PopupBase
+public class PopItemReinforceResult : A2X_PopupBase
 {
 	private System.Action m_onEnd;
 
@@ -24,7 +24,7 @@ public class PopItemReinforceResult : TELSAVAN_PopupBase
 
 	public static PopItemReinforceResult Pop(EquipInvenItem item, Dalsanex.Net.Constants.ItemQualitys beforeQuality, int offset, System.Action onEnd, UnityEngine.GameObject goUnder = null)
 	{
-		PopItemReinforceResult popup = TELSAVAN_UI_Base.AddUI<PopItemReinforceResult>("Prefabs/In_Asset/NGUI/Gacha/PopItemReinforceResult", true);
+		PopItemReinforceResult popup = A2X_UI_Base.AddUI<PopItemReinforceResult>("Prefabs/In_Asset/NGUI/Gacha/PopItemReinforceResult", true);
 		m_Instance = popup;
 		m_Instance.SetData(item, beforeQuality, offset, onEnd);
 		if (goUnder != null)

@@ -28,7 +28,7 @@ public class UIObjectPool
 
         if (ResourceDB.IsApplicationQuit)
         {
-            TELSAVAN.LogError("Application 종료 후 GameObject를 생성하면 안됩니다.");
+            A2X.LogError("Application 종료 후 GameObject를 생성하면 안됩니다.");
             return;
         }
 

@@ -5,7 +5,7 @@ using UnityEngine;
 using fastJSON;
 using DalsanexClientEvent;
 
-public class PopQuestDetail : TELSAVAN_PopupBase
+public class PopQuestDetail : A2X_PopupBase
 {
 	//--------------------------------
 	//	UI Elements 
@@ -51,7 +51,7 @@ public class PopQuestDetail : TELSAVAN_PopupBase
 	//--------------------------------
 	static public PopQuestDetail Pop(QuestInfo info, RecvQuestInfo recvInfo)
 	{
-		PopQuestDetail a = TELSAVAN_UI_Base.AddUI<PopQuestDetail>("Prefabs/In_Asset/NGUI/Quest/PopQuestDetail",true);
+		PopQuestDetail a = A2X_UI_Base.AddUI<PopQuestDetail>("Prefabs/In_Asset/NGUI/Quest/PopQuestDetail",true);
 		a.SetData(info, recvInfo);
 		return a;
 	}
@@ -211,7 +211,7 @@ public class PopQuestDetail : TELSAVAN_PopupBase
 					}
 					else
 					{
-						TELSAVAN.LogError( qrew.Rewards[i].Type );
+						A2X.LogError( qrew.Rewards[i].Type );
 					}
 				}
 			}
@@ -234,7 +234,7 @@ public class PopQuestDetail : TELSAVAN_PopupBase
 	
 	public void OnClickStart()
 	{
-		TELSAVAN.Log("OnClickStart");
+		A2X.Log("OnClickStart");
 
 		Action goQuest = () =>{
 			if(m_info.GetDialogue("List")!=null)
@@ -416,7 +416,7 @@ public class PopQuestDetail : TELSAVAN_PopupBase
 	
 	public void OnClickTeamSetting()
 	{
-		TELSAVAN.Log("OnClickTeamSetting");
+		A2X.Log("OnClickTeamSetting");
 		
 		PopMyInfoTeamSetting.Pop( this,m_info );
 		
@@ -560,7 +560,7 @@ public class PopQuestDetail : TELSAVAN_PopupBase
 			    }
 			    else
 			    {
-				    TELSAVAN.LogError(lst[i].SubType);
+				    A2X.LogError(lst[i].SubType);
 			    }
 			}
 			else if( lst[i].Type == "Gold" ||lst[i].Type == "Crystal" || lst[i].Type == "AccountExp" )
@@ -574,7 +574,7 @@ public class PopQuestDetail : TELSAVAN_PopupBase
 			}
 			else
 			{
-			    TELSAVAN.LogError(lst[i].Type);
+			    A2X.LogError(lst[i].Type);
 			}
 			
 			if( bi != null )

@@ -1,6 +1,6 @@
 using UnityEngine;
 
-public class PopRevive : TELSAVAN_PopupBase
+public class PopRevive : A2X_PopupBase
 {
 	public ReviveList m_ReviveList;
 	public GainItemUnit m_PriceUnit;

@@ -1,7 +1,7 @@
 /// <summary>
 /// Popup that shows a skill's new level, for either a character skill or a team skill.
 /// </summary>
-public class PopSkillReinforceResult : TELSAVAN_PopupBase
+public class PopSkillReinforceResult : A2X_PopupBase
 {
 	private System.Action m_onEnd;
 
@@ -18,7 +18,7 @@ public class PopSkillReinforceResult : TELSAVAN_PopupBase
 	/// </summary>
 	public static PopSkillReinforceResult Pop(CSkill skill, System.Action onEnd, UnityEngine.GameObject goUnder = null)
 	{
-		PopSkillReinforceResult popup = TELSAVAN_UI_Base.AddUI<PopSkillReinforceResult>("Prefabs/In_Asset/NGUI/Gacha/PopSkillReinforceResult", true);
+		PopSkillReinforceResult popup = A2X_UI_Base.AddUI<PopSkillReinforceResult>("Prefabs/In_Asset/NGUI/Gacha/PopSkillReinforceResult", true);
 		m_Instance = popup;
 		m_Instance.SetData(skill, onEnd);
 		if (goUnder != null)
@@ -34,7 +34,7 @@ public class PopSkillReinforceResult : TELSAVAN_PopupBase
 
 	public static PopSkillReinforceResult Pop(TeamSkill skill, System.Action onEnd, UnityEngine.GameObject goUnder = null)
 	{
-		PopSkillReinforceResult popup = TELSAVAN_UI_Base.AddUI<PopSkillReinforceResult>("Prefabs/In_Asset/NGUI/Gacha/PopSkillReinforceResult", true);
+		PopSkillReinforceResult popup = A2X_UI_Base.AddUI<PopSkillReinforceResult>("Prefabs/In_Asset/NGUI/Gacha/PopSkillReinforceResult", true);
 		m_Instance = popup;
 		m_Instance.SetData(skill, onEnd);
 		if (goUnder != null)
@@ -115,7 +115,7 @@ public class PopSkillReinforceResult : TELSAVAN_PopupBase
 
 	public void OnBtnClose()
 	{
-		TELSAVAN.Log("PopSkillReinforceResult : OnClickClose");
+		A2X.Log("PopSkillReinforceResult : OnClickClose");
 		base.OnClosePopup();
 	}
 }

@@ -3,9 +3,9 @@ using UnityEngine;
 
 public partial class PostEffectMgr : MonoBehaviour
 {
-	public static TELSAVANTweenNum PostEffectTwirl(bool reverse = false, float fSec = 0.7f, Action onEnd = null)
+	public static A2XTweenNum PostEffectTwirl(bool reverse = false, float fSec = 0.7f, Action onEnd = null)
 	{
-		TELSAVANTweenNum tween = null;
+		A2XTweenNum tween = null;
 		if (PlayerControlManager.CurCamera != null)
 		{
 			TwirlEffect te = null; 
@@ -24,8 +24,8 @@ public partial class PostEffectMgr : MonoBehaviour
 				te.enabled = true;
 			}
 			
-			tween = TELSAVANTweenNum.Begin(go, fSec, 0, 1.0f);
-			tween.method = TELSAVANTweener.Method.EaseIn;
+			tween = A2XTweenNum.Begin(go, fSec, 0, 1.0f);
+			tween.method = A2XTweener.Method.EaseIn;
 			tween.AddCallback(delegate(float val)
                               {
                                   if (reverse)

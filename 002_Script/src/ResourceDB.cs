@@ -4,7 +4,7 @@ using System.IO;
 using System.Text;
 using System.Collections.Generic;
 using UnityEngine;
-using Dbg = TELSAVAN;
+using Dbg = A2X;
 
 using fastJSON;
 
@@ -114,8 +114,8 @@ public class ResourceDB : MonoSingleton<ResourceDB>
 
 		// The NGUI helper takes textures from the bundles through this hook, so bundle textures
 		// only resolve after IsLoadedAssets becomes true.
-		TELSAVAN_NGUI_Utill.GetTextureData = GetTextureData;
-		TELSAVAN_NGUI_Utill.UnloadAsset = Resources.UnloadAsset;
+		A2X_NGUI_Utill.GetTextureData = GetTextureData;
+		A2X_NGUI_Utill.UnloadAsset = Resources.UnloadAsset;
 
 		base.Awake();
 
@@ -157,12 +157,12 @@ public class ResourceDB : MonoSingleton<ResourceDB>
 	/// </summary>
 	private IEnumerator InitAssetAndDownload(string loadType)
 	{
-		TELSAVAN.Log("InitAssetAndDownload start");
+		A2X.Log("InitAssetAndDownload start");
 
 		if (StringExtension.IsNullOrEmpty(ClientNet.webServer.BaseURL))
 		{
 			bool isGetUrl = false;
-			TELSAVAN.Log("InitAssetAndDownload GetBaseWebUrl");
+			A2X.Log("InitAssetAndDownload GetBaseWebUrl");
 			// On "net" or "server" errors a fresh copy of this coroutine is started. This copy
 			// keeps polling isGetUrl, and GetBaseWebUrl's error handler has already called
 			// StopAllCoroutines before onError runs, so this copy is stopped first. On "update"
@@ -171,7 +171,7 @@ public class ResourceDB : MonoSingleton<ResourceDB>
 					isGetUrl = true;
 				}
 			, (error) => {
-					TELSAVAN.Log("GetBaseWebUrl error " + error);
+					A2X.Log("GetBaseWebUrl error " + error);
 					if(error == "net") 
 					{
 						StartCoroutine(instance.InitAssetAndDownload(loadType));
@@ -196,7 +196,7 @@ public class ResourceDB : MonoSingleton<ResourceDB>
 		
 		if (wwwError != string.Empty)
 		{
-			TELSAVAN.LogError("GetBaseWebUrl error " + wwwError);
+			A2X.LogError("GetBaseWebUrl error " + wwwError);
 			yield break;
 		}
 		
@@ -204,22 +204,22 @@ public class ResourceDB : MonoSingleton<ResourceDB>
 		// runs reuse the stored numbers and URLs.
 		if (StringExtension.IsNullOrEmpty(WebServer.ClientStaticDataUrl))
 		{
-			TELSAVAN.Log("InitAssetAndDownload GetAssetBundleVersion");
+			A2X.Log("InitAssetAndDownload GetAssetBundleVersion");
 			yield return StartCoroutine(GetAssetBundleVersion());
 		}
 
 		if (IsLoadedGameData == false)
 		{
-			TELSAVAN.Log("InitAssetAndDownload ReadGameContentsData");
+			A2X.Log("InitAssetAndDownload ReadGameContentsData");
 			yield return StartCoroutine(ReadGameContentsData());
 		}
 
 		if (IsLoadedAssets == false)
 		{
-			TELSAVAN.Log("InitAssetAndDownload ReadBundleControlsData");
+			A2X.Log("InitAssetAndDownload ReadBundleControlsData");
 			yield return StartCoroutine(ReadBundleControlsData());
 			
-			TELSAVAN.Log("InitAssetAndDownload CheckDownloadAsset");
+			A2X.Log("InitAssetAndDownload CheckDownloadAsset");
 			yield return StartCoroutine(CheckDownloadAsset(loadType));
 		}
 
@@ -229,7 +229,7 @@ public class ResourceDB : MonoSingleton<ResourceDB>
 
 		if (wwwError != string.Empty)
 		{
-			TELSAVAN.LogError("GetBaseWebUrl error " + wwwError);
+			A2X.LogError("GetBaseWebUrl error " + wwwError);
 			StartCoroutine(NetworkNotReachable());
 			yield break;
 		}
@@ -294,14 +294,14 @@ public class ResourceDB : MonoSingleton<ResourceDB>
 		form.AddField("version", EditedBuildOption.ApkBuildDate);
 		
 		WWW www = new WWW(GameSetting.ConnectInitURL + "/system/versionCheck", form);
-		TELSAVAN.Log(":: " + GameSetting.ConnectInitURL);
+		A2X.Log(":: " + GameSetting.ConnectInitURL);
 		yield return www;
 		
 		if (www.isDone)
 		{
 			if (string.IsNullOrEmpty(www.error) == false)
 			{	
-				TELSAVAN.LogError(string.Format("[{0}] {1}", GameSetting.ConnectInitURL, www.error));
+				A2X.LogError(string.Format("[{0}] {1}", GameSetting.ConnectInitURL, www.error));
 
 				if (onError != null)
 				{
@@ -347,14 +347,14 @@ public class ResourceDB : MonoSingleton<ResourceDB>
 						GameSetting.ServiceType = json.GetString("service_type");
 						GameSetting.ConnectWebURL = json.GetString("service_url");
 						GameSetting.MyExternalIP = json.GetString("ip");
-						TELSAVAN.LogWarning(GameSetting.ConnectWebURL);
+						A2X.LogWarning(GameSetting.ConnectWebURL);
 						// Setting BaseURL here is what lets later runs skip the version check,
 						// because InitAssetAndDownload and GetBaseWebUrl both test for it.
 						ClientNet.webServer.BaseURL = GameSetting.ConnectWebURL;
 
 						if((GameSetting.MyExternalIP == "203.0.113.10") || (GameSetting.MyExternalIP == "203.0.113.11") || (GameSetting.ConnectWebURL.Contains("192.168.0")))
 						{
-                            TELSAVAN.SetLog(true);
+                            A2X.SetLog(true);
                             PopDebug.SetLogger();
 						}
 
@@ -665,7 +665,7 @@ public class ResourceDB : MonoSingleton<ResourceDB>
 		}
 		else
 		{
-			TELSAVAN.Log("GameData_LocalLoad : Version - " + nClient_Game_Data_Number + " " + Client_game_data_crc);
+			A2X.Log("GameData_LocalLoad : Version - " + nClient_Game_Data_Number + " " + Client_game_data_crc);
 			
 			string path = "file://" + ms_LocalJsonPath;
 			WWW www = new WWW(path);
@@ -678,9 +678,9 @@ public class ResourceDB : MonoSingleton<ResourceDB>
 			if (www.error != null)
 			{
 				LoadingMsg = www.error;
-				TELSAVAN.LogError(LoadingMsg);
-				TELSAVAN.LogError("왜인지는 모르겠지만, 저장되어있는 파일을 불러오다가 에러가 났으니 새로 받겠다.");
-				TELSAVAN.LogError(string.Format("server version - {0}", oldGameDataNum));
+				A2X.LogError(LoadingMsg);
+				A2X.LogError("왜인지는 모르겠지만, 저장되어있는 파일을 불러오다가 에러가 났으니 새로 받겠다.");
+				A2X.LogError(string.Format("server version - {0}", oldGameDataNum));
 				yield return StartCoroutine(DownLoadGameData());
 				
 			}
@@ -693,7 +693,7 @@ public class ResourceDB : MonoSingleton<ResourceDB>
 				}
 				catch(System.Exception e)
 				{
-					TELSAVAN.LogError("JsonParseError - " + e.ToString());
+					A2X.LogError("JsonParseError - " + e.ToString());
 					// Stores the server number and CRC even though the file was deleted. The next
 					// run still downloads again, because the file check fails.
 					File.Delete(ms_LocalJsonPath);
@@ -713,15 +713,15 @@ public class ResourceDB : MonoSingleton<ResourceDB>
 					}
 					else
 					{
-						TELSAVAN.LogError("왜인지는 모르겠지만, 저장되어있는 파일의 버전과, 게임데이터의 버전이 다르니 새로 받겠다.");
-						TELSAVAN.LogError(string.Format("server version - {0} , file version - {1}", oldGameDataNum, version));
+						A2X.LogError("왜인지는 모르겠지만, 저장되어있는 파일의 버전과, 게임데이터의 버전이 다르니 새로 받겠다.");
+						A2X.LogError(string.Format("server version - {0} , file version - {1}", oldGameDataNum, version));
 						yield return StartCoroutine(DownLoadGameData());
 					}
 				}
 				else
 				{
-					TELSAVAN.LogError("왜인지는 모르겠지만, 저장되어있는 파일을 Parsing하다가 에러가 났으니 새로 받겠다.");
-					TELSAVAN.LogError(string.Format("server version - {0}", oldGameDataNum));
+					A2X.LogError("왜인지는 모르겠지만, 저장되어있는 파일을 Parsing하다가 에러가 났으니 새로 받겠다.");
+					A2X.LogError(string.Format("server version - {0}", oldGameDataNum));
 					yield return StartCoroutine(DownLoadGameData());
 				}
 			}
@@ -731,16 +731,16 @@ public class ResourceDB : MonoSingleton<ResourceDB>
 
 	IEnumerator DownLoadGameData()
 	{
-		TELSAVAN.Log("GameData_Download : Version - " + nClient_Game_Data_Number + " " + Client_game_data_crc);
+		A2X.Log("GameData_Download : Version - " + nClient_Game_Data_Number + " " + Client_game_data_crc);
 		
 		string url = WebServer.ClientStaticDataUrl;
-		TELSAVAN.Log("Download GameData - " + url);
+		A2X.Log("Download GameData - " + url);
 		
 		string payload = null;
 
 		if (ClientNet.IsInternetReachability == false)
 		{
-			TELSAVAN.LogError("ClientNet.IsInternetReachability == false");
+			A2X.LogError("ClientNet.IsInternetReachability == false");
 			StopAllCoroutines();
 			retry_count = 0;
 			StartCoroutine(NetworkNotReachable());
@@ -755,7 +755,7 @@ public class ResourceDB : MonoSingleton<ResourceDB>
 				curValue = value * 100f;
 				LoadingMsg = LocalizeManager.Translate("KEY_DownloadGameData") + " ( " + (int)curValue + "% / 100% )";
 			},
-			(msg) => { TELSAVAN.LogError(string.Format("[{0}] {1}", url, msg)); StopAllCoroutines(); retry_count = 0; StartCoroutine(NetworkNotReachable()); });
+			(msg) => { A2X.LogError(string.Format("[{0}] {1}", url, msg)); StopAllCoroutines(); retry_count = 0; StartCoroutine(NetworkNotReachable()); });
 
 		// Waits for a non-empty payload. On a failed download the error callback stops this
 		// coroutine and starts a retry prompt instead.
@@ -768,7 +768,7 @@ public class ResourceDB : MonoSingleton<ResourceDB>
 
 		if (gameData == null)
 		{
-			TELSAVAN.LogError("decompressFromBase64 error!!");
+			A2X.LogError("decompressFromBase64 error!!");
 			yield break;
 		}
 
@@ -776,7 +776,7 @@ public class ResourceDB : MonoSingleton<ResourceDB>
 		
 		if (json == null)
 		{
-			TELSAVAN.LogError("DownLoadGameData parse error!!");
+			A2X.LogError("DownLoadGameData parse error!!");
 			yield break;
 		}
 
@@ -796,7 +796,7 @@ public class ResourceDB : MonoSingleton<ResourceDB>
 
 	IEnumerator ReadGameContents(JsonData data)
 	{
-		TELSAVAN.Log("LOAD TABLE--------------------");
+		A2X.Log("LOAD TABLE--------------------");
 
 		// Starts at 1 and goes up by one per table, so LoadingPrgs runs from 0 to 1 over the table
 		// count.
@@ -831,7 +831,7 @@ public class ResourceDB : MonoSingleton<ResourceDB>
 		// Runs after every table is built, so hero data can refer to other tables.
 		HeroData.AllLoadAfterPrepareData();
 
-		TELSAVAN.Log("LOADED DATA--------------------");
+		A2X.Log("LOADED DATA--------------------");
 
 		loadedGameData = true;
 	}
@@ -896,7 +896,7 @@ public class ResourceDB : MonoSingleton<ResourceDB>
 
 	public IEnumerator ReadBundleControlsData()
 	{
-		TELSAVAN.Log("read bundle contents file!");
+		A2X.Log("read bundle contents file!");
 		
 		if (ClientNet.IsInternetReachability == false)
 		{
@@ -907,7 +907,7 @@ public class ResourceDB : MonoSingleton<ResourceDB>
 		}
 
 		string path = AssetBundleManager.PatchURL + "BundleControlFile.txt";
-		TELSAVAN.Log(path);
+		A2X.Log(path);
 		string json = null;
 		
 		if (path.Contains("://"))
@@ -918,7 +918,7 @@ public class ResourceDB : MonoSingleton<ResourceDB>
 				
 				if (www.error != null)
 				{
-					TELSAVAN.LogError(string.Format("[{0}] {1}", www.url, www.error));
+					A2X.LogError(string.Format("[{0}] {1}", www.url, www.error));
 					StopAllCoroutines();
 					retry_count = 0;
 					www.Dispose();
@@ -937,7 +937,7 @@ public class ResourceDB : MonoSingleton<ResourceDB>
 		bundleStr = json;
 		AssetBundleManager.bundleControls = ((JsonData)JSON.Parse(json)).ToObject<BundleControls>();
 
-		TELSAVAN.Log("ReadBundleControl = " + AssetBundleManager.bundleControls.build);
+		A2X.Log("ReadBundleControl = " + AssetBundleManager.bundleControls.build);
 	}
 
 	public List<BundleContent> MakeLoadList(string loadType, BundleControls savedBundleControls)
@@ -982,11 +982,11 @@ public class ResourceDB : MonoSingleton<ResourceDB>
 
 		if (bundleControls == null)
 		{
-			TELSAVAN.Log("bundleControls is null!!!");
+			A2X.Log("bundleControls is null!!!");
 			yield break;
 		}
 
-		TELSAVAN.Log("start download assetbundle!");
+		A2X.Log("start download assetbundle!");
 		assetBundleManager = MonoSingleton<AssetBundleManager>.instance;
 
 		int build = ExtendPlayerPrefs.GetInt("BundleControlBuild");
@@ -1007,7 +1007,7 @@ public class ResourceDB : MonoSingleton<ResourceDB>
 			IsReset = bundleControls.resetControl;
 		}
 
-		TELSAVAN.Log("BundleControlBuild = " + build + " - " + bundleControls.build+"("+bundleControls.cleanCache+")" );
+		A2X.Log("BundleControlBuild = " + build + " - " + bundleControls.build+"("+bundleControls.cleanCache+")" );
 
 		LoadingMsg = LocalizeManager.Translate("KEY_CheckPatchData");
 
@@ -1132,7 +1132,7 @@ public class ResourceDB : MonoSingleton<ResourceDB>
 		IsLoadedAssets = true;
 		LoadingMsg = LocalizeManager.Translate("KEY_CompleteDownload");
 
-		TELSAVAN.Log("loaded bundles");
+		A2X.Log("loaded bundles");
 		
 		// Reloaded with true after bundles are available; the earlier call in ReadGameContents
 		// passes false.
@@ -1155,7 +1155,7 @@ public class ResourceDB : MonoSingleton<ResourceDB>
 		GameObject rscFont = Resources.Load("Prefabs/UI_Rsc/rscFont") as GameObject;
 		if(rscFont == null)
 		{
-			TELSAVAN.LogError("Prefabs/UI_Rsc/rscFont null");
+			A2X.LogError("Prefabs/UI_Rsc/rscFont null");
 			return;
 		}
 
@@ -1165,7 +1165,7 @@ public class ResourceDB : MonoSingleton<ResourceDB>
 		GameObject chatFont = ResourceDB.GetPrefab("ChatFont");
 		if(chatFont == null)
 		{
-			TELSAVAN.LogError("ChatFont null");
+			A2X.LogError("ChatFont null");
 			return;
 		}
 		UIFont chat_uIFont = chatFont.GetComponent<UIFont>();
@@ -1206,7 +1206,7 @@ public class ResourceDB : MonoSingleton<ResourceDB>
 		BundleContent bundleContent = AssetBundleManager.bundleControls.GetBundleContent(assetName);
 		yield return StartCoroutine( DownloadOrLoadAssetBundle(bundleContent.bundleName, bundleContent.version, onProgress, timeOutProcess));
 
-		TELSAVAN.Log("loaded : " + bundleContent.bundleName);
+		A2X.Log("loaded : " + bundleContent.bundleName);
 	}
 
 	/// <summary>
@@ -1218,7 +1218,7 @@ public class ResourceDB : MonoSingleton<ResourceDB>
 		if(MonoSingleton<AssetBundleManager>.instance.IsContains(bundleName) == false)
 		{
 			string url = GetUrl(bundleName);
-			TELSAVAN.Log(url + " : " + version);
+			A2X.Log(url + " : " + version);
 
 			
 			AssetBundle bundle = null;
@@ -1312,7 +1312,7 @@ public class ResourceDB : MonoSingleton<ResourceDB>
 				}
 
 				bundle = www.assetBundle;
-				TELSAVAN.Log("DOWNLOADED = " + bundleName);
+				A2X.Log("DOWNLOADED = " + bundleName);
 				if(assetBundleManager == null)
 				{
 					assetBundleManager = MonoSingleton<AssetBundleManager>.instance;

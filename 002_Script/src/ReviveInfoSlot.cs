@@ -77,7 +77,7 @@ public class ReviveInfoSlot : MonoBehaviour
 			PopTitleMsgBox.Pop( ttl, msg, PopTitleMsgBox.MT_OK_CANCEL, delegate(object obj) 
 			{
 				// Any answer in the dialog opens the crystal shop under the parent UI.
-				PopSimpleCrystalShop.Create( this.GetComponentToParent<TELSAVAN_UI_Base>().gameObject );
+				PopSimpleCrystalShop.Create( this.GetComponentToParent<A2X_UI_Base>().gameObject );
 			});
 			return;
 		}
@@ -96,7 +96,7 @@ public class ReviveInfoSlot : MonoBehaviour
 
 		}, this );
 
-		PopPriceConfirm pop = PopPriceConfirm.Pop(this.GetComponentToParent<TELSAVAN_UI_Base>(), LM.Tr("KEY_ReviveConfirm"), delegate() 
+		PopPriceConfirm pop = PopPriceConfirm.Pop(this.GetComponentToParent<A2X_UI_Base>(), LM.Tr("KEY_ReviveConfirm"), delegate() 
 		{
 			ClientNet.webSocket.REQ_Revive( this.Ally.BattleObjectId, delegate(int rcode, JsonData ret)
 			{

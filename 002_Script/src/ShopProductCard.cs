@@ -34,7 +34,7 @@ public class ShopProductCard : MonoBehaviour {
         get { return ShopProductCard._current; }
         set {
             _current = value;
-            TELSAVAN.Log("ShopProductCard set : " + _current);
+            A2X.Log("ShopProductCard set : " + _current);
             // Each assignment queues its own reset. A second assignment within the same second can
             // therefore be cleared early by the first timer.
             DelayedCall.delayCall(1f, () => {
@@ -289,7 +289,7 @@ public class ShopProductCard : MonoBehaviour {
             m_lblPrice.gameObject.SetActive(true);
             // Cash prices are not drawn here, so the label keeps its previous text.
             if (pp.Type.ToLower() == "cash") {
-                TELSAVAN.LogError("not cash product!");
+                A2X.LogError("not cash product!");
             } else {
                 m_lblPrice.text = "×" + price.ToString();
             }
@@ -366,7 +366,7 @@ public class ShopProductCard : MonoBehaviour {
             m_lblPrice.gameObject.SetActive(false);
             if (info.Type.ToLower() == "cash")
             {
-                TELSAVAN.LogError("not cash product!");
+                A2X.LogError("not cash product!");
             }
             else
             {
@@ -392,7 +392,7 @@ public class ShopProductCard : MonoBehaviour {
             m_lblPrice.gameObject.SetActive(true);
             if (info.Type.ToLower() == "cash")
             {
-                TELSAVAN.LogError("not cash product!");
+                A2X.LogError("not cash product!");
             }
             else
             {
@@ -529,9 +529,9 @@ public class ShopProductCard : MonoBehaviour {
             } else {
                 // items
                 JsonData lData = data.GetObject("list");
-                // The popup is attached to the nearest TELSAVAN_UI_Base above the card, so a card
+                // The popup is attached to the nearest A2X_UI_Base above the card, so a card
                 // must sit under one.
-                PopItemGetList p = PopItemGetList.pop(LM.Tr("KEY_BuyedGoods"), UI_Utill.GetComponentToParent<TELSAVAN_UI_Base>(gameObject).gameObject, true);
+                PopItemGetList p = PopItemGetList.pop(LM.Tr("KEY_BuyedGoods"), UI_Utill.GetComponentToParent<A2X_UI_Base>(gameObject).gameObject, true);
                 p.SetDataAndRecv(data, null);
                 if (onRecv != null) onRecv();
 

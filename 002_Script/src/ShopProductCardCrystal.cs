@@ -10,7 +10,7 @@ public class ShopProductCardCrystal : ShopProductCard
     {
         if (current != null) return;
         current = this;
-        TELSAVAN.Log("ShopProductCardCrystal OnClickBuy");
+        A2X.Log("ShopProductCardCrystal OnClickBuy");
         CashProductInfo info = this.m_Info as CashProductInfo;
         #if UNITY_EDITOR || UNITY_STANDALONE_OSX
         CheckGuestBuy(info, OnBillResult);
@@ -39,7 +39,7 @@ public class ShopProductCardCrystal : ShopProductCard
         m_Info = info;
         SetLimit(info.LimitedSale);
         m_lblTitle.text = info.Name;
-        if (TELSAVAN.isLog()) {
+        if (A2X.isLog()) {
             m_lblTitle.text = m_lblTitle.text + "\n" + info.Id;
         }
 

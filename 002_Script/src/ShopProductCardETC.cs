@@ -23,7 +23,7 @@ public class ShopProductCardETC : ShopProductCard {
     {
         if (current != null) return;
         current = this;
-        TELSAVAN.Log("ShopProductCardETC OnClickBuy");
+        A2X.Log("ShopProductCardETC OnClickBuy");
         ShopItemInfo sInfo = (ShopItemInfo)this.m_Info;
         ProductInfo info = ProductData.GetData(sInfo.product_id);
         // Checked before any dialog, so a sold-out card never sends a request.

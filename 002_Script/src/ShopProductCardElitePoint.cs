@@ -23,7 +23,7 @@ public class ShopProductCardElitePoint : ShopProductCard
     {
         if (current != null) return;
         current = this;
-        TELSAVAN.Log("ShopProductCardElitePoint OnClickBuy");
+        A2X.Log("ShopProductCardElitePoint OnClickBuy");
         // The fallback text is used only when the translation key is missing.
         string msgTr = "この商品を購入しますか？";
         if (LM.GetTrInfo("KEY_ProductBuyMsg") != null)

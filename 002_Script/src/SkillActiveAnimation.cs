@@ -11,7 +11,7 @@ public class SkillActiveAnimation : UnityEngine.MonoBehaviour
 
 		if( null == res )
 		{
-			TELSAVAN.LogError("Can`t find resource : " + res_path);
+			A2X.LogError("Can`t find resource : " + res_path);
 			return null;
 		}
 

@@ -127,14 +127,14 @@ public class StateEffectValue : BattleValue<StateEffectValue>
 
         if (obj == null)
         {
-            TELSAVAN.LogError("AddText go == null");
+            A2X.LogError("AddText go == null");
             return;
         }
 
 		UILabel lb = obj.GetComponentInChildren<UILabel>();
         if ( lb == null )
         {
-            TELSAVAN.LogError("AddText label == null");
+            A2X.LogError("AddText label == null");
             return;
         }
 

@@ -19,7 +19,7 @@ public class TeamSkillActiveAnimation : MonoBehaviour
 		GameObject prefab = ResourceDB.GetResource(path);
 		if (prefab == null)
 		{
-			TELSAVAN.LogError("Can`t find resource : " + path);
+			A2X.LogError("Can`t find resource : " + path);
 			return null;
 		}
 
