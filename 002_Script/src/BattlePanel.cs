@@ -1094,7 +1094,7 @@ public class BattlePanel : A2X_UI_Base
     public void OnBtnHelp()
     {
         // Ignores presses while a help request is still pending.
-        if (WebSocket.IsSendedPacket(PacketIds.LobbyHelpMe)) return;
+        if (WebSocket.IsSendedPacket(PacketIds.ZP_PLAYER_HELP_ME)) return;
 
         ClientNet.webSocket.REQ_Help_Me((rcode, data) =>
         {
@@ -1230,7 +1230,7 @@ public class BattlePanel : A2X_UI_Base
     public void OnBtnBattleSpeed()
     {
         // Ignores presses while a speed request is still pending, and before the battle is ready.
-        if (WebSocket.IsSendedPacket(PacketIds.LobbyBattleSpeed))
+        if (WebSocket.IsSendedPacket(PacketIds.ZP_PLAYER_OPTION))
             return;
 
         if (BattleManager.instance.m_BattleSequence == BattleManager.BATTLE_SEQUENCE.BATTLE_NONE || BattleManager.instance.IsBattleReadyComplete == false)

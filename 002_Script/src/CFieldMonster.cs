@@ -228,7 +228,7 @@ public class CFieldMonster : CMonster
     {
         // Nothing is done when player control is off, or while a duel request packet is already
         // outstanding, so only one request is in flight at a time.
-        if (!PlayerControlManager.IsControl || WebSocket.IsSendedPacket(PacketIds.REQ_DUEL_REQUEST) == true)
+        if (!PlayerControlManager.IsControl || WebSocket.IsSendedPacket(PacketIds.ZP_DUEL_REQUEST) == true)
         {
             return false;
         }

@@ -595,7 +595,7 @@ public class DungeonScene : Scene //동적맵 씬
 	{
         // 특정 Action 과의 충돌문제는 전송 중이라면, 전송 실패시에 적용시키는 것으로 하고,
         // 여기는 중복 전송만 막도록 한다.
-        if (WebSocket.IsSendedPacket(PacketIds.RES_DUEL_REQUEST) == true) return;
+        if (WebSocket.IsSendedPacket(PacketIds.ZP_DUEL_REQUEST) == true) return;
 
         AutoMoveManager.StopAll(true);
 

@@ -45,8 +45,8 @@ public class HelpBattleScene : Scene
 		Initialize(onInitEnd);
         // Whichever of these two replies arrives first unsubscribes both, so only one reply is
         // ever handled per entry.
-        WebSocket.SubscribeHandler(DalsanexMsgType.ID_CS_DUEL_PING, Res_DuelStart);
-        WebSocket.SubscribeHandler(DalsanexMsgType.ID_CS_DUEL_REQUEST, Res_DuelRequst);
+        WebSocket.SubscribeHandler(DalsanexMsgType.ZSP_DUEL_START, Res_DuelStart);
+        WebSocket.SubscribeHandler(DalsanexMsgType.ZSP_DUEL_REQUEST, Res_DuelRequst);
 		ClientNet.webSocket.REQ_FieldPlayerSpawn(Vector3.zero, null);
 		WaitPrgs.show(true, false);
         PlayerControlManager.ChangeCamera(CameraMode.Battle);
@@ -81,16 +81,16 @@ public class HelpBattleScene : Scene
     {
         // Stored before BattleStart, which reads this static field.
         ms_BattleData = msg.Data;
-        WebSocket.UnsubscribeHandler(DalsanexMsgType.ID_CS_DUEL_PING , Res_DuelStart);
-        WebSocket.UnsubscribeHandler(DalsanexMsgType.ID_CS_DUEL_REQUEST , Res_DuelRequst);
+        WebSocket.UnsubscribeHandler(DalsanexMsgType.ZSP_DUEL_START , Res_DuelStart);
+        WebSocket.UnsubscribeHandler(DalsanexMsgType.ZSP_DUEL_REQUEST , Res_DuelRequst);
         BattleStart();
         WaitPrgs.hide();
     }
 
     public void Res_DuelRequst(A2XClientMessage msg)
     {
-        WebSocket.UnsubscribeHandler(DalsanexMsgType.ID_CS_DUEL_PING , Res_DuelStart);
-        WebSocket.UnsubscribeHandler(DalsanexMsgType.ID_CS_DUEL_REQUEST , Res_DuelRequst);
+        WebSocket.UnsubscribeHandler(DalsanexMsgType.ZSP_DUEL_START , Res_DuelStart);
+        WebSocket.UnsubscribeHandler(DalsanexMsgType.ZSP_DUEL_REQUEST , Res_DuelRequst);
 
         // Only an error code leads to a return, after the player confirms. A success reply only
         // hides the wait indicator.

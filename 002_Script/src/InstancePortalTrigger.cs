@@ -23,7 +23,7 @@ public class InstancePortalTrigger : MonoBehaviour {
 			}
 			
 			// REQ_InstanceDungeonEnter 이미 보냈는지 체크
-			if (WebSocket.IsSendedPacket(PacketIds.REQ_InstanceDungeonEnter))
+			if (WebSocket.IsSendedPacket(PacketIds.ZP_ENTER_DUNGEON))
 				return;
 			
 			// Control is paused before sending the enter request.

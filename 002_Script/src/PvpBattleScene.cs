@@ -36,7 +36,7 @@ public class PvpBattleScene : Scene
 		Initialize( onInitEnd );
 
 		// Subscribes before the spawn request, so a DUEL_START sent in reply is not missed.
-		WebSocket.SubscribeHandler(PacketIds.DUEL_START, Res_DuelStart);
+		WebSocket.SubscribeHandler(PacketIds.ZSP_DUEL_START, Res_DuelStart);
 		ClientNet.webSocket.REQ_FieldPlayerSpawn(Vector3.zero);
 		DungeonScene.PlayDungeonSound("World");
 		WaitPrgs.show( true );
@@ -80,7 +80,7 @@ public class PvpBattleScene : Scene
 	{
 		ms_BattleData = msg.Data;
 		
-		WebSocket.UnsubscribeHandler(PacketIds.DUEL_START, Res_DuelStart);
+		WebSocket.UnsubscribeHandler(PacketIds.ZSP_DUEL_START, Res_DuelStart);
 
 		if( Instance != null )
 		{

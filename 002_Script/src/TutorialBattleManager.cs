@@ -94,7 +94,7 @@ public class TutorialBattleManager : BattleManager
 		OnAttackPacket(attackFixPacket);
 
 		// Unregisters the wait for the server reply, which never comes in the tutorial.
-		WebSocket.UnregisterPacketWaiting(PacketIds.ZP_BASIC_ATTACK_RET);
+		WebSocket.UnregisterPacketWaiting(PacketIds.ZSP_BASIC_ATTACK);
 	}
 	
 	void On_ZP_CAST_SKILL(ZEvent z)
@@ -131,7 +131,7 @@ public class TutorialBattleManager : BattleManager
 
 		OnCastSkill(skillFixPacket);
 
-		WebSocket.UnregisterPacketWaiting(PacketIds.ZP_CAST_SKILL_RET);
+		WebSocket.UnregisterPacketWaiting(PacketIds.ZSP_CAST_SKILL);
 	}
 
 	void On_ZP_CAST_TEAM_SKILL(ZEvent z)
@@ -176,7 +176,7 @@ public class TutorialBattleManager : BattleManager
 
 		// The team skill uses up the whole fury gauge, setting it to 0.
 		m_PlayerGroup.UpdateFury(0, 100, FuryModTypes.VALUE);
-		WebSocket.UnregisterPacketWaiting(PacketIds.ZP_CAST_TEAM_SKILL_RET);
+		WebSocket.UnregisterPacketWaiting(PacketIds.ZSP_CAST_TEAM_SKILL);
 	}
 
 	void On_ZP_ATTACK_END( ZEvent z )

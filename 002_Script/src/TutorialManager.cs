@@ -2307,7 +2307,7 @@ public class TutorialManager : MonoSingleton<TutorialManager>
         switch (id)
         {
             #region Packet
-            case PacketIds.ZP_BATTLE_READY: // 결투 시작..
+            case PacketIds.ZSP_DUEL_START: // 결투 시작..
                 AnalyticsTJ.TrackEvent("FirstUser", "Tutorial", "Battle", 1);
                 JsonData data2 = act.meta.GetObject("data");
                 data2["dueler"] = UserAccount.USN;

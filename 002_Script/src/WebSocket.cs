@@ -294,8 +294,8 @@ public class WebSocket : MonoBehaviour, IA2XClientEvent
                         DEBUG_LOG("\n================================================================" + id + "================================================================", false);
                     }
                     break;
-                case PacketIds.ZP_PLAYER_TURN_START:
-                case PacketIds.ZP_MONSTER_TURN_START:
+                case PacketIds.ZSP_PLAYER_TURN:
+                case PacketIds.ZSP_MONSTER_TURN:
                     DEBUG_LOG("", false);
                     break;
             }
@@ -415,7 +415,7 @@ public class WebSocket : MonoBehaviour, IA2XClientEvent
         }
         var pb = WriteMovePacket(charPos, targetPos);
         var serverType = GetServerType();
-        SendMessage_PB(serverType, PacketIds.CP_MOVE_TARGET, pb);
+        SendMessage_PB(serverType, PacketIds.ZP_MOVE_TARGET, pb);
     }
 
     // 캐릭터 이동 멈춤
@@ -425,7 +425,7 @@ public class WebSocket : MonoBehaviour, IA2XClientEvent
             return;
         var pb = WriteMovePacket(charPos, dir);
         var serverType = GetServerType();
-        SendMessage_PB(serverType, PacketIds.CP_MOVE_STOP, pb);
+        SendMessage_PB(serverType, PacketIds.ZP_MOVE_STOP, pb);
     }
 
     //채팅보내기
@@ -472,7 +472,7 @@ public class WebSocket : MonoBehaviour, IA2XClientEvent
             if (DungeonScene.Instance != null)
                 serverType = ServerType.Battle;
         }
-        SendMessage_PB(serverType, PacketIds.CP_CHAT, pb);
+        SendMessage_PB(serverType, PacketIds.ZP_CHAT_EVENT, pb);
     }
 
     /// <summary>
@@ -506,7 +506,7 @@ public class WebSocket : MonoBehaviour, IA2XClientEvent
             pb.CharId = ally.Status.ID;
         }
 
-        SendMessage_PB(ServerType.Channel, PacketIds.CP_CHAT, pb);
+        SendMessage_PB(ServerType.Channel, PacketIds.ZP_CHAT_EVENT, pb);
     }
 
     /// <summary>
@@ -518,7 +518,7 @@ public class WebSocket : MonoBehaviour, IA2XClientEvent
         JsonData param = new JsonData();
         param.Add("ch_id", channelId);
 
-        SendMessage_Json(ServerType.Channel, PacketIds.CP_CHANNEL_INFO, param);
+        SendMessage_Json(ServerType.Channel, PacketIds.ZP_CHANNEL_INFO, param);
     }
 
     /// <summary>
@@ -526,7 +526,7 @@ public class WebSocket : MonoBehaviour, IA2XClientEvent
     /// </summary>
     public void REQ_ChannelList()
     {
-        SendMessage_Json(ServerType.Channel, PacketIds.CP_GET_CHANNEL_LIST);
+        SendMessage_Json(ServerType.Channel, PacketIds.ZP_GET_CHANNEL_LIST);
     }
 
     /// <summary>
@@ -544,7 +544,7 @@ public class WebSocket : MonoBehaviour, IA2XClientEvent
         Vector3 vPos = PlayerHeros.Player.Position;
         float[] pos = new float[3] { vPos.x, vPos.y, vPos.z };
         param["pos"] = pos;
-        SendMessage_Json(ServerType.Channel, PacketIds.CP_CHANGE_CHANNEL, param);
+        SendMessage_Json(ServerType.Channel, PacketIds.ZP_JOIN_CHANNEL, param);
     }
 
     #region Battle Packet
@@ -559,9 +559,9 @@ public class WebSocket : MonoBehaviour, IA2XClientEvent
         param["group_id"] = party_group_id;
         param["map_id"] = map_id;
 
-        RegisterCallback(PacketIds.ZSP_DUNGEON_ENTER, cb);
-        RegisterPacketWaiting(PacketIds.CP_DUNGEON_ENTER, PacketIds.ZSP_DUNGEON_ENTER);
-        SendMessage_Json(ServerType.Battle, PacketIds.CP_DUNGEON_ENTER, param);
+        RegisterCallback(PacketIds.ZSP_ENTER_FIELD_SERVICE, cb);
+        RegisterPacketWaiting(PacketIds.ZP_ENTER_FIELD_SERVICE, PacketIds.ZSP_ENTER_FIELD_SERVICE);
+        SendMessage_Json(ServerType.Battle, PacketIds.ZP_ENTER_FIELD_SERVICE, param);
     }
 
     /// <summary>
@@ -578,7 +578,7 @@ public class WebSocket : MonoBehaviour, IA2XClientEvent
         JsonData param = new JsonData();
         param.Add("loc", vec);
 
-        SendMessage_Json(ServerType.Battle, PacketIds.CP_FIELD_PLAYER_SPAWN, param);
+        SendMessage_Json(ServerType.Battle, PacketIds.ZP_FIELD_PLAYER_SPAWN, param);
         RegisterCallback(PacketIds.ZSP_FIELD_PLAYER_SPAWN, recvCallback);
     }
 
@@ -592,9 +592,9 @@ public class WebSocket : MonoBehaviour, IA2XClientEvent
         JsonData param = new JsonData();
         param.Add("field_id", fieldId);
 
-        SendMessage_Json(ServerType.Battle, PacketIds.CP_INSTANCE_DUNGEON_ENTER, param);
-        RegisterPacketWaiting(PacketIds.CP_INSTANCE_DUNGEON_ENTER, PacketIds.ZSP_INSTANCE_DUNGEON_ENTER);
-        RegisterCallback(PacketIds.ZSP_INSTANCE_DUNGEON_ENTER, recvCallback);
+        SendMessage_Json(ServerType.Battle, PacketIds.ZP_ENTER_DUNGEON, param);
+        RegisterPacketWaiting(PacketIds.ZP_ENTER_DUNGEON, PacketIds.ZSP_ENTER_DUNGEON);
+        RegisterCallback(PacketIds.ZSP_ENTER_DUNGEON, recvCallback);
     }
 
     /// <summary>
@@ -602,8 +602,8 @@ public class WebSocket : MonoBehaviour, IA2XClientEvent
     /// </summary>
     public void REQ_InstanceDungeonExit()
     {
-        SendMessage_Json(ServerType.Battle, PacketIds.CP_INSTANCE_DUNGEON_EXIT);
-        RegisterPacketWaiting(PacketIds.CP_INSTANCE_DUNGEON_EXIT, PacketIds.ZSP_INSTANCE_DUNGEON_EXIT);
+        SendMessage_Json(ServerType.Battle, PacketIds.ZP_EXIT_DUNGEON);
+        RegisterPacketWaiting(PacketIds.ZP_EXIT_DUNGEON, PacketIds.ZSP_EXIT_DUNGEON);
     }
 
     /// <summary>
@@ -611,7 +611,7 @@ public class WebSocket : MonoBehaviour, IA2XClientEvent
     /// </summary>
     public void REQ_FieldInfo()
     {
-        SendMessage_Json(ServerType.Battle, PacketIds.CP_FIELD_INFO);
+        SendMessage_Json(ServerType.Battle, PacketIds.ZP_FIELD_INFO);
     }
 
     /// <summary>
@@ -626,7 +626,7 @@ public class WebSocket : MonoBehaviour, IA2XClientEvent
         // handler.
         if (cb != null)
             RegisterCallback(PacketIds.ZSP_DIG, cb);
-        SendMessage_Json(ServerType.Battle, PacketIds.CP_DIG, param);
+        SendMessage_Json(ServerType.Battle, PacketIds.ZP_DIG, param);
     }
 
     /// <summary>
@@ -634,7 +634,7 @@ public class WebSocket : MonoBehaviour, IA2XClientEvent
     /// </summary>
     public void Req_FieldPlayerReady()
     {
-        SendMessage_Json(ServerType.Battle, PacketIds.CP_FIELD_PLAYER_READY);
+        SendMessage_Json(ServerType.Battle, PacketIds.ZP_FIELD_PLAYER_READY);
     }
 
     /// <summary>
@@ -642,8 +642,8 @@ public class WebSocket : MonoBehaviour, IA2XClientEvent
     /// </summary>
     public void REQ_Dungeon_Leave(Action<int, JsonData> cb)
     {
-        RegisterCallback(PacketIds.ZSP_DUNGEON_LEAVE, cb);
-        SendMessage_Json(ServerType.Battle, PacketIds.CP_DUNGEON_LEAVE);
+        RegisterCallback(PacketIds.ZSP_LEAVE_FIELD_SERVICE, cb);
+        SendMessage_Json(ServerType.Battle, PacketIds.ZP_LEAVE_FIELD_SERVICE);
         IsSendFieldLeaveService = true;
     }
 
@@ -660,8 +660,8 @@ public class WebSocket : MonoBehaviour, IA2XClientEvent
 
         // If an attack is already awaiting its reply, the wait entry is left unchanged, but the
         // packet is still sent.
-        RegisterPacketWaiting(PacketIds.CP_BASIC_ATTACK, PacketIds.ZSP_BASIC_ATTACK);
-        SendMessage_PB<ZP_BASIC_ATTACK>(ServerType.Battle, PacketIds.CP_BASIC_ATTACK, pb);
+        RegisterPacketWaiting(PacketIds.ZP_BASIC_ATTACK, PacketIds.ZSP_BASIC_ATTACK);
+        SendMessage_PB<ZP_BASIC_ATTACK>(ServerType.Battle, PacketIds.ZP_BASIC_ATTACK, pb);
     }
 
     /// <summary>
@@ -675,8 +675,8 @@ public class WebSocket : MonoBehaviour, IA2XClientEvent
         pb.TargetObjectId = target;
         pb.SkillId = skillId;
 
-        RegisterPacketWaiting(PacketIds.CP_CAST_SKILL, PacketIds.ZSP_CAST_SKILL);
-        SendMessage_PB(ServerType.Battle, PacketIds.CP_CAST_SKILL, pb);
+        RegisterPacketWaiting(PacketIds.ZP_CAST_SKILL, PacketIds.ZSP_CAST_SKILL);
+        SendMessage_PB(ServerType.Battle, PacketIds.ZP_CAST_SKILL, pb);
     }
 
     /// <summary>
@@ -690,8 +690,8 @@ public class WebSocket : MonoBehaviour, IA2XClientEvent
         {
             pb.TeamSkillId = skillID;
         }
-        RegisterPacketWaiting(PacketIds.CP_CAST_TEAM_SKILL, PacketIds.ZSP_CAST_TEAM_SKILL);
-        SendMessage_PB(ServerType.Battle, PacketIds.CP_CAST_TEAM_SKILL, pb);
+        RegisterPacketWaiting(PacketIds.ZP_CAST_TEAM_SKILL, PacketIds.ZSP_CAST_TEAM_SKILL);
+        SendMessage_PB(ServerType.Battle, PacketIds.ZP_CAST_TEAM_SKILL, pb);
     }
 
     /// <summary>
@@ -702,9 +702,9 @@ public class WebSocket : MonoBehaviour, IA2XClientEvent
     {
         JsonData param = new JsonData();
         param.Add("object_id", object_id);
-        RegisterPacketWaiting(PacketIds.CP_REVIVE, PacketIds.ZSP_REVIVE);
+        RegisterPacketWaiting(PacketIds.ZP_REVIVE, PacketIds.ZSP_REVIVE);
         RegisterCallback(PacketIds.ZSP_REVIVE, recvCallback);
-        SendMessage_Json(ServerType.Battle, PacketIds.CP_REVIVE, param);
+        SendMessage_Json(ServerType.Battle, PacketIds.ZP_REVIVE, param);
     }
 
     /// <summary>
@@ -713,7 +713,7 @@ public class WebSocket : MonoBehaviour, IA2XClientEvent
     public void REQ_Revive_All(Action<int, JsonData> recvCallback)
     {
         RegisterCallback(PacketIds.ZSP_REVIVE_ALL, recvCallback);
-        SendMessage_Json(ServerType.Battle, PacketIds.CP_REVIVE_ALL);
+        SendMessage_Json(ServerType.Battle, PacketIds.ZP_REVIVE_ALL);
     }
 
     /// <summary>
@@ -732,8 +732,8 @@ public class WebSocket : MonoBehaviour, IA2XClientEvent
 
         // A duel request stays pending until either the request reply or the duel start arrives,
         // whichever comes first.
-        RegisterPacketWaiting(PacketIds.CP_DUEL_REQUEST, PacketIds.ZSP_DUEL_REQUEST, PacketIds.ZSP_DUEL_START);
-        SendMessage_Json(ServerType.Battle, PacketIds.CP_DUEL_REQUEST, param);
+        RegisterPacketWaiting(PacketIds.ZP_DUEL_REQUEST, PacketIds.ZSP_DUEL_REQUEST, PacketIds.ZSP_DUEL_START);
+        SendMessage_Json(ServerType.Battle, PacketIds.ZP_DUEL_REQUEST, param);
     }
 
     /// <summary>
@@ -742,7 +742,7 @@ public class WebSocket : MonoBehaviour, IA2XClientEvent
     public void REQ_DuelReady(Action<int, JsonData> recvCallBack = null)
     {
         RegisterCallback(PacketIds.ZSP_DUEL_READY, recvCallBack);
-        SendMessage_Json(ServerType.Battle, PacketIds.CP_DUEL_READY);
+        SendMessage_Json(ServerType.Battle, PacketIds.ZP_DUEL_READY);
     }
 
     /// <summary>
@@ -752,7 +752,7 @@ public class WebSocket : MonoBehaviour, IA2XClientEvent
     {
         JsonData param = new JsonData();
         param.Add("turn_type", (int)turnType);
-        SendMessage_Json(ServerType.Battle, PacketIds.CP_ATTACK_END, param);
+        SendMessage_Json(ServerType.Battle, PacketIds.ZP_ATTACK_END, param);
     }
 
     /// <summary>
@@ -762,8 +762,8 @@ public class WebSocket : MonoBehaviour, IA2XClientEvent
     {
         JsonData param = new JsonData();
         param.Add("leave_type", (int)leave_type);
-        RegisterPacketWaiting(PacketIds.CP_DUEL_LEAVE, PacketIds.ZSP_DUEL_LEAVE);
-        SendMessage_Json(ServerType.Battle, PacketIds.CP_DUEL_LEAVE, param);
+        RegisterPacketWaiting(PacketIds.ZP_DUEL_LEAVE, PacketIds.ZSP_DUEL_LEAVE);
+        SendMessage_Json(ServerType.Battle, PacketIds.ZP_DUEL_LEAVE, param);
     }
 
     /// <summary>
@@ -772,8 +772,8 @@ public class WebSocket : MonoBehaviour, IA2XClientEvent
     public void REQ_Help_Me(Action<int, JsonData> recvCallBack = null)
     {
         RegisterCallback(PacketIds.ZSP_BATTLE_HELP_ME, recvCallBack);
-        RegisterPacketWaiting(PacketIds.CP_HELP_ME, PacketIds.ZSP_BATTLE_HELP_ME);
-        SendMessage_Json(ServerType.Battle, PacketIds.CP_HELP_ME);
+        RegisterPacketWaiting(PacketIds.ZP_PLAYER_HELP_ME, PacketIds.ZSP_BATTLE_HELP_ME);
+        SendMessage_Json(ServerType.Battle, PacketIds.ZP_PLAYER_HELP_ME);
     }
 
     /// <summary>
@@ -789,10 +789,10 @@ public class WebSocket : MonoBehaviour, IA2XClientEvent
         if (!map_id.IsNullOrEmpty())
             param.Add("map_id", map_id);
 
-        RegisterCallback(PacketIds.ZSP_DUNGEON_ENTER, recvCallBack);
-        RegisterPacketWaiting(PacketIds.CP_DUNGEON_ENTER, PacketIds.ZSP_DUNGEON_ENTER);
+        RegisterCallback(PacketIds.ZSP_ENTER_FIELD_SERVICE, recvCallBack);
+        RegisterPacketWaiting(PacketIds.ZP_ENTER_FIELD_SERVICE, PacketIds.ZSP_ENTER_FIELD_SERVICE);
 
-        SendMessage_Json(ServerType.Battle, PacketIds.CP_DUNGEON_ENTER, param);
+        SendMessage_Json(ServerType.Battle, PacketIds.ZP_ENTER_FIELD_SERVICE, param);
     }
 
     /// <summary>
@@ -802,15 +802,15 @@ public class WebSocket : MonoBehaviour, IA2XClientEvent
     {
         JsonData param = new JsonData();
         param.Add("battle_speed", battle_speed);
-        RegisterPacketWaiting(PacketIds.CP_BATTLE_SPEED, PacketIds.ZSP_BATTLE_SPEED);
-        SendMessage_Json(ServerType.Battle, PacketIds.CP_BATTLE_SPEED, param);
+        RegisterPacketWaiting(PacketIds.ZP_PLAYER_OPTION, PacketIds.ZSP_BATTLE_SPEED);
+        SendMessage_Json(ServerType.Battle, PacketIds.ZP_PLAYER_OPTION, param);
     }
 
     public void REQ_IntrudeDeny(bool is_intrude_deny)
     {
         JsonData param = new JsonData();
         param.Add("is_intrude_deny", is_intrude_deny);
-        SendMessage_Json(ServerType.Battle, PacketIds.CP_BATTLE_SPEED, param);
+        SendMessage_Json(ServerType.Battle, PacketIds.ZP_PLAYER_OPTION, param);
     }
 
     #endregion
@@ -825,7 +825,7 @@ public class WebSocket : MonoBehaviour, IA2XClientEvent
     {
         JsonData param = new JsonData();
         param.Add("object_id", object_id);
-        SendMessage_Json(ServerType.Battle, PacketIds.CP_USE_OBJECT, param);
+        SendMessage_Json(ServerType.Battle, PacketIds.ZP_USE_OBJECT, param);
     }
 
     #endregion
@@ -838,8 +838,8 @@ public class WebSocket : MonoBehaviour, IA2XClientEvent
         var pb = new ZP_QUEST_NPC_HELLO();
         pb.NPCId = NPCId;
 
-        RegisterPacketWaiting(PacketIds.CP_QUEST_NPC_HELLO, PacketIds.ZSP_QUEST_NPC_HELLO);
-        SendMessage_PB<ZP_QUEST_NPC_HELLO>(ServerType.Battle, PacketIds.CP_QUEST_NPC_HELLO, pb);
+        RegisterPacketWaiting(PacketIds.ZP_QUEST_NPC_HELLO, PacketIds.ZSP_QUEST_NPC_HELLO);
+        SendMessage_PB<ZP_QUEST_NPC_HELLO>(ServerType.Battle, PacketIds.ZP_QUEST_NPC_HELLO, pb);
     }
 
     #endregion
@@ -847,14 +847,14 @@ public class WebSocket : MonoBehaviour, IA2XClientEvent
     public void REQ_EnterService(ServiceTypes type, Action<int, JsonData> recvCallBack=null)
     {
         A2X.Log("Req_EnterService : " + type.ToString());
-        SendMessage_Json(GetServerType(type), PacketIds.CP_ENTER_SERVICE);
+        SendMessage_Json(GetServerType(type), PacketIds.ZP_ENTER_SERVICE);
         RegisterCallback(PacketIds.ZSP_ENTER_SERVICE, recvCallBack);
     }
 
     public void REQ_LeaveService(ServiceTypes type, Action<int, JsonData> recvCallBack=null)
     {
         A2X.Log("Req_LeaveService");
-        SendMessage_Json(GetServerType(type), PacketIds.CP_LEAVE_SERVICE);
+        SendMessage_Json(GetServerType(type), PacketIds.ZP_LEAVE_SERVICE);
         RegisterCallback(PacketIds.ZSP_LEAVE_SERVICE, recvCallBack);
     }
 
@@ -879,7 +879,7 @@ public class WebSocket : MonoBehaviour, IA2XClientEvent
     #region Message_Broadcast
     public void BroadCast(JsonData data)
     {
-        SendMessage_Json(WebSocket.ServerType.Channel, PacketIds.CP_BROADCAST, data);
+        SendMessage_Json(WebSocket.ServerType.Channel, PacketIds.ZP_MSG_BROADCAST, data);
     }
 
     public void REQ_DebugMsg(bool isBroadcast, List<string> targetList, string type, JsonData meta)
@@ -901,7 +901,7 @@ public class WebSocket : MonoBehaviour, IA2XClientEvent
         param.Add("type", type);
         if(meta!=null)
             param.Add("meta", meta);
-        SendMessage_Json(ServerType.Battle, PacketIds.CP_MSG, param);
+        SendMessage_Json(ServerType.Battle, PacketIds.ZP_DEBUG_MSG, param);
     }
 
     #endregion
@@ -925,7 +925,7 @@ public class WebSocket : MonoBehaviour, IA2XClientEvent
         posList.Add((float)destPos.z);
         param.Add("end_pos", posList);
         
-        SendMessage_Json(ServerType.Battle, PacketIds.CP_MONSTER_PATHFIND, param);
+        SendMessage_Json(ServerType.Battle, PacketIds.ZP_MONSTER_PATHFIND, param);
     }
     #endregion
     
@@ -946,9 +946,9 @@ public class WebSocket : MonoBehaviour, IA2XClientEvent
         {
             case ServerType.Battle:
                 // Battle packets are dropped silently unless the battle service is entered and no
-                // leave is pending. CP_DUNGEON_ENTER is the exception, because it is what enters
+                // leave is pending. ZP_ENTER_FIELD_SERVICE is the exception, because it is what enters
                 // the service.
-                if (id == PacketIds.CP_DUNGEON_ENTER || (lobbyClient.InService(ServiceTypes.BATTLE) && !IsSendFieldLeaveService))
+                if (id == PacketIds.ZP_ENTER_FIELD_SERVICE || (lobbyClient.InService(ServiceTypes.BATTLE) && !IsSendFieldLeaveService))
                     lobbyClient.SendBattleMsg(id, param);
                 break;
             case ServerType.Channel:
@@ -963,7 +963,7 @@ public class WebSocket : MonoBehaviour, IA2XClientEvent
         if (param != null)
         {
             // Pathfind requests are frequent and are kept out of the general log.
-            if(id != PacketIds.CP_MONSTER_PATHFIND)
+            if(id != PacketIds.ZP_MONSTER_PATHFIND)
                 A2X.Log(id + "  " + param.ToString());
         }
         else
@@ -984,7 +984,7 @@ public class WebSocket : MonoBehaviour, IA2XClientEvent
         switch (type)
         {
             case ServerType.Battle:
-                if (id == PacketIds.CP_DUNGEON_ENTER || (lobbyClient.InService(ServiceTypes.BATTLE) && !IsSendFieldLeaveService))
+                if (id == PacketIds.ZP_ENTER_FIELD_SERVICE || (lobbyClient.InService(ServiceTypes.BATTLE) && !IsSendFieldLeaveService))
                     lobbyClient.RawSendBattleMsg(id, param);
                 break;
             case ServerType.Channel:
@@ -1131,7 +1131,7 @@ public class WebSocket : MonoBehaviour, IA2XClientEvent
         param.Add("friends", JsonData.Empty);
         param.Add("meta", PartyGameManager.instance.MakeMetaData());
         param.Add("rune", PlayerInventory.GetRuneCount());
-        SendMessage_Json(ServerType.Party, PacketIds.CP_CREATE_PARTY, param);
+        SendMessage_Json(ServerType.Party, PacketIds.ZP_CREATE_PARTY, param);
         RegisterCallback(PacketIds.ZSP_CREATE_PARTY, recvCallBack);
     }
 
@@ -1143,7 +1143,7 @@ public class WebSocket : MonoBehaviour, IA2XClientEvent
         param.Add("invite_usn", invite_usn);
         param.Add("meta", PartyGameManager.instance.MakeMetaData());
         param.Add("rune", PlayerInventory.GetRuneCount());
-        SendMessage_Json(ServerType.Party, PacketIds.CP_JOIN_PARTY, param);
+        SendMessage_Json(ServerType.Party, PacketIds.ZP_JOIN_PARTY, param);
         RegisterCallback(PacketIds.ZSP_JOIN_PARTY, recvCallBack);
     }
 
@@ -1154,7 +1154,7 @@ public class WebSocket : MonoBehaviour, IA2XClientEvent
         param.Add("difficulty", difficulty);
         param.Add("min_level", min_level);
         param.Add("max_level", max_level);
-        SendMessage_Json(ServerType.Party, PacketIds.CP_UPDATE_PARTY, param);
+        SendMessage_Json(ServerType.Party, PacketIds.ZP_UPDATE_PARTY, param);
         RegisterCallback(PacketIds.ZSP_UPDATE_PARTY, recvCallBack);
     }
 
@@ -1166,19 +1166,19 @@ public class WebSocket : MonoBehaviour, IA2XClientEvent
         param.Add("level", level);
         param.Add("meta", PartyGameManager.instance.MakeMetaData());
         param.Add("rune", PlayerInventory.GetRuneCount());
-        SendMessage_Json(ServerType.Party, PacketIds.CP_PARTY_REG_MATCHING, param);
+        SendMessage_Json(ServerType.Party, PacketIds.ZP_PARTY_REG_MATCHING, param);
         RegisterCallback(PacketIds.ZSP_PARTY_REG_MATCHING, recvCallBack);
     }
 
     public void REQ_PartyUnRegMatching(Action<int, JsonData> recvCallBack = null)
     {
-        SendMessage_Json(ServerType.Party, PacketIds.CP_PARTY_UNREG_MATCHING);
+        SendMessage_Json(ServerType.Party, PacketIds.ZP_PARTY_UNREG_MATCHING);
         RegisterCallback(PacketIds.ZSP_PARTY_UNREG_MATCHING, recvCallBack);
     }
 
     public void REQ_LeaveParty(Action<int, JsonData> recvCallBack = null)
     {
-        SendMessage_Json(ServerType.Party, PacketIds.CP_LEAVE_PARTY);
+        SendMessage_Json(ServerType.Party, PacketIds.ZP_LEAVE_PARTY);
         RegisterCallback(PacketIds.ZSP_LEAVE_PARTY, recvCallBack);
     }
 
@@ -1187,13 +1187,13 @@ public class WebSocket : MonoBehaviour, IA2XClientEvent
         JsonData param = new JsonData();
         param.Add("status", status);
         param.Add("meta", meta);
-        SendMessage_Json(ServerType.Party, PacketIds.CP_MEMBER_UPDATE_PARTY, param);
+        SendMessage_Json(ServerType.Party, PacketIds.ZP_MEMBER_UPDATE_PARTY, param);
         RegisterCallback(PacketIds.ZSP_MEMBER_UPDATE_PARTY, recvCallBack);
     }
 
     public void REQ_DungeonEnterParty(Action<int, JsonData> recvCallBack = null)
     {
-        SendMessage_Json(ServerType.Party, PacketIds.CP_DUNGEON_ENTER_PARTY);
+        SendMessage_Json(ServerType.Party, PacketIds.ZP_DUNGEON_ENTER_PARTY);
         RegisterCallback(PacketIds.ZSP_DUNGEON_ENTER_PARTY, recvCallBack);
     }
 
@@ -1227,15 +1227,15 @@ public class WebSocket : MonoBehaviour, IA2XClientEvent
         party.Add("usns", usns);
         param.Add("party", party);
 
-        RegisterCallback(PacketIds.ZSP_DUNGEON_ENTER, recvCallBack);
-        RegisterPacketWaiting(PacketIds.CP_DUNGEON_ENTER, PacketIds.ZSP_DUNGEON_ENTER);
-        SendMessage_Json(ServerType.Battle, PacketIds.CP_DUNGEON_ENTER, param);
+        RegisterCallback(PacketIds.ZSP_ENTER_FIELD_SERVICE, recvCallBack);
+        RegisterPacketWaiting(PacketIds.ZP_ENTER_FIELD_SERVICE, PacketIds.ZSP_ENTER_FIELD_SERVICE);
+        SendMessage_Json(ServerType.Battle, PacketIds.ZP_ENTER_FIELD_SERVICE, param);
     }
 
     public void REQ_DungeonEndParty(Action<int, JsonData> recvCallBack = null)
     {
         RegisterCallback(PacketIds.ZSP_DUNGEON_END_PARTY, recvCallBack);
-        SendMessage_Json(ServerType.Party, PacketIds.CP_DUNGEON_END_PARTY);
+        SendMessage_Json(ServerType.Party, PacketIds.ZP_DUNGEON_END_PARTY);
     }
 
     public void REQ_InviteParty(List<string> usns, Action<int, JsonData> recvCallBack = null)
@@ -1248,7 +1248,7 @@ public class WebSocket : MonoBehaviour, IA2XClientEvent
         });
         param.Add("invite_usns", invite_usns);
         RegisterCallback(PacketIds.ZSP_INVITE_PARTY, recvCallBack);
-        SendMessage_Json(ServerType.Party, PacketIds.CP_INVITE_PARTY, param);
+        SendMessage_Json(ServerType.Party, PacketIds.ZP_INVITE_PARTY, param);
     }
 
     #endregion
@@ -1300,15 +1300,15 @@ public class WebSocket : MonoBehaviour, IA2XClientEvent
     {
         SubscribeHandler(PacketIds.ZSP_LOG, RECV_Log);
         SubscribeHandler(PacketIds.ZSP_LOGIN, RECV_Login);
-        SubscribeHandler(PacketIds.ZP_NET_IDLE, RECV_Idle);
-        SubscribeHandler(PacketIds.ZP_NET_AWAKE, RECV_Awake);
+        SubscribeHandler(PacketIds.ZSP_NET_IDLE, RECV_Idle);
+        SubscribeHandler(PacketIds.ZSP_NET_AWAKE, RECV_Awake);
         SubscribeHandler(PacketIds.ZP_SERVER_LOG, RECV_Log);
         SubscribeHandler(PacketIds.ZP_APP_EXIT, RECV_AppExit);
         SubscribeHandler(PacketIds.ZSP_CHANNEL_INFO, RECV_ChannelInfo);
         SubscribeHandler(PacketIds.ZSP_ENTER_CHAT_SERVICE, RECV_EnterChatService);
         SubscribeHandler(PacketIds.ZSP_LEAVE_CHAT_SERVICE, RECV_LeaveChatService);
         SubscribeHandler(PacketIds.ZSP_GET_CHANNEL_LIST, RECV_ChannelList);
-        SubscribeHandler(PacketIds.ZSP_CHANGE_CHANNEL, RECV_JoinChannel);
+        SubscribeHandler(PacketIds.ZSP_JOIN_CHANNEL, RECV_JoinChannel);
         SubscribeHandler(PacketIds.ZSP_CHAT_EVENT, RECV_ChatEvent);
         SubscribeHandler(PacketIds.ZSP_MOVE_TARGET, RECV_MoveTarget);
         SubscribeHandler(PacketIds.ZSP_MOVE_STOP, RECV_MoveStop);
@@ -1316,21 +1316,21 @@ public class WebSocket : MonoBehaviour, IA2XClientEvent
         SubscribeHandler(PacketIds.ZSP_FIELD_EVENT_JOIN, RECV_FieldEventJoin);
         SubscribeHandler(PacketIds.ZSP_CHANNEL_EVENT_LEAVE, RECV_ChannelEventLeave);
         SubscribeHandler(PacketIds.ZSP_FIELD_EVENT_LEAVE, RECV_FieldEventLeave);
-        SubscribeHandler(PacketIds.ZSP_EQUIP_EVENT, RECV_EquipEvent);
-        SubscribeHandler(PacketIds.ZSP_PLAYER_VIEW_CHANGE, RECV_PlayerViewChange);
-        SubscribeHandler(PacketIds.ZSP_FIELD_ENTER_INFO, RECV_FieldPlayerSpawn);
-        SubscribeHandler(PacketIds.ZSP_DUNGEON_LEAVE, RECV_LeaveFieldService);
+        SubscribeHandler(PacketIds.ZSP_ITEM_EQUIP_EVENT, RECV_EquipEvent);
+        SubscribeHandler(PacketIds.ZSP_LEADER_CHANGE_EVENT, RECV_PlayerViewChange);
+        SubscribeHandler(PacketIds.ZSP_PLAYER_INFO, RECV_FieldPlayerSpawn);
+        SubscribeHandler(PacketIds.ZSP_LEAVE_FIELD_SERVICE, RECV_LeaveFieldService);
         SubscribeHandler(PacketIds.ZSP_DIG, RECV_DIG);
         SubscribeHandler(PacketIds.ZSP_EVENT_DIG, RECV_EventDIG);
-        SubscribeHandler(PacketIds.ZSP_FIELD_RESPAWN_ITEM, RECV_FieldRespawnItem);
+        SubscribeHandler(PacketIds.ZP_FIELD_ITEM_RESPAWN, RECV_FieldRespawnItem);
         SubscribeHandler(PacketIds.ZSP_MONSTER_RESPAWN, RECV_MonsterRespawn);
-        SubscribeHandler(PacketIds.ZSP_MONSTER_MOVE_TOWARD, RECV_MonsterMoveToward);
+        SubscribeHandler(PacketIds.ZSP_MONSTER_MOVE_TOWARDS, RECV_MonsterMoveToward);
         SubscribeHandler(PacketIds.ZSP_MONSTER_DIE, RECV_MonsterDie);
         SubscribeHandler(PacketIds.ZSP_CREATE_ITEM, Recv_CreateItem);
-        SubscribeHandler(PacketIds.ZSP_CREATE_ITEM_TO_MAIL, Recv_CreateItemToMail);
+        SubscribeHandler(PacketIds.ZSP_CREATE_ITEM_MAIL, Recv_CreateItemToMail);
         SubscribeHandler(PacketIds.ZSP_FIELD_PLAYER_SPAWN, RECV_FieldStateChanged);
         SubscribeHandler(PacketIds.ZSP_CREATE_BAG_ITEM, Recv_CreateBagItem);
-        SubscribeHandler(PacketIds.ZSP_FIELD_BATTLE_HELP_ME, Recv_BattleHelpMe);
+        SubscribeHandler(PacketIds.ZSP_PLAYER_HELP_ME, Recv_BattleHelpMe);
         SubscribeHandler(PacketIds.ZSP_QUEST_UPDATE, RECV_QuestUpdate);
         SubscribeHandler(PacketIds.ZSP_QUEST_NPC_HELLO, RECV_QuestNPC_Hello);
         SubscribeHandler(PacketIds.ZSP_DUEL_REQUEST, RECV_DuelRequest);
@@ -1340,17 +1340,17 @@ public class WebSocket : MonoBehaviour, IA2XClientEvent
         SubscribeHandler(PacketIds.ZSP_DUEL_EVENT_READY, RECV_DuelEventReady);
         SubscribeHandler(PacketIds.ZSP_BASIC_ATTACK, RECV_Basic_Attack);
         SubscribeHandler(PacketIds.ZSP_ATTACK_END, RECV_AttackEnd);
-        SubscribeHandler(PacketIds.ZP_PLAYER_TURN_START, RECV_PlayerTurnStart);
-        SubscribeHandler(PacketIds.ZP_MONSTER_TURN_START, RECV_MonsterTurnStart);
+        SubscribeHandler(PacketIds.ZSP_PLAYER_TURN, RECV_PlayerTurnStart);
+        SubscribeHandler(PacketIds.ZSP_MONSTER_TURN, RECV_MonsterTurnStart);
         SubscribeHandler(PacketIds.ZSP_MONSTER_ACTION_END, RECV_MonsterActionEnd);
-        SubscribeHandler(PacketIds.ZP_PLAYER_TURN_END, RECV_PlayerTurnEnd);
-        SubscribeHandler(PacketIds.ZP_MONSTER_TURN_END, RECV_MonsterTurnEnd);
-        SubscribeHandler(PacketIds.ZSP_INTRUDE_USER, RECV_IntrudeUser);
+        SubscribeHandler(PacketIds.ZSP_PLAYER_TURN_END, RECV_PlayerTurnEnd);
+        SubscribeHandler(PacketIds.ZSP_MONSTER_TURN_END, RECV_MonsterTurnEnd);
+        SubscribeHandler(PacketIds.ZSP_BATTLE_PLAYER_ENTER, RECV_IntrudeUser);
         SubscribeHandler(PacketIds.ZSP_CAST_SKILL, RECV_CastSkill);
         SubscribeHandler(PacketIds.ZSP_PLAYER_ADD_EFFECT, RECV_PlayerAddEffect);
         SubscribeHandler(PacketIds.ZSP_PLAYER_REMOVE_EFFECT, RECV_PlayerRemoveEffect);
-        SubscribeHandler(PacketIds.ZSP_UPDATE_MANA, RECV_UpdateMana);
-        SubscribeHandler(PacketIds.ZSP_UPDATE_FURY, RECV_UpdateFury);
+        SubscribeHandler(PacketIds.ZSP_STAT_UPDATE_MANA, RECV_UpdateMana);
+        SubscribeHandler(PacketIds.ZSP_STAT_UPDATE_FURY, RECV_UpdateFury);
         SubscribeHandler(PacketIds.ZSP_CAST_TEAM_SKILL, RECV_UseTeamSkill);
         SubscribeHandler(PacketIds.ZSP_DUEL_END, RECV_DuelEnd);
         SubscribeHandler(PacketIds.ZSP_REVIVE_EVENT, RECV_ReviveEvent);
@@ -1370,14 +1370,14 @@ public class WebSocket : MonoBehaviour, IA2XClientEvent
         SubscribeHandler(PacketIds.ZSP_BATTLE_HOST_MIGRATE, RECV_BattleHostMigrate);
         SubscribeHandler(PacketIds.ZSP_DUNGEON_APPEAR, RECV_DungeonAppear);
         SubscribeHandler(PacketIds.ZSP_DUNGEON_DISAPPEAR, RECV_DungeonDisappear);
-        SubscribeHandler(PacketIds.ZSP_INSTANCE_DUNGEON_ENTER, RECV_InstanceDungeonEnter);
-        SubscribeHandler(PacketIds.ZSP_INSTANCE_DUNGEON_ENTER_EVENT, RECV_InstanceDungeonEnterEvent);
-        SubscribeHandler(PacketIds.ZSP_INSTANCE_DUNGEON_EXIT, RECV_InstanceDungeonExit);
-        SubscribeHandler(PacketIds.ZSP_INSTANCE_DUNGEON_EXIT_EVENT, RECV_InstanceDungeonExitEvent);
+        SubscribeHandler(PacketIds.ZSP_ENTER_DUNGEON, RECV_InstanceDungeonEnter);
+        SubscribeHandler(PacketIds.ZSP_ENTER_DUNGEON_EVENT, RECV_InstanceDungeonEnterEvent);
+        SubscribeHandler(PacketIds.ZSP_EXIT_DUNGEON, RECV_InstanceDungeonExit);
+        SubscribeHandler(PacketIds.ZSP_EXIT_DUNGEON_EVENT, RECV_InstanceDungeonExitEvent);
         SubscribeHandler(PacketIds.ZSP_FIELD_INFO, RECV_FieldInfo);
         SubscribeHandler(PacketIds.ZSP_BOSS_GAUGE, RECV_BossGauge);
         SubscribeHandler(PacketIds.ZSP_STAT_UPDATE_HP, RECV_StatUpdateHP);
-        SubscribeHandler(PacketIds.ZSP_UPDATE_CRYSTAL, RECV_UpdateCrystal);
+        SubscribeHandler(PacketIds.ZSP_STAT_UPDATE_CRYSTAL, RECV_UpdateCrystal);
         SubscribeHandler(PacketIds.ZSP_UPDATE_FIELDS, RECV_StatUpdateExp);
         SubscribeHandler(PacketIds.ZSP_CREATE_PARTY, RECV_CreateParty);
         SubscribeHandler(PacketIds.ZSP_JOIN_PARTY, RECV_JoinParty);
@@ -1399,13 +1399,13 @@ public class WebSocket : MonoBehaviour, IA2XClientEvent
         SubscribeHandler(PacketIds.ZSP_ENTER_SERVICE, RECV_EnterService);
         SubscribeHandler(PacketIds.ZSP_LEAVE_SERVICE, RECV_LeaveService);
         SubscribeHandler(PacketIds.ZP_NOTIFY, RECV_Notify);
-        SubscribeHandler(PacketIds.CP_BROADCAST, RECV_MsgBroadCast);
+        SubscribeHandler(PacketIds.ZP_MSG_BROADCAST, RECV_MsgBroadCast);
         SubscribeHandler(PacketIds.ZSP_FOLLOW_EVENT, RECV_FollowEvent);
         SubscribeHandler(PacketIds.ZSP_FOLLOW_BACK_EVENT, RECV_FollowBackEvent);
         SubscribeHandler(PacketIds.ZSP_NEW_MAIL_EVENT, RECV_NewMailEvent);
         SubscribeHandler(PacketIds.ZSP_ACHIEVEMENT_COMPLETED_EVENT, RECV_AchivementCompletedEvent);
         SubscribeHandler(PacketIds.ZSP_UPDATE_ITEM, RECV_UpdateItem);
-        SubscribeHandler(PacketIds.ZSP_MSG, RECV_DebugMsg);
+        SubscribeHandler(PacketIds.ZSP_DEBUG_MSG, RECV_DebugMsg);
         SubscribeHandler(PacketIds.ZSP_MONSTER_PATHFIND, RECV_MonsterPathfind);
     }
 
@@ -1415,12 +1415,12 @@ public class WebSocket : MonoBehaviour, IA2XClientEvent
     /// </summary>
     void SetIgnoreLogMsg()
     {
-        m_IgnorePacketDebug.Add(PacketIds.CP_MOVE_TARGET);
+        m_IgnorePacketDebug.Add(PacketIds.ZP_MOVE_TARGET);
         m_IgnorePacketDebug.Add(PacketIds.ZSP_MOVE_TARGET);
-        m_IgnorePacketDebug.Add(PacketIds.ZSP_MONSTER_MOVE_TOWARD);
-        m_IgnorePacketDebug.Add(PacketIds.CP_MOVE_STOP);
+        m_IgnorePacketDebug.Add(PacketIds.ZSP_MONSTER_MOVE_TOWARDS);
+        m_IgnorePacketDebug.Add(PacketIds.ZP_MOVE_STOP);
         m_IgnorePacketDebug.Add(PacketIds.ZSP_MOVE_STOP);
-        m_IgnorePacketDebug.Add(PacketIds.CP_MONSTER_PATHFIND);
+        m_IgnorePacketDebug.Add(PacketIds.ZP_MONSTER_PATHFIND);
         m_IgnorePacketDebug.Add(PacketIds.ZSP_MONSTER_PATHFIND);
     }
 
@@ -1506,7 +1506,7 @@ public class WebSocket : MonoBehaviour, IA2XClientEvent
         // This must be set before the next send, because SendMessage_Json drops everything while
         // IsConnectSocket is false.
         LobbyIsCompleteEntry = true;
-        SendMessage_Json(ServerType.Channel, PacketIds.CP_ENTER_CHAT_SERVICE);
+        SendMessage_Json(ServerType.Channel, PacketIds.ZP_ENTER_CHAT_SERVICE);
         if (NetIdleProcess.Instance)
         {
             NetIdleProcess.Instance.Recv_Reconnect();
@@ -1567,7 +1567,7 @@ public class WebSocket : MonoBehaviour, IA2XClientEvent
             // auto_join marks this list request as coming from login. RECV_ChannelList then joins
             // the first channel instead of showing the list.
             param["auto_join"] = true;
-            SendMessage_Json(ServerType.Channel, PacketIds.CP_GET_CHANNEL_LIST, param);
+            SendMessage_Json(ServerType.Channel, PacketIds.ZP_GET_CHANNEL_LIST, param);
             lobbyClient.EnterService(ServiceTypes.CHAT);
         }
         else
