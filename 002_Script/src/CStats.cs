@@ -40,11 +40,11 @@ public class CStats
   {
     get
     {
-      return (int)GetStat(StatTypes.MHP);
+      return (int)GetStat(StatTypes.Health);
     }
     set
     {
-      SetStat(StatTypes.MHP, value);
+      SetStat(StatTypes.Health, value);
 
       if (MaxHP < HP)
         HP = MaxHP;

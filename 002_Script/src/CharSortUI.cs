@@ -88,9 +88,9 @@ public class CharSortUI : MonoBehaviour
         {
             case SortTypes.Star: sorter = a => actorReturner(a).Status.GRADE; break;
             case SortTypes.Level: sorter = a => actorReturner(a).Status.LV; break;
-            case SortTypes.Attack: sorter = a => actorReturner(a).Stats[StatTypes.ATK]; break;
-            case SortTypes.HP: sorter = a => actorReturner(a).Stats[StatTypes.HP]; break;
-            case SortTypes.Defence: sorter = a => actorReturner(a).Stats[StatTypes.DEF]; break;
+            case SortTypes.Attack: sorter = a => actorReturner(a).Stats[StatTypes.Attack]; break;
+            case SortTypes.HP: sorter = a => actorReturner(a).Stats[StatTypes.Health]; break;
+            case SortTypes.Defence: sorter = a => actorReturner(a).Stats[StatTypes.Defence]; break;
             case SortTypes.Attribute: sorter = a => actorReturner(a).Status.ATTR; break;
         }
 

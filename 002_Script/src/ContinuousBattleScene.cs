@@ -24,7 +24,7 @@ public class ContinuousBattleScene : Scene{
 
         // The duel may start before or after this scene is ready; the response stores the data and
         // starts the battle only if an instance exists, otherwise InitScene starts it.
-        WebSocket.SubscribeHandler(Dalsanex.Net.Client.PacketIds.ResDuelStart, Res_DuelStart);
+        WebSocket.SubscribeHandler(Dalsanex.Net.Client.PacketIds.ZSP_DUEL_START, Res_DuelStart);
         ClientNet.webSocket.REQ_FieldPlayerSpawn(Vector3.zero);
         DungeonScene.PlayDungeonSound("World");
 
@@ -64,7 +64,7 @@ public class ContinuousBattleScene : Scene{
         ms_BattleData = msg.Data;
 
         // Unsubscribed after the first response so one scene starts one duel.
-        WebSocket.UnsubscribeHandler(Dalsanex.Net.Client.PacketIds.ResDuelStart, Res_DuelStart);
+        WebSocket.UnsubscribeHandler(Dalsanex.Net.Client.PacketIds.ZSP_DUEL_START, Res_DuelStart);
 
         if (Instance != null)
         {

@@ -107,7 +107,7 @@ public class DetailInfo_HeroList : CUIListViewMono
     {
         // Re-sorts before every refresh so party members come first, then higher Power, matching
         // SetData's order.
-        m_HeroList = m_HeroList.OrderByDescending(a => isHaveTeam(a)).ThenByDescending(a => DetailInfo_StatusInfo.TotalStats(a).GetStat(StatTypes.Power)).ToList();
+        m_HeroList = m_HeroList.OrderByDescending(a => isHaveTeam(a)).ThenByDescending(a => DetailInfo_StatusInfo.TotalStats(a).GetStat(StatTypes.Attack)).ToList();
         base.Refresh(reposition);
     }
 
@@ -123,7 +123,7 @@ public class DetailInfo_HeroList : CUIListViewMono
 				m_HeroList.Add(ally);
 			}
 		}
-        m_HeroList = m_HeroList.OrderByDescending(a => isHaveTeam(a)).ThenByDescending(a => DetailInfo_StatusInfo.TotalStats(a).GetStat(StatTypes.Power)).ToList();
+        m_HeroList = m_HeroList.OrderByDescending(a => isHaveTeam(a)).ThenByDescending(a => DetailInfo_StatusInfo.TotalStats(a).GetStat(StatTypes.Attack)).ToList();
 
         // Selection must be stored before refresh so UpdateList can highlight the matching row
         // while binding.

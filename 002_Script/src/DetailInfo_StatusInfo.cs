@@ -206,7 +206,7 @@ public class DetailInfo_StatusInfo : MonoBehaviour
             // The multiplier stats are already folded into other stats by TotalStats and are never
             // shown as rows; the check is repeated here in case the dictionary passed in still
             // holds them.
-            if ((key == Dalsanex.Net.Constants.StatTypes.AttackMultiply) || (key == Dalsanex.Net.Constants.StatTypes.HealthMultiply)) continue;
+            if ((key == Dalsanex.Net.Constants.StatTypes.AttackRate) || (key == Dalsanex.Net.Constants.StatTypes.HealthRate)) continue;
 
             _list_name[cnt].gameObject.SetActive(true);
             _list_value[cnt].gameObject.SetActive(true);
@@ -217,11 +217,11 @@ public class DetailInfo_StatusInfo : MonoBehaviour
             lblName = _list_name[cnt].GetComponent<UILabel>();
             lblValue = _list_value[cnt].GetComponent<UILabel>();
 
-            // The stat enum name becomes the localisation key, for example "KEY_AttackPower".
+            // The stat enum name becomes the localisation key, for example "KEY_Attack".
             lblName.text = LM.Tr("KEY_" + key.ToString());
 
             bool isPct = isPercent(key);
-            if ((key == Dalsanex.Net.Constants.StatTypes.AttackPower) || (key == Dalsanex.Net.Constants.StatTypes.HealthPoint))
+            if ((key == Dalsanex.Net.Constants.StatTypes.Attack) || (key == Dalsanex.Net.Constants.StatTypes.Health))
             {
                 lblValue.text = value.Value.ToString();
                 float totStat = baseStats.GetStat(key);
@@ -258,10 +258,10 @@ public class DetailInfo_StatusInfo : MonoBehaviour
     {
         if ((Key == Dalsanex.Net.Constants.StatTypes.EscapeSkill) ||
              (Key == Dalsanex.Net.Constants.StatTypes.Evade) ||
-             (Key == Dalsanex.Net.Constants.StatTypes.CriticalRatio) ||
-             (Key == Dalsanex.Net.Constants.StatTypes.CriticalDamage) ||
-             (Key == Dalsanex.Net.Constants.StatTypes.VsDebuff) ||
-             (Key == Dalsanex.Net.Constants.StatTypes.HPDrain)
+             (Key == Dalsanex.Net.Constants.StatTypes.Critical) ||
+             (Key == Dalsanex.Net.Constants.StatTypes.CriDamage) ||
+             (Key == Dalsanex.Net.Constants.StatTypes.Resistance) ||
+             (Key == Dalsanex.Net.Constants.StatTypes.Drain)
            )
         {
             return true;
@@ -292,23 +292,23 @@ public class DetailInfo_StatusInfo : MonoBehaviour
         float total_vsDebuff = 0;
         float total_escape = 0;
 
-        if (stats.Stats.ContainsKey(Dalsanex.Net.Constants.StatTypes.AttackMultiply))
+        if (stats.Stats.ContainsKey(Dalsanex.Net.Constants.StatTypes.AttackRate))
         {
-            total_offAtMult = total_offAtMult + (stats.Stats[Dalsanex.Net.Constants.StatTypes.AttackMultiply].Value / 100f);
+            total_offAtMult = total_offAtMult + (stats.Stats[Dalsanex.Net.Constants.StatTypes.AttackRate].Value / 100f);
         }
-        if (stats.Stats.ContainsKey(Dalsanex.Net.Constants.StatTypes.HealthMultiply))
+        if (stats.Stats.ContainsKey(Dalsanex.Net.Constants.StatTypes.HealthRate))
         {
-            total_healthMult = total_healthMult + (stats.Stats[Dalsanex.Net.Constants.StatTypes.HealthMultiply].Value / 100f);
+            total_healthMult = total_healthMult + (stats.Stats[Dalsanex.Net.Constants.StatTypes.HealthRate].Value / 100f);
         }
         if (itmStats != null)
         {
-            if (itmStats.Stats.ContainsKey(Dalsanex.Net.Constants.StatTypes.AttackMultiply))
+            if (itmStats.Stats.ContainsKey(Dalsanex.Net.Constants.StatTypes.AttackRate))
             {
-                total_offAtMult = total_offAtMult + (itmStats.Stats[Dalsanex.Net.Constants.StatTypes.AttackMultiply].Value / 100f);
+                total_offAtMult = total_offAtMult + (itmStats.Stats[Dalsanex.Net.Constants.StatTypes.AttackRate].Value / 100f);
             }
-            if (itmStats.Stats.ContainsKey(Dalsanex.Net.Constants.StatTypes.HealthMultiply))
+            if (itmStats.Stats.ContainsKey(Dalsanex.Net.Constants.StatTypes.HealthRate))
             {
-                total_healthMult = total_healthMult + (itmStats.Stats[Dalsanex.Net.Constants.StatTypes.HealthMultiply].Value / 100f);
+                total_healthMult = total_healthMult + (itmStats.Stats[Dalsanex.Net.Constants.StatTypes.HealthRate].Value / 100f);
             }
         }
 
@@ -381,7 +381,7 @@ public class DetailInfo_StatusInfo : MonoBehaviour
         CStats totalStat = new CStats();
         foreach (Dalsanex.Net.Constants.StatTypes key in keyList)
         {
-            if ((key == Dalsanex.Net.Constants.StatTypes.AttackMultiply) || (key == Dalsanex.Net.Constants.StatTypes.HealthMultiply))
+            if ((key == Dalsanex.Net.Constants.StatTypes.AttackRate) || (key == Dalsanex.Net.Constants.StatTypes.HealthRate))
                 continue;
             float statBase = 0;
             float itmStat = 0;
@@ -398,15 +398,15 @@ public class DetailInfo_StatusInfo : MonoBehaviour
             float result = 0f;
             // The four multiplied stats are floored after multiplying, while ratio stats keep
             // their fractions.
-            if (key == Dalsanex.Net.Constants.StatTypes.AttackPower)
+            if (key == Dalsanex.Net.Constants.StatTypes.Attack)
             {
                 result = Mathf.Floor(statBase * total_offAtMult + itmStat);
             }
-            else if (key == Dalsanex.Net.Constants.StatTypes.HealthPoint)
+            else if (key == Dalsanex.Net.Constants.StatTypes.Health)
             {
                 result = Mathf.Floor(statBase * total_healthMult + itmStat);
             }
-            else if (key == Dalsanex.Net.Constants.StatTypes.DefencePower)
+            else if (key == Dalsanex.Net.Constants.StatTypes.Defence)
             {
                 result = Mathf.Floor(statBase * total_defAtMult + itmStat);
             }
@@ -418,15 +418,15 @@ public class DetailInfo_StatusInfo : MonoBehaviour
             {
                 result = (statBase + total_escape + itmStat);
             }
-            else if (key == Dalsanex.Net.Constants.StatTypes.CriticalRatio)
+            else if (key == Dalsanex.Net.Constants.StatTypes.Critical)
             {
                 result = (statBase + total_critical + itmStat);
             }
-            else if (key == Dalsanex.Net.Constants.StatTypes.CriticalDamage)
+            else if (key == Dalsanex.Net.Constants.StatTypes.CriDamage)
             {
                 result = (statBase + total_criDamage + itmStat);
             }
-            else if (key == Dalsanex.Net.Constants.StatTypes.VsDebuff)
+            else if (key == Dalsanex.Net.Constants.StatTypes.Resistance)
             {
                 result = (statBase + total_vsDebuff + itmStat);
             }
@@ -438,7 +438,7 @@ public class DetailInfo_StatusInfo : MonoBehaviour
             {
                 result = Mathf.Floor(statBase + itmStat);
             }
-            else if (key == Dalsanex.Net.Constants.StatTypes.HPDrain)
+            else if (key == Dalsanex.Net.Constants.StatTypes.Drain)
             {
                 result = (statBase + itmStat);
             }

@@ -157,8 +157,8 @@ public class EquipInvenIcon : EquipIcon
 
                     if (item is WeaponItem)
                     {
-                        var curAtk = item.Stats[StatTypes.ATK];
-                        var exloAtk = equipedItem.Stats[StatTypes.ATK];
+                        var curAtk = item.Stats[StatTypes.Attack];
+                        var exloAtk = equipedItem.Stats[StatTypes.Attack];
 
                         if (curAtk > exloAtk)
                             SetBetter(true);

@@ -136,11 +136,11 @@ public class FriendList : MonoBehaviour
         else if (type == CharSortUI.SortTypes.Level)
             return lst.OrderByDescending(a => a.account.level).ThenByDescending(a => a.Actor.Status.GRADE).ToList();
         else if (type == CharSortUI.SortTypes.Attack)
-            return lst.OrderByDescending(a => a.Actor.Stats[StatTypes.ATK]).ToList();
+            return lst.OrderByDescending(a => a.Actor.Stats[StatTypes.Attack]).ToList();
         else if (type == CharSortUI.SortTypes.HP)
-            return lst.OrderByDescending(a => a.Actor.Stats[StatTypes.HP]).ToList();
+            return lst.OrderByDescending(a => a.Actor.Stats[StatTypes.Health]).ToList();
         else if (type == CharSortUI.SortTypes.Defence)
-            return lst.OrderByDescending(a => a.Actor.Stats[StatTypes.DEF]).ToList();
+            return lst.OrderByDescending(a => a.Actor.Stats[StatTypes.Defence]).ToList();
         else if (type == CharSortUI.SortTypes.Attribute)
             return lst.OrderByDescending(a => a.Actor.Status.ATTR).ThenByDescending(a => a.Actor.Status.GRADE).ToList();
         else

@@ -87,12 +87,12 @@ public class InstantEquipItemInfo : InstantEquipItemInfoNoStat
 
 	public static string MakeStatString(string stat, Constants.StatTypes type)
 	{
-		if(type == Constants.StatTypes.CriticalDamagePercent
-			|| type == Constants.StatTypes.CriticalProbabilityPercent
-			|| type == Constants.StatTypes.EvasionPercent
+		if(type == Constants.StatTypes.CriDamage
+			|| type == Constants.StatTypes.Critical
+			|| type == Constants.StatTypes.Evade
 			|| type == Constants.StatTypes.ResistCriticalPercent
-			|| type == Constants.StatTypes.ResistStunPercent
-			|| type == Constants.StatTypes.IncreaseDamageRatePercent
+			|| type == Constants.StatTypes.Resistance
+			|| type == Constants.StatTypes.AttackRate
 			|| type == Constants.StatTypes.DecreaseDamageRatePercent
 			|| type == Constants.StatTypes.ReflectPercent)
 		{

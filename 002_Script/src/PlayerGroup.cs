@@ -1632,10 +1632,10 @@ public class PlayerGroup : BattleGroup
             return;
         }
 
-        // Team skills have no per-member TurnReady, so a pending REQ_TEAM_SKILL packet is what
+        // Team skills have no per-member TurnReady, so a pending ZP_CAST_TEAM_SKILL packet is what
         // stops a second send. Both the auto path and a manual drag can reach this method in the
         // same turn.
-        if (WebSocket.IsSendedPacket(Dalsanex.Net.Client.PacketIds.REQ_TEAM_SKILL))
+        if (WebSocket.IsSendedPacket(Dalsanex.Net.Client.PacketIds.ZP_CAST_TEAM_SKILL))
         {
             return;
         }

@@ -174,7 +174,7 @@ public class PopMenu : A2X_PopupBase
         {
             // Returns early if the exit packet was already sent, so a second tap does not send it
             // again.
-            if (WebSocket.IsSendedPacket(Dalsanex.Net.Client.PacketIds.REQ_InstanceDungeonExit))
+            if (WebSocket.IsSendedPacket(Dalsanex.Net.Client.PacketIds.ZP_EXIT_DUNGEON))
                 return;
 
             // The exit timer is stopped before the request so that it does not start a second

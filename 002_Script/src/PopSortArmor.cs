@@ -327,98 +327,98 @@ public class PopSortArmor : A2X_PopupBase
         {
             // Every stat branch sorts by that stat, highest first, then by grade, then by Quality.
             // This fills the Stats entry for each item, so each item needs a value under that key.
-            orderResult = sort(a => a.Stats[StatTypes.AP]);
+            orderResult = sort(a => a.Stats[StatTypes.Attack]);
 
 			orderResult = orderResult.ThenByDescending(a => a.GetStaticInfo().Grade);
 			orderResult = orderResult.ThenByDescending(a => a.Quality);
         }
 		else if ((Flag & (uint)SORT_ENUM.SE_Defence) != 0)
         {
-			orderResult = sort(a => a.Stats[StatTypes.DP]);
+			orderResult = sort(a => a.Stats[StatTypes.Defence]);
 			
 			orderResult = orderResult.ThenByDescending(a => a.GetStaticInfo().Grade);
 			orderResult = orderResult.ThenByDescending(a => a.Quality);
         }
 		else if ((Flag & (uint)SORT_ENUM.SE_HP) != 0)
         {
-			orderResult = sort(a => a.Stats[StatTypes.HP]);
+			orderResult = sort(a => a.Stats[StatTypes.Health]);
 
 			orderResult = orderResult.ThenByDescending(a => a.GetStaticInfo().Grade);
 			orderResult = orderResult.ThenByDescending(a => a.Quality);
         }
 		else if ((Flag & (uint)SORT_ENUM.SE_Evade) != 0)
 		{
-			orderResult = sort(a => a.Stats[StatTypes.ER]);
+			orderResult = sort(a => a.Stats[StatTypes.Evade]);
 
 			orderResult = orderResult.ThenByDescending(a => a.GetStaticInfo().Grade);
 			orderResult = orderResult.ThenByDescending(a => a.Quality);
 		}
 		else if ((Flag & (uint)SORT_ENUM.SE_CriticalDmg) != 0)
 		{
-			orderResult = sort(a => a.Stats[StatTypes.CD]);
+			orderResult = sort(a => a.Stats[StatTypes.CriDamage]);
 
 			orderResult = orderResult.ThenByDescending(a => a.GetStaticInfo().Grade);
 			orderResult = orderResult.ThenByDescending(a => a.Quality);
 		}
 		else if ((Flag & (uint)SORT_ENUM.SE_InfluenceofElement) != 0)
 		{
-			orderResult = sort(a => a.Stats[StatTypes.EP]);
+			orderResult = sort(a => a.Stats[StatTypes.ElementalPower]);
 
 			orderResult = orderResult.ThenByDescending(a => a.GetStaticInfo().Grade);
 			orderResult = orderResult.ThenByDescending(a => a.Quality);
 		}
 		else if ((Flag & (uint)SORT_ENUM.SE_CriRate) != 0)
         {
-			orderResult = sort(a => a.Stats[StatTypes.CR]);
+			orderResult = sort(a => a.Stats[StatTypes.Critical]);
 
 			orderResult = orderResult.ThenByDescending(a => a.GetStaticInfo().Grade);
 			orderResult = orderResult.ThenByDescending(a => a.Quality);
         }
 		else if ((Flag & (uint)SORT_ENUM.SE_Resistance) != 0)
         {
-			orderResult = sort(a => a.Stats[StatTypes.RST]);
+			orderResult = sort(a => a.Stats[StatTypes.Resistance]);
 
 			orderResult = orderResult.ThenByDescending(a => a.GetStaticInfo().Grade);
 			orderResult = orderResult.ThenByDescending(a => a.Quality);
         }
 		else if ((Flag & (uint)SORT_ENUM.SE_AttackRate) != 0)
 		{
-			orderResult = sort(a => a.Stats[StatTypes.AR]);
+			orderResult = sort(a => a.Stats[StatTypes.AttackRate]);
 
 			orderResult = orderResult.ThenByDescending(a => a.GetStaticInfo().Grade);
 			orderResult = orderResult.ThenByDescending(a => a.Quality);
         }
 		else if ((Flag & (uint)SORT_ENUM.SE_HealthRate) != 0)
 		{
-			orderResult = sort(a => a.Stats[StatTypes.HR]);
+			orderResult = sort(a => a.Stats[StatTypes.HealthRate]);
 
 			orderResult = orderResult.ThenByDescending(a => a.GetStaticInfo().Grade);
 			orderResult = orderResult.ThenByDescending(a => a.Quality);
         }
 		else if ((Flag & (uint)SORT_ENUM.SE_Penetration) != 0)
 		{
-			orderResult = sort(a => a.Stats[StatTypes.PR_RATIO]);
+			orderResult = sort(a => a.Stats[StatTypes.Penetration]);
 
 			orderResult = orderResult.ThenByDescending(a => a.GetStaticInfo().Grade);
 			orderResult = orderResult.ThenByDescending(a => a.Quality);
         }
 		else if ((Flag & (uint)SORT_ENUM.SE_Drain) != 0)
 		{
-			orderResult = sort(a => a.Stats[StatTypes.DR]);
+			orderResult = sort(a => a.Stats[StatTypes.Drain]);
 
 			orderResult = orderResult.ThenByDescending(a => a.GetStaticInfo().Grade);
 			orderResult = orderResult.ThenByDescending(a => a.Quality);
         }
 		else if ((Flag & (uint)SORT_ENUM.SE_ManaCharge) != 0)
 		{
-			orderResult = sort(a => a.Stats[StatTypes.MC]);
+			orderResult = sort(a => a.Stats[StatTypes.ManaCharge]);
 
 			orderResult = orderResult.ThenByDescending(a => a.GetStaticInfo().Grade);
 			orderResult = orderResult.ThenByDescending(a => a.Quality);
         }
 		else if ((Flag & (uint)SORT_ENUM.SE_Damage) != 0)
 		{
-			orderResult = sort(a => a.Stats[StatTypes.DC]);
+			orderResult = sort(a => a.Stats[StatTypes.TrueDamage]);
 
 			orderResult = orderResult.ThenByDescending(a => a.GetStaticInfo().Grade);
 			orderResult = orderResult.ThenByDescending(a => a.Quality);

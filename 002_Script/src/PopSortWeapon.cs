@@ -317,43 +317,43 @@ public class PopSortWeapon : A2X_PopupBase {
         {
             // Stats is indexed directly by StatTypes, so every item is expected to carry an entry
             // for the chosen stat.
-            orderResult = tempOrderBy((a) => a.Stats[StatTypes.PhysicalAttack]);   
+            orderResult = tempOrderBy((a) => a.Stats[StatTypes.Attack]);   
             orderResult = orderResult.ThenByDescending(a => ((EquipItemBase)a.GetStaticInfo()).Grade);
             orderResult = orderResult.ThenByDescending(a => a.Quality);
         }
         else if ((Flag & (uint)SORT_ENUM.SE_Defence) != 0)
         {
-            orderResult = tempOrderBy((a) => a.Stats[StatTypes.PhysicalDefence]);
+            orderResult = tempOrderBy((a) => a.Stats[StatTypes.Defence]);
             orderResult = orderResult.ThenByDescending(a => ((EquipItemBase)a.GetStaticInfo()).Grade);
             orderResult = orderResult.ThenByDescending(a => a.Quality);
         }
         else if ((Flag & (uint)SORT_ENUM.SE_HP) != 0)
         {
-            orderResult = tempOrderBy((a) => a.Stats[StatTypes.MaximumHitPoint]);
+            orderResult = tempOrderBy((a) => a.Stats[StatTypes.Health]);
             orderResult = orderResult.ThenByDescending(a => ((EquipItemBase)a.GetStaticInfo()).Grade);
             orderResult = orderResult.ThenByDescending(a => a.Quality);
         }
         else if ((Flag & (uint)SORT_ENUM.SE_Evade) != 0)
         {
-            orderResult = tempOrderBy((a) => a.Stats[StatTypes.DodgeRating]);
+            orderResult = tempOrderBy((a) => a.Stats[StatTypes.Evade]);
             orderResult = orderResult.ThenByDescending(a => ((EquipItemBase)a.GetStaticInfo()).Grade);
             orderResult = orderResult.ThenByDescending(a => a.Quality);
         }
         else if ((Flag & (uint)SORT_ENUM.SE_CriticalDmg) != 0)
         {
-            orderResult = tempOrderBy((a) => a.Stats[StatTypes.CriticalDamage]);
+            orderResult = tempOrderBy((a) => a.Stats[StatTypes.CriDamage]);
             orderResult = orderResult.ThenByDescending(a => ((EquipItemBase)a.GetStaticInfo()).Grade);
             orderResult = orderResult.ThenByDescending(a => a.Quality);
         }
         else if ((Flag & (uint)SORT_ENUM.SE_InfluenceofElement) != 0)
         {
-            orderResult = tempOrderBy((a) => a.Stats[StatTypes.ElementBonus]);
+            orderResult = tempOrderBy((a) => a.Stats[StatTypes.ElementalPower]);
             orderResult = orderResult.ThenByDescending(a => ((EquipItemBase)a.GetStaticInfo()).Grade);
             orderResult = orderResult.ThenByDescending(a => a.Quality);
         }
         else if ((Flag & (uint)SORT_ENUM.SE_CriRate) != 0)
         {
-            orderResult = tempOrderBy((a) => a.Stats[StatTypes.CriticalRating]);
+            orderResult = tempOrderBy((a) => a.Stats[StatTypes.Critical]);
             orderResult = orderResult.ThenByDescending(a => ((EquipItemBase)a.GetStaticInfo()).Grade);
             orderResult = orderResult.ThenByDescending(a => a.Quality);
         }
@@ -371,31 +371,31 @@ public class PopSortWeapon : A2X_PopupBase {
         }
         else if ((Flag & (uint)SORT_ENUM.SE_HealthRate) != 0)
         {
-            orderResult = tempOrderBy((a) => a.Stats[StatTypes.HealthPointRate]);
+            orderResult = tempOrderBy((a) => a.Stats[StatTypes.HealthRate]);
             orderResult = orderResult.ThenByDescending(a => ((EquipItemBase)a.GetStaticInfo()).Grade);
             orderResult = orderResult.ThenByDescending(a => a.Quality);
         }
         else if ((Flag & (uint)SORT_ENUM.SE_Penetration) != 0)
         {
-            orderResult = tempOrderBy((a) => a.Stats[StatTypes.PenetrationPower]);
+            orderResult = tempOrderBy((a) => a.Stats[StatTypes.Penetration]);
             orderResult = orderResult.ThenByDescending(a => ((EquipItemBase)a.GetStaticInfo()).Grade);
             orderResult = orderResult.ThenByDescending(a => a.Quality);
         }
         else if ((Flag & (uint)SORT_ENUM.SE_Drain) != 0)
         {
-            orderResult = tempOrderBy((a) => a.Stats[StatTypes.DrainPower]);
+            orderResult = tempOrderBy((a) => a.Stats[StatTypes.Drain]);
             orderResult = orderResult.ThenByDescending(a => ((EquipItemBase)a.GetStaticInfo()).Grade);
             orderResult = orderResult.ThenByDescending(a => a.Quality);
         }
         else if ((Flag & (uint)SORT_ENUM.SE_ManaCharge) != 0)
         {
-            orderResult = tempOrderBy((a) => a.Stats[StatTypes.ChargePower]);
+            orderResult = tempOrderBy((a) => a.Stats[StatTypes.ManaCharge]);
             orderResult = orderResult.ThenByDescending(a => ((EquipItemBase)a.GetStaticInfo()).Grade);
             orderResult = orderResult.ThenByDescending(a => a.Quality);
         }
         else if ((Flag & (uint)SORT_ENUM.SE_Damage) != 0)
         {
-            orderResult = tempOrderBy((a) => a.Stats[StatTypes.DamagePower]);
+            orderResult = tempOrderBy((a) => a.Stats[StatTypes.TrueDamage]);
             orderResult = orderResult.ThenByDescending(a => ((EquipItemBase)a.GetStaticInfo()).Grade);
             orderResult = orderResult.ThenByDescending(a => a.Quality);
         }

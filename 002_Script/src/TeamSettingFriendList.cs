@@ -141,13 +141,13 @@ public class TeamSettingFriendList : CUIListViewMono
         switch (m_nSortIndex)
         {
             case 0: //ATTACK
-                m_List = m_List.OrderByDescending(a => a.Stats[Dalsanex.Net.Constants.StatTypes.ATK_DAMAGE]).ToList();
+                m_List = m_List.OrderByDescending(a => a.Stats[Dalsanex.Net.Constants.StatTypes.Attack]).ToList();
                 break;
             case 1: //HEALTH
                 m_List = m_List.OrderByDescending(a => a.Stats.MaxHP).ToList();
                 break;
             case 2: //DEFENCE
-                m_List = m_List.OrderByDescending(a => a.Stats[Dalsanex.Net.Constants.StatTypes.DEF_PHYSIC]).ToList();
+                m_List = m_List.OrderByDescending(a => a.Stats[Dalsanex.Net.Constants.StatTypes.Defence]).ToList();
                 break;
             case 3: //GRADE
                 m_List = m_List.OrderByDescending(a => a.Status.GRADE).ToList();

@@ -534,6 +534,19 @@ namespace Dalsanex.Net.Constants
     HealthRate = 14,
 
     Max = 15,
+
+    // Past Max: read by the stat screens only, no RefStats counterpart.
+    EscapeSkill = 16,
+
+    MoveSpeed = 17,
+
+    AttackRange = 18,
+
+    ResistCriticalPercent = 19,
+
+    DecreaseDamageRatePercent = 20,
+
+    ReflectPercent = 21,
   }
 
   public enum StoreTypes : int
