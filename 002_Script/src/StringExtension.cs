@@ -1,0 +1,31 @@
+using System;
+using fastJSON;
+
+/// <summary>
+/// Helpers on string: null-or-empty test, enum parse and JSON parse.
+/// </summary>
+public static class StringExtension
+{
+	public static bool IsNullOrEmpty(this string str)
+	{
+		return string.IsNullOrEmpty(str);
+	}
+
+	/// <summary>
+	/// The enum member named str, or the enum's default when str names none.
+	/// </summary>
+	public static T ParseEnum<T>(this string str, bool ignoreCase = false) where T : struct
+	{
+		T value;
+		if (string.IsNullOrEmpty(str) || !Enum.TryParse<T>(str, ignoreCase, out value))
+			return default(T);
+		return value;
+	}
+
+	public static JsonData ParseJson(this string str)
+	{
+		if (string.IsNullOrEmpty(str))
+			return new JsonData();
+		return JSON.Parse(str);
+	}
+}
