@@ -1,6 +1,5 @@
 namespace Dalsanex.Net.Client
 {
-    using Dalsanex.Msg.Models;
     using Lidgren.Network;
     using System;
     /// <summary>
