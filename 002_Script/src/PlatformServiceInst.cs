@@ -34,6 +34,7 @@ public class PlatformServiceInst
         {
             return;
         }
+        _instance = PlatformService.Instance;
         _instance.Init();
     }
     public static IPlatformService Get()

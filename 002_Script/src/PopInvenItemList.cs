@@ -4,7 +4,6 @@ using fastJSON;
 using System.Collections.Generic;
 using Dalsanex.Net.Constants;
 
-using ClientNet = ClientNetworkManager;
 
 public class PopInvenItemList : A2X_PopupBase 
 {

@@ -82,7 +82,7 @@ public class PopRecommendUnique : A2X_UI_Base
         // single purchase attempt.
         UI_Utill.ButtonEnable(m_btnOK, false);
 
-        if (r == PurchaseResult.SUCCESS)
+        if (r == PurchaseResult.PurchaseOK)
         {
             if (m_recvInfo != null)
             {

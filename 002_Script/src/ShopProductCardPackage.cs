@@ -70,7 +70,7 @@ public class ShopProductCardPackage : ShopProductCard
     /// </summary>
     protected virtual void OnBillResult(PurchaseResult r)
     {
-        if (r == PurchaseResult.PurchaseResult_OK)
+        if (r == PurchaseResult.PurchaseOK)
         {
             var wInfo = m_Info as ShopPropertyInfo;
             if (wInfo != null)

@@ -20,7 +20,7 @@ public class ShopProductCardRecommend : ShopProductCardPackage
     /// </summary>
     protected override void OnBillResult(PurchaseResult r)
     {
-        if (r == PurchaseResult.PurchaseResult_OK)
+        if (r == PurchaseResult.PurchaseOK)
         {
             var wInfo = m_Info as ShopPropertyInfo;
             if (wInfo != null)

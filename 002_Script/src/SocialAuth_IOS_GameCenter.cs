@@ -1,0 +1,52 @@
+using System;
+using UnityEngine;
+
+/// <summary>
+/// Game Center sign-in through Unity's Social API (its default platform on iOS).
+/// </summary>
+public class SocialAuth_IOS_GameCenter : MonoBehaviour, SocialAuthInterface
+{
+    private static SocialAuthInterface _instance = null;
+
+    public static SocialAuthInterface InitInstance()
+    {
+        if (_instance == null)
+        {
+            GameObject obj = new GameObject("SocialAuth_IOS_GameCenter");
+            GameObject.DontDestroyOnLoad(obj);
+            _instance = obj.AddComponent<SocialAuth_IOS_GameCenter>();
+        }
+        return _instance;
+    }
+
+    public void Init(Action onInitComplete = null, Action onHideUnity = null)
+    {
+        if (onInitComplete != null) onInitComplete();
+    }
+
+    public string GetLoginID()
+    {
+        return Social.localUser.id;
+    }
+
+    public void Login(Action<int, object> onResult)
+    {
+        Social.localUser.Authenticate((bool success) =>
+        {
+            bool ok = success && !string.IsNullOrEmpty(Social.localUser.id);
+            A2X.Log("SocialAuth_IOS_GameCenter - Login " + (ok ? "Success : " + Social.localUser.id : "Failed"));
+            if (onResult != null) onResult(ok ? 0 : 1, ok ? "Login Success" : "Login Failed");
+        });
+    }
+
+    public void Logout(Action<int, object> onResult)
+    {
+        if (onResult != null) onResult(0, null);
+    }
+
+    public void Release()
+    {
+        Destroy(gameObject);
+        _instance = null;
+    }
+}
