@@ -1,0 +1,145 @@
+// Stand-in for Unity's Application, Debug, Time, Screen, SystemInfo and QualitySettings (UnityEngine).
+using System;
+using System.IO;
+
+namespace UnityEngine
+{
+	public enum LogType { Error = 0, Assert = 1, Warning = 2, Log = 3, Exception = 4 }
+	public enum RuntimePlatform { OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13, LinuxEditor = 16 }
+	public enum NetworkReachability { NotReachable = 0, ReachableViaCarrierDataNetwork = 1, ReachableViaLocalAreaNetwork = 2 }
+	public enum DeviceType { Unknown = 0, Handheld = 1, Console = 2, Desktop = 3 }
+
+	public static class Application
+	{
+		public delegate void LogCallback(string condition, string stackTrace, LogType type);
+		public static event LogCallback logMessageReceived;
+		internal static void RaiseLog(string condition, string stackTrace, LogType type) { logMessageReceived?.Invoke(condition, stackTrace, type); }
+
+		public static bool isPlaying { get { return !UnityHost.QuitRequested; } }
+		public static bool isEditor { get { return false; } }
+		public static bool isMobilePlatform { get { return false; } }
+		public static RuntimePlatform platform { get; set; } = RuntimePlatform.LinuxPlayer;
+		public static string version { get; set; } = "1.0";
+		public static string productName { get; set; } = string.Empty;
+		public static string identifier { get; set; } = string.Empty;
+		public static string bundleIdentifier { get { return identifier; } }
+		public static string unityVersion { get { return "stand-in"; } }
+		public static SystemLanguage systemLanguage { get; set; } = SystemLanguage.English;
+		public static NetworkReachability internetReachability { get; set; } = NetworkReachability.ReachableViaLocalAreaNetwork;
+		public static int targetFrameRate { get; set; } = -1;
+		public static bool runInBackground { get; set; }
+		public static string dataPath { get { return Folder("data"); } }
+		public static string persistentDataPath { get { return Folder("persistent"); } }
+		public static string temporaryCachePath { get { return Folder("cache"); } }
+		public static string streamingAssetsPath { get { return Folder("streaming"); } }
+		static string Folder(string sub)
+		{
+			string p = Path.Combine(UnityHost.DataFolder, sub);
+			Directory.CreateDirectory(p);
+			return p;
+		}
+		public static void OpenURL(string url) { Debug.Log("OpenURL: " + url); }
+		public static void Quit() { UnityHost.Quit(); }
+	}
+
+	public enum SystemLanguage { Korean = 23, English = 10, Japanese = 22, ChineseSimplified = 40, ChineseTraditional = 41, Unknown = 42 }
+
+	public static class Debug
+	{
+		public static bool isDebugBuild { get; set; } = true;
+		public static void Log(object message) { Write(LogType.Log, message); }
+		public static void Log(object message, Object context) { Write(LogType.Log, message); }
+		public static void LogFormat(string format, params object[] args) { Write(LogType.Log, string.Format(format, args)); }
+		public static void LogWarning(object message) { Write(LogType.Warning, message); }
+		public static void LogWarning(object message, Object context) { Write(LogType.Warning, message); }
+		public static void LogWarningFormat(string format, params object[] args) { Write(LogType.Warning, string.Format(format, args)); }
+		public static void LogError(object message) { Write(LogType.Error, message); }
+		public static void LogError(object message, Object context) { Write(LogType.Error, message); }
+		public static void LogErrorFormat(string format, params object[] args) { Write(LogType.Error, string.Format(format, args)); }
+		public static void LogException(Exception exception) { Write(LogType.Exception, exception); }
+		public static void LogException(Exception exception, Object context) { Write(LogType.Exception, exception); }
+		public static void Assert(bool condition) { if (!condition) Write(LogType.Assert, "Assertion failed"); }
+		public static void Assert(bool condition, object message) { if (!condition) Write(LogType.Assert, message); }
+		public static void DrawLine(Vector3 start, Vector3 end) { }
+		public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration = 0f) { }
+		public static void DrawRay(Vector3 start, Vector3 dir) { }
+		public static void DrawRay(Vector3 start, Vector3 dir, Color color, float duration = 0f) { }
+		public static void Break() { }
+
+		static void Write(LogType type, object message)
+		{
+			string text = message == null ? "Null" : message.ToString();
+			string trace = message is Exception ex ? ex.StackTrace ?? string.Empty : string.Empty;
+			TextWriter w = type == LogType.Log ? Console.Out : Console.Error;
+			w.WriteLine(type == LogType.Log ? text : type + ": " + text);
+			Application.RaiseLog(message is Exception e ? e.GetType().Name + ": " + e.Message : text, trace, type);
+		}
+	}
+
+	public static class Time
+	{
+		internal static float s_LevelLoadTime;
+		public static float time { get; private set; }
+		public static float deltaTime { get; private set; }
+		public static float unscaledTime { get; private set; }
+		public static float unscaledDeltaTime { get; private set; }
+		public static float smoothDeltaTime { get { return deltaTime; } }
+		public static float timeScale { get; set; } = 1f;
+		public static float fixedDeltaTime { get; set; } = 0.02f;
+		public static float fixedTime { get { return time; } }
+		public static float maximumDeltaTime { get; set; } = 0.3333333f;
+		public static float timeSinceLevelLoad { get { return time - s_LevelLoadTime; } }
+		public static float realtimeSinceStartup { get { return (float)UnityHost.s_Clock.Elapsed.TotalSeconds; } }
+		public static int frameCount { get; internal set; }
+		internal static void Advance(float unscaled)
+		{
+			unscaledDeltaTime = unscaled;
+			unscaledTime += unscaled;
+			deltaTime = unscaled * timeScale;
+			time += deltaTime;
+		}
+	}
+
+	public static class SleepTimeout
+	{
+		public const int NeverSleep = -1;
+		public const int SystemSetting = -2;
+	}
+
+	public enum ScreenOrientation { Unknown = 0, Portrait = 1, PortraitUpsideDown = 2, LandscapeLeft = 3, LandscapeRight = 4, AutoRotation = 5, Landscape = 3 }
+
+	public static class Screen
+	{
+		public static int width { get; set; } = 1280;
+		public static int height { get; set; } = 720;
+		public static float dpi { get; set; } = 160f;
+		public static int sleepTimeout { get; set; } = SleepTimeout.SystemSetting;
+		public static bool fullScreen { get; set; }
+		public static ScreenOrientation orientation { get; set; } = ScreenOrientation.LandscapeLeft;
+		public static void SetResolution(int width, int height, bool fullscreen) { Screen.width = width; Screen.height = height; fullScreen = fullscreen; }
+	}
+
+	public static class SystemInfo
+	{
+		public static string deviceModel { get { return "stand-in"; } }
+		public static string deviceName { get { return Environment.MachineName; } }
+		public static DeviceType deviceType { get { return DeviceType.Desktop; } }
+		public static string deviceUniqueIdentifier { get; set; } = Environment.MachineName + "-" + Environment.UserName;
+		public static int graphicsMemorySize { get { return 1024; } }
+		public static int maxTextureSize { get { return 4096; } }
+		public static string operatingSystem { get { return Environment.OSVersion.ToString(); } }
+		public static int systemMemorySize { get { return 4096; } }
+		public static int processorCount { get { return Environment.ProcessorCount; } }
+	}
+
+	public enum QualityLevel { Fastest = 0, Fast = 1, Simple = 2, Good = 3, Beautiful = 4, Fantastic = 5 }
+
+	public static class QualitySettings
+	{
+		public static QualityLevel currentLevel { get; set; } = QualityLevel.Good;
+		public static int vSyncCount { get; set; }
+		public static int GetQualityLevel() { return (int)currentLevel; }
+		public static void SetQualityLevel(int index) { currentLevel = (QualityLevel)index; }
+		public static void SetQualityLevel(int index, bool applyExpensiveChanges) { currentLevel = (QualityLevel)index; }
+	}
+}

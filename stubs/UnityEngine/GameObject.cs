@@ -1,0 +1,252 @@
+// Stand-in for Unity's GameObject (UnityEngine): components, children through Transform, tag, layer, active state.
+using System;
+using System.Collections.Generic;
+using System.Reflection;
+using UnityEngine.SceneManagement;
+
+namespace UnityEngine
+{
+	public sealed class GameObject : Object
+	{
+		internal readonly List<Component> m_Components = new List<Component>();
+		internal bool m_ActiveSelf = true;
+		internal bool m_Kept;
+		internal string m_Scene;
+		Transform m_Transform;
+
+		public GameObject() : this("New Game Object") { }
+		public GameObject(string name) : this(name, true) { }
+		public GameObject(string name, params Type[] components) : this(name, true)
+		{
+			foreach (Type t in components) AddComponent(t);
+		}
+		internal GameObject(string name, bool register)
+		{
+			this.name = name;
+			m_Scene = SceneManager.CurrentSceneName;
+			m_Transform = (Transform)AttachComponent(typeof(Transform));
+			UnityHost.Register(this);
+		}
+
+		public Transform transform { get { return m_Transform; } }
+		public GameObject gameObject { get { return this; } }
+		public string tag { get; set; } = "Untagged";
+		public int layer { get; set; }
+		public Scene scene { get { return new Scene(m_Scene); } }
+		public bool isStatic { get; set; }
+		public bool activeSelf { get { return m_ActiveSelf; } }
+		public bool activeInHierarchy
+		{
+			get
+			{
+				if (m_Destroyed) return false;
+				for (Transform t = m_Transform; t != null; t = t.parent)
+					if (!t.gameObject.m_ActiveSelf) return false;
+				return true;
+			}
+		}
+		public bool active { get { return activeInHierarchy; } set { SetActive(value); } }
+
+		public void SetActive(bool value)
+		{
+			if (m_ActiveSelf == value || m_Destroyed) return;
+			bool before = activeInHierarchy;
+			m_ActiveSelf = value;
+			bool after = activeInHierarchy;
+			if (before != after) UnityHost.ActiveChanged(this, after);
+		}
+		public void SetActiveRecursively(bool state)
+		{
+			SetActive(state);
+			for (int i = 0; i < m_Transform.childCount; i++) m_Transform.GetChild(i).gameObject.SetActiveRecursively(state);
+		}
+
+		public bool CompareTag(string tag) { return this.tag == tag; }
+
+		// ---- components ----
+		internal Component AttachComponent(Type type)
+		{
+			var c = (Component)Activator.CreateInstance(type, true);
+			c.m_GameObject = this;
+			m_Components.Add(c);
+			if (c is MonoBehaviour mb) UnityHost.RegisterBehaviour(mb);
+			return c;
+		}
+
+		public Component AddComponent(Type componentType)
+		{
+			if (componentType == typeof(Transform)) return m_Transform;
+			foreach (RequireComponent req in componentType.GetCustomAttributes(typeof(RequireComponent), true))
+				foreach (Type r in new[] { req.m_Type0, req.m_Type1, req.m_Type2 })
+					if (r != null && GetComponent(r) == null) AddComponent(r);
+			Component c = AttachComponent(componentType);
+			if (activeInHierarchy) UnityHost.AwakeComponent(c);
+			return c;
+		}
+		public T AddComponent<T>() where T : Component { return (T)AddComponent(typeof(T)); }
+		public Component AddComponent(string className) { return AddComponent(UnityHost.FindType(className)); }
+
+		public Component GetComponent(Type type)
+		{
+			foreach (Component c in m_Components)
+				if (!c.m_Destroyed && type.IsInstanceOfType(c)) return c;
+			return null;
+		}
+		public T GetComponent<T>() { return (T)(object)GetComponent(typeof(T)); }
+		public Component GetComponent(string type)
+		{
+			foreach (Component c in m_Components)
+				if (!c.m_Destroyed && c.GetType().Name == type) return c;
+			return null;
+		}
+		public Component[] GetComponents(Type type)
+		{
+			var list = new List<Component>();
+			foreach (Component c in m_Components)
+				if (!c.m_Destroyed && type.IsInstanceOfType(c)) list.Add(c);
+			return list.ToArray();
+		}
+		public T[] GetComponents<T>() { return ToArray<T>(GetComponents(typeof(T))); }
+		public void GetComponents<T>(List<T> results) { results.Clear(); results.AddRange(GetComponents<T>()); }
+
+		public Component GetComponentInChildren(Type type) { return GetComponentInChildren(type, false); }
+		public Component GetComponentInChildren(Type type, bool includeInactive)
+		{
+			if (!includeInactive && !activeInHierarchy) return null;
+			Component c = GetComponent(type);
+			if (c != null) return c;
+			for (int i = 0; i < m_Transform.childCount; i++)
+			{
+				c = m_Transform.GetChild(i).gameObject.GetComponentInChildren(type, includeInactive);
+				if (c != null) return c;
+			}
+			return null;
+		}
+		public T GetComponentInChildren<T>() { return (T)(object)GetComponentInChildren(typeof(T), false); }
+		public T GetComponentInChildren<T>(bool includeInactive) { return (T)(object)GetComponentInChildren(typeof(T), includeInactive); }
+
+		public Component[] GetComponentsInChildren(Type type) { return GetComponentsInChildren(type, false); }
+		public Component[] GetComponentsInChildren(Type type, bool includeInactive)
+		{
+			var list = new List<Component>();
+			CollectInChildren(type, includeInactive, list);
+			return list.ToArray();
+		}
+		void CollectInChildren(Type type, bool includeInactive, List<Component> list)
+		{
+			if (!includeInactive && !activeInHierarchy) return;
+			list.AddRange(GetComponents(type));
+			for (int i = 0; i < m_Transform.childCount; i++)
+				m_Transform.GetChild(i).gameObject.CollectInChildren(type, includeInactive, list);
+		}
+		public T[] GetComponentsInChildren<T>() { return ToArray<T>(GetComponentsInChildren(typeof(T), false)); }
+		public T[] GetComponentsInChildren<T>(bool includeInactive) { return ToArray<T>(GetComponentsInChildren(typeof(T), includeInactive)); }
+		public void GetComponentsInChildren<T>(bool includeInactive, List<T> results) { results.Clear(); results.AddRange(GetComponentsInChildren<T>(includeInactive)); }
+		public void GetComponentsInChildren<T>(List<T> results) { GetComponentsInChildren(false, results); }
+
+		public Component GetComponentInParent(Type type)
+		{
+			for (Transform t = m_Transform; t != null; t = t.parent)
+			{
+				if (!t.gameObject.activeInHierarchy) continue;
+				Component c = t.gameObject.GetComponent(type);
+				if (c != null) return c;
+			}
+			return null;
+		}
+		public T GetComponentInParent<T>() { return (T)(object)GetComponentInParent(typeof(T)); }
+		public Component[] GetComponentsInParent(Type type, bool includeInactive = false)
+		{
+			var list = new List<Component>();
+			for (Transform t = m_Transform; t != null; t = t.parent)
+				if (includeInactive || t.gameObject.activeInHierarchy) list.AddRange(t.gameObject.GetComponents(type));
+			return list.ToArray();
+		}
+		public T[] GetComponentsInParent<T>() { return ToArray<T>(GetComponentsInParent(typeof(T), false)); }
+		public T[] GetComponentsInParent<T>(bool includeInactive) { return ToArray<T>(GetComponentsInParent(typeof(T), includeInactive)); }
+
+		static T[] ToArray<T>(Component[] comps)
+		{
+			var r = new T[comps.Length];
+			for (int i = 0; i < comps.Length; i++) r[i] = (T)(object)comps[i];
+			return r;
+		}
+
+		// ---- find ----
+		public static GameObject Find(string name)
+		{
+			if (string.IsNullOrEmpty(name)) return null;
+			string path = name.TrimStart('/');
+			int slash = path.IndexOf('/');
+			string first = slash < 0 ? path : path.Substring(0, slash);
+			foreach (GameObject go in UnityHost.Objects())
+			{
+				if (!go.activeInHierarchy) continue;
+				if (name.StartsWith("/") && go.transform.parent != null) continue;
+				if (slash < 0) { if (go.name == first) return go; continue; }
+				if (go.name != first) continue;
+				Transform t = go.transform.Find(path.Substring(slash + 1));
+				if (t != null && t.gameObject.activeInHierarchy) return t.gameObject;
+			}
+			return null;
+		}
+		public static GameObject FindWithTag(string tag) { return FindGameObjectWithTag(tag); }
+		public static GameObject FindGameObjectWithTag(string tag)
+		{
+			foreach (GameObject go in UnityHost.Objects())
+				if (go.activeInHierarchy && go.tag == tag) return go;
+			return null;
+		}
+		public static GameObject[] FindGameObjectsWithTag(string tag)
+		{
+			var list = new List<GameObject>();
+			foreach (GameObject go in UnityHost.Objects())
+				if (go.activeInHierarchy && go.tag == tag) list.Add(go);
+			return list.ToArray();
+		}
+
+		public static GameObject CreatePrimitive(PrimitiveType type)
+		{
+			var go = new GameObject(type.ToString());
+			go.AddComponent<MeshFilter>();
+			go.AddComponent<MeshRenderer>();
+			if (type == PrimitiveType.Sphere) go.AddComponent<SphereCollider>();
+			else if (type == PrimitiveType.Capsule) go.AddComponent<CapsuleCollider>();
+			else go.AddComponent<BoxCollider>();
+			return go;
+		}
+
+		// ---- messages ----
+		public void SendMessage(string methodName) { SendMessage(methodName, null, SendMessageOptions.RequireReceiver); }
+		public void SendMessage(string methodName, object value) { SendMessage(methodName, value, SendMessageOptions.RequireReceiver); }
+		public void SendMessage(string methodName, SendMessageOptions options) { SendMessage(methodName, null, options); }
+		public void SendMessage(string methodName, object value, SendMessageOptions options)
+		{
+			bool received = false;
+			foreach (Component c in m_Components.ToArray())
+				if (c is MonoBehaviour mb && !mb.m_Destroyed) received |= UnityHost.SendTo(mb, methodName, value);
+			if (!received && options == SendMessageOptions.RequireReceiver)
+				Debug.LogError("SendMessage " + methodName + " has no receiver!");
+		}
+		public void SendMessageUpwards(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
+		{
+			for (Transform t = m_Transform; t != null; t = t.parent)
+				t.gameObject.SendMessage(methodName, value, SendMessageOptions.DontRequireReceiver);
+		}
+		public void BroadcastMessage(string methodName) { BroadcastMessage(methodName, null, SendMessageOptions.RequireReceiver); }
+		public void BroadcastMessage(string methodName, object parameter) { BroadcastMessage(methodName, parameter, SendMessageOptions.RequireReceiver); }
+		public void BroadcastMessage(string methodName, SendMessageOptions options) { BroadcastMessage(methodName, null, options); }
+		public void BroadcastMessage(string methodName, object parameter, SendMessageOptions options)
+		{
+			if (!activeInHierarchy) return;
+			SendMessage(methodName, parameter, SendMessageOptions.DontRequireReceiver);
+			for (int i = 0; i < m_Transform.childCount; i++)
+				m_Transform.GetChild(i).gameObject.BroadcastMessage(methodName, parameter, options);
+		}
+	}
+
+	public enum SendMessageOptions { RequireReceiver = 0, DontRequireReceiver = 1 }
+	public enum PrimitiveType { Sphere = 0, Capsule = 1, Cylinder = 2, Cube = 3, Plane = 4, Quad = 5 }
+	[Flags]
+	public enum HideFlags { None = 0, HideInHierarchy = 1, HideInInspector = 2, DontSaveInEditor = 4, NotEditable = 8, DontSaveInBuild = 16, DontUnloadUnusedAsset = 32, DontSave = 52, HideAndDontSave = 61 }
+}

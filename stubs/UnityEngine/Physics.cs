@@ -1,0 +1,121 @@
+// Stand-in for Unity's physics (UnityEngine): colliders and bodies hold state; nothing collides, rays hit nothing.
+using System;
+
+namespace UnityEngine
+{
+	public class Collider : Component
+	{
+		public bool enabled { get; set; } = true;
+		public bool isTrigger { get; set; }
+		public Bounds bounds { get { return new Bounds(transform.position, Vector3.zero); } }
+		public Rigidbody attachedRigidbody { get { return GetComponent<Rigidbody>(); } }
+	}
+	public class BoxCollider : Collider
+	{
+		public Vector3 center;
+		public Vector3 size = Vector3.one;
+	}
+	public class SphereCollider : Collider
+	{
+		public Vector3 center;
+		public float radius = 0.5f;
+	}
+	public class CapsuleCollider : Collider
+	{
+		public Vector3 center;
+		public float radius = 0.5f;
+		public float height = 2f;
+	}
+	public class MeshCollider : Collider { }
+	public class CharacterController : Collider
+	{
+		public Vector3 center;
+		public float height = 2f;
+		public float radius = 0.5f;
+		public float slopeLimit = 45f;
+		public float stepOffset = 0.3f;
+		public bool isGrounded { get { return true; } }
+		public Vector3 velocity { get; private set; }
+		public CollisionFlags Move(Vector3 motion)
+		{
+			transform.position += motion;
+			velocity = Time.deltaTime > 0 ? motion / Time.deltaTime : Vector3.zero;
+			return CollisionFlags.None;
+		}
+		public bool SimpleMove(Vector3 speed) { Move(speed * Time.deltaTime); return true; }
+	}
+	[Flags] public enum CollisionFlags { None = 0, Sides = 1, Above = 2, Below = 4 }
+	[Flags]
+	public enum RigidbodyConstraints
+	{
+		None = 0, FreezePositionX = 2, FreezePositionY = 4, FreezePositionZ = 8, FreezePosition = 14,
+		FreezeRotationX = 16, FreezeRotationY = 32, FreezeRotationZ = 64, FreezeRotation = 112, FreezeAll = 126
+	}
+	public class Rigidbody : Component
+	{
+		public RigidbodyConstraints constraints;
+		public bool isKinematic;
+		public bool useGravity = true;
+		public float mass = 1f;
+		public Vector3 velocity;
+		public void AddForce(Vector3 force) { }
+		public void MovePosition(Vector3 position) { transform.position = position; }
+	}
+	public class ControllerColliderHit
+	{
+		public Collider collider { get; internal set; }
+		public GameObject gameObject { get { return collider?.gameObject; } }
+		public Vector3 point { get; internal set; }
+	}
+	public class Collision
+	{
+		public Collider collider { get; internal set; }
+		public GameObject gameObject { get { return collider?.gameObject; } }
+	}
+	public struct RaycastHit
+	{
+		public Collider collider { get; set; }
+		public Vector3 point { get; set; }
+		public Vector3 normal { get; set; }
+		public float distance { get; set; }
+		public Transform transform { get { return collider?.transform; } }
+	}
+	public struct LayerMask
+	{
+		static readonly string[] s_Names = { "Default", "TransparentFX", "Ignore Raycast", "", "Water", "UI" };
+		public int value;
+		public static implicit operator int(LayerMask m) { return m.value; }
+		public static implicit operator LayerMask(int v) { return new LayerMask { value = v }; }
+		// Layers past Unity's built-in ones get fixed numbers by name, the same in every run.
+		public static int NameToLayer(string layerName)
+		{
+			int i = Array.IndexOf(s_Names, layerName);
+			if (i >= 0) return i;
+			return string.IsNullOrEmpty(layerName) ? -1 : 8 + (int)((uint)StableHash(layerName) % 24u);
+		}
+		public static string LayerToName(int layer) { return layer >= 0 && layer < s_Names.Length ? s_Names[layer] : string.Empty; }
+		public static int GetMask(params string[] layerNames) { int m = 0; foreach (string n in layerNames) { int l = NameToLayer(n); if (l >= 0) m |= 1 << l; } return m; }
+		static int StableHash(string s) { int h = 17; foreach (char c in s) h = h * 31 + c; return h; }
+	}
+	public static class Physics
+	{
+		public const int DefaultRaycastLayers = -5;
+		public const int AllLayers = -1;
+		public static Vector3 gravity { get; set; } = new Vector3(0, -9.81f, 0);
+		public static bool Raycast(Ray ray, out RaycastHit hitInfo) { hitInfo = default(RaycastHit); return false; }
+		public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance) { hitInfo = default(RaycastHit); return false; }
+		public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance, int layerMask) { hitInfo = default(RaycastHit); return false; }
+		public static bool Raycast(Ray ray, float maxDistance) { return false; }
+		public static bool Raycast(Ray ray, float maxDistance, int layerMask) { return false; }
+		public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance) { hitInfo = default(RaycastHit); return false; }
+		public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance, int layerMask) { hitInfo = default(RaycastHit); return false; }
+		public static bool Raycast(Vector3 origin, Vector3 direction, float maxDistance, int layerMask) { return false; }
+		public static RaycastHit[] RaycastAll(Ray ray) { return new RaycastHit[0]; }
+		public static RaycastHit[] RaycastAll(Ray ray, float maxDistance) { return new RaycastHit[0]; }
+		public static RaycastHit[] RaycastAll(Ray ray, float maxDistance, int layerMask) { return new RaycastHit[0]; }
+		public static RaycastHit[] RaycastAll(Vector3 origin, Vector3 direction, float maxDistance, int layerMask) { return new RaycastHit[0]; }
+		public static Collider[] OverlapSphere(Vector3 position, float radius) { return new Collider[0]; }
+		public static Collider[] OverlapSphere(Vector3 position, float radius, int layerMask) { return new Collider[0]; }
+		public static void IgnoreLayerCollision(int layer1, int layer2, bool ignore = true) { }
+	}
+}

@@ -1,0 +1,106 @@
+// Stand-in for Unity's Resources and loaded assets (UnityEngine): files under UnityHost.ResourcesFolder.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Text;
+
+namespace UnityEngine
+{
+	public class TextAsset : Object
+	{
+		readonly byte[] m_Bytes;
+		public TextAsset() : this(string.Empty) { }
+		public TextAsset(string text) { m_Bytes = Encoding.UTF8.GetBytes(text ?? string.Empty); }
+		internal TextAsset(byte[] bytes, string name) { m_Bytes = bytes; this.name = name; }
+		public byte[] bytes { get { return m_Bytes; } }
+		public string text
+		{
+			get
+			{
+				int skip = m_Bytes.Length >= 3 && m_Bytes[0] == 0xEF && m_Bytes[1] == 0xBB && m_Bytes[2] == 0xBF ? 3 : 0;
+				return Encoding.UTF8.GetString(m_Bytes, skip, m_Bytes.Length - skip);
+			}
+		}
+		public override string ToString() { return text; }
+	}
+
+	public class ResourceRequest : AsyncOperation
+	{
+		public Object asset { get; internal set; }
+	}
+
+	public static class Resources
+	{
+		static readonly Dictionary<string, Object> s_Cache = new Dictionary<string, Object>();
+		static readonly string[] s_TextExt = { ".txt", ".json", ".bytes", ".xml", ".csv", ".html", ".htm", ".yaml" };
+		static readonly string[] s_ImageExt = { ".png", ".jpg", ".jpeg", ".tga", ".psd" };
+		static readonly string[] s_AudioExt = { ".wav", ".mp3", ".ogg" };
+
+		public static Object Load(string path) { return Load(path, typeof(Object)); }
+		public static T Load<T>(string path) where T : Object { return Load(path, typeof(T)) as T; }
+		public static Object Load(string path, Type systemTypeInstance)
+		{
+			string file = FindFile(path);
+			if (file == null) return null;
+			if (!s_Cache.TryGetValue(file, out Object asset))
+			{
+				asset = LoadFile(file);
+				if (asset == null) return null;
+				s_Cache[file] = asset;
+			}
+			return systemTypeInstance.IsInstanceOfType(asset) ? asset : null;
+		}
+		public static ResourceRequest LoadAsync(string path) { return LoadAsync(path, typeof(Object)); }
+		public static ResourceRequest LoadAsync<T>(string path) where T : Object { return LoadAsync(path, typeof(T)); }
+		public static ResourceRequest LoadAsync(string path, Type type)
+		{
+			var r = new ResourceRequest { asset = Load(path, type) };
+			r.Finish();
+			return r;
+		}
+		public static Object[] LoadAll(string path) { return LoadAll(path, typeof(Object)); }
+		public static T[] LoadAll<T>(string path) where T : Object { return Array.ConvertAll(LoadAll(path, typeof(T)), o => (T)o); }
+		public static Object[] LoadAll(string path, Type systemTypeInstance)
+		{
+			var list = new List<Object>();
+			string dir = Path.Combine(UnityHost.ResourcesFolder, path);
+			if (Directory.Exists(dir))
+				foreach (string f in Directory.GetFiles(dir, "*", SearchOption.AllDirectories))
+				{
+					if (f.EndsWith(".meta")) continue;
+					string rel = Path.GetRelativePath(UnityHost.ResourcesFolder, f);
+					Object o = Load(Path.ChangeExtension(rel, null).Replace('\\', '/'), systemTypeInstance);
+					if (o != null) list.Add(o);
+				}
+			else { Object o = Load(path, systemTypeInstance); if (o != null) list.Add(o); }
+			return list.ToArray();
+		}
+		public static Object[] FindObjectsOfTypeAll(Type type) { return new List<Object>(UnityHost.AllOfType(type, true)).ToArray(); }
+		public static T[] FindObjectsOfTypeAll<T>() where T : Object { return Array.ConvertAll(FindObjectsOfTypeAll(typeof(T)), o => (T)o); }
+		public static void UnloadAsset(Object assetToUnload)
+		{
+			foreach (var p in new List<KeyValuePair<string, Object>>(s_Cache))
+				if (p.Value == (object)assetToUnload) s_Cache.Remove(p.Key);
+		}
+		public static AsyncOperation UnloadUnusedAssets() { var op = new AsyncOperation(); op.Finish(); return op; }
+
+		static string FindFile(string path)
+		{
+			if (string.IsNullOrEmpty(path)) return null;
+			string full = Path.Combine(UnityHost.ResourcesFolder, path);
+			string dir = Path.GetDirectoryName(full), stem = Path.GetFileName(full);
+			if (!Directory.Exists(dir)) return null;
+			foreach (string f in Directory.GetFiles(dir, stem + ".*"))
+				if (Path.GetFileNameWithoutExtension(f) == stem && !f.EndsWith(".meta")) return f;
+			return null;
+		}
+		static Object LoadFile(string file)
+		{
+			string ext = Path.GetExtension(file).ToLowerInvariant(), name = Path.GetFileNameWithoutExtension(file);
+			if (Array.IndexOf(s_TextExt, ext) >= 0) return new TextAsset(File.ReadAllBytes(file), name);
+			if (Array.IndexOf(s_ImageExt, ext) >= 0) return new Texture2D(2, 2) { name = name };
+			if (Array.IndexOf(s_AudioExt, ext) >= 0) return new AudioClip { name = name };
+			return null;
+		}
+	}
+}

@@ -1,0 +1,60 @@
+// Stand-in for Unity's SceneManager (UnityEngine.SceneManagement): loads ask UnityHost.SceneLoader what a scene holds.
+using System.Collections.Generic;
+using UnityEngine;
+
+namespace UnityEngine.SceneManagement
+{
+	public enum LoadSceneMode { Single = 0, Additive = 1 }
+
+	public struct Scene
+	{
+		readonly string m_Name;
+		internal Scene(string name) { m_Name = name; }
+		public string name { get { return m_Name ?? string.Empty; } }
+		public bool isLoaded { get { return m_Name != null && SceneManager.s_Loaded.Contains(m_Name); } }
+		public int buildIndex { get { return -1; } }
+		public bool IsValid() { return m_Name != null; }
+		public GameObject[] GetRootGameObjects()
+		{
+			var list = new List<GameObject>();
+			foreach (GameObject go in UnityHost.Objects())
+				if (go.transform.parent == null && go.m_Scene == m_Name) list.Add(go);
+			return list.ToArray();
+		}
+		public static bool operator ==(Scene a, Scene b) { return a.m_Name == b.m_Name; }
+		public static bool operator !=(Scene a, Scene b) { return a.m_Name != b.m_Name; }
+		public override bool Equals(object o) { return o is Scene s && s == this; }
+		public override int GetHashCode() { return name.GetHashCode(); }
+	}
+
+	public static class SceneManager
+	{
+		internal static string s_Active;
+		internal static string s_Loading;
+		internal static readonly List<string> s_Loaded = new List<string>();
+		internal static string CurrentSceneName { get { return s_Loading ?? s_Active; } }
+
+		public static int sceneCount { get { return s_Loaded.Count; } }
+		public static Scene GetActiveScene() { return new Scene(s_Active ?? string.Empty); }
+		public static Scene GetSceneByName(string name) { return s_Loaded.Contains(name) ? new Scene(name) : default(Scene); }
+
+		// Unity finishes a load at the end of the frame; so does the stand-in.
+		public static void LoadScene(string sceneName) { LoadScene(sceneName, LoadSceneMode.Single); }
+		public static void LoadScene(string sceneName, LoadSceneMode mode) { UnityHost.QueueScene(sceneName, mode, null); }
+		public static AsyncOperation LoadSceneAsync(string sceneName) { return LoadSceneAsync(sceneName, LoadSceneMode.Single); }
+		public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode)
+		{
+			var op = new AsyncOperation();
+			UnityHost.QueueScene(sceneName, mode, op);
+			return op;
+		}
+		public static bool UnloadScene(string sceneName) { UnityHost.UnloadScene(sceneName); return true; }
+		public static AsyncOperation UnloadSceneAsync(string sceneName)
+		{
+			UnityHost.UnloadScene(sceneName);
+			var op = new AsyncOperation();
+			op.Finish();
+			return op;
+		}
+	}
+}

@@ -1,0 +1,389 @@
+// Stand-in for the Unity engine's player loop (UnityEngine): the host entry a start program or test drives.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using UnityEngine.SceneManagement;
+
+namespace UnityEngine
+{
+	/// <summary>
+	/// The stand-in's host entry. A start program names <see cref="ResourcesFolder"/>, sets
+	/// <see cref="SceneLoader"/> (called with a scene name to build that scene's objects), makes the
+	/// first scene's objects and calls <see cref="RunFrame"/> / <see cref="Run(int)"/>.
+	/// </summary>
+	public static class UnityHost
+	{
+		/// <summary>Folder Resources.Load reads from (path without extension under it).</summary>
+		public static string ResourcesFolder = "Resources";
+		/// <summary>Folder for persistentDataPath, temporaryCachePath and the PlayerPrefs file.</summary>
+		public static string DataFolder = Path.Combine(Path.GetTempPath(), "unity-standin");
+		/// <summary>PlayerPrefs file; null means DataFolder/PlayerPrefs.json.</summary>
+		public static string PlayerPrefsPath;
+		/// <summary>Builds the objects of the named scene (SceneManager.LoadScene asks it).</summary>
+		public static Action<string> SceneLoader;
+		/// <summary>Seconds a frame lasts; 0 uses the real clock.</summary>
+		public static float FrameDeltaTime;
+		/// <summary>Run() sleeps to keep Application.targetFrameRate (60 when unset).</summary>
+		public static bool Paced = true;
+		/// <summary>Set by Application.Quit; Run stops.</summary>
+		public static bool QuitRequested { get; internal set; }
+
+		static readonly List<GameObject> s_Objects = new List<GameObject>();
+		static readonly List<MonoBehaviour> s_Behaviours = new List<MonoBehaviour>();
+		static readonly List<Coroutine> s_Coroutines = new List<Coroutine>();
+		static readonly List<Invocation> s_Invokes = new List<Invocation>();
+		static readonly List<KeyValuePair<Object, float>> s_PendingDestroy = new List<KeyValuePair<Object, float>>();
+		static readonly List<KeyValuePair<string, LoadSceneMode>> s_PendingScenes = new List<KeyValuePair<string, LoadSceneMode>>();
+		static readonly List<AsyncOperation> s_PendingOps = new List<AsyncOperation>();
+		static readonly Dictionary<string, MethodInfo> s_Methods = new Dictionary<string, MethodInfo>();
+		internal static readonly Stopwatch s_Clock = Stopwatch.StartNew();
+		static double s_LastFrame;
+
+		class Invocation { public MonoBehaviour target; public string method; public float time; public float repeat; }
+		enum Phase { Fixed, Update, EndOfFrame }
+
+		// ---- frame loop ----
+		public static void Run(int frames)
+		{
+			for (int i = 0; i < frames && !QuitRequested; i++) PacedFrame();
+		}
+		/// <summary>Runs frames until done() is true or maxFrames pass; returns done().</summary>
+		public static bool RunUntil(Func<bool> done, int maxFrames)
+		{
+			for (int i = 0; i < maxFrames && !QuitRequested && !done(); i++) PacedFrame();
+			return done();
+		}
+		static void PacedFrame()
+		{
+			double start = s_Clock.Elapsed.TotalSeconds;
+			RunFrame();
+			if (!Paced) return;
+			double frame = 1.0 / (Application.targetFrameRate > 0 ? Application.targetFrameRate : 60);
+			double left = frame - (s_Clock.Elapsed.TotalSeconds - start);
+			if (left > 0) System.Threading.Thread.Sleep(TimeSpan.FromSeconds(left));
+		}
+
+		public static void RunFrame()
+		{
+			double now = s_Clock.Elapsed.TotalSeconds;
+			float dt = FrameDeltaTime > 0 ? FrameDeltaTime : (float)Math.Min(now - s_LastFrame, 0.333);
+			s_LastFrame = now;
+			Time.Advance(Time.frameCount == 0 ? 0f : dt);
+
+			foreach (MonoBehaviour mb in Live()) CallIfStarted(mb, "FixedUpdate");
+			ResumeCoroutines(Phase.Fixed);
+			foreach (MonoBehaviour mb in Live())
+				if (!mb.m_Started && IsLive(mb)) { mb.m_Started = true; Call(mb, "Start"); }
+			foreach (MonoBehaviour mb in Live()) CallIfStarted(mb, "Update");
+			RunInvokes();
+			ResumeCoroutines(Phase.Update);
+			foreach (MonoBehaviour mb in Live()) CallIfStarted(mb, "LateUpdate");
+			LoadPendingScenes();
+			ResumeCoroutines(Phase.EndOfFrame);
+			RunPendingDestroys();
+			Time.frameCount++;
+		}
+
+		/// <summary>Destroys every object and clears timers (between tests).</summary>
+		public static void Reset()
+		{
+			foreach (GameObject go in s_Objects.ToArray()) if (go.transform.parent == null) DestroyNow(go);
+			s_Objects.Clear(); s_Behaviours.Clear(); s_Coroutines.Clear(); s_Invokes.Clear();
+			s_PendingDestroy.Clear(); s_PendingScenes.Clear(); s_PendingOps.Clear();
+			QuitRequested = false;
+			SceneManager.s_Active = null;
+		}
+
+		static bool IsLive(MonoBehaviour mb) { return !mb.m_Destroyed && mb.m_Enabled && mb.m_Awoken && mb.m_GameObject.activeInHierarchy; }
+		static IEnumerable<MonoBehaviour> Live()
+		{
+			foreach (MonoBehaviour mb in s_Behaviours.ToArray())
+				if (IsLive(mb)) yield return mb;
+		}
+		static void CallIfStarted(MonoBehaviour mb, string message)
+		{
+			if (mb.m_Started && IsLive(mb)) Call(mb, message);
+		}
+
+		// ---- registry ----
+		internal static void Register(GameObject go) { s_Objects.Add(go); }
+		internal static void RegisterBehaviour(MonoBehaviour mb) { s_Behaviours.Add(mb); }
+		internal static IEnumerable<GameObject> Objects()
+		{
+			foreach (GameObject go in s_Objects.ToArray()) if (!go.m_Destroyed) yield return go;
+		}
+		internal static IEnumerable<Object> AllOfType(Type type, bool includeInactive)
+		{
+			foreach (GameObject go in Objects())
+			{
+				if (!includeInactive && !go.activeInHierarchy) continue;
+				if (type.IsInstanceOfType(go)) { yield return go; continue; }
+				foreach (Component c in go.m_Components.ToArray())
+					if (!c.m_Destroyed && type.IsInstanceOfType(c) && (includeInactive || !(c is Behaviour b) || b.m_Enabled)) yield return c;
+			}
+		}
+		internal static Type FindType(string name)
+		{
+			foreach (Assembly a in AppDomain.CurrentDomain.GetAssemblies())
+			{
+				Type t;
+				try { t = a.GetTypes().FirstOrDefault(x => x.Name == name && typeof(Component).IsAssignableFrom(x)); }
+				catch (ReflectionTypeLoadException) { continue; }
+				if (t != null) return t;
+			}
+			return null;
+		}
+
+		// ---- messages, found by name (private ones too) ----
+		internal static MethodInfo FindMethod(Type type, string name, bool withArg)
+		{
+			string key = type.FullName + "." + name + (withArg ? "/1" : "/0");
+			if (s_Methods.TryGetValue(key, out MethodInfo found)) return found;
+			for (Type t = type; t != null && found == null && t != typeof(MonoBehaviour); t = t.BaseType)
+				foreach (MethodInfo m in t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+				{
+					if (m.Name != name || m.IsGenericMethodDefinition) continue;
+					int n = m.GetParameters().Length;
+					if (n == 0 || (withArg && n == 1)) { found = m; if (n == (withArg ? 1 : 0)) break; }
+				}
+			s_Methods[key] = found;
+			return found;
+		}
+
+		internal static void Call(MonoBehaviour mb, string message) { SendTo(mb, message, null, false); }
+		internal static bool SendTo(MonoBehaviour mb, string message, object value) { return SendTo(mb, message, value, true); }
+		static bool SendTo(MonoBehaviour mb, string message, object value, bool withArg)
+		{
+			MethodInfo m = FindMethod(mb.GetType(), message, withArg && value != null);
+			if (m == null && withArg && value == null) m = FindMethod(mb.GetType(), message, true);
+			if (m == null) return false;
+			try
+			{
+				object[] args = m.GetParameters().Length == 0 ? null : new[] { value };
+				object r = m.Invoke(mb, args);
+				if (r is IEnumerator e && !mb.m_Destroyed && mb.m_GameObject.activeInHierarchy) StartCoroutine(new Coroutine(mb, e, message));
+			}
+			catch (TargetInvocationException ex) { Debug.LogException(ex.InnerException ?? ex); }
+			catch (Exception ex) { Debug.LogException(ex); }
+			return true;
+		}
+
+		// ---- lifecycle ----
+		internal static void AwakeComponent(Component c)
+		{
+			if (c.m_Awoken || c.m_Destroyed) return;
+			c.m_Awoken = true;
+			if (!(c is MonoBehaviour mb)) return;
+			Call(mb, "Awake");
+			if (mb.m_Enabled && !mb.m_Destroyed && mb.m_GameObject.activeInHierarchy) Call(mb, "OnEnable");
+		}
+		// Awake and OnEnable for a new tree (a copy from Instantiate).
+		internal static void AwakeTree(GameObject go)
+		{
+			if (go.activeInHierarchy) ActiveChanged(go, true);
+		}
+		internal static void ActiveChanged(GameObject go, bool active)
+		{
+			foreach (Component c in go.m_Components.ToArray())
+			{
+				if (c.m_Destroyed) continue;
+				if (active)
+				{
+					if (!c.m_Awoken) AwakeComponent(c);
+					else if (c is MonoBehaviour mb && mb.m_Enabled) Call(mb, "OnEnable");
+				}
+				else if (c is MonoBehaviour mb && c.m_Awoken)
+				{
+					StopCoroutines(mb, x => true);
+					if (mb.m_Enabled) Call(mb, "OnDisable");
+				}
+			}
+			Transform t = go.transform;
+			for (int i = 0; i < t.childCount; i++)
+			{
+				GameObject child = t.GetChild(i).gameObject;
+				if (child.m_ActiveSelf && !child.m_Destroyed) ActiveChanged(child, active);
+			}
+		}
+
+		internal static void QueueDestroy(Object obj, float delay)
+		{
+			s_PendingDestroy.Add(new KeyValuePair<Object, float>(obj, Time.time + delay));
+		}
+		static void RunPendingDestroys()
+		{
+			var due = s_PendingDestroy.Where(p => p.Value <= Time.time).ToList();
+			s_PendingDestroy.RemoveAll(p => p.Value <= Time.time);
+			foreach (var p in due) if (!p.Key.m_Destroyed) DestroyNow(p.Key);
+		}
+		internal static void DestroyNow(Object obj)
+		{
+			if (obj.m_Destroyed) return;
+			if (obj is GameObject go)
+			{
+				bool wasActive = go.activeInHierarchy;
+				if (wasActive) ActiveChanged(go, false);
+				DestroyTree(go);
+				go.transform.AttachTo(null);
+			}
+			else if (obj is Component c && !(c is Transform))
+			{
+				if (c is MonoBehaviour mb && mb.m_Awoken)
+				{
+					StopCoroutines(mb, x => true);
+					CancelInvoke(mb, null);
+					if (mb.m_Enabled && mb.m_GameObject.activeInHierarchy) Call(mb, "OnDisable");
+					Call(mb, "OnDestroy");
+				}
+				c.m_Destroyed = true;
+				c.m_GameObject?.m_Components.Remove(c);
+				if (c is MonoBehaviour b) s_Behaviours.Remove(b);
+			}
+			else if (!(obj is Transform)) obj.m_Destroyed = true;
+		}
+		static void DestroyTree(GameObject go)
+		{
+			Transform t = go.transform;
+			for (int i = t.childCount - 1; i >= 0; i--) DestroyTree(t.GetChild(i).gameObject);
+			foreach (Component c in go.m_Components.ToArray())
+			{
+				if (c is MonoBehaviour mb)
+				{
+					StopCoroutines(mb, x => true);
+					CancelInvoke(mb, null);
+					if (mb.m_Awoken) Call(mb, "OnDestroy");
+					s_Behaviours.Remove(mb);
+				}
+				c.m_Destroyed = true;
+			}
+			go.m_Destroyed = true;
+			s_Objects.Remove(go);
+		}
+
+		// ---- scenes ----
+		internal static void QueueScene(string name, LoadSceneMode mode, AsyncOperation op)
+		{
+			s_PendingScenes.Add(new KeyValuePair<string, LoadSceneMode>(name, mode));
+			s_PendingOps.Add(op);
+		}
+		static void LoadPendingScenes()
+		{
+			while (s_PendingScenes.Count > 0)
+			{
+				var p = s_PendingScenes[0]; AsyncOperation op = s_PendingOps[0];
+				s_PendingScenes.RemoveAt(0); s_PendingOps.RemoveAt(0);
+				LoadScene(p.Key, p.Value);
+				op?.Finish();
+			}
+		}
+		internal static void LoadScene(string name, LoadSceneMode mode)
+		{
+			if (mode == LoadSceneMode.Single)
+			{
+				foreach (GameObject go in s_Objects.ToArray())
+					if (!go.m_Destroyed && go.transform.parent == null && !go.m_Kept) DestroyNow(go);
+				SceneManager.s_Active = name;
+				SceneManager.s_Loaded.Clear();
+				Time.s_LevelLoadTime = Time.time;
+			}
+			if (!SceneManager.s_Loaded.Contains(name)) SceneManager.s_Loaded.Add(name);
+			string prev = SceneManager.s_Loading;
+			SceneManager.s_Loading = name;
+			try { SceneLoader?.Invoke(name); }
+			catch (Exception ex) { Debug.LogException(ex); }
+			finally { SceneManager.s_Loading = prev; }
+		}
+		internal static void UnloadScene(string name)
+		{
+			foreach (GameObject go in s_Objects.ToArray())
+				if (!go.m_Destroyed && go.transform.parent == null && go.m_Scene == name) DestroyNow(go);
+			SceneManager.s_Loaded.Remove(name);
+		}
+		internal static void Quit()
+		{
+			foreach (MonoBehaviour mb in s_Behaviours.ToArray()) if (mb.m_Awoken && !mb.m_Destroyed) Call(mb, "OnApplicationQuit");
+			QuitRequested = true;
+		}
+
+		// ---- Invoke ----
+		internal static void AddInvoke(MonoBehaviour mb, string method, float time, float repeat)
+		{
+			s_Invokes.Add(new Invocation { target = mb, method = method, time = Time.time + time, repeat = repeat });
+		}
+		internal static void CancelInvoke(MonoBehaviour mb, string method)
+		{
+			s_Invokes.RemoveAll(i => i.target == (object)mb && (method == null || i.method == method));
+		}
+		internal static bool IsInvoking(MonoBehaviour mb, string method)
+		{
+			return s_Invokes.Exists(i => i.target == (object)mb && (method == null || i.method == method));
+		}
+		static void RunInvokes()
+		{
+			foreach (Invocation inv in s_Invokes.ToArray())
+			{
+				if (!s_Invokes.Contains(inv) || inv.time > Time.time) continue;
+				if (inv.target.m_Destroyed) { s_Invokes.Remove(inv); continue; }
+				if (!inv.target.m_GameObject.activeInHierarchy) continue;
+				if (inv.repeat > 0) inv.time += inv.repeat; else s_Invokes.Remove(inv);
+				Call(inv.target, inv.method);
+			}
+		}
+
+		// ---- coroutines ----
+		internal static void StartCoroutine(Coroutine co)
+		{
+			s_Coroutines.Add(co);
+			Step(co);
+		}
+		internal static void StopCoroutines(MonoBehaviour mb, Predicate<Coroutine> match)
+		{
+			foreach (Coroutine c in s_Coroutines.ToArray())
+				if (c.m_Owner == (object)mb && match(c)) { c.m_Done = true; s_Coroutines.Remove(c); }
+		}
+		static void Step(Coroutine co)
+		{
+			co.m_StepFrame = Time.frameCount;
+			co.m_Wait = null;
+			while (!co.m_Done)
+			{
+				if (co.m_Stack.Count == 0) { Finish(co); return; }
+				IEnumerator e = co.m_Stack.Peek();
+				bool moved;
+				try { moved = e.MoveNext(); }
+				catch (Exception ex) { Debug.LogException(ex); Finish(co); return; }
+				if (!moved) { co.m_Stack.Pop(); continue; }
+				object y = e.Current;
+				if (y is IEnumerator nested) { co.m_Stack.Push(nested); continue; }
+				co.m_Wait = y;
+				if (y is WaitForSeconds w) co.m_ResumeAt = Time.time + w.m_Seconds;
+				return;
+			}
+		}
+		static void Finish(Coroutine co) { co.m_Done = true; s_Coroutines.Remove(co); }
+
+		static void ResumeCoroutines(Phase phase)
+		{
+			foreach (Coroutine co in s_Coroutines.ToArray())
+			{
+				if (co.m_Done || co.m_Owner.m_Destroyed) { s_Coroutines.Remove(co); continue; }
+				if (Ready(co, phase)) Step(co);
+			}
+		}
+		static bool Ready(Coroutine co, Phase phase)
+		{
+			object w = co.m_Wait;
+			if (w is WaitForEndOfFrame) return phase == Phase.EndOfFrame;
+			if (w is WaitForFixedUpdate) return phase == Phase.Fixed && co.m_StepFrame < Time.frameCount;
+			if (phase != Phase.Update) return false;
+			if (w is Coroutine c) return c.m_Done;
+			if (w is AsyncOperation op) return op.isDone;
+			if (w is WaitForSeconds) return Time.time >= co.m_ResumeAt && co.m_StepFrame < Time.frameCount;
+			return co.m_StepFrame < Time.frameCount;
+		}
+	}
+}
