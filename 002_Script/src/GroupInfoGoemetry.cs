@@ -1,0 +1,13 @@
+using System ;
+using System.Collections.Generic ;
+
+//
+//	Where a map's monster group stands
+//
+public class GroupInfoGoemetry
+{
+	public string	Id ;
+	public float	X ;
+	public float	Y ;
+	public float	Z ;
+}

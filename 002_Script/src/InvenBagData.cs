@@ -1,0 +1,10 @@
+using System ;
+using System.Collections.Generic ;
+
+public class InvenBagInfo : GameInfo
+{
+}
+
+public class InvenBagData : GameData_EX<InvenBagData, InvenBagInfo>
+{
+}

@@ -1,0 +1,6 @@
+public enum ItemCategory
+{
+	Equipment,
+	Material,
+	Accessory,
+}

@@ -1,0 +1,22 @@
+using System ;
+using System.Collections.Generic ;
+
+public class TeamSkillVisualInfo : GameInfo
+{
+	public string	AnimClip ;
+	public int		HitCount ;
+	public string	Sound ;
+	public List<KeyEffectInfo> KeyList = new List<KeyEffectInfo> () ;
+
+	/// <summary>
+	/// Null when no key has the name.
+	/// </summary>
+	public KeyEffectInfo GetKey ( string key )
+	{
+		return KeyList.Find ( ( KeyEffectInfo k ) => { return k.Key == key ; } ) ;
+	}
+}
+
+public class TeamSkillVisualData : GameData_EX<TeamSkillVisualData, TeamSkillVisualInfo>
+{
+}
