@@ -117,7 +117,7 @@ public abstract class BattleGroup : MonoBehaviour
     }
 
 	// 공격대상찾는 곳에서 사용할것
-	public virtual BattleMember SelectRandomTarget(Dalsanex.Net.Constants.ElementIds attr = Dalsanex.Net.Constants.ElementIds.NONE,  BattleGroup.AutoAttackType autoAttackType = AutoAttackType.ConcentratedAttack )
+	public virtual BattleMember SelectRandomTarget(Dalsanex.Net.Constants.ElementIds attr = Dalsanex.Net.Constants.ElementIds.None,  BattleGroup.AutoAttackType autoAttackType = AutoAttackType.ConcentratedAttack )
 	{
 		var targets  = GetAttackTargetCandidates(attr, autoAttackType);
 
@@ -180,7 +180,7 @@ public abstract class BattleGroup : MonoBehaviour
     }
 
 
-    public List<BattleMember> GetAttackTargetCandidates(Dalsanex.Net.Constants.ElementIds attr = Dalsanex.Net.Constants.ElementIds.NONE, AutoAttackType autoAttackType = AutoAttackType.ConcentratedAttack)
+    public List<BattleMember> GetAttackTargetCandidates(Dalsanex.Net.Constants.ElementIds attr = Dalsanex.Net.Constants.ElementIds.None, AutoAttackType autoAttackType = AutoAttackType.ConcentratedAttack)
     {
 		// 도발 스킬 사용할 수 있는 대상.
 		bool isUsedProvocatinoSkill = false;
@@ -196,7 +196,7 @@ public abstract class BattleGroup : MonoBehaviour
 			// Members under the taunt flag take over the list: the first one found clears any
 			// non-taunting members gathered so far, and after that non-taunting members are
 			// skipped.
-			bool isUsedMemberUseProvocation = member.Actor.StateEffect.IsUsedEffectFlag(Dalsanex.Net.Constants.EffectFlags.UsePropovationStatusEffect);
+			bool isUsedMemberUseProvocation = member.Actor.StateEffect.IsUsedEffectFlag(Dalsanex.Net.Constants.EffectFlags.PROVOCATION);
 			if (isUsedMemberUseProvocation)
 			{
 				// 도발을 사용하는 사람.
@@ -252,7 +252,7 @@ public abstract class BattleGroup : MonoBehaviour
 		}
 
         // 속성이 맞는 대상을 찾는다.
-        if (attr != Dalsanex.Net.Constants.ElementIds.NONE)
+        if (attr != Dalsanex.Net.Constants.ElementIds.None)
         {
             var weekAttr = SkillData.GetWeekAttr(attr).ToString();
 
@@ -396,7 +396,7 @@ public abstract class BattleGroup : MonoBehaviour
                 if (member.IsDied || member.IsBattleOut)
                     continue;
 
-                if (!member.Actor.StateEffect.IsUsedEffectFlag(Dalsanex.Net.Constants.EffectFlags.UseHide))
+                if (!member.Actor.StateEffect.IsUsedEffectFlag(Dalsanex.Net.Constants.EffectFlags.INVISIBLE))
                 {
                     isCanAction = true;
                     break;
@@ -472,7 +472,7 @@ public abstract class BattleGroup : MonoBehaviour
 
 				// Stunned or feared members are skipped whatever their turn flags are, so they
 				// never hold up the end of the turn.
-				if( member.Actor.StateEffect.IsUsedEffectFlag( Dalsanex.Net.Constants.EffectFlags.UseFear | Dalsanex.Net.Constants.EffectFlags.UseStun ))
+				if( member.Actor.StateEffect.IsUsedEffectFlag( Dalsanex.Net.Constants.EffectFlags.NO_ATTACK | Dalsanex.Net.Constants.EffectFlags.PARALYZE ))
 				{	// 기절, 공포인 상태면 턴을 넘어간다.
 					continue;
 				}
@@ -504,7 +504,7 @@ public abstract class BattleGroup : MonoBehaviour
                     continue;
 
                 // 공격할 수 있는 상대가 있으면 계속
-                if( !member.Actor.StateEffect.IsUsedEffectFlag( Dalsanex.Net.Constants.EffectFlags.UseHide) )
+                if( !member.Actor.StateEffect.IsUsedEffectFlag( Dalsanex.Net.Constants.EffectFlags.INVISIBLE) )
                 {
                     isAllActionEnd = false;
                     break;

@@ -125,7 +125,7 @@ public class BattleManager : MonoBehaviour
 		{
 			if ((bool)instance)
 			{
-				return instance.TurnType_Local == BattleTurnTypes.Player;
+				return instance.TurnType_Local == BattleTurnTypes.PLAYER_TURN;
 			}
 			return false;
 		}
@@ -620,7 +620,7 @@ public class BattleManager : MonoBehaviour
 	{
 		JsonData jsonData = data.GetArray("monsters");
 		JsonData jsonData2 = data.GetArray("plrs");
-		if (TurnType_Server == BattleTurnTypes.None)
+		if (TurnType_Server == BattleTurnTypes.NONE)
 		{
 			string turnType = data.GetString("turn_type");
 			// Only a fresh battle takes its turn from the request. If a turn packet arrived
@@ -687,7 +687,7 @@ public class BattleManager : MonoBehaviour
 			{
 				// If the server turn is the enemy's, the client shows the wait overlay and polls
 				// until the player turn before sending DuelReady.
-				if (TurnType_Server == BattleTurnTypes.Enemy)
+				if (TurnType_Server == BattleTurnTypes.MONSTER_TURN)
 				{
 					StartCoroutine(SEQ_StartBattleWait_Step1());
 					BattleStateTool.DrawSeprate(Color.magenta, "BattleStartWait - EnemyturnStart");
@@ -793,8 +793,8 @@ public class BattleManager : MonoBehaviour
 			}
 			// is_atk_end is taken over only for the side whose turn it currently is on the server.
 			// Members of the other side start their status fresh.
-			bool isPlayerTurnMember = isPlayerTeam && TurnType_Server == BattleTurnTypes.Player;
-			bool isEnemyTurnMember = !isPlayerTeam && TurnType_Server == BattleTurnTypes.Enemy;
+			bool isPlayerTurnMember = isPlayerTeam && TurnType_Server == BattleTurnTypes.PLAYER_TURN;
+			bool isEnemyTurnMember = !isPlayerTeam && TurnType_Server == BattleTurnTypes.MONSTER_TURN;
 			if (isPlayerTurnMember || isEnemyTurnMember)
 			{
 				member.InitStatus(isAttackEnd);
@@ -908,17 +908,17 @@ public class BattleManager : MonoBehaviour
 		{
 			OnBattleEnd();
 		}
-		else if (TurnType_Server == BattleTurnTypes.None)
+		else if (TurnType_Server == BattleTurnTypes.NONE)
 		{
 			BattleStateTool.Log("TURN이 None이면 진행하지 않고 턴 패킷이 오기를 기다린다");
 			m_BattleSequence = BattleSequence.Battle;
 		}
-		else if (TurnType_Server == BattleTurnTypes.Player)
+		else if (TurnType_Server == BattleTurnTypes.PLAYER_TURN)
 		{
 			m_BattleSequence = BattleSequence.Battle;
 			PlayerTurnStart();
 		}
-		else if (TurnType_Server == BattleTurnTypes.Enemy)
+		else if (TurnType_Server == BattleTurnTypes.MONSTER_TURN)
 		{
 			m_BattleSequence = BattleSequence.Battle;
 			EnemyTurnStart();
@@ -1013,7 +1013,7 @@ public class BattleManager : MonoBehaviour
 			jsonData6.Add("ready_data", data);
 			// An intruder that becomes ready during the enemy turn keeps its ready data and stays
 			// queued. PlayerTurnStartProcess brings it in at the start of the next player turn.
-			if (TurnType_Local == BattleTurnTypes.Enemy)
+			if (TurnType_Local == BattleTurnTypes.MONSTER_TURN)
 			{
 				return;
 			}
@@ -1031,7 +1031,7 @@ public class BattleManager : MonoBehaviour
 		BattlePanel.Instance.ShowWaitOtherPlayerAttack(null);
 		// Runs every fixed update until the server turn becomes Player. A battle end counts as a
 		// loss, and leaving the battle stops the wait silently.
-		while (TurnType_Server != BattleTurnTypes.Player)
+		while (TurnType_Server != BattleTurnTypes.PLAYER_TURN)
 		{
 			if (IsBattleEnd)
 			{
@@ -1061,7 +1061,7 @@ public class BattleManager : MonoBehaviour
 		}
 		BattleGroup prevGroup = null;
 		Action turnStartFunc = null;
-		if (turnType == BattleTurnTypes.Player)
+		if (turnType == BattleTurnTypes.PLAYER_TURN)
 		{
 			prevGroup = m_EnemyGroup;
 			turnStartFunc = PlayerTurnStart;
@@ -1108,7 +1108,7 @@ public class BattleManager : MonoBehaviour
 		// Users who left during the enemy turn are removed now that their actors are no longer
 		// targets.
 		ExitUserProcess();
-		if (turnType == BattleTurnTypes.Player)
+		if (turnType == BattleTurnTypes.PLAYER_TURN)
 		{
 			foreach (BattleMember member in m_EnemyGroup.m_BattleMembers)
 			{
@@ -1126,7 +1126,7 @@ public class BattleManager : MonoBehaviour
 	protected void PlayerTurnStart()
 	{
 		TurnCount++;
-		TurnType_Local = BattleTurnTypes.Player;
+		TurnType_Local = BattleTurnTypes.PLAYER_TURN;
 		IsFirstTurnStart = false;
 		if (BattleHP.Root != null)
 		{
@@ -1209,7 +1209,7 @@ public class BattleManager : MonoBehaviour
 			{
 				if (m_BattleSequence == BattleSequence.Battle)
 				{
-					ClientNet.webSocket.Req_AttackEnd(BattleTurnTypes.Player);
+					ClientNet.webSocket.Req_AttackEnd(BattleTurnTypes.PLAYER_TURN);
 				}
 			});
 			return;
@@ -1222,7 +1222,7 @@ public class BattleManager : MonoBehaviour
 		{
 			SetWaitOtherPlayerAttack(isWait: true);
 		}
-		ClientNet.webSocket.Req_AttackEnd(BattleTurnTypes.Player);
+		ClientNet.webSocket.Req_AttackEnd(BattleTurnTypes.PLAYER_TURN);
 	}
 
 	public void OnPlayerAttackEnd(int rcode, JsonData data)
@@ -1254,7 +1254,7 @@ public class BattleManager : MonoBehaviour
 				// When the leader ends its attack in a helper battle, any local member that is
 				// ready but has not chosen an action is auto-played. This stops the turn from
 				// stalling on a helper.
-				if (objectId == m_BattleMainObjectId && IsIntrudeBattle && TurnType_Local == BattleTurnTypes.Player && m_BattleSequence == BattleSequence.Battle)
+				if (objectId == m_BattleMainObjectId && IsIntrudeBattle && TurnType_Local == BattleTurnTypes.PLAYER_TURN && m_BattleSequence == BattleSequence.Battle)
 				{
 					foreach (BattleMember playerMember in battleUser.Members)
 					{
@@ -1272,7 +1272,7 @@ public class BattleManager : MonoBehaviour
 	{
 		// Runs only when the server has already moved to the enemy turn while the client is still
 		// on the player turn. Once every member has finished, the client catches up here.
-		if (TurnType_Server == BattleTurnTypes.Enemy && TurnType_Local == BattleTurnTypes.Player)
+		if (TurnType_Server == BattleTurnTypes.MONSTER_TURN && TurnType_Local == BattleTurnTypes.PLAYER_TURN)
 		{
 			PrevTurnStateClear(group);
 			EnemyTurnStart();
@@ -1293,7 +1293,7 @@ public class BattleManager : MonoBehaviour
 
 	public void EnemyTurnStart()
 	{
-		TurnType_Local = BattleTurnTypes.Enemy;
+		TurnType_Local = BattleTurnTypes.MONSTER_TURN;
 		IsFirstTurnStart = false;
 		BattleStateTool.DrawSeprate(Color.red, string.Empty);
 		BattleStateTool.Log(Color.blue, "EnemyTurnStart - {0}", TurnCount);
@@ -1414,13 +1414,13 @@ public class BattleManager : MonoBehaviour
 			{
 				if (m_BattleSequence == BattleSequence.Battle)
 				{
-					ClientNet.webSocket.Req_AttackEnd(BattleTurnTypes.Enemy);
+					ClientNet.webSocket.Req_AttackEnd(BattleTurnTypes.MONSTER_TURN);
 				}
 			});
 		}
 		else
 		{
-			ClientNet.webSocket.Req_AttackEnd(BattleTurnTypes.Enemy);
+			ClientNet.webSocket.Req_AttackEnd(BattleTurnTypes.MONSTER_TURN);
 		}
 	}
 
@@ -1473,7 +1473,7 @@ public class BattleManager : MonoBehaviour
 				// instead gets a retry panel after 1 second.
 				if (IsIntrudeBattle)
 				{
-					ClientNet.webSocket.REQ_Duel_Leave(BattleLeaveTypes.Escape);
+					ClientNet.webSocket.REQ_Duel_Leave(BattleLeaveTypes.CriticalDamage);
 				}
 				else
 				{
@@ -1766,7 +1766,7 @@ public class BattleManager : MonoBehaviour
 		A2X.Log("CleanEndBattle");
 		BattleSpeed = 1f;
 		m_BattleMonsterObjectId = 0;
-		TurnType_Local = (TurnType_Server = BattleTurnTypes.None);
+		TurnType_Local = (TurnType_Server = BattleTurnTypes.NONE);
 		IsBattleReadyComplete = false;
 		ReleaseBattleGroup();
 		ClearBattleCell(m_AllyCells);
@@ -1845,7 +1845,7 @@ public class BattleManager : MonoBehaviour
 			m_AttackPacketQueue.Clear();
 			StartCoroutine(Wait_DuelLeave(leaveType));
 		}
-		else if (leaveType == BattleLeaveTypes.Escape && On_BattleLeave != null)
+		else if (leaveType == BattleLeaveTypes.CriticalDamage && On_BattleLeave != null)
 		{
 			On_BattleLeave(leaveType);
 		}
@@ -1854,7 +1854,7 @@ public class BattleManager : MonoBehaviour
 	private IEnumerator Wait_DuelLeave(BattleLeaveTypes leaveType)
 	{
 		List<BattleMember> attackMembers = new List<BattleMember>();
-		BattleGroup group = ((TurnType_Local != BattleTurnTypes.Player) ? ((BattleGroup)m_EnemyGroup) : ((BattleGroup)m_PlayerGroup));
+		BattleGroup group = ((TurnType_Local != BattleTurnTypes.PLAYER_TURN) ? ((BattleGroup)m_EnemyGroup) : ((BattleGroup)m_PlayerGroup));
 		foreach (BattleMember member in group.m_BattleMembers)
 		{
 			if (member.StartTurn && !member.EndTurn)
@@ -2384,7 +2384,7 @@ public class BattleManager : MonoBehaviour
 		};
 		// During the enemy turn of a party battle, revive is deferred. PlayerTurnStartProcess
 		// sends it through IsReviveWait at the next player turn.
-		if (IsPartyBattle && TurnType_Server == BattleTurnTypes.Enemy)
+		if (IsPartyBattle && TurnType_Server == BattleTurnTypes.MONSTER_TURN)
 		{
 			OnWaitRevive();
 		}
@@ -2537,10 +2537,10 @@ public class BattleManager : MonoBehaviour
 			m_HPUpdateLists.Clear();
 			// Outside party battles, a retry restarts the fight from the player turn. Stale HP
 			// updates and turn flags are cleared first so they are not replayed.
-			BattleGroup battleGroup = ((TurnType_Local == BattleTurnTypes.Enemy) ? ((BattleGroup)m_EnemyGroup) : ((BattleGroup)m_PlayerGroup));
+			BattleGroup battleGroup = ((TurnType_Local == BattleTurnTypes.MONSTER_TURN) ? ((BattleGroup)m_EnemyGroup) : ((BattleGroup)m_PlayerGroup));
 			PrevTurnStateClear(battleGroup);
 			m_BattleSequence = BattleSequence.BattlePrepare;
-			TurnType_Local = (TurnType_Server = BattleTurnTypes.Player);
+			TurnType_Local = (TurnType_Server = BattleTurnTypes.PLAYER_TURN);
 			BattleStart battleStart = (BattleStart)NGUIScene.GetPanel("BattleStart");
 			battleStart.Show(SEQ_StartBattle_Step2);
 		}
@@ -2697,11 +2697,11 @@ public class BattleManager : MonoBehaviour
 			battleMember.IsBattleOut = true;
 			// A user who leaves during the enemy turn keeps their living actors until OnTurnEnd
 			// (ExitUserProcess). Monster attacks may still target those actors.
-			if (TurnType_Local == BattleTurnTypes.Enemy && !battleMember.IsDied)
+			if (TurnType_Local == BattleTurnTypes.MONSTER_TURN && !battleMember.IsDied)
 			{
 				m_ExitWaitActor.Add(battleMember.Actor);
 			}
-			else if (TurnType_Local == BattleTurnTypes.Player)
+			else if (TurnType_Local == BattleTurnTypes.PLAYER_TURN)
 			{
 				if (battleMember.IsDied)
 				{
@@ -3153,7 +3153,7 @@ public class BattleManager : MonoBehaviour
 			}
 			m_PlayerGroup.EndBattle();
 			ReleaseBattleGroup();
-			TurnType_Local = (TurnType_Server = BattleTurnTypes.None);
+			TurnType_Local = (TurnType_Server = BattleTurnTypes.NONE);
 			m_BattleSequence = BattleSequence.None;
 			IsBattleReadyComplete = false;
 			ClearBattleCell(m_EnemyCells);
@@ -3262,7 +3262,7 @@ public class BattleManager : MonoBehaviour
 	{
 		// Flickers the cells of allies that have not acted until all have acted, the enemy turn
 		// begins, or the battle ends.
-		while (TurnType_Local != BattleTurnTypes.Enemy && !IsBattleEnd)
+		while (TurnType_Local != BattleTurnTypes.MONSTER_TURN && !IsBattleEnd)
 		{
 			bool isEnd = true;
 			foreach (BattleCell cell in m_AllyCells.Values)
@@ -3374,7 +3374,7 @@ public class BattleManager : MonoBehaviour
 				m_CacheStateEffects.Remove(cAlly.BattleObjectId);
 			}
 		}
-		Func<bool> func = () => TurnType_Local == BattleTurnTypes.Player || IsBattleEnd;
+		Func<bool> func = () => TurnType_Local == BattleTurnTypes.PLAYER_TURN || IsBattleEnd;
 		Action HostMigratePlayerSet = delegate
 		{
 			if (!IsBattleEnd)
@@ -3446,7 +3446,7 @@ public class BattleManager : MonoBehaviour
 		};
 		// During the enemy turn, placement waits for the player turn (or battle end) so the
 		// monsters' attacks are not disturbed.
-		if (TurnType_Local == BattleTurnTypes.Enemy)
+		if (TurnType_Local == BattleTurnTypes.MONSTER_TURN)
 		{
 			BattleStateTool.Log("호스트가 변경되었다 - 몬스터 턴에 변경되어서 플레이어턴이 될때까지 기다린다.: " + host_object_id);
 			WaitCallback.Subscribe(func, HostMigratePlayerSet);

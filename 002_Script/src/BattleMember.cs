@@ -46,7 +46,7 @@ public class BattleMember
 				return false;
 			}
 			
-			if(Actor.StateEffect.IsUsedEffectFlag(Dalsanex.Net.Constants.EffectFlags.Act_Block))
+			if(Actor.StateEffect.IsUsedEffectFlag(Dalsanex.Net.Constants.EffectFlags.PARALYZE))
 				return false;
 
 			return true;
@@ -61,7 +61,7 @@ public class BattleMember
 
 			// A member counts as done once start, end and hit end are all set, or while an action
 			// block effect holds it, so a blocked member never stalls the turn.
-			if ((StartTurn && EndTurn && HitEnd) || Actor.StateEffect.IsUsedEffectFlag(Dalsanex.Net.Constants.EffectFlags.Act_Block))
+			if ((StartTurn && EndTurn && HitEnd) || Actor.StateEffect.IsUsedEffectFlag(Dalsanex.Net.Constants.EffectFlags.PARALYZE))
 			{
 				return true;
 			}

@@ -816,7 +816,7 @@ public class BattlePanel : A2X_UI_Base
                 else
                 {
                     skillBtn.SetLock(false,0);
-                    bool isSilence = actor.StateEffect.IsUsedEffectFlag(EffectFlags.Silence);
+                    bool isSilence = actor.StateEffect.IsUsedEffectFlag(EffectFlags.SILENCE);
                     // A silenced actor or one without enough mana gets a disabled button, though
                     // it stays unlocked.
                     bool isNeedMana = currentMana < skill.SkillInfo.NeedGauge;

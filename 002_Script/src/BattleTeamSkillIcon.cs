@@ -33,7 +33,7 @@ public class BattleTeamSkillIcon : BattleSkillIcon
 			attrSpriteName = "attribute_icon_fire";
 			break;
 
-		case ElementIds.Forest:
+		case ElementIds.Tree:
 			attrSpriteName = "attribute_icon_tree";
 			break;
 
@@ -55,7 +55,7 @@ public class BattleTeamSkillIcon : BattleSkillIcon
 			frameSpriteName = "frame_skill_fire";
 			break;
 
-		case ElementIds.Forest:
+		case ElementIds.Tree:
 			frameSpriteName = "frame_skill_tree";
 			break;
 			

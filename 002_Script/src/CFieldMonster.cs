@@ -123,7 +123,7 @@ public class CFieldMonster : CMonster
         // State_StrollMove2 moves by elapsed time over m_WayPoints. m_NavPath and m_NavPathIndex
         // are used only by State_StrollMove.
         executeState = State_StrollMove2;
-        m_MovingType = MovingTypes.WALKING;
+        m_MovingType = MovingTypes.MOVING_TARGET;
     }
 
     public void AttackToPlayer(CActor other, Action onFight = null)
@@ -465,7 +465,7 @@ public class CFieldMonster : CMonster
                     // The last segment has finished, so the monster is snapped onto its exact end
                     // point and no leftover from the interpolation remains.
                     Position = wayPoint.End;
-                    m_MovingType = MovingTypes.STOP;
+                    m_MovingType = MovingTypes.MOVING_STOPPED;
                     SetStrollIdle();
                     break;
                 }

@@ -6,7 +6,7 @@ using fastJSON;
 
 public class CStateEffect 
 {
-	private EffectFlags m_EffectsFlags = EffectFlags.None;
+	private EffectFlags m_EffectsFlags = EffectFlags.NONE;
 	private List<string> m_StateEffectList = new List<string>();
 	private List<string> m_PassiveEffectList = new List<string>();
 
@@ -228,7 +228,7 @@ public class CStateEffect
 	{
 		// Passive effects survive this clear.
 		m_StateEffectList.Clear();
-		m_EffectsFlags = EffectFlags.None;
+		m_EffectsFlags = EffectFlags.NONE;
 		m_AddEffectDatas.Clear();
 		m_RemoveEffectDatas.Clear();
 	}

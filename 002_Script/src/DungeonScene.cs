@@ -442,9 +442,9 @@ public class DungeonScene : Scene //동적맵 씬
 				string missKeyName = string.Empty;
 				switch (fieldItemData.type)
 				{
-				case FieldObjectTypes.CHEST: missKeyName = "KEY_DigItemShortage_Hoe"; break;
-				case FieldObjectTypes.CHEST_PICK: missKeyName = "KEY_DigItemShortage_Pickax"; break;
-				case FieldObjectTypes.CHEST_KEY: missKeyName = "KEY_DigItemShortage_Key"; break;
+				case FieldObjectTypes.Herb: missKeyName = "KEY_DigItemShortage_Hoe"; break;
+				case FieldObjectTypes.Stone: missKeyName = "KEY_DigItemShortage_Pickax"; break;
+				case FieldObjectTypes.Box: missKeyName = "KEY_DigItemShortage_Key"; break;
 				}
 				
 				string msg = LocalizeManager.Translate(missKeyName);
@@ -739,7 +739,7 @@ public class DungeonScene : Scene //동적맵 씬
 
 		// The boss camera plays only for the player fighting the boss, and BattlePrepare waits for
 		// its "boss cam end" event. Helpers in the open field get the plain fade instead.
-		if (m_BattleMonster.Type == MonsterTypes.BOSS)
+		if (m_BattleMonster.Type == MonsterTypes.Boss)
 		{
 			// 일반 필드에서는 BattleManager.IsHelper 값이 파티도움 방인 경우 false가 된다.
 			// 이로 인해 필드 내부의 boss cam 조건이 어긋나게 된다.
@@ -842,7 +842,7 @@ public class DungeonScene : Scene //동적맵 씬
 		{
 			// In a party game, losing to a boss or elite leaves the party. Other losses just
 			// return to the field.
-			if (m_BattleMonster.Type == MonsterTypes.BOSS || m_BattleMonster.Type == MonsterTypes.ELITE)
+			if (m_BattleMonster.Type == MonsterTypes.Boss || m_BattleMonster.Type == MonsterTypes.Elite)
 			{
 				ClientNet.webSocket.REQ_LeaveParty();
 				PartyGameRetire.Pop();
@@ -918,7 +918,7 @@ public class DungeonScene : Scene //동적맵 씬
 		}
 		if (PartyGameManager.IsPartyGame)
 		{
-			if (isWin && m_BattleMonster.Type == MonsterTypes.BOSS)
+			if (isWin && m_BattleMonster.Type == MonsterTypes.Boss)
 			{
 				PartyGameResult.Pop();
 				PlayerControlManager.Pause();
@@ -982,7 +982,7 @@ public class DungeonScene : Scene //동적맵 씬
 			// ongoing fight.
 			foreach (RandomTile.FieldMonsterData fieldMonData in RandomTile.ms_Instance.m_MapInfo.field_monsters)
 			{
-				if (fieldMonData.Monster.Type == MonsterTypes.NORMAL)
+				if (fieldMonData.Monster.Type == MonsterTypes.Normal)
 					continue;
 				if (fieldMonData.IsBattle)
 				{
@@ -1033,12 +1033,12 @@ public class DungeonScene : Scene //동적맵 씬
 			ClientNet.webSocket.Req_FieldPlayerReady();
 		};
 
-		if (leaveType == BattleLeaveTypes.USER)
+		if (leaveType == BattleLeaveTypes.Giveup)
 		{
 			A2X.Log("I want out of battle");
             AutoFade.StartFade(0f, 0.3f, 0.3f, Color.black, onFade);
 		}
-		else if (leaveType == BattleLeaveTypes.HELPER)
+		else if (leaveType == BattleLeaveTypes.CriticalDamage)
 		{
 			AutoFade.StartFade(0f, 0.3f, 0.3f, Color.black, delegate()
 			{
@@ -1079,7 +1079,7 @@ public class DungeonScene : Scene //동적맵 씬
 			// elite fight.
 			if (PartyGameManager.IsPartyGame)
 			{
-				if (mob.Type == MonsterTypes.BOSS || mob.Type == MonsterTypes.ELITE)
+				if (mob.Type == MonsterTypes.Boss || mob.Type == MonsterTypes.Elite)
 				{
 					if (!BattleManager.IsBattleMode)
 					{
@@ -1287,7 +1287,7 @@ public class DungeonScene : Scene //동적맵 씬
 		if (!StringExtension.IsNullOrEmpty(mapInfo.BattleSceneName))
 			LoadingScene.AddAdditiveScene(mapInfo.BattleSceneName);
 
-		WebSocket.lobbyClient.EnterService(ServiceTypes.BATTLE_HELP);
+		WebSocket.lobbyClient.EnterService(ServiceTypes.SERVICE_TYPE_BATTLE);
 		// 도우미 전투 전 보경당에게는 초기화 요청을 보내지 않으므로
 		// 이 시점에서의 Instance는 보경당 월드일 것임
 		// 다른 월드로 갈 때는 전부 Instance가 만들어진 상태

@@ -24,7 +24,7 @@ public class FieldBossArrow : FieldFollowArrow<FieldBossArrow>
 		followMon = follow;
 
 		m_IsCheckScreenInside = true;
-		if(follow.Type == MonsterTypes.GENERAL)
+		if(follow.Type == MonsterTypes.Normal)
 		{
 			m_BossImage.SetActive(false);
 			m_NameLabel.gameObject.SetActive(true);

@@ -303,7 +303,7 @@ public class GuideData : GameData_EX<GuideData, GuideInfo>
                     // Gather, mining and treasure are only offered when an object lies within
                     // PickObjMaxDis (20). DoAction searches at any distance, so it finds the same
                     // or a nearer object.
-                    RandomTile.FieldItemDropData gatherObject = RandomTile.ms_Instance.GetNearestGatherObject(FieldObjectTypes.GATHER, GuideData.PickObjMaxDis);
+                    RandomTile.FieldItemDropData gatherObject = RandomTile.ms_Instance.GetNearestGatherObject(FieldObjectTypes.Herb, GuideData.PickObjMaxDis);
                     if (gatherObject != null)
                         return true;
                 }
@@ -315,7 +315,7 @@ public class GuideData : GameData_EX<GuideData, GuideInfo>
                     if (PlayerInventory.GetMaterialCount("pickax") <= 0)
                         return false;
 
-                    RandomTile.FieldItemDropData gatherObject = RandomTile.ms_Instance.GetNearestGatherObject(FieldObjectTypes.MINING, GuideData.PickObjMaxDis);
+                    RandomTile.FieldItemDropData gatherObject = RandomTile.ms_Instance.GetNearestGatherObject(FieldObjectTypes.Stone, GuideData.PickObjMaxDis);
                     if (gatherObject != null)
                         return true;
                 }
@@ -327,7 +327,7 @@ public class GuideData : GameData_EX<GuideData, GuideInfo>
                     if (PlayerInventory.GetMaterialCount("box_key") <= 0)
                         return false;
 
-                    RandomTile.FieldItemDropData gatherObject = RandomTile.ms_Instance.GetNearestGatherObject(FieldObjectTypes.TREASURE, GuideData.PickObjMaxDis);
+                    RandomTile.FieldItemDropData gatherObject = RandomTile.ms_Instance.GetNearestGatherObject(FieldObjectTypes.Box, GuideData.PickObjMaxDis);
                     if (gatherObject != null)
                         return true;
                 }
@@ -710,7 +710,7 @@ public class GuideData : GameData_EX<GuideData, GuideInfo>
                     if (PlayerInventory.GetMaterialCount("hoe") <= 0)
                         return false;
 
-                    RandomTile.FieldItemDropData gatherObject = RandomTile.ms_Instance.GetNearestGatherObject(FieldObjectTypes.GATHER, float.MaxValue);
+                    RandomTile.FieldItemDropData gatherObject = RandomTile.ms_Instance.GetNearestGatherObject(FieldObjectTypes.Herb, float.MaxValue);
                     if (gatherObject != null)
                     {
                         PlayerHeros.Player.MoveToTouch(gatherObject.go, () =>
@@ -727,7 +727,7 @@ public class GuideData : GameData_EX<GuideData, GuideInfo>
                     if (PlayerInventory.GetMaterialCount("pickax") <= 0)
                         return false;
 
-                    RandomTile.FieldItemDropData gatherObject = RandomTile.ms_Instance.GetNearestGatherObject(FieldObjectTypes.MINING, float.MaxValue);
+                    RandomTile.FieldItemDropData gatherObject = RandomTile.ms_Instance.GetNearestGatherObject(FieldObjectTypes.Stone, float.MaxValue);
                     if (gatherObject != null)
                     {
                         PlayerHeros.Player.MoveToTouch(gatherObject.go, () =>
@@ -744,7 +744,7 @@ public class GuideData : GameData_EX<GuideData, GuideInfo>
                     if (PlayerInventory.GetMaterialCount("box_key") <= 0)
                         return false;
 
-                    RandomTile.FieldItemDropData gatherObject = RandomTile.ms_Instance.GetNearestGatherObject(FieldObjectTypes.TREASURE, float.MaxValue);
+                    RandomTile.FieldItemDropData gatherObject = RandomTile.ms_Instance.GetNearestGatherObject(FieldObjectTypes.Box, float.MaxValue);
                     if (gatherObject != null)
                     {
                         PlayerHeros.Player.MoveToTouch(gatherObject.go, () =>

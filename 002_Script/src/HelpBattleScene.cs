@@ -263,7 +263,7 @@ public class HelpBattleScene : Scene
         // can tell it is a return from help.
         RandomTile.ms_MapDataJson = data;
         RandomTile.AddClientInfoToMapInfo<bool>("is_return_from_help", true);
-        WebSocket.lobbyClient.EnterService(ServiceTypes.PartyDungeon);
+        WebSocket.lobbyClient.EnterService(ServiceTypes.SERVICE_TYPE_BATTLE);
 
         AutoFade.LoadLevelWithLoadingScene(DungeonScene.ms_MapInfo.SceneName, 0.0f, 1.0f, 0.0f, Color.black, () =>
         {
@@ -287,13 +287,13 @@ public class HelpBattleScene : Scene
         else
             on_ReturnAction = this.ReturnToDungeon_Step1;
 
-        // Reject returns at once and HelperDie waits for OK. Any other leave type does nothing
+        // Giveup returns at once and CriticalDamage (helper died) waits for OK. Any other leave type does nothing
         // here.
-        if (leaveType == BattleLeaveTypes.Reject)
+        if (leaveType == BattleLeaveTypes.Giveup)
         {
             on_ReturnAction();
         }
-        else if (leaveType == BattleLeaveTypes.HelperDie)
+        else if (leaveType == BattleLeaveTypes.CriticalDamage)
         {
             PopTitleMsgBox popup_msg = PopTitleMsgBox.Pop
             (

@@ -151,7 +151,7 @@ public class LobbyScene : Scene
 
             // The field service is entered before the server key and field id are stored from the
             // reply.
-            WebSocket.lobbyClient.EnterService(Dalsanex.Net.Constants.ServiceTypes.FIELD);
+            WebSocket.lobbyClient.EnterService(Dalsanex.Net.Constants.ServiceTypes.SERVICE_TYPE_BATTLE);
 
             ClientNet.webSocket.EnterFieldServerKey = data.GetString("server_key");
             ClientNet.webSocket.EnterFieldId = data.GetInt("field_id");
@@ -219,7 +219,7 @@ public class LobbyScene : Scene
             RandomTile.ms_MapDataJson = data;
             MonoSingleton<OtherPlayerManager>.instance.ClearOtherUsers_LobbyToDungeon();
 
-            WebSocket.lobbyClient.EnterService(Dalsanex.Net.Constants.ServiceTypes.FIELD);
+            WebSocket.lobbyClient.EnterService(Dalsanex.Net.Constants.ServiceTypes.SERVICE_TYPE_BATTLE);
 
             ClientNet.webSocket.EnterFieldServerKey = data.GetString("server_key");
             ClientNet.webSocket.EnterFieldId = data.GetInt("field_id");
@@ -254,7 +254,7 @@ public class LobbyScene : Scene
         if (!string.IsNullOrEmpty(map.BattleSceneName))
             LoadingScene.AddAdditiveScene(map.BattleSceneName);
 
-        WebSocket.lobbyClient.EnterService(Dalsanex.Net.Constants.ServiceTypes.FIELD);
+        WebSocket.lobbyClient.EnterService(Dalsanex.Net.Constants.ServiceTypes.SERVICE_TYPE_BATTLE);
 
         PlayerControlManager.EndControl();
     }
@@ -568,8 +568,8 @@ public class LobbyScene : Scene
         else if (PlayerHeros.Account.inven_bag.is_status == true)
             PrevUncompleteOpenFieldProcess();
 
-        if (!Dalsanex.Net.WebSocket.IsEnteredService(Dalsanex.Net.Constants.ServiceTypes.CHAT))
-            ClientNet.webSocket.REQ_EnterService(Dalsanex.Net.Constants.ServiceTypes.CHAT);
+        if (!WebSocket.IsEnteredService(Dalsanex.Net.Constants.ServiceTypes.SERVICE_TYPE_CHANNEL))
+            ClientNet.webSocket.REQ_EnterService(Dalsanex.Net.Constants.ServiceTypes.SERVICE_TYPE_CHANNEL);
 
         EventManager.dispatchEvent("LobbyScene init", null);
 

@@ -241,7 +241,7 @@ public class FieldOtherPlayer : OtherPlayer {
         // Cleared first so IsBattle is already false when the move or stand logic below runs.
         battleMonsterObjectId = 0;
 
-        if(MoveType == MovingTypes.Click) 
+        if(MoveType == MovingTypes.MOVING_TARGET) 
         {
                 // 필드로 복귀시 마지막 진행방향으로 이동.
                 Pos1 = ActorMoveController.CalcPlayerPosition(Pos1, Pos2, last_move_time, 5f);

@@ -76,7 +76,7 @@ public class OtherPlayerManager : MonoSingleton<OtherPlayerManager>
 				A2X.Log( "plr=" + otherPlayer.Actor.Status.NAME + " ignore last_move_time=" + otherPlayer.last_move_time + " moveTime=" + fMoveTime );
 				return;
 			}
-			otherPlayer.MoveType = MovingTypes.MOVE;
+			otherPlayer.MoveType = MovingTypes.MOVING_TARGET;
 
 			otherPlayer.Pos1 = pos1;
 			otherPlayer.Pos2 = pos2;
@@ -114,7 +114,7 @@ public class OtherPlayerManager : MonoSingleton<OtherPlayerManager>
 			return;
 		}
 
-		op.MoveType = MovingTypes.IDLE;
+		op.MoveType = MovingTypes.MOVING_NONE;
 		op.Pos1 = CActor.GetGroundY( pos );
 		// For a stop, the second vector is a facing direction, not a destination.
 		op.Pos2 = dir;
@@ -957,7 +957,7 @@ public class OtherPlayerManager : MonoSingleton<OtherPlayerManager>
 						op.Pos2 = dest;
 						if ( op.Actor != null )
 						{
-							if ( moveType == MovingTypes.MOVE )
+							if ( moveType == MovingTypes.MOVING_TARGET )
 							{
 								if ( moveTime > 0.0f )
 								{
@@ -1106,7 +1106,7 @@ public class OtherPlayerManager : MonoSingleton<OtherPlayerManager>
 
 		lop.Actor = other;
 
-		if ( lop.MoveType == MovingTypes.MOVE ) //이동 중
+		if ( lop.MoveType == MovingTypes.MOVING_TARGET ) //이동 중
 		{
 			// A moving player is placed partway along Pos1 to Pos2 using the elapsed
 			// last_move_time and the actor's MoveSpeed, and then keeps moving.
@@ -1114,7 +1114,7 @@ public class OtherPlayerManager : MonoSingleton<OtherPlayerManager>
 			curPos = CActor.GetGroundY(curPos);
 			On_MoveToTarget( lop.usn, curPos, lop.Pos2, lop.last_move_time );
 		}
-		else if ( lop.MoveType == MovingTypes.IDLE || lop.MoveType == MovingTypes.STOP )
+		else if ( lop.MoveType == MovingTypes.MOVING_NONE || lop.MoveType == MovingTypes.MOVING_STOPPED )
 		{
 			lop.Actor.StartSpawn(CActor.GetGroundY(lop.Pos1));//보는 방향 잡아줌
 			// For idle or stopped players, Pos2 holds a facing direction, not a target point.
@@ -1325,7 +1325,7 @@ public class OtherPlayerManager : MonoSingleton<OtherPlayerManager>
 		Vector3 pos1       = Utils.JsonToVector3( userData.GetArray("pos") );
 		Vector3 dest       = Utils.JsonToVector3( userData.GetArray("tpos") );
 
-		if ( moveType == MovingTypes.MOVE )
+		if ( moveType == MovingTypes.MOVING_TARGET )
 		{
 			if ( moveTime > 0.0f )
 			{
@@ -1413,7 +1413,7 @@ public class OtherPlayerManager : MonoSingleton<OtherPlayerManager>
 		Vector3 pos1 = op.Pos1;
 		Vector3 dest = op.Pos2;
 
-		if ( moveType == MovingTypes.MOVE )
+		if ( moveType == MovingTypes.MOVING_TARGET )
 		{
 			if ( op.last_move_time > 0.0f )
 			{

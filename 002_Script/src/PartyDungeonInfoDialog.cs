@@ -146,7 +146,7 @@ public class PartyDungeonInfoDialog : A2X_PopupBase
         m_RecommenderLevel.text = step.RecommendLevel.ToString();
 
         var mapInfo = MapData.GetData(step.MapId);
-        var bossId = mapInfo.FindBossId(Dalsanex.Net.Constants.MonsterTypes.BOSS);
+        var bossId = mapInfo.FindBossId(Dalsanex.Net.Constants.MonsterTypes.Boss);
         m_BossIcon.SetMonster(bossId);
         m_BossId = bossId;
 

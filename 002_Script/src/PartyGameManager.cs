@@ -178,9 +178,9 @@ public class PartyGameManager : MonoSingleton<PartyGameManager>
     /// </summary>
     static public void EnterPartyService(Action<bool> OnEnter)
     {
-        if (!WebSocket.IsEnteredService(Dalsanex.Net.Constants.ServiceTypes.PARTY))
+        if (!WebSocket.IsEnteredService(Dalsanex.Net.Constants.ServiceTypes.SERVICE_TYPE_PARTY))
         {
-            ClientNet.webSocket.REQ_EnterService(Dalsanex.Net.Constants.ServiceTypes.PARTY, (rcode, data) =>
+            ClientNet.webSocket.REQ_EnterService(Dalsanex.Net.Constants.ServiceTypes.SERVICE_TYPE_PARTY, (rcode, data) =>
             {
                 if (rcode == 0)
                 {
@@ -410,7 +410,7 @@ public class PartyGameManager : MonoSingleton<PartyGameManager>
             ChatDialog._instance.ChangeChatList(ChatListType.Party);
 
             string txt = LocalizeManager.Translate("KEY_EnterPartyGame", m_PartyRoomData.party_id);
-            ChatManager.WriteOfflineMessage(txt, Dalsanex.Net.Constants.ChatTypes.SYSTEM, true);
+            ChatManager.WriteOfflineMessage(txt, Dalsanex.Net.Constants.ChatTypes.CHAT_SYSTEM, true);
         }
 
         return player;
@@ -540,7 +540,7 @@ public class PartyGameManager : MonoSingleton<PartyGameManager>
         if (ChatDialog._instance)
         {
             string txt = LocalizeManager.Translate("KEY_LeavePartyGame");
-            ChatManager.WriteOfflineMessage(txt, Dalsanex.Net.Constants.ChatTypes.SYSTEM, true);
+            ChatManager.WriteOfflineMessage(txt, Dalsanex.Net.Constants.ChatTypes.CHAT_SYSTEM, true);
             ChatDialog._instance.ChangeChatList(ChatListType.All);
         }
 
@@ -857,7 +857,7 @@ public class PartyGameManager : MonoSingleton<PartyGameManager>
             if (rcode == 0)
             {
                 OtherPlayerManager.instance.ClearOtherUsers_LobbyToDungeon();
-                WebSocket.lobbyClient.EnterService(Dalsanex.Net.Constants.ServiceTypes.PARTY_DUNGEON);
+                WebSocket.lobbyClient.EnterService(Dalsanex.Net.Constants.ServiceTypes.SERVICE_TYPE_BATTLE);
 
                 PartyFieldInfo info = PartyFieldData.GetData(PartyRoomData.party_field_id);
                 PartyFieldInfo.FieldStep stepInfo = info.GetStep(PartyRoomData.difficulty);

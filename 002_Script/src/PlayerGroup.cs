@@ -591,7 +591,7 @@ public class PlayerGroup : BattleGroup
         bool IsExistProvokeMember = false;
         if (m_SelectSkillEffect.IsAllyTarget == false)
         {
-            List<int> provokeMembers = MatchGroup.GetStateEffectedMembers(EffectFlags.Provoke);
+            List<int> provokeMembers = MatchGroup.GetStateEffectedMembers(EffectFlags.PROVOCATION);
             if (provokeMembers.Count > 0)
             {
                 IsExistProvokeMember = true;
@@ -765,7 +765,7 @@ public class PlayerGroup : BattleGroup
         // enemy cell invalid, whatever the scope.
         if (skillLevelEffect.IsAllyTarget == false)
         {
-            List<int> provokeMembers = MatchGroup.GetStateEffectedMembers(EffectFlags.Provoke);
+            List<int> provokeMembers = MatchGroup.GetStateEffectedMembers(EffectFlags.PROVOCATION);
             if (provokeMembers.Count > 0)
             {
                 isProvoked = true;
@@ -776,7 +776,7 @@ public class PlayerGroup : BattleGroup
         if (isProvoked == true)
         {
             if (selectCell.IsOnTheMember && 
-                selectCell.Member.Actor.StateEffect.IsUsedEffectFlag(EffectFlags.Provoke) == true)
+                selectCell.Member.Actor.StateEffect.IsUsedEffectFlag(EffectFlags.PROVOCATION) == true)
             {
                 return true;
             }
@@ -882,7 +882,7 @@ public class PlayerGroup : BattleGroup
         //  auto play process
         // 1. 자동전투이기 때문에 스킬 최우선으로 체크한다. (아군 회복 > 적 스킬)
         // 2. 스킬이 사용 불가능한 상태면 기본 공격으로 처리한다.
-        if (isSkill && attacker.Actor.StateEffect.IsUsedEffectFlag(EffectFlags.Silence) == false)
+        if (isSkill && attacker.Actor.StateEffect.IsUsedEffectFlag(EffectFlags.SILENCE) == false)
         {
             List<CSkill> heal_skills = new List<CSkill>();
             List<CSkill> attack_skills = new List<CSkill>();
@@ -1114,7 +1114,7 @@ public class PlayerGroup : BattleGroup
             else  if (effectInfo.eEffectType == SkillEffectTypes.StateEffect)
             {
                 // 침묵 당해 사용 불가능한 상태라면 스킬 사용 대상에서 제외한다.
-                if (targetStateEffect.IsUsedAniEffect(EffectFlags.Silence))
+                if (targetStateEffect.IsUsedAniEffect(EffectFlags.SILENCE))
                     continue;
             }
 
@@ -1133,18 +1133,18 @@ public class PlayerGroup : BattleGroup
     /// <returns></returns>
     bool IsEffectedSkill(SkillEffectTypes effectType, CActor target)
     {
-        EffectFlags effectFlag = EffectFlags.None;
+        EffectFlags effectFlag = EffectFlags.NONE;
         switch (effectType)
         {
             case SkillEffectTypes.Provoke:
-                effectFlag = EffectFlags.Provoke; 
+                effectFlag = EffectFlags.PROVOCATION; 
                 break;
             case SkillEffectTypes.Guard:
-                effectFlag = EffectFlags.Guard;
+                effectFlag = EffectFlags.GUARD;
                 break;
         }
 
-        if (effectFlag == EffectFlags.None)
+        if (effectFlag == EffectFlags.NONE)
             return false;
 
         return target.StateEffect.IsUsedEffectFlag(effectFlag);
@@ -1360,7 +1360,7 @@ public class PlayerGroup : BattleGroup
         bool isExistProvokeMember = false;
         if (skill.IsAllyTarget == false)
         {
-            List<int> provokeMembers = MatchGroup.GetStateEffectedMembers(EffectFlags.Provoke);
+            List<int> provokeMembers = MatchGroup.GetStateEffectedMembers(EffectFlags.PROVOCATION);
             if (provokeMembers.Count > 0)
             {
                 isExistProvokeMember = true;
@@ -1394,7 +1394,7 @@ public class PlayerGroup : BattleGroup
         {
             // 도발 가능 여부 체크
             if (cell.IsOnTheMember && 
-                cell.Member.Actor.StateEffect.IsUsedEffectFlag(EffectFlags.Provoke))
+                cell.Member.Actor.StateEffect.IsUsedEffectFlag(EffectFlags.PROVOCATION))
             {
                 cell.PlayFlicker(BattleCell.UnusableAlpha, BattleCell.UsableAlpha);
             }
@@ -1484,7 +1484,7 @@ public class PlayerGroup : BattleGroup
             return;
 
         // 2. 침묵상태
-        if(m_OrderMember.Actor.StateEffect.IsUsedEffectFlag(EffectFlags.Silence))
+        if(m_OrderMember.Actor.StateEffect.IsUsedEffectFlag(EffectFlags.SILENCE))
             return;
         
         // 스킬 선택

@@ -106,7 +106,7 @@ public class PopInvenItemList : A2X_PopupBase
 			{
 				EquipInvenItem et = (item as EquipInvenItem);
 				EquipItemBase scriptEquip = (EquipItemBase)et.GetStaticInfo();
-				if (scriptEquip.Grade >= 4 || et.Quality >= ItemQualitys.GodBreak)
+				if (scriptEquip.Grade >= 4 || et.Quality >= ItemQualitys.Legend)
 					isHightEquip = true;
 			}
 
@@ -268,7 +268,7 @@ public class PopInvenItemList : A2X_PopupBase
 				if (equip.ItemLv > 0)
 					continue;
 
-				if (equip.Quality == ItemQualitys.Lock || equip.Quality == ItemQualitys.GodBreak)
+				if (equip.Quality == ItemQualitys.Lock || equip.Quality == ItemQualitys.Legend)
 					continue;
 
 				if (script.Grade > 2)
@@ -287,7 +287,7 @@ public class PopInvenItemList : A2X_PopupBase
 							m_itemList.SelectList.Remove(equip.UID);
 					}
 				}
-				else if (script.Grade == 1 && equip.Quality == ItemQualitys.Advanced)
+				else if (script.Grade == 1 && equip.Quality == ItemQualitys.Magic)
 				{
 					if (m_tog1Grade.value && m_tog2Quality.value)
 					{
@@ -313,7 +313,7 @@ public class PopInvenItemList : A2X_PopupBase
 							m_itemList.SelectList.Remove(equip.UID);
 					}
 				}
-				else if (script.Grade == 2 && equip.Quality == ItemQualitys.Advanced)
+				else if (script.Grade == 2 && equip.Quality == ItemQualitys.Magic)
 				{
 					if (m_tog2Grade.value && m_tog2Quality.value)
 					{

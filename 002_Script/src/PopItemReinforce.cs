@@ -340,21 +340,21 @@ public class PopItemReinforce : A2X_Full_Popup
         
         if (itm.ItemLv == 2)
         {
-            if (itm.Quality == ItemQualitys.HighEnd)
+            if (itm.Quality == ItemQualitys.Magic)
                 isBonusApply = 1;
             else
                 isBonusApply = 0;
         }
         else if (itm.ItemLv == 5)
         {
-            if (itm.Quality == ItemQualitys.Unique)
+            if (itm.Quality == ItemQualitys.Rare)
                 isBonusApply = 1;
             else
                 isBonusApply = 0;
         }
         else if (itm.ItemLv == 8)
         {
-            if (itm.Quality == ItemQualitys.Legendary)
+            if (itm.Quality == ItemQualitys.Legend)
                 isBonusApply = 1;
             else
                 isBonusApply = 0;

@@ -324,9 +324,9 @@ public class RandomTile : MonoBehaviour
 		string itemID = string.Empty; 
 		switch(data.type)
 		{
-		case Constants.FieldObjectTypes.HERB:itemID = "hoe";break;
-		case Constants.FieldObjectTypes.ORE:itemID ="pickax";break;
-		case Constants.FieldObjectTypes.BOX:itemID = "box_key";break;
+		case Constants.FieldObjectTypes.Herb:itemID = "hoe";break;
+		case Constants.FieldObjectTypes.Stone:itemID ="pickax";break;
+		case Constants.FieldObjectTypes.Box:itemID = "box_key";break;
 		}
 		
 		InvenItem refItem = PlayerInventory.GetItemByID(itemID);
@@ -494,7 +494,7 @@ public class RandomTile : MonoBehaviour
 		}
 		labelNickname.SetColor(kColor);
 
-		if ( monster.Type == Constants.MonsterTypes.ELITE )
+		if ( monster.Type == Constants.MonsterTypes.Elite )
 		{
 			if( DungeonScene.IsInstanceDungeon || PartyGameManager.IsPartyGame)
 			{
@@ -519,7 +519,7 @@ public class RandomTile : MonoBehaviour
 		CActor.SetGroundY(monData.Monster, false, (float)0.01f);		
 		m_MapInfo.field_monsters.Add(monData);
 
-		if (monData.Monster.Type == Constants.MonsterTypes.ELITE )
+		if (monData.Monster.Type == Constants.MonsterTypes.Elite )
 		{
 			if (DungeonScene.IsInstanceDungeon || PartyGameManager.IsPartyGame)
 			{
@@ -579,15 +579,15 @@ public class RandomTile : MonoBehaviour
 		GameObject obj = null;
 		switch(type)
 		{
-		case Constants.FieldObjectTypes.BOX:		//상자
+		case Constants.FieldObjectTypes.Box:		//상자
 			obj = ResourceDB.CreateInstance("Treasurebox_01", null);
 			obj.name = "box";
 			break;
-		case Constants.FieldObjectTypes.HERB:	//재료(약초) 
+		case Constants.FieldObjectTypes.Herb:	//재료(약초) 
 			obj = ResourceDB.CreateInstance("Plant", null);
 			obj.name = "Herb";
 			break;
-		case Constants.FieldObjectTypes.ORE:		//재료(광석)
+		case Constants.FieldObjectTypes.Stone:		//재료(광석)
 			obj = ResourceDB.CreateInstance("Ore", null);
 			obj.name = "Ore";
 			break;
@@ -638,7 +638,7 @@ public class RandomTile : MonoBehaviour
 			CActor.SetGroundY(mobData.Monster, false, (float)0.01f);
 			
 			m_MapInfo.field_monsters.Add(mobData);
-			if( mobData.Monster.Type == Constants.MonsterTypes.ELITE )
+			if( mobData.Monster.Type == Constants.MonsterTypes.Elite )
 			{	
 				InstanceEliteTag.Create(mobData);
 
@@ -673,7 +673,7 @@ public class RandomTile : MonoBehaviour
 
 			FieldBattleIcon.Create(null, fieldMonData.Monster, fieldMonData.BattleEnterState);
 		}
-		else if ( nType == (int)Movingtypes.MOVE)
+		else if ( nType == (int)MovingTypes.MOVING_TARGET)
 		{
 			Constants.MoveTowardTypes type = (Constants.MoveTowardTypes)aMob.GetInt("move_toward_type");
 			float validDist = type == Constants.MoveTowardTypes.WAIT ? 0.8f : 5.0f;
@@ -686,7 +686,7 @@ public class RandomTile : MonoBehaviour
 			
 			fieldMonData.Monster.SetStroll(tPos, type);
 		}
-		else if (nType == (int)Movingtypes.STOP)
+		else if (nType == (int)MovingTypes.MOVING_STOPPED)
 		{
 			fieldMonData.Monster.StartSpawn(calibratePosition);
 			fieldMonData.Monster.SetStrollIdle();
@@ -724,7 +724,7 @@ public class RandomTile : MonoBehaviour
 			string typeString = aData.GetString("type");
 			Constants.FieldObjectTypes fieldObjType = typeString.ParseEnum<Constants.FieldObjectTypes>();
 			// NONE types and "del" entries are skipped before any dummy lookup.
-			if ( fieldObjType == Constants.FieldObjectTypes.NONE ) continue;
+			if ( fieldObjType == Constants.FieldObjectTypes.None ) continue;
 			
 			if(aData.ContainsKey("del"))
 			{

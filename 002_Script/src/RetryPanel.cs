@@ -124,7 +124,7 @@ public class RetryPanel : MonoBehaviour
 
     public virtual void ExitBattle()
     {
-        ClientNet.webSocket.REQ_Duel_Leave(BattleLeaveTypes.User);
+        ClientNet.webSocket.REQ_Duel_Leave(BattleLeaveTypes.Giveup);
         // The Unity null check covers a panel that may already have been destroyed during the
         // leave request.
         if (this == null || this.gameObject == null)

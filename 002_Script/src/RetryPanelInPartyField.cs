@@ -82,7 +82,7 @@ public class RetryPanelInPartyField : RetryPanel
         // case.
         if (BattleManager.IsBattle && !BattleManager.IsBattleEnd)
         {
-            ClientNet.webSocket.REQ_Duel_Leave(BattleLeaveTypes.User);
+            ClientNet.webSocket.REQ_Duel_Leave(BattleLeaveTypes.Giveup);
         }
         ClientNet.webSocket.REQ_LeaveParty(null);
         PartyGameRetire.Pop();

@@ -56,7 +56,7 @@ public class TeamSkillIcon : SkillIcon
 		{
 			case ElementIds.Fire: framSpriteName = "icon_frame_teamskill_fire"; break;
 			case ElementIds.Water: framSpriteName = "icon_frame_teamskill_water"; break;
-			case ElementIds.Wood: framSpriteName = "icon_frame_teamskill_tree"; break;
+			case ElementIds.Tree: framSpriteName = "icon_frame_teamskill_tree"; break;
 		}
 
 		if (!string.IsNullOrEmpty(framSpriteName))

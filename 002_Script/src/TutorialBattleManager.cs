@@ -191,7 +191,7 @@ public class TutorialBattleManager : BattleManager
 		// in the same call. Any other value goes straight back to the player.
 		if (turnType == 1)
 		{
-			OnTurnStart(null, BattleTurnTypes.ENEMY);
+			OnTurnStart(null, BattleTurnTypes.MONSTER_TURN);
 			foreach (BattleMember enemy in m_EnemyGroup.m_BattleMembers)
 			{
 				if (enemy.IsDied) continue;
@@ -202,7 +202,7 @@ public class TutorialBattleManager : BattleManager
 		}
 		else
 		{
-			OnTurnStart(null, BattleTurnTypes.ME);
+			OnTurnStart(null, BattleTurnTypes.PLAYER_TURN);
 		}
 	}
 
@@ -230,7 +230,7 @@ public class TutorialBattleManager : BattleManager
 	ZSP_BASIC_ATTACK MakeEnemyAttack(BattleMember enemy)
 	{
 		//대상은 내 팀원들 중 하나를 때린다
-		BattleMember target = m_PlayerGroup.SelectRandomTarget( Dalsanex.Net.Constants.ElementIds.NONE, BattleGroup.DefaultAutoAttackType );
+		BattleMember target = m_PlayerGroup.SelectRandomTarget( Dalsanex.Net.Constants.ElementIds.None, BattleGroup.DefaultAutoAttackType );
 		MonsterEnemyInfo enemyInfo = MonsterEnemyData.GetData(enemy.Actor.Status.ID);
 
 		ZSP_BASIC_ATTACK attackFixPacket = new ZSP_BASIC_ATTACK();
@@ -240,7 +240,7 @@ public class TutorialBattleManager : BattleManager
 
 		attackFixPacket.SkillId = enemyInfo.BasicSkillId;
 		attackFixPacket.SkillLevel = 1;
-		attackFixPacket.TurnType = (byte)BattleTurnTypes.ENEMY;
+		attackFixPacket.TurnType = (byte)BattleTurnTypes.MONSTER_TURN;
 
 		PB_TARGET_RESULT targetResult = new PB_TARGET_RESULT();
 

@@ -1425,7 +1425,7 @@ public class TutorialManager : MonoSingleton<TutorialManager>
         else if (type == "TouchEnemy_BasicAttack")
         {
 
-            BattleMember enemyMember = BattleManager.instance.EnemyGroup.SelectRandomTarget(ElementIds.NONE, BattleGroup.DefaultAutoAttackType);
+            BattleMember enemyMember = BattleManager.instance.EnemyGroup.SelectRandomTarget(ElementIds.None, BattleGroup.DefaultAutoAttackType);
 
             string Lines = GetLines(act.meta);
             TutorialFocus focus = TutorialFocus.Get();
@@ -1440,7 +1440,7 @@ public class TutorialManager : MonoSingleton<TutorialManager>
         else if (type == "TouchEnemy_Skill")
         {
 
-            BattleMember enemyMember = BattleManager.instance.EnemyGroup.SelectRandomTarget(ElementIds.NONE, BattleGroup.DefaultAutoAttackType);
+            BattleMember enemyMember = BattleManager.instance.EnemyGroup.SelectRandomTarget(ElementIds.None, BattleGroup.DefaultAutoAttackType);
 
             string Lines = GetLines(act.meta);
             TutorialFocus focus = TutorialFocus.Get();
@@ -1454,7 +1454,7 @@ public class TutorialManager : MonoSingleton<TutorialManager>
         }
         else if (type == "TouchEnemy_TeamSkill")
         {
-            BattleMember enemyMember = BattleManager.instance.EnemyGroup.SelectRandomTarget(ElementIds.NONE, BattleGroup.DefaultAutoAttackType);
+            BattleMember enemyMember = BattleManager.instance.EnemyGroup.SelectRandomTarget(ElementIds.None, BattleGroup.DefaultAutoAttackType);
 
             string Lines = GetLines(act.meta);
             TutorialFocus focus = TutorialFocus.Get();

@@ -455,7 +455,7 @@ public class WebSocket : MonoBehaviour, IA2XClientEvent
         }
     }
 
-    public void REQ_Chat(string msg, ChatTypes chatType = ChatTypes.CHANNEL)
+    public void REQ_Chat(string msg, ChatTypes chatType = ChatTypes.CHAT_TALK)
     {
         var pb = new ZP_CHAT_EVENT();
         FillChatMessage(msg, chatType, pb);
@@ -463,11 +463,11 @@ public class WebSocket : MonoBehaviour, IA2XClientEvent
         // lobby chat also go to the battle server while in a dungeon; any other type stays on the
         // channel server.
         var serverType = ServerType.Channel;
-        if (chatType == ChatTypes.PARTY)
+        if (chatType == ChatTypes.CHAT_TALK_PARTY)
             serverType = ServerType.Party;
-        else if (chatType == ChatTypes.BATTLE)
+        else if (chatType == ChatTypes.CHAT_TALK_BATTLE)
             serverType = ServerType.Battle;
-        else if (chatType == ChatTypes.CHANNEL || chatType == ChatTypes.LOBBY)
+        else if (chatType == ChatTypes.CHAT_TALK || chatType == ChatTypes.CHAT_TALK)
         {
             if (DungeonScene.Instance != null)
                 serverType = ServerType.Battle;
@@ -483,7 +483,7 @@ public class WebSocket : MonoBehaviour, IA2XClientEvent
     {
         var pb = new ZP_CHAT_EVENT();
 
-        pb.Type = (byte)ChatTypes.WHISPER;
+        pb.Type = (byte)ChatTypes.CHAT_WHISPER;
 
         pb.SourceUSN = UserAccount.USN;
         pb.SourceName = PlayerHeros.Player.Status.NAME;
@@ -863,10 +863,10 @@ public class WebSocket : MonoBehaviour, IA2XClientEvent
         var serverType = ServerType.Channel;
         switch(type)
         {
-            case ServiceTypes.BATTLE:
+            case ServiceTypes.SERVICE_TYPE_BATTLE:
                 serverType = ServerType.Battle;
                 break;
-            case ServiceTypes.PARTY:
+            case ServiceTypes.SERVICE_TYPE_PARTY:
                 serverType = ServerType.Party;
                 break;
             default:
@@ -948,7 +948,7 @@ public class WebSocket : MonoBehaviour, IA2XClientEvent
                 // Battle packets are dropped silently unless the battle service is entered and no
                 // leave is pending. ZP_ENTER_FIELD_SERVICE is the exception, because it is what enters
                 // the service.
-                if (id == PacketIds.ZP_ENTER_FIELD_SERVICE || (lobbyClient.InService(ServiceTypes.BATTLE) && !IsSendFieldLeaveService))
+                if (id == PacketIds.ZP_ENTER_FIELD_SERVICE || (lobbyClient.InService(ServiceTypes.SERVICE_TYPE_BATTLE) && !IsSendFieldLeaveService))
                     lobbyClient.SendBattleMsg(id, param);
                 break;
             case ServerType.Channel:
@@ -984,7 +984,7 @@ public class WebSocket : MonoBehaviour, IA2XClientEvent
         switch (type)
         {
             case ServerType.Battle:
-                if (id == PacketIds.ZP_ENTER_FIELD_SERVICE || (lobbyClient.InService(ServiceTypes.BATTLE) && !IsSendFieldLeaveService))
+                if (id == PacketIds.ZP_ENTER_FIELD_SERVICE || (lobbyClient.InService(ServiceTypes.SERVICE_TYPE_BATTLE) && !IsSendFieldLeaveService))
                     lobbyClient.RawSendBattleMsg(id, param);
                 break;
             case ServerType.Channel:
@@ -1568,7 +1568,7 @@ public class WebSocket : MonoBehaviour, IA2XClientEvent
             // the first channel instead of showing the list.
             param["auto_join"] = true;
             SendMessage_Json(ServerType.Channel, PacketIds.ZP_GET_CHANNEL_LIST, param);
-            lobbyClient.EnterService(ServiceTypes.CHAT);
+            lobbyClient.EnterService(ServiceTypes.SERVICE_TYPE_CHANNEL);
         }
         else
         {
@@ -1581,7 +1581,7 @@ public class WebSocket : MonoBehaviour, IA2XClientEvent
         if (msg.ReturnCode == 0)
         {
             LobbyIsCompleteEntry = false;
-            lobbyClient.LeaveService(ServiceTypes.CHAT);
+            lobbyClient.LeaveService(ServiceTypes.SERVICE_TYPE_CHANNEL);
         }
         else
         {
@@ -1643,7 +1643,7 @@ public class WebSocket : MonoBehaviour, IA2XClientEvent
         var pb = CastPacket<ZSP_CHAT_EVENT>(msg);
         // Battle chat is ignored when there is no BattleManager. Every other type goes to the chat
         // manager.
-        if (pb.Type == (byte)ChatTypes.BATTLE)
+        if (pb.Type == (byte)ChatTypes.CHAT_TALK_BATTLE)
         {
             if (BattleManager.instance != null)
                 BattleManager.instance.RecvBattleChat(pb);
@@ -2192,22 +2192,22 @@ public class WebSocket : MonoBehaviour, IA2XClientEvent
 
     void RECV_PlayerTurnStart(A2XClientMessage msg)
     {
-        BattleManager.instance.OnTurnStart(msg.Data, BattleTurnTypes.PLAYER);
+        BattleManager.instance.OnTurnStart(msg.Data, BattleTurnTypes.PLAYER_TURN);
     }
 
     void RECV_PlayerTurnEnd(A2XClientMessage msg)
     {
-        BattleManager.instance.OnTurnEnd(msg.Data, BattleTurnTypes.PLAYER);
+        BattleManager.instance.OnTurnEnd(msg.Data, BattleTurnTypes.PLAYER_TURN);
     }
 
     void RECV_MonsterTurnStart(A2XClientMessage msg)
     {
-        BattleManager.instance.OnTurnStart(msg.Data, BattleTurnTypes.MONSTER);
+        BattleManager.instance.OnTurnStart(msg.Data, BattleTurnTypes.MONSTER_TURN);
     }
 
     void RECV_MonsterTurnEnd(A2XClientMessage msg)
     {
-        BattleManager.instance.OnTurnEnd(msg.Data, BattleTurnTypes.MONSTER);
+        BattleManager.instance.OnTurnEnd(msg.Data, BattleTurnTypes.MONSTER_TURN);
     }
 
     void RECV_MonsterActionEnd(A2XClientMessage msg)
@@ -2734,7 +2734,7 @@ public class WebSocket : MonoBehaviour, IA2XClientEvent
         IsSendFieldLeaveService = false;
         if (msg.ReturnCode == 0)
         {
-            lobbyClient.LeaveService(ServiceTypes.BATTLE);
+            lobbyClient.LeaveService(ServiceTypes.SERVICE_TYPE_BATTLE);
         }
     }
     void RECV_FieldEventTime(A2XClientMessage msg)
@@ -3146,7 +3146,7 @@ public class WebSocket : MonoBehaviour, IA2XClientEvent
         if (msg.ReturnCode == 0)
         {
             // A leave reply without service_type is treated as leaving PARTY.
-            ServiceTypes serviceType = (ServiceTypes)msg.Data.TryValue<int>("service_type", (int)ServiceTypes.PARTY);
+            ServiceTypes serviceType = (ServiceTypes)msg.Data.TryValue<int>("service_type", (int)ServiceTypes.SERVICE_TYPE_PARTY);
             EnteredService[serviceType] = false;
         }
     }
@@ -3246,7 +3246,7 @@ public class WebSocket : MonoBehaviour, IA2XClientEvent
         {
             case NotifyTypes.SERVER_STATE_CHANGE:
                 break;
-            case NotifyTypes.SERVICE_STATE_UPDATE:
+            case NotifyTypes.SERVICE_ERROR:
                 JsonData metadata = msg.GetObject("metadata");
                 A2X.LogError("SERVICE_ERROR : " + msg.ToString());
                 // Only code 10050 forces a relogin, and only when the user has not disconnected on
@@ -3260,7 +3260,7 @@ public class WebSocket : MonoBehaviour, IA2XClientEvent
                     UI_Utill.Get().Relogin();
                 }
                 break;
-            case NotifyTypes.NEW_PATCH_RECV:
+            case NotifyTypes.BUNDLE_UPDATE:
                 // Patch, version and maintenance notices all force a logout through a popup with
                 // no close button.
                 PopTitleMsgBox popupp = PopTitleMsgBox.Pop(string.Empty, LM.Tr("KEY_NewPatchRecv"), PopTitleMsgBox.MT_OK, delegate (object o) {
@@ -3268,24 +3268,24 @@ public class WebSocket : MonoBehaviour, IA2XClientEvent
                 }, null);
                 popupp.ShowCloseButn(false);
                 break;   
-            case NotifyTypes.NEW_VERSION_RECV:
+            case NotifyTypes.STORE_UPDATE:
                 PopTitleMsgBox popup = PopTitleMsgBox.Pop(string.Empty, LM.Tr("KEY_Low_Version"), PopTitleMsgBox.MT_OK, delegate (object o) {
                     PlayerHeros.Logout(false);
                 }, null);
                 popup.ShowCloseButn(false);
                 break;
-            case NotifyTypes.SERVER_RESTART_RECV:
+            case NotifyTypes.MAINTENANCE:
                 PopTitleMsgBox popup2 = PopTitleMsgBox.Pop(string.Empty, LM.Tr("KEY_ServerMaintenance"), PopTitleMsgBox.MT_OK, delegate (object o) {
                     PlayerHeros.Logout(false);
                 }, null);
                 popup2.ShowCloseButn(false);
                 break;
-            case NotifyTypes.REP_READY_RECV:
-            case NotifyTypes.REP_COMPLETE_RECV:
-            case NotifyTypes.REP_FAIL_RECV:
+            case NotifyTypes.ADD_FREE_FIELD_EVENT:
+            case NotifyTypes.UPDATE_FREE_FIELD_EVENT:
+            case NotifyTypes.DELETE_FREE_FIELD_EVENT:
                 FreeFieldinfoMgr.Load();
                 break;
-            case NotifyTypes.FIELD_TIMEOUT:
+            case NotifyTypes.DUNGEON_COUNTDOWN:
                 if (!PartyGameManager.IsPartyGame)
                 {
                     // The timeout exit timer is deferred until no battle is running. Party games

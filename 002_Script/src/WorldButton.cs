@@ -50,7 +50,7 @@ public class WorldButton : MonoBehaviour
 		// The boss shown comes from the map of the first step, so Steps must not be empty.
 		var mapId = field.Steps [0].MapId;
 		var map = GameData.Map.GetData (mapId);
-		var bossId = map.FindBossId (MonsterTypes.BOSS);
+		var bossId = map.FindBossId (MonsterTypes.Boss);
 		tag.SetData (bossId, field.Name, info.is_open);
 
 		if (info.is_open)

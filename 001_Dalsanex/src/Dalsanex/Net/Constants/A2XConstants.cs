@@ -101,7 +101,8 @@ namespace Dalsanex.Net.Constants
         CriticalDamage,
         Giveup,
         KickOutByRuleError,
-        Max
+        Max,
+        Disconnect
     }
 
     public enum BattleTurnTypes
@@ -249,6 +250,7 @@ namespace Dalsanex.Net.Constants
         BLIND = 0x100,
         BLEED = 0x200,
         PROVOCATION = 0x400,
+        GUARD = 0x800,
         /// <summary>
         /// MAX is only the sign bit, int.MinValue. It is not a union of the other flags, so
         /// combining it with a real effect sets an unrelated bit.
@@ -346,7 +348,19 @@ namespace Dalsanex.Net.Constants
         Box,
         Herb,
         Stone,
-        Max
+        Max,
+        // Dungeon map tiles (DungeonDataPreLoading), past Max.
+        Rift,
+        Monster,
+        Potion,
+        PrismaCrate,
+        TreasureBoss,
+        Stair,
+        Select,
+        True,
+        False,
+        Tomb,
+        Shop
     }
 
     public enum FieldState : byte
@@ -424,7 +438,8 @@ namespace Dalsanex.Net.Constants
         Magic,
         Rare,
         Legend,
-        Max
+        Max,
+        Lock
     }
 
     public enum ItemTypes
@@ -605,7 +620,10 @@ namespace Dalsanex.Net.Constants
         Normal,
         Elite,
         Boss,
-        Max
+        Max,
+        SuperBoss,
+        Partycontrol,
+        Rampage
     }
 
     public enum MoveTowardTypes

@@ -55,6 +55,8 @@ namespace Dalsanex.Net.Constants
     DUNGEON_COUNTDOWN = 11,
 
     MAX = 12,
+
+    SERVER_STATE_CHANGE = 13,
   }
 
   /// <summary>
