@@ -64,7 +64,7 @@ public class BattleChat : MonoBehaviour
 
     public static void SendBattleChat( string msg )
     {
-        ClientNet.webSocket.REQ_Chat( msg, Dalsanex.Net.Constants.ChatTypes.Combat );
+        ClientNet.webSocket.REQ_Chat( msg, Dalsanex.Net.Constants.ChatTypes.CHAT_TALK_BATTLE );
         // BattleManager.instance is assumed to exist whenever a player hero exists.
         if(PlayerHeros.Player != null )
             BattleManager.instance.ShowBattleChat( PlayerHeros.Player, msg );

@@ -26,7 +26,7 @@ public partial class ChatDialog : MonoBehaviour
 	public GameObject		m_InputChatTypeButton;
 
 // State
-	static Dalsanex.Net.Constants.ChatTypes m_CurrentInputChatType = Dalsanex.Net.Constants.ChatTypes.World;
+	static Dalsanex.Net.Constants.ChatTypes m_CurrentInputChatType = Dalsanex.Net.Constants.ChatTypes.CHAT_TALK;
 	static ChatListType ms_CurrentChatList = ChatListType.All;
 	float m_ChatMaxHeight;
 	string m_LastWhisper = string.Empty;

@@ -135,24 +135,24 @@ public partial class ChatDialog : MonoBehaviour
 		// World.
 		switch (m_CurrentInputChatType)
 		{
-			case Dalsanex.Net.Constants.ChatTypes.World:
+			case Dalsanex.Net.Constants.ChatTypes.CHAT_TALK:
 					if( PartyGameManager.IsPartyGame )
 					{
-						m_CurrentInputChatType = Dalsanex.Net.Constants.ChatTypes.Party;
+						m_CurrentInputChatType = Dalsanex.Net.Constants.ChatTypes.CHAT_TALK_PARTY;
 					}
 					else
 					{
-						m_CurrentInputChatType = Dalsanex.Net.Constants.ChatTypes.Whisper;
+						m_CurrentInputChatType = Dalsanex.Net.Constants.ChatTypes.CHAT_WHISPER;
 					}
 
 				break;
 
-			case Dalsanex.Net.Constants.ChatTypes.Party:
-				m_CurrentInputChatType = Dalsanex.Net.Constants.ChatTypes.Whisper;
+			case Dalsanex.Net.Constants.ChatTypes.CHAT_TALK_PARTY:
+				m_CurrentInputChatType = Dalsanex.Net.Constants.ChatTypes.CHAT_WHISPER;
 				break;
 
-			case Dalsanex.Net.Constants.ChatTypes.Whisper:
-				m_CurrentInputChatType = Dalsanex.Net.Constants.ChatTypes.World;
+			case Dalsanex.Net.Constants.ChatTypes.CHAT_WHISPER:
+				m_CurrentInputChatType = Dalsanex.Net.Constants.ChatTypes.CHAT_TALK;
 				break;
 		}
 		
@@ -165,17 +165,17 @@ public partial class ChatDialog : MonoBehaviour
 
 		switch (chatType)
 		{
-			case Dalsanex.Net.Constants.ChatTypes.World:
+			case Dalsanex.Net.Constants.ChatTypes.CHAT_TALK:
 				label.text = LocalizeManager.Translate("KEY_World");
 				m_Input.value = string.Empty;
 				break;
 
-			case Dalsanex.Net.Constants.ChatTypes.Party:
+			case Dalsanex.Net.Constants.ChatTypes.CHAT_TALK_PARTY:
 				label.text = LocalizeManager.Translate("KEY_Party");
 				m_Input.value = string.Empty;
 				break;
 
-			case Dalsanex.Net.Constants.ChatTypes.Whisper:
+			case Dalsanex.Net.Constants.ChatTypes.CHAT_WHISPER:
 				label.text = LocalizeManager.Translate("KEY_Whisper");
 
 				// With no known whisper target, the friend picker opens to choose one.

@@ -96,8 +96,8 @@ public class ChatMessage : UIPoolParent
         {
             messageUI = m_SystemMessage;
         }
-        else if ((data.chatType == Dalsanex.Net.Constants.ChatTypes.Notice1) ||
-                 (data.chatType == Dalsanex.Net.Constants.ChatTypes.Notice2))
+        else if ((data.chatType == Dalsanex.Net.Constants.ChatTypes.CHAT_BROADCAST) ||
+                 (data.chatType == Dalsanex.Net.Constants.ChatTypes.CHAT_INFO))
         {
             messageUI = m_NoticeMessage;
         }

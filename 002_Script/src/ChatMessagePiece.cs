@@ -86,7 +86,7 @@ public class ChatMessagePiece : MonoBehaviour
         }
 
         // A whisper sent by the local user shows the recipient's name instead of the sender's.
-        if ((data.chatType == Dalsanex.Net.Constants.ChatTypes.Whisper) && (data.usn == UserAccount.USN))
+        if ((data.chatType == Dalsanex.Net.Constants.ChatTypes.CHAT_WHISPER) && (data.usn == UserAccount.USN))
         {
             string name = LocalizeManager.Translate("KEY_WhisperName", data.target_name);
             SetID(name);
@@ -212,13 +212,13 @@ public class ChatMessagePiece : MonoBehaviour
     {
         switch (type)
         {
-            case Dalsanex.Net.Constants.ChatTypes.All:
+            case Dalsanex.Net.Constants.ChatTypes.CHAT_TALK:
                 m_BallonSprite.spriteName = "bg_chat_talk_all";
                 break;
-            case Dalsanex.Net.Constants.ChatTypes.Party:
+            case Dalsanex.Net.Constants.ChatTypes.CHAT_TALK_PARTY:
                 m_BallonSprite.spriteName = "bg_chat_talk_party";
                 break;
-            case Dalsanex.Net.Constants.ChatTypes.Whisper:
+            case Dalsanex.Net.Constants.ChatTypes.CHAT_WHISPER:
                 m_BallonSprite.spriteName = "bg_chat_talk_direct";
                 break;
         }

@@ -32,7 +32,7 @@ public class EmotionPanel : MonoBehaviour
 
     public void OnEmotion(ChatActionInfo info)
     {
-        ClientNet.webSocket.REQ_Chat(info.Id, Dalsanex.Net.Constants.ChatTypes.Emotion);
+        ClientNet.webSocket.REQ_Chat(info.Id, Dalsanex.Net.Constants.ChatTypes.CHAT_EMOTE);
     }
 
     public void OnBtnLeft()

@@ -418,7 +418,7 @@ public class PopDebug : A2X_PopupBase
 			new PopDebug.Func("AttackInLobby", (f) =>
 			{
                 PlayerHeros.Player.AttackInLobby();
-                ClientNet.webSocket.REQ_Chat("emo_attack", ChatTypes.Lobby);
+                ClientNet.webSocket.REQ_Chat("emo_attack", ChatTypes.CHAT_TALK);
 			})
 		);
 
@@ -627,73 +627,73 @@ public class PopDebug : A2X_PopupBase
 		m_btnFuncList.Add(
 		new PopDebug.Func("!sd", (f) =>
 		{
-			ClientNet.webSocket.REQ_Chat("!sd", ChatTypes.Map);
+			ClientNet.webSocket.REQ_Chat("!sd", ChatTypes.CHAT_TALK);
 		})
 		);
 		m_btnFuncList.Add(
 		new PopDebug.Func("!onekill", (f) =>
 		{
-			ClientNet.webSocket.REQ_Chat("!onekill", ChatTypes.Map);
+			ClientNet.webSocket.REQ_Chat("!onekill", ChatTypes.CHAT_TALK);
 		})
 		);
 		m_btnFuncList.Add(
 		new PopDebug.Func("!qstpass", (f) =>
 		{
-			ClientNet.webSocket.REQ_Chat("!qstpass", ChatTypes.Map);
+			ClientNet.webSocket.REQ_Chat("!qstpass", ChatTypes.CHAT_TALK);
 		})
 		);
 		m_btnFuncList.Add(
 		new PopDebug.Func("!gold", (f) =>
 		{
-			ClientNet.webSocket.REQ_Chat("!gold", ChatTypes.Map);
+			ClientNet.webSocket.REQ_Chat("!gold", ChatTypes.CHAT_TALK);
 		})
 		);
 		m_btnFuncList.Add(
 		new PopDebug.Func("!exp", (f) =>
 		{
-			ClientNet.webSocket.REQ_Chat("!exp", ChatTypes.Map);
+			ClientNet.webSocket.REQ_Chat("!exp", ChatTypes.CHAT_TALK);
 		})
 		);
 		m_btnFuncList.Add(
 		new PopDebug.Func("!941108", (f) =>
 		{
-			ClientNet.webSocket.REQ_Chat("!941108", ChatTypes.Map);
+			ClientNet.webSocket.REQ_Chat("!941108", ChatTypes.CHAT_TALK);
 		})
 		);
         m_btnFuncList.Add(
         new PopDebug.Func("!arden", (f) =>
         {
-            ClientNet.webSocket.REQ_Chat("!arden", ChatTypes.Map);
+            ClientNet.webSocket.REQ_Chat("!arden", ChatTypes.CHAT_TALK);
         })
         );
         m_btnFuncList.Add(
         new PopDebug.Func("!newportal", (f) =>
         {
-            ClientNet.webSocket.REQ_Chat("!newportal", ChatTypes.Map);
+            ClientNet.webSocket.REQ_Chat("!newportal", ChatTypes.CHAT_TALK);
         })
         );
         m_btnFuncList.Add(
         new PopDebug.Func("!spawnelite", (f) =>
         {
-            ClientNet.webSocket.REQ_Chat("!spawnelite", ChatTypes.Map);
+            ClientNet.webSocket.REQ_Chat("!spawnelite", ChatTypes.CHAT_TALK);
         })
         );
         m_btnFuncList.Add(
         new PopDebug.Func("!rankexp 1000", (f) =>
         {
-            ClientNet.webSocket.REQ_Chat("!rankexp 1000", ChatTypes.Map);
+            ClientNet.webSocket.REQ_Chat("!rankexp 1000", ChatTypes.CHAT_TALK);
         })
         );
         m_btnFuncList.Add(
         new PopDebug.Func("!cri", (f) =>
         {
-            ClientNet.webSocket.REQ_Chat("!cri", ChatTypes.Map);
+            ClientNet.webSocket.REQ_Chat("!cri", ChatTypes.CHAT_TALK);
         })
         );
         m_btnFuncList.Add(
         new PopDebug.Func("!nogauge", (f) =>
         {
-            ClientNet.webSocket.REQ_Chat("!nogauge", ChatTypes.Map);
+            ClientNet.webSocket.REQ_Chat("!nogauge", ChatTypes.CHAT_TALK);
         })
         );
         m_btnListView.Reset();
