@@ -108,7 +108,7 @@ public class BattleSkillButton : UIDragDropItem
 				return;
 			}
 
-			UnitGroup group = BattleManager.instance.GetGroup<PlayerGroup>() as PlayerGroup;
+			BattleGroup group = BattleManager.instance.GetGroup<PlayerGroup>() as PlayerGroup;
 			(group as PlayerGroup).StartDragSelectTarget();
 		}
 	}

@@ -138,7 +138,7 @@ namespace Script
 
 			// OPEN effects spawn when the clip starts. Other cast types wait for an animation
 			// event key that names them.
-			if(m_CurrentData.m_CastType == CAST_TYPE.OPEN && m_CurrentData.m_EffectPrefab != null)
+			if(m_CurrentData.m_CastType == CastType.Open && m_CurrentData.m_EffectPrefab != null)
 			{
 				CreateEffect(m_CurrentData.m_EffectPrefab, m_CurrentData.m_DummyType.ToString(), false, false, true);
 			}

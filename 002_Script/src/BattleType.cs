@@ -1,0 +1,9 @@
+public enum BattleType
+{
+    Normal,
+    Continuous,
+    Helper,
+    Intrude,
+    Party,
+    Pvp
+}

@@ -1,0 +1,6 @@
+public enum CameraMode
+{
+    Field,
+    FollowView,
+    Battle
+}

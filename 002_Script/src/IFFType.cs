@@ -1,0 +1,8 @@
+/// <summary>
+/// Friend or foe.
+/// </summary>
+public enum IFFType
+{
+    Ally,
+    Enemy
+}
