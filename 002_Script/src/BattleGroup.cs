@@ -431,7 +431,7 @@ public abstract class BattleGroup : MonoBehaviour
         if (skillInfo.eType == Dalsanex.Net.Constants.SkillTypes.Deploy)
         {
             // 배치 스킬이면 지정된 셀로 배치
-            var teamType = member.Actor.Status.IFF == IFFType.Enemy ? BattleCell.TeamTypes.Enemy : BattleCell.TeamTypes.Player;
+            var teamType = member.Actor.Status.IFF == IFFType.Enemy ? BattleCell.TeamTypes.Enemy : BattleCell.TeamTypes.Ally;
             // A deployment reads the cell index from the first target's ExtJson; an empty Targets
             // list throws here.
             var extJson = StringExtension.ParseJson(packet.Targets[0].ExtJson);

@@ -101,7 +101,7 @@ public class BattleHP_Boss : BattleHP
 
                 bool isHaveTurn = false;
 
-                if (Dalsanex.Net.Constants.MonsterSkillCastTypes.Turn.ToString() == m.Type)
+                if (Dalsanex.Net.Constants.MonsterSkillCastTypes.BattleTurn.ToString() == m.Type)
                 {
                     isHaveTurn = true;
                 }
@@ -234,7 +234,7 @@ public class BattleHP_Boss : BattleHP
             // 행동 횟수 조건 기술을 체크합니다.
             foreach (var termSkillInfo in monsterEnemyInfo.TermsSkills)
             {
-                if (termSkillInfo.Type == Dalsanex.Net.Constants.MonsterSkillCastTypes.Turn.ToString())
+                if (termSkillInfo.Type == Dalsanex.Net.Constants.MonsterSkillCastTypes.BattleTurn.ToString())
                 {
                     // Turn-count skills count down to ValueInt1 and stop at 0, which marks them
                     // active.
@@ -360,13 +360,13 @@ public class BattleHP_Boss : BattleHP
 			return;
 		}
 		var iconGo = m_SkillIcons [termSkill.SkillId];
-		if (termSkill.Type == Dalsanex.Net.Constants.MonsterSkillCastTypes.Hp.ToString ()) {
+		if (termSkill.Type == Dalsanex.Net.Constants.MonsterSkillCastTypes.MyHP.ToString ()) {
 			// HPRate is scaled to a percentage before comparing; for example, 0.25 gives 25, which
 			// is less than a threshold of 30.
 			if (m_Actor.Stats.HPRate * 100f < termSkill.ValueInt1) {
 				SetActiveSkill (iconGo, true);
 			}
-		} else if (termSkill.Type == Dalsanex.Net.Constants.MonsterSkillCastTypes.LastMember.ToString ()) {
+		} else if (termSkill.Type == Dalsanex.Net.Constants.MonsterSkillCastTypes.Alone.ToString ()) {
 			BattleGroup _monsterGroup = BattleManager.instance.GetGroup<MonsterGroup> ();
 			int _aliveCount = 0;
 			foreach (BattleMember member in _monsterGroup.m_BattleMembers) {

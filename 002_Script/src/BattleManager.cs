@@ -581,7 +581,7 @@ public class BattleManager : MonoBehaviour
 			{
 				JsonData json = jsonData[i] as JsonData;
 				CMonActiveSkill skill = new CMonActiveSkill(json);
-				cMonster.Skill.AddSkill(isMontypeBoss: true, i, skill);
+				cMonster.Skill.AddSkill(isActiveSkill: true, i, skill);
 			}
 			// A dead monster is created but switched off, so its object id stays resolvable for
 			// later packets.
@@ -2327,7 +2327,7 @@ public class BattleManager : MonoBehaviour
 						AttackLogTypes logType = (AttackLogTypes)item.GetInt("type");
 						// When a boss dies, the first pending self-bomb tick on each living enemy
 						// kills it at once. Only updates marked isEffected are then removed.
-						if (logType == AttackLogTypes.TickDamaged_SelfBomb)
+						if (logType == AttackLogTypes.KILL_ONESELF)
 						{
 							member.Actor.Status.IsDie = true;
 							member.Actor.TurnOnHitDie();
@@ -2736,7 +2736,7 @@ public class BattleManager : MonoBehaviour
 	{
 		AttackLogTypes logType = (AttackLogTypes)data.GetInt("type");
 		// Random-move logs carry no HP change and are not queued.
-		if (logType == AttackLogTypes.RandomMoved)
+		if (logType == AttackLogTypes.RANDOM_MOVED)
 		{
 			return;
 		}

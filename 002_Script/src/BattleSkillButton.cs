@@ -97,7 +97,7 @@ public class BattleSkillButton : UIDragDropItem
 		if(BattleManager.instance != null && m_SkillIcon != null)
 		{
 			SkillLevelEffect levelEffect = m_SkillIcon.SkillLevelEffect;
-			if(levelEffect.GetMainEffect().eTarget == TargetTypes.Maker)
+			if(levelEffect.GetMainEffect().eTarget == TargetTypes.Self)
 			{
 				return;
 			}

@@ -642,7 +642,7 @@ public class CActor : MonoBehaviour
                 }
                 else if (isEndKey)
                 {
-                    if (effectInfo.eEffectType == SkillEffectTypes.HEAL || effectInfo.eEffectType == SkillEffectTypes.HEAL_MP)
+                    if (effectInfo.eEffectType == SkillEffectTypes.Heal || effectInfo.eEffectType == SkillEffectTypes.GuageUp)
                         target.AcceptHPUpdate("heal", true);
 
                     StateEffectValue.Value(target, effectInfo.Id, result.IsActualApply);

@@ -84,7 +84,7 @@ public class CFieldMonster : CMonster
         m_NavPathIndex = 1;
         m_MoveType = moveType;
 
-        if (m_MoveType == MoveTowardTypes.Stroll)
+        if (m_MoveType == MoveTowardTypes.Walk)
         {
             AnimationPlay("walk_01", string.Empty, 0.2f);
             m_moveSpeed = STROLL_SPEED;

@@ -85,7 +85,7 @@ public class CMonster : CActor
 
             foreach (EnemyTermSkillInfo info in monsterInfo.TermsSkills)
             {
-                if (info.Type == MonsterSkillCastTypes.TURN.ToString())
+                if (info.Type == MonsterSkillCastTypes.BattleTurn.ToString())
                 {
                     // Only TURN-triggered term skills whose turn is still ahead count; past turns
                     // give negative values and are skipped.
@@ -145,7 +145,7 @@ public class CMonster : CActor
         else
         {
             EnemyTermSkillInfo t
-                = monsterInfo.TermsSkills.Find(term => term.SkillId == skillId && term.Type == MonsterSkillCastTypes.TURN.ToString());
+                = monsterInfo.TermsSkills.Find(term => term.SkillId == skillId && term.Type == MonsterSkillCastTypes.BattleTurn.ToString());
 
             if (t != null)
             {

@@ -24,7 +24,7 @@ public class CStateEffect
 		
 		SkillEffectInfo info = GameData_EX<SkillEffectData,SkillEffectInfo>.GetData(effectID);
 		// Passive effects go only into the passive list and never store effect data.
-		if (info.eEndCondition == EndConditions.Passive)
+		if (info.eEndCondition == EndConditions.Forever)
 		{
 			if(m_PassiveEffectList.Contains(effectID) == false)
 				m_PassiveEffectList.Add(effectID);

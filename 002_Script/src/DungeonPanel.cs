@@ -64,7 +64,7 @@ public class DungeonPanel : A2X_UI_Base
 
 	bool m_IsBattleMode = false;
 	private PartyMemberList m_PartyMemberList = null;	//파티원 아이콘들
-	private Dalsanex.Net.Constants.FieldState m_FieldState = FieldState.UnKnown;	//필드상태
+	private Dalsanex.Net.Constants.FieldState m_FieldState = FieldState.NONE;	//필드상태
 
     /// <summary>
     /// Loads the panel prefab once; repeated calls reuse the existing instance instead of adding a
@@ -255,7 +255,7 @@ public class DungeonPanel : A2X_UI_Base
 			m_PartyMemberList.SetData(PartyGameManager.PartyRoomData, false);
 			// A field state that arrived before the party list existed is applied now, so early
 			// OnFieldStateChange calls are not lost.
-			if (m_FieldState != Dalsanex.Net.Constants.FieldState.UnKnown)
+			if (m_FieldState != Dalsanex.Net.Constants.FieldState.NONE)
 			{
 				m_PartyMemberList.UpdateFieldState(m_FieldState);
 			}

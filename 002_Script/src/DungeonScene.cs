@@ -138,7 +138,7 @@ public class DungeonScene : Scene //동적맵 씬
         {
             yield return StartCoroutine(DungeonOpeningCamera());
         }
-			FieldState curFieldState = FieldState.READY;
+			FieldState curFieldState = FieldState.PLAY;
 			if (RandomTile.ms_MapDataJson != null)
 			{
 			    curFieldState = (FieldState)RandomTile.ms_MapDataJson.GetInt("state");
@@ -341,7 +341,7 @@ public class DungeonScene : Scene //동적맵 씬
 
 		// While the field is WAITING, control stays paused and the waiting overlay stays up until
 		// the server reports READY. Any other reply state leaves both in place.
-		if (fieldState == FieldState.WAITING)
+		if (fieldState == FieldState.ENTERING)
 		{
 			GameObject wait = NGUIScene.AddChild("Prefabs/In_Asset/UI/Dungeon/PlayerEnterWaiting", true);
 
@@ -349,7 +349,7 @@ public class DungeonScene : Scene //동적맵 씬
 			{
 				A2X.Log("REQ_FieldPlayerSpawn : " + m_SpawnPostion.ToString());
 				fieldState = (FieldState)data.GetInt("state");
-				if (fieldState == FieldState.READY)
+				if (fieldState == FieldState.PLAY)
 				{
 					if (PartyGameManager.IsPartyGame)
 						m_DungeonPanel.OnFieldStateChange(fieldState);
@@ -692,7 +692,7 @@ public class DungeonScene : Scene //동적맵 씬
 
         string battleType = data.GetString("type");
 
-        if (battleType == BattleTypes.PARTYGAME.ToString())
+        if (battleType == BattleTypes.Party.ToString())
         {
             BattlePrepare();
         }

@@ -167,7 +167,7 @@ public class ElNotifyPanel : A2X_UI_Base
         bool isProcess = false;
         switch (request.TYPE)
         {
-            case RequestClass.RequestTypes.Help:
+            case RequestClass.RequestTypes.HelpBattle:
                 isProcess = HelpProcess( request as BattleHelpRequest );
                 break;
             case RequestClass.RequestTypes.InviteParty:

@@ -131,7 +131,7 @@ public class FriendList : MonoBehaviour
     /// </summary>
     public static List<FriendCharInfo> Sort(CharSortUI.SortTypes type, List<FriendCharInfo> lst)
     {
-        if (type == CharSortUI.SortTypes.Grade)
+        if (type == CharSortUI.SortTypes.Star)
             return lst.OrderByDescending(a => a.Actor.Status.GRADE).ThenByDescending(a => a.account.level).ToList();
         else if (type == CharSortUI.SortTypes.Level)
             return lst.OrderByDescending(a => a.account.level).ThenByDescending(a => a.Actor.Status.GRADE).ToList();

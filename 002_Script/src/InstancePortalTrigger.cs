@@ -18,7 +18,7 @@ public class InstancePortalTrigger : MonoBehaviour {
 			// 입장 가능한 인원 확인
 			if(fpd.PlayerCount >= MaxPlayerCount)
 			{
-				ClientNet.popErrorMsgBox(ErrorCodes.Dungeon_InstanceEnter_Capacity);
+				ClientNet.popErrorMsgBox((int)ErrorCodes.ERR_ENTER_DUNGEON_FULL);
 				return;
 			}
 			
@@ -31,7 +31,7 @@ public class InstancePortalTrigger : MonoBehaviour {
 			PlayerHeros.Player.FieldStand();
 			ClientNet.webSocket.REQ_InstanceDungeonEnter(m_FieldId, (rcode, data) =>
 			{
-				if (rcode != ErrorCodes.OK)
+				if (rcode != (int)ErrorCodes.MSG_SUCCESS)
 					ClientNet.popErrorMsgBox(rcode);
 			});
 		}

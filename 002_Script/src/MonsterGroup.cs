@@ -155,7 +155,7 @@ public class MonsterGroup : BattleGroup
         base.HitEnd(attacker);
 
         // Only skill attacks update the turn counters; base attacks do nothing here.
-        if (attacker.m_CurrentAttack.SkillInfo.eType == SkillTypes.Skill)
+        if (attacker.m_CurrentAttack.SkillInfo.eType == SkillTypes.Normal)
         {
             CMonster lattack = attacker as CMonster;
             BattleHP battleHP = HasParent<CActor, BattleHP>.Find(attacker);

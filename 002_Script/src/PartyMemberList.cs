@@ -138,7 +138,7 @@ public class PartyMemberList : MonoBehaviour
             else
             {
                 // A missing field actor counts as disconnected as well as the server status.
-                if (player.status == (int)Dalsanex.Net.Constants.PartyPlayerStatus.DISCONNECTED
+                if (player.status == (int)Dalsanex.Net.Constants.PartyPlayerStatus.DISCONNECTING
                     || otherPlayer == null)
                     slot.SetDisconnect(true);
                 else if (otherPlayer != null && otherPlayer.IsWipeout == true)

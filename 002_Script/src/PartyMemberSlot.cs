@@ -59,11 +59,11 @@ public class PartyMemberSlot : MonoBehaviour
         m_CharName.text = player.nick_name;
         m_CharName.color = isMe ? Color.yellow : Color.white;
 
-        if (player.status == (int)Dalsanex.Net.Constants.PartyPlayerStatus.DISCONNECTED)
+        if (player.status == (int)Dalsanex.Net.Constants.PartyPlayerStatus.DISCONNECTING)
         {
             SetDisconnect(true);
         }
-        else if (LobbyScene.Instance && player.status == (int)Dalsanex.Net.Constants.PartyPlayerStatus.PLAYING)
+        else if (LobbyScene.Instance && player.status == (int)Dalsanex.Net.Constants.PartyPlayerStatus.IN_DUNGEON)
         {
             SetWaiting(true);
         }

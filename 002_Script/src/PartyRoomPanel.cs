@@ -225,10 +225,10 @@ public class PartyRoomPanel : A2X_PopupBase
             var status = (PartyPlayerStatus)PartyGameManager.MyPartyRoomPlayer.status;
 
             // Ready toggles between WAITING and READY; any other status is sent back unchanged.
-            if (status == PartyPlayerStatus.WAITING)
+            if (status == PartyPlayerStatus.NONE)
                 status = PartyPlayerStatus.READY;
             else if (status == PartyPlayerStatus.READY)
-                status = PartyPlayerStatus.WAITING;
+                status = PartyPlayerStatus.NONE;
 
             WaitPrgs.show();
             MonoSingleton<PartyGameManager>.instance.REQ_MemberStatusUpdate((int)status, (rcode, data) =>

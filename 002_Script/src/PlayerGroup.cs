@@ -503,7 +503,7 @@ public class PlayerGroup : BattleGroup
         SkillEffectInfo effectInfo = SkillEffectData.GetData(mainEffect.EffectId);
         // Delayed heal and regen areas show as Select rather than Hit, so a heal preview does not
         // look like an attack.
-        if (effectInfo.eEffectType == SkillEffectTypes.DelayHeal || effectInfo.eEffectType == SkillEffectTypes.DelayRegen)
+        if (effectInfo.eEffectType == SkillEffectTypes.HealTurn || effectInfo.eEffectType == SkillEffectTypes.HealTurn)
             isSelect = true;
 
         for (int i = 0; i < hitCells.Count; i++)
@@ -905,8 +905,8 @@ public class PlayerGroup : BattleGroup
                 if (effectInfo.eEffectType == SkillEffectTypes.SetPosture)
                     continue;
                 
-                if (effectInfo.eEffectType == SkillEffectTypes.DelayHeal ||
-                    effectInfo.eEffectType == SkillEffectTypes.DelayRegen)
+                if (effectInfo.eEffectType == SkillEffectTypes.HealTurn ||
+                    effectInfo.eEffectType == SkillEffectTypes.HealTurn)
                     heal_skills.Add(skill);
                 else
                     attack_skills.Add(skill);
@@ -1104,8 +1104,8 @@ public class PlayerGroup : BattleGroup
                 continue;
             }
 
-            if (effectInfo.eEffectType == SkillEffectTypes.DelayHeal ||
-                effectInfo.eEffectType == SkillEffectTypes.DelayRegen)
+            if (effectInfo.eEffectType == SkillEffectTypes.HealTurn ||
+                effectInfo.eEffectType == SkillEffectTypes.HealTurn)
             {
                 // 현재 체력 50% 이상의 사람들 제외
                 if (target.Actor.Stats.HPRate >= 0.5f)
@@ -1136,10 +1136,10 @@ public class PlayerGroup : BattleGroup
         EffectFlags effectFlag = EffectFlags.NONE;
         switch (effectType)
         {
-            case SkillEffectTypes.Provoke:
+            case SkillEffectTypes.Provocation:
                 effectFlag = EffectFlags.PROVOCATION; 
                 break;
-            case SkillEffectTypes.Guard:
+            case SkillEffectTypes.Sacrifice:
                 effectFlag = EffectFlags.GUARD;
                 break;
         }
@@ -1735,7 +1735,7 @@ public class PlayerGroup : BattleGroup
     /// <param name="fury"></param>
     /// <param name="maxFury"></param>
     /// <param name="type"></param>
-    public void UpdateFury(int fury, int maxFury, FuryModTypes type = FuryModTypes.None)
+    public void UpdateFury(int fury, int maxFury, FuryModTypes type = FuryModTypes.NONE)
     {
         m_Fury = fury;
         m_MaxFury = maxFury;
@@ -1744,7 +1744,7 @@ public class PlayerGroup : BattleGroup
         bool isUserAction = false;
         // Only fury changes from skill effects count as non-user changes. Every other type,
         // including None, is reported as a user action.
-        if (type == FuryModTypes.SkillEffect)
+        if (type == FuryModTypes.EFFECT)
         {
             isUserAction = false;
         }

@@ -582,13 +582,13 @@ public class TeamSkillScript : MonoBehaviour
         if (targetResult.IsActualApply)
         {
             bool makeEffectObject = true;
-            if (effectInfo.eEffectType == SkillEffectTypes.HEAL ||
-                effectInfo.eEffectType == SkillEffectTypes.HEAL_MP) // 다중회복으로 체크
+            if (effectInfo.eEffectType == SkillEffectTypes.Heal ||
+                effectInfo.eEffectType == SkillEffectTypes.GuageUp) // 다중회복으로 체크
             {
                 target.AcceptHPUpdate("heal", true);
                 makeEffectObject = false;
             }
-            else if (effectInfo.eEffectType == SkillEffectTypes.REVIVE)
+            else if (effectInfo.eEffectType == SkillEffectTypes.Revive)
             {
                 BattleMember teamMember = BattleManager.instance.GetBattleMember(target.BattleObjectId);
                 if (teamMember != null)
@@ -613,7 +613,7 @@ public class TeamSkillScript : MonoBehaviour
                     }
                 });
             }
-            else if (effectInfo.eEffectType == SkillEffectTypes.DRAW_CARD)
+            else if (effectInfo.eEffectType == SkillEffectTypes.DrawCard)
             {
                 BattleMember teamMember = BattleManager.instance.GetBattleMember(target.BattleObjectId);
                 BattleCell cell = teamMember.GetBattleCell();
@@ -634,7 +634,7 @@ public class TeamSkillScript : MonoBehaviour
             {
                 int postFlag = ext.GetInt("post_flags");
                 eEffectPostFlags = (EffectPostFlags)postFlag;
-                if (eEffectPostFlags == EffectPostFlags.NONE)
+                if (eEffectPostFlags == EffectPostFlags.None)
                 {
                     isPostFlags = true;
                 }

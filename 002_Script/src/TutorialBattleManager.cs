@@ -175,7 +175,7 @@ public class TutorialBattleManager : BattleManager
 		OnCastTeamSkill(teamSkillFixPacket);
 
 		// The team skill uses up the whole fury gauge, setting it to 0.
-		m_PlayerGroup.UpdateFury(0, 100, FuryModTypes.VALUE);
+		m_PlayerGroup.UpdateFury(0, 100, FuryModTypes.TEAM_SKILL);
 		WebSocket.UnregisterPacketWaiting(PacketIds.ZSP_CAST_TEAM_SKILL);
 	}
 

@@ -698,7 +698,7 @@ public class TutorialManager : MonoSingleton<TutorialManager>
             {
                 PlayerGroup group = (PlayerGroup)BattleManager.instance.GetGroup<PlayerGroup>();
                 // Sets the team gauge to 100 of 100.
-                group.UpdateFury(100, 100, FuryModTypes.Default);
+                group.UpdateFury(100, 100, FuryModTypes.NONE);
             }
             else if (act.type == "BattleVictory")
             {

@@ -440,13 +440,13 @@ public class WebSocket : MonoBehaviour, IA2XClientEvent
         {
             if (PlayerHeros.Player.VisualAllyId == PlayerHeros.Player.Status.CHARID)
             {
-                pb.CharType = (byte)CharacterTypes.PLAYER;
+                pb.CharType = (byte)CharacterTypes.Hero;
                 pb.CharId = PlayerHeros.Player.Status.JOB;
                 pb.CharGender = (byte)PlayerHeros.Player.Feature.Gender.ParseEnum<GenderTypes>();
             }
             else
             {
-                pb.CharType = (byte)CharacterTypes.ALLY;
+                pb.CharType = (byte)CharacterTypes.Ally;
                 // The visual ally must exist in PlayerAllyCharacterList, or the next line
                 // dereferences null.
                 var ally = PlayerAllyCharacterList.Find(PlayerHeros.Player.VisualAllyId);
@@ -494,14 +494,14 @@ public class WebSocket : MonoBehaviour, IA2XClientEvent
         if (PlayerHeros.Player.VisualAllyId == PlayerHeros.Player.Status.CHARID)
         {
             // 플레이어
-            pb.CharType = (byte)CharacterTypes.PLAYER;
+            pb.CharType = (byte)CharacterTypes.Hero;
             pb.CharId = PlayerHeros.Player.Status.JOB;
             pb.CharGender = (byte)PlayerHeros.Player.Feature.Gender.ParseEnum<GenderTypes>();
         }
         else
         {
             // 소환수
-            pb.CharType = (byte)CharacterTypes.ALLY;
+            pb.CharType = (byte)CharacterTypes.Ally;
             var ally = PlayerAllyCharacterList.Find(PlayerHeros.Player.VisualAllyId);
             pb.CharId = ally.Status.ID;
         }
@@ -1761,7 +1761,7 @@ public class WebSocket : MonoBehaviour, IA2XClientEvent
         if (PlayerHeros.Player.BattleObjectId == object_id)
         {
             var leaveType = (FieldLeaveTypes)msg.GetInt("leave_type");
-            if (DungeonScene.Instance != null && leaveType == FieldLeaveTypes.FORCE_LEAVE)
+            if (DungeonScene.Instance != null && leaveType == FieldLeaveTypes.System)
             {
                 DungeonScene.Instance.LeaveDungeon(null);
             }
@@ -1988,7 +1988,7 @@ public class WebSocket : MonoBehaviour, IA2XClientEvent
     {
         var state = (FieldState)(byte)msg.GetInt("state");
         // Only the CLOSED state is recorded, and only into cached map data.
-        if (state == FieldState.CLOSED && RandomTile.ms_MapDataJson != null)
+        if (state == FieldState.EXITING && RandomTile.ms_MapDataJson != null)
         {
             RandomTile.ms_MapDataJson["state"] = (int)state;
         }
@@ -3381,7 +3381,7 @@ public class WebSocket : MonoBehaviour, IA2XClientEvent
         var toward_type = (MoveTowardTypes)msg.GetInt("toward_type");
         // Dash moves use speed 0.8 and all others 5. The computed reach time and end position are
         // sent back with the original request data.
-        float moveSpeed = (toward_type == MoveTowardTypes.MoveToward_Dash) ? 0.8f : 5f;
+        float moveSpeed = (toward_type == MoveTowardTypes.Run) ? 0.8f : 5f;
 
         Vector3 charPos = Vector3.zero;
         float reachTime = ActorMoveController.GetMoveTime(startPos, endPos, moveSpeed, ref charPos);

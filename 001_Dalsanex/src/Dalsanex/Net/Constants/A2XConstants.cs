@@ -25,7 +25,8 @@ namespace Dalsanex.Net.Constants
         None,
         Active,
         Passive,
-        Max
+        Max,
+        Reactive
     }
 
     public enum AppExits : byte
@@ -75,7 +76,8 @@ namespace Dalsanex.Net.Constants
         EFFECT_DAMAGE,
         ABSORB_HEAL,
         REVIVE_EFFECT,
-        KILL_ONESELF
+        KILL_ONESELF,
+        RANDOM_MOVED
     }
 
     public enum AttackStatusTypes
@@ -369,7 +371,8 @@ namespace Dalsanex.Net.Constants
         ENTERING,
         PLAY,
         EXITING,
-        MAX
+        MAX,
+        BATTLE_END
     }
 
     public enum FuryModTypes
@@ -380,7 +383,8 @@ namespace Dalsanex.Net.Constants
         TURN,
         SPAWN,
         EFFECT,
-        MAX
+        MAX,
+        HEAL
     }
 
     public enum GenderTypes
@@ -511,7 +515,9 @@ namespace Dalsanex.Net.Constants
         SPAWN,
         EFFECT,
         REVIVE,
-        MAX
+        MAX,
+        HEAL,
+        SKILL_HEAL
     }
 
     public enum MapEventStatus
@@ -580,7 +586,8 @@ namespace Dalsanex.Net.Constants
         DungeonCoin,
         GachaTicket,
         Etc,
-        Max
+        Max,
+        Piece
     }
 
     /// <summary>
@@ -630,7 +637,8 @@ namespace Dalsanex.Net.Constants
     {
         Walk,
         Run,
-        Max
+        Max,
+        WAIT
     }
 
     public enum MovingTypes : byte

@@ -371,6 +371,7 @@ namespace Dalsanex.Net.Constants
     /// 디버프
     /// </summary>
     Debuff = 0x02,
+    Boom = 0x04
   }
 
   public enum SkillEffectSubTypes : byte
@@ -463,6 +464,11 @@ namespace Dalsanex.Net.Constants
     Provocation = 0x20,
     Teleport = 0x21,
     Max = 0x22,
+    Attr = 0x23,
+    OnOff = 0x24,
+    SetPosture = 0x25,
+    StateEffect = 0x26,
+    DrawCard = 0x27
   }
 
   /// <summary>
@@ -485,6 +491,8 @@ namespace Dalsanex.Net.Constants
     /// Implicit value 6, one past BasicAttack.
     /// </summary>
     Max,
+    Deploy,
+    Passive
   }
 
   public enum StaminaModTypes : int
