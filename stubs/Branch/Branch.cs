@@ -1,0 +1,18 @@
+// Stand-in for the Branch SDK's Branch (deep-link sessions): a session opens with no referring link unless one is set.
+public static class Branch
+{
+	public delegate void BranchCallbackWithBranchUniversalObject(BranchUniversalObject universalObject, BranchLinkProperties linkProperties, string error);
+
+	// The link the app was first opened from (none by default; the host or a test may set one).
+	public static BranchUniversalObject firstReferringUniversalObject;
+	public static BranchLinkProperties firstReferringLinkProperties;
+
+	public static void initSession(BranchCallbackWithBranchUniversalObject callback)
+	{
+		if (callback != null) callback(firstReferringUniversalObject, firstReferringLinkProperties, null);
+	}
+
+	public static BranchUniversalObject getFirstReferringBranchUniversalObject() { return firstReferringUniversalObject; }
+
+	public static BranchLinkProperties getFirstReferringBranchLinkProperties() { return firstReferringLinkProperties; }
+}

@@ -1,0 +1,37 @@
+// Stand-in for NGUI's SpringPanel (moves a scroll panel to a position), written from the scripts' calls.
+using UnityEngine;
+
+public class SpringPanel : MonoBehaviour
+{
+	public delegate void OnFinished();
+
+	public Vector3 target = Vector3.zero;
+	public float strength = 10f;
+	public OnFinished onFinished;
+
+	// The move is done on the next frame, then onFinished runs.
+	void Update()
+	{
+		Vector3 before = transform.localPosition;
+		transform.localPosition = target;
+		UIPanel panel = GetComponent<UIPanel>();
+		if (panel != null)
+		{
+			Vector3 moved = target - before;
+			panel.clipOffset -= new Vector2(moved.x, moved.y);
+		}
+		enabled = false;
+		if (onFinished != null) onFinished();
+	}
+
+	public static SpringPanel Begin(GameObject go, Vector3 pos, float strength)
+	{
+		SpringPanel sp = go.GetComponent<SpringPanel>();
+		if (sp == null) sp = go.AddComponent<SpringPanel>();
+		sp.target = pos;
+		sp.strength = strength;
+		sp.onFinished = null;
+		sp.enabled = true;
+		return sp;
+	}
+}

@@ -1,0 +1,33 @@
+// Stand-in for NGUI's TweenPosition, written from the scripts' calls.
+using UnityEngine;
+
+public class TweenPosition : UITweener
+{
+	public Vector3 from;
+	public Vector3 to;
+	public bool worldSpace;
+
+	public Vector3 value
+	{
+		get { return worldSpace ? transform.position : transform.localPosition; }
+		set
+		{
+			if (worldSpace) transform.position = value;
+			else transform.localPosition = value;
+		}
+	}
+
+	protected override void OnUpdate(float factor, bool isFinished) { value = from * (1f - factor) + to * factor; }
+
+	public static TweenPosition Begin(GameObject go, float duration, Vector3 pos) { return Begin(go, duration, pos, false); }
+
+	public static TweenPosition Begin(GameObject go, float duration, Vector3 pos, bool worldSpace)
+	{
+		TweenPosition comp = Begin<TweenPosition>(go, duration);
+		comp.worldSpace = worldSpace;
+		comp.from = comp.value;
+		comp.to = pos;
+		comp.Sample(1f, false);
+		return comp;
+	}
+}

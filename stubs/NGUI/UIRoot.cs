@@ -1,0 +1,8 @@
+// Stand-in for NGUI's UIRoot (the top of an NGUI hierarchy), written from the scripts' calls.
+using UnityEngine;
+
+public class UIRoot : MonoBehaviour
+{
+	public int manualHeight = 720;
+	public int manualWidth = 1280;
+}
