@@ -1,0 +1,80 @@
+using System.Text;
+using Dalsanex.Net.Client;
+using Dalsanex.Net.Constants;
+using Lidgren.Network;
+using Xunit;
+
+namespace Tests
+{
+	public class PacketTests
+	{
+		static DalsanexPacket Make(ushort id, int flags, string payload)
+		{
+			var p = new DalsanexPacket();
+			byte[] bytes = Encoding.UTF8.GetBytes(payload);
+			p.PacketHeader.PacketType = (byte)DALSANEX_MESSAGE_TYPES.BATTLE_PACKET;
+			p.PacketHeader.Flags = flags;
+			p.PacketHeader.PacketId = id;
+			p.PacketHeader.PayloadNumBytes = bytes.Length;
+			p.PacketData.Write(bytes);
+			return p;
+		}
+
+		[Fact]
+		public void HeaderRoundTrip()
+		{
+			var buf = new NetBuffer();
+			Make((ushort)PacketIds.ZP_DIG, 0x100, "{\"rcode\":3}").Serialize(buf);
+			Assert.Equal(DalsanexPacketHeader.GetSize() + 11, buf.LengthBytes);
+
+			DalsanexPacket back;
+			DalsanexPacket.Deserialize(buf, out back);
+			Assert.Equal((byte)DALSANEX_MESSAGE_TYPES.BATTLE_PACKET, back.PacketType);
+			Assert.Equal((ushort)PacketIds.ZP_DIG, back.PacketId);
+			Assert.Equal("{\"rcode\":3}", Encoding.UTF8.GetString(back.Data));
+			Assert.Contains("ZP_DIG", back.PacketHeader.ToString());
+
+			var msg = A2XClientMessage.FromPacket(back);
+			Assert.True(msg.IsEncodingJson());
+			Assert.Equal(3, msg.ReturnCode);
+		}
+
+		[Fact]
+		public void EnumAndFlagExtensions()
+		{
+			Assert.Equal("armor_helmet", BodyParts.Helmet.ToBodyPart());
+			Assert.Equal("weapon", BodyParts.Weapon.ToBodyPart());
+			Assert.Equal(ServiceTypes.SERVICE_TYPE_BATTLE, DALSANEX_MESSAGE_TYPES.BATTLE_PACKET.ToServiceType());
+			Assert.Equal(ServiceTypes.SERVICE_TYPE_NONE, DALSANEX_MESSAGE_TYPES.SYSTEM_PACKET.ToServiceType());
+
+			int flags = 1;
+			FlagExtensions.SetFlag(ref flags, 4, true);
+			Assert.Equal(5, flags);
+			Assert.Equal(new string('0', 29) + "101", FlagExtensions.ToString(flags));
+			FlagExtensions.SetFlag(ref flags, 1, false);
+			Assert.Equal(4, flags);
+		}
+
+		// Packets the client cannot take, and the delivery rule of packet ids.
+		[Fact]
+		public void BadPacketsAndDeliveryMethods()
+		{
+			Assert.Null(A2XClientMessage.FromPacket(Make(0x7777, 0x100, "{}")));
+			Assert.Null(A2XClientMessage.FromPacket(Make((ushort)PacketIds.ZP_DIG, 0, "{}")));
+
+			var shortBuf = new NetBuffer();
+			shortBuf.Write((byte)1);
+			Assert.Throws<NetException>(() => new DalsanexPacket().Deserialize(shortBuf));
+
+			var truncated = new NetBuffer();
+			var p = Make((ushort)PacketIds.ZP_DIG, 0x100, "{}");
+			p.PacketHeader.PayloadNumBytes = 50;
+			p.Serialize(truncated);
+			Assert.Throws<NetException>(() => new DalsanexPacket().Deserialize(truncated));
+
+			Assert.Equal(NetDeliveryMethod.UnreliableSequenced, PacketUtil.GetDeliveryMethod((ushort)PacketIds.ZP_HELLO2));
+			Assert.Equal(NetDeliveryMethod.ReliableUnordered, PacketUtil.GetDeliveryMethod((ushort)PacketIds.ZP_HELLO3));
+			Assert.Equal(NetDeliveryMethod.ReliableOrdered, PacketUtil.GetDeliveryMethod((ushort)PacketIds.ZP_PING));
+		}
+	}
+}
