@@ -1,0 +1,7 @@
+/// <summary>
+/// Web API result codes ("rcode").
+/// </summary>
+public enum Errors
+{
+    OK = 0,
+}

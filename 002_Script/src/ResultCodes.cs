@@ -1,0 +1,7 @@
+/// <summary>
+/// Real-time reply codes.
+/// </summary>
+public enum ResultCodes
+{
+    SUCCESS = 0,
+}
