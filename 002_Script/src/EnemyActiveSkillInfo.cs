@@ -1,6 +1,10 @@
 using System ;
 using System.Collections.Generic ;
 
-public class EnemyActiveSkillInfo
+//
+//	A monster's regular skill; only monsters of Grade or above use it
+//
+public class EnemyActiveSkillInfo : EnemySkillInfo
 {
+	public int		Grade ;
 }

@@ -1,6 +1,9 @@
 using System ;
 using System.Collections.Generic ;
 
-public class EnemyFrameSkillInfo
+//
+//	A monster's skill in its fixed turn rotation
+//
+public class EnemyFrameSkillInfo : EnemySkillInfo
 {
 }

@@ -1,7 +1,8 @@
-/// <summary>
-/// Slots of a player's entry in the party game team: the hero at 0, the ally it brings at 1.
-/// </summary>
+//
+//	Who sits in which slot of the player's party game entry
+//
 public enum EntryUsnIndex
 {
-    Ally = 1,
+	Hero,
+	Ally,
 }

@@ -33,6 +33,9 @@ public class GameData<TData, TInfo> where TData : GameData<TData, TInfo>, new ()
 
 				TInfo info = new TInfo () ;
 				row.FillObject ( info ) ;
+				ItemBase item = info as ItemBase ;
+				if ( item != null )
+					item.JsonIndex = m_InfoList.Count ;
 				m_InfoList.Add ( info ) ;
 			}
 		}

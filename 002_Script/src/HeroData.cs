@@ -8,6 +8,7 @@ public class HeroInfo : GameInfo
 {
 	public string	Name ;
 	public string	JobId ;
+	public string	Icon ;
 	public string	ActorNameMan ;
 	public string	ActorNameWoman ;
 	public string	BasicSkillId ;
@@ -16,6 +17,31 @@ public class HeroInfo : GameInfo
 	public List<HeroSkillInfo> SkillActives = new List<HeroSkillInfo> () ;
 	public List<HeroSkillInfo> SkillPassives = new List<HeroSkillInfo> () ;
 	public List<string> SceneAni = new List<string> () ;
+	public List<VoiceInfo> Voice = new List<VoiceInfo> () ;
+
+	/// <summary>
+	/// The clip of the kind at the index (the first when out of range); null when there is none.
+	/// </summary>
+	public string GetVoice ( string type, int index )
+	{
+		VoiceInfo voice = Voice.Find ( ( VoiceInfo v ) => { return v.Type == type ; } ) ;
+		if ( voice == null || voice.Data.Count == 0 )
+			return null ;
+		if ( index < 0 || index >= voice.Data.Count )
+			index = 0 ;
+		return voice.Data[index] ;
+	}
+
+	/// <summary>
+	/// A random clip of the kind; null when there is none.
+	/// </summary>
+	public string GetRandomVoice ( string type )
+	{
+		VoiceInfo voice = Voice.Find ( ( VoiceInfo v ) => { return v.Type == type ; } ) ;
+		if ( voice == null || voice.Data.Count == 0 )
+			return null ;
+		return voice.Data[UnityEngine.Random.Range ( 0, voice.Data.Count )] ;
+	}
 
 	/// <summary>
 	/// The default item for a slot: "Weapon", or an armour slot named as the armour's Type

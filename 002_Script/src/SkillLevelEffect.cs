@@ -11,6 +11,7 @@ public class SkillLevelEffect
 	public string	Name ;
 	public string	Desc ;
 	public string	Icon ;
+	public string	IconDesc ;
 	public List<TargetEffect> Effects = new List<TargetEffect> () ;
 
 	/// <summary>

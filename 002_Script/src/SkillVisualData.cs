@@ -6,6 +6,8 @@ public class SkillVisualInfo : GameInfo
 	public string	AnimClip ;
 	public int		HitCount ;
 	public string	Sound ;
+	public string	Projectile ;
+	public float	ProjectileSpeed ;
 	public List<KeyEffectInfo> KeyList = new List<KeyEffectInfo> () ;
 
 	/// <summary>
