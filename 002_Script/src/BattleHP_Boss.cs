@@ -76,7 +76,7 @@ public class BattleHP_Boss : BattleHP
 
     private void CreateSkillIcons(CMonster target)
     {
-        var monsterEnemyInfo = MonsterEnemyInfo.GetData(target.Status.ID);
+        var monsterEnemyInfo = MonsterEnemyData.GetData(target.Status.ID);
 
         //정기스킬
         if (monsterEnemyInfo.ActiveSkills.Count > 0)
@@ -160,7 +160,7 @@ public class BattleHP_Boss : BattleHP
 
     public override void UpdateTurn(int turnCount)
     {
-        var monsterEnemyInfo = MonsterEnemyInfo.GetData(m_Actor.Status.ID);
+        var monsterEnemyInfo = MonsterEnemyData.GetData(m_Actor.Status.ID);
 
         //정기스킬
         if (m_Actor.Skill.ActiveSkills.Count > 0)

@@ -30,7 +30,7 @@ public class DropItemIcon : MonoBehaviour
 		
 		// 타입을 고쳐 본다.
 		if (type == ItemTypes.Material.ToString()) {
-			var data = GameData.Material.GetData( id );
+			var data = MaterialData.GetData( id );
 			if (data.Type == MaterialTypes.Piece.ToString()) {
 				resPath += "Piece";
 			}
@@ -116,7 +116,7 @@ public class DropItemIcon : MonoBehaviour
 		if (type == "Weapon") {
 			m_Bg.gameObject.SetActive( true );
 			m_Frame.gameObject.SetActive( true );
-			var data	= GameData.Weapon.GetData(id);
+			var data	= WeaponData.GetData(id);
 			m_Icon.atlas		= NGUIScene.GetAtlas(UI_Utill.GetItemAtlas(data));
 			m_Icon.spriteName	= data.Icon;
 			// The quality is narrowed through byte, so values above 255 wrap before the enum cast.
@@ -126,7 +126,7 @@ public class DropItemIcon : MonoBehaviour
 		} else if (type == "Armor") {
 			m_Bg.gameObject.SetActive( true );
 			m_Frame.gameObject.SetActive( true );
-			var data	= GameData.Armor.GetData(id);
+			var data	= ArmorData.GetData(id);
 			m_Icon.atlas		= NGUIScene.GetAtlas(UI_Utill.GetItemAtlas(data));
 			m_Icon.spriteName	= data.Icon;
 			m_Bg.spriteName		= BaseIcon.GetBGSpriteNameByQuality((ItemQualitys)(byte)Quality);
@@ -135,7 +135,7 @@ public class DropItemIcon : MonoBehaviour
 		} else if (type == "Accessory") {
 			m_Bg.gameObject.SetActive( true );
 			m_Frame.gameObject.SetActive( true );
-			var data	= GameData.Accessory.GetData(id);
+			var data	= AccessoryData.GetData(id);
 			m_Icon.atlas		= NGUIScene.GetAtlas(UI_Utill.GetItemAtlas(data));
 			m_Icon.spriteName	= data.Icon;
 			m_Bg.spriteName		= BaseIcon.GetBGSpriteNameByQuality((ItemQualitys)(byte)Quality);
@@ -144,7 +144,7 @@ public class DropItemIcon : MonoBehaviour
 		} else if (type == "Material") {
 			m_Bg.gameObject.SetActive( true );
 			m_Frame.gameObject.SetActive( true );
-			var data	= GameData.Material.GetData(id);
+			var data	= MaterialData.GetData(id);
 			m_Icon.atlas		= NGUIScene.GetAtlas(UI_Utill.GetItemAtlas(data));
 			m_Icon.spriteName	= data.Icon;
 			// Materials take their quality from game data, and the Quality argument is ignored.

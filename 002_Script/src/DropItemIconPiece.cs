@@ -14,7 +14,7 @@ public class DropItemIconPiece : DropItemIcon
 			return;
 		}
 
-		var data = GameData.Material.GetData(id);
+		var data = MaterialData.GetData(id);
 		if (data.Type != Dalsanex.Net.Constants.MaterialTypes.Piece.ToString()) {
 			return;
 		}

@@ -46,10 +46,10 @@ public class WorldButton : MonoBehaviour
 		// A new boss tag is created on every call.
 		var tag = PartyMapBossTag.Create (m_UIDummy);
 
-		var field = GameData.PartyField.GetData (info.party_field_id);
+		var field = PartyFieldData.GetData (info.party_field_id);
 		// The boss shown comes from the map of the first step, so Steps must not be empty.
 		var mapId = field.Steps [0].MapId;
-		var map = GameData.Map.GetData (mapId);
+		var map = MapData.GetData (mapId);
 		var bossId = map.FindBossId (MonsterTypes.Boss);
 		tag.SetData (bossId, field.Name, info.is_open);
 
