@@ -1,6 +1,5 @@
 using System.Collections;
 using UnityEngine;
-using Ez;
 /// <summary>
 /// Keeps a UI element at a character's head. The coroutine runs on the UI's own MonoBehaviour, so
 /// it ends with that object.

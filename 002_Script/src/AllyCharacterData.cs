@@ -1,7 +1,7 @@
 using System ;
 using System.Collections.Generic ;
 using UnityEngine ;
-using Dalsanex.Net ;
+using Constants = Dalsanex.Net.Constants;
 
 //
 // Ally

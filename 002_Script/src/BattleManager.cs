@@ -1,4 +1,3 @@
-using A2X;
 using Dalsanex.Net.Client;
 using Dalsanex.Net.Constants;
 using Dalsanex.Net.Protobuf;

@@ -1,12 +1,9 @@
 using System;
 using System.Collections;
-using Dalsanex.Client.ClientEnum;
 using UnityEngine;
-using UnityEngine.UI;
 using Dalsanex.Net.Client;
 using Dalsanex.Net.Constants;
 using System.Collections.Generic;
-using DalsanexProto;
 
 public class CFieldMonster : CMonster
 {

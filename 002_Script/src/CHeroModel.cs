@@ -1,6 +1,5 @@
 using UnityEngine;
 using System;
-using Dalsanex.Msg;
 
 /// <summary>
 /// Hero body model: a base body plus equipment pieces kept per MeshSlot, with costume and armor

@@ -1,7 +1,6 @@
 using UnityEngine;
 using Dalsanex.Net.Constants;
 using fastJSON;
-using SharedData;
 
 /// <summary>
 /// A monster skill first fires on turn ActiveTurn + RepeatTurn and then every RepeatTurn turns

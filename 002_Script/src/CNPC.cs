@@ -1,8 +1,6 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
-using A2XClient;
-using DalsanexMsgModels;
 
 /// <summary>
 /// NPC driven by coroutine states assigned to executeState; physics only runs while strolling or
@@ -218,7 +216,7 @@ public class CNPC : CActor {
 	/// </summary>
 	public static void CameraSequence(PCameraStep sequence, System.Action On_StepCompleted = null, bool isAnim = true) {
 		if (SequenceNPC == null) {
-			A2XClient.A2X.Log("SequenceNPC is null!!!! = " + sequence);
+			A2X.Log("SequenceNPC is null!!!! = " + sequence);
 			return;
 		}
 		

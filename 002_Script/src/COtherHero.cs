@@ -157,7 +157,7 @@ public class COtherHero : CHero {
 	public override void GettingFieldItem(GameObject itemObj, System.Action<GameObject> onCollectAnimEnd = null)
 	{
 		if (itemObj == null) {
-			A2XClient.A2X.LogError ("itemObj == null");
+			A2X.LogError ("itemObj == null");
 			return;
 		}
 		//HERO Class Call

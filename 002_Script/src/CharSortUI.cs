@@ -1,5 +1,4 @@
 using Dalsanex.Net.Constants;
-using Dalsanex.Server.Entity;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using Dalsanex.Net.Constants;
 using fastJSON;
 using Facebook.Unity;
-using A2XDefine;
 
 #region Battle Item UI (드랍아이템, 골드 획득 표시) 위치
 //여러 상황에서 Battle Item UI의 위치가 바뀌야 한다. 배틀때, 또 파티게임때,,, 해당 상황에서 Battle Gain Item의 위치를 바꾸는 코드

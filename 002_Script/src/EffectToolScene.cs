@@ -1,5 +1,4 @@
 using UnityEngine;
-using ElementSpace;
 
 /// <summary>
 /// Scene host with nothing to load; initialization finishes at once.

@@ -1,6 +1,5 @@
 using UnityEngine;
 using System;
-using Dalsanex.Server.Entity;
 
 /// <summary>
 /// Guide character that appears after the screen has gone untouched, suggests an action for the

@@ -1,5 +1,4 @@
 using Dalsanex.Net.Constants;
-using Dalsanex.Server.Entity;
 using fastJSON;
 using System;
 using System.Collections;

@@ -1,7 +1,6 @@
 using UnityEngine;
 
 using fastJSON;
-using ServerDataDefine;
 using ClientCommon;
 
 /// <summary>

@@ -4,7 +4,6 @@ using System.IO;
 
 using fastJSON;
 using UnityEngine;
-using UnityEngine.Events;
 
 /// <summary>
 /// Holds the event list from the last successful ReqData, plus per-type views of it that are built

@@ -3,10 +3,7 @@ using System.Collections.Generic;
 using System.Text;
 
 using UnityEngine;
-using UnityEngine.Events;
 using fastJSON;
-using Mobirum.Utills;
-using Mobirum;
 
 /// <summary>
 /// Process-wide settings loaded once at startup from PlayerPrefs and the ConnectURL resource.

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Dalsanex.Net.Constants;
-using ZR_Package;
 
 public class GuideData : GameData_EX<GuideData, GuideInfo>
 {

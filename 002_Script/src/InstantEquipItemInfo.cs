@@ -1,7 +1,6 @@
 using UnityEngine;
 
 using Constants = Dalsanex.Net.Constants;
-using DalsanexMsgModels;
 
 public class InstantEquipItemInfo : InstantEquipItemInfoNoStat
 {

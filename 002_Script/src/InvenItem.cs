@@ -2,7 +2,6 @@ using UnityEngine;
 using System;
 using fastJSON;
 using Dalsanex.Net.Constants;
-using CustomLitJson;
 
 public class InvenItem
 {

@@ -1,7 +1,6 @@
 using UnityEngine;
 
 using fastJSON;
-using ServerDataDefine;
 using ClientCommon;
 
 public class LanguageSelectDialog : A2X_PopupBase

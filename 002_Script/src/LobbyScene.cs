@@ -2,10 +2,7 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 using fastJSON;
-using Holoville.HOTween;
-using Holoville.HOTween.Core;
 using Dalsanex.Net;
-using DalsanexMsg;
 using System;
 using UnityEngine.SceneManagement;
 

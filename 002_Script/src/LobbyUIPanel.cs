@@ -3,7 +3,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine.SceneManagement;
-using com.ziplinegames.moai;
 using fastJSON;
 
 /// <summary>

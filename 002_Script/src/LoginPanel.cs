@@ -1,8 +1,6 @@
 using UnityEngine;
 using System;
 using ClientCommon;
-using ServerDataDefine;
-using BestHTTP.JSON;
 using fastJSON;
 
 public class LoginPanel : Panel

@@ -5,7 +5,6 @@ using System.Collections;
 using System.Collections.Generic;
 using fastJSON;
 using System.Text;
-using Prime31;
 using Dalsanex.Net.Constants;
 
 /// <summary>

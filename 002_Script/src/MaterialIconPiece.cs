@@ -1,7 +1,6 @@
 using UnityEngine;
 using Dalsanex.Net.Constants;
 using System.Collections.Generic;
-using Dalsanex.Message;
 
 // 조각 영웅 아이콘
 public class MaterialIconPiece : MaterialIcon

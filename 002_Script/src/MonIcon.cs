@@ -1,6 +1,5 @@
 using UnityEngine;
 using Dalsanex.Net.Constants;
-using Dalsanex.Message;
 
 /// <summary>
 /// Character icon filled from monster enemy data instead of an actor or ally.

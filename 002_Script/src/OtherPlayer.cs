@@ -1,7 +1,4 @@
 using UnityEngine;
-using Dalsanex.Msg;
-using Dalsanex.Msg.Lobby;
-using Dalsanex.Msg.Field;
 using Dalsanex.Net.Constants;
 using System.Collections.Generic;
 public class OtherPlayerInfo

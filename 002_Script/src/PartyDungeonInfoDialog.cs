@@ -1,6 +1,5 @@
 using Dalsanex.Net;
 using fastJSON;
-using Dalsanex.Net.Models;
 using System;
 using System.Collections.Generic;
 using System.Linq;

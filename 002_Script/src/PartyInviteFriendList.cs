@@ -1,7 +1,5 @@
 using fastJSON;
 using System.Collections.Generic;
-using Dalsanex.Net.Models.Serializer;
-using GameDataEnum;
 
 /// <summary>
 /// Friend list for party invites that keeps a per-friend selection keyed by usn.

@@ -2,7 +2,6 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 using System.Collections;
-using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
 
 /// <summary>

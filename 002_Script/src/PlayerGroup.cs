@@ -7,9 +7,7 @@ using System.Collections.Generic;
 using fastJSON;
 
 using Dalsanex;
-using Dalsanex.Utils;
 using Dalsanex.Net.Protobuf;
-using Dalsanex.Net.Enums;
 using Dalsanex.Net.Constants;
 
 /* 플레이어 그룹

@@ -3,7 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using fastJSON;
-using Dalsanex.Net;
+using Constants = Dalsanex.Net.Constants;
 
 public class PlayerHeros : MonoSingleton<PlayerHeros>
 {

@@ -4,7 +4,6 @@ using System.Text;
 using Random = UnityEngine.Random;
 using fastJSON;
 using Dalsanex.Net.Constants;
-using FullInspector;
 using UnityEngine.SceneManagement;
 
 public class PlayerInventory : MonoSingleton<PlayerInventory> {

@@ -1,6 +1,5 @@
 using fastJSON;
 
-using DalsaNexShortMsg;
 using System;
 using System.Collections;
 using System.Collections.Generic;

@@ -1,6 +1,5 @@
 using fastJSON;
 
-using DalsaNexShortMsg;
 using UnityEngine;
 
 

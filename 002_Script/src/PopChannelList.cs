@@ -1,5 +1,4 @@
 using UnityEngine;
-using DalsaNexShortMsg;
 using System.Collections.Generic;
 using fastJSON;
 

@@ -1,7 +1,5 @@
 using System;
 
-using GameDataEditor;
-using CodeStage.AntiCheat.ObscuredTypes;
 using UnityEngine;
 using Dalsanex.Net.Constants;
 

@@ -1,5 +1,4 @@
 using UnityEngine;
-using RALTENIA;
 using fastJSON;
 
 /// <summary>

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
 using System.Linq;
-using RALTENIA;
 
 /// <summary>
 /// Field detail popup showing the description, the monster list and the current team, with team

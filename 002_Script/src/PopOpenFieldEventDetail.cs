@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
 using System.Linq;
-using RALTENIA;
 
 /// <summary>
 /// Lists the active field events and, for elite and portal events, their possible drops.

@@ -1,9 +1,7 @@
-using System.Runtime.Remoting.Messaging;
 using Dalsanex.Net;
 using Dalsanex.Net.Constants;
 using UnityEngine;
 using fastJSON;
-using LitJson;
 
 /// <summary>
 /// Open-field bag popup. Instance points at the live copy and is cleared in OnDestroy.

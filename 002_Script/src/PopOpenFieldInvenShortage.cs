@@ -1,9 +1,7 @@
-using System.Runtime.Remoting.Messaging;
 using Dalsanex.Net;
 using Dalsanex.Net.Constants;
 using UnityEngine;
 using fastJSON;
-using LitJson;
 
 /// <summary>
 /// Shown when the field bag overflows. It lists the overflow items and offers three choices:

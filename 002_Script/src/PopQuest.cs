@@ -1,11 +1,7 @@
 using ClientCommon;
-using DalsanexClientModel;
 using fastJSON;
 using System.Linq;
-using UI_Utill_2;
-using UI_Utill_2.DataSource;
 using UnityEngine;
-using Zero.Tutorial;
 
 /// <summary>
 /// Full-screen quest popup. Chapters come from QuestChapterData, and chapter id "Event" is kept

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using fastJSON;
-using DalsanexClientEvent;
 
 public class PopQuestDetail : A2X_PopupBase
 {

@@ -1,4 +1,3 @@
-using App.ClientData;
 using System;
 using System.Collections;
 using System.Collections.Generic;

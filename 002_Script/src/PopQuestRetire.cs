@@ -1,4 +1,3 @@
-using App.ClientData;
 using System;
 
 /// <summary>

@@ -1,4 +1,3 @@
-using App.ClientData;
 using UnityEngine;
 
 /// <summary>

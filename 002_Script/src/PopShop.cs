@@ -1,8 +1,6 @@
 using UnityEngine;
 
 using System;
-using FullSerializer;
-using A2XForm;
 using fastJSON;
 
 /// <summary>

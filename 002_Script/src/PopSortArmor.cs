@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
 using System.Linq;
-using Dalsanex.Shared;
 using Dalsanex.Net.Constants;
 
 public class PopSortArmor : A2X_PopupBase

@@ -4,7 +4,6 @@ using UnityEngine;
 using fastJSON;
 using Dalsanex.Net.Constants;
 using Dalsanex.Net.Client;
-using Dalsanex.Net.Models;
 
 /// <summary>
 /// Duel scene: waits for DUEL_START, then hands the battle data to BattleManager.

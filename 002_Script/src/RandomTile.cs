@@ -2,6 +2,7 @@ using UnityEngine;
 using System.Collections.Generic;
 using fastJSON;
 using Dalsanex.Net.Constants;
+using Constants = Dalsanex.Net.Constants;
 
 /// <summary>
 /// Scene component for one field or dungeon map; places and tracks its monsters, gather objects and

@@ -1,8 +1,5 @@
 using UnityEngine;
-using Dalsanex.MsgModel;
 using Dalsanex.Net.Constants;
-using Dalsanex.Net.Packet;
-using Dalsanex.Net.Models;
 public class ShopProductCardETC : ShopProductCard {
     public UILabel m_lblRemainCount;
     public GameObject m_iconDummy;

@@ -1,7 +1,6 @@
 using UnityEngine;
 using Dalsanex.Net.Constants;
 using Facebook.Unity;
-using DalsanexMsgModels;
 
 /// <summary>
 /// Shop card for a product bought with friend points; clicking anywhere on the card starts the

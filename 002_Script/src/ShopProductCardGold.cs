@@ -1,6 +1,5 @@
 using UnityEngine;
 using Facebook.Unity;
-using DalsanexMsgModels;
 
 /// <summary>
 /// Gold shop card; buys immediately with no confirmation popup, passing index 0.

@@ -1,6 +1,5 @@
 using UnityEngine;
 using Facebook.Unity;
-using DalsanexMsgModels;
 using fastJSON;
 
 /// <summary>

@@ -1,6 +1,7 @@
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
+using Dalsanex.Net.Constants;
 
 /// <summary>
 /// Queues status texts for an actor in a grid, one every 0.5 s, and keeps one instance per actor

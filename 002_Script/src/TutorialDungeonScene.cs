@@ -4,7 +4,6 @@ using System.Collections;
 using System.Collections.Generic;
 
 using fastJSON;
-using Pathfinding;
 
 public class TutorialDungeonScene : Scene
 {    

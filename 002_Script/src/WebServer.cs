@@ -3,13 +3,11 @@ using System.Text;
 using System.Collections;
 using System.Collections.Generic;
 
-using A2XClientCore;
 using fastJSON;
 
 using UnityEngine;
 
 using Dalsanex;
-using Dalsanex.Message;
 using Facebook.Unity;
   
 
