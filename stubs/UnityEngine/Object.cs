@@ -113,7 +113,7 @@ namespace UnityEngine
 
 		static bool IsSerialized(FieldInfo f)
 		{
-			if (f.IsInitOnly || f.IsLiteral || f.IsNotSerialized) return false;
+			if (f.IsInitOnly || f.IsLiteral || f.IsDefined(typeof(NonSerializedAttribute), false)) return false;
 			return f.IsPublic || f.IsDefined(typeof(SerializeField), true);
 		}
 
@@ -141,7 +141,7 @@ namespace UnityEngine
 					nl.Add(TryCopyValue(item, et, map, depth + 1, out object e) ? e : null);
 				result = nl; return true;
 			}
-			if (vt.IsSerializable && vt.IsClass)
+			if (vt.IsClass && vt.IsDefined(typeof(SerializableAttribute), false))
 			{
 				object n = System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(vt);
 				ConstructorInfo ctor = vt.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null);
