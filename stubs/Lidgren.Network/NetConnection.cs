@@ -25,10 +25,5 @@ namespace Lidgren.Network
 		{
 			Peer.Disconnect(this, byeMessage);
 		}
-
-		public override string ToString()
-		{
-			return "[NetConnection to " + RemoteEndPoint + " " + Status + "]";
-		}
 	}
 }
