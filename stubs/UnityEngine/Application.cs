@@ -91,6 +91,7 @@ namespace UnityEngine
 		public static float timeSinceLevelLoad { get { return time - s_LevelLoadTime; } }
 		public static float realtimeSinceStartup { get { return (float)UnityHost.s_Clock.Elapsed.TotalSeconds; } }
 		public static int frameCount { get; internal set; }
+		internal static void Reset() { time = deltaTime = unscaledTime = unscaledDeltaTime = s_LevelLoadTime = 0f; frameCount = 0; timeScale = 1f; }
 		internal static void Advance(float unscaled)
 		{
 			unscaledDeltaTime = unscaled;

@@ -96,6 +96,8 @@ namespace UnityEngine
 			s_PendingDestroy.Clear(); s_PendingScenes.Clear(); s_PendingOps.Clear();
 			QuitRequested = false;
 			SceneManager.s_Active = null;
+			SceneManager.s_Loaded.Clear();
+			Time.Reset();
 		}
 
 		static bool IsLive(MonoBehaviour mb) { return !mb.m_Destroyed && mb.m_Enabled && mb.m_Awoken && mb.m_GameObject.activeInHierarchy; }
@@ -123,7 +125,7 @@ namespace UnityEngine
 				if (!includeInactive && !go.activeInHierarchy) continue;
 				if (type.IsInstanceOfType(go)) { yield return go; continue; }
 				foreach (Component c in go.m_Components.ToArray())
-					if (!c.m_Destroyed && type.IsInstanceOfType(c) && (includeInactive || !(c is Behaviour b) || b.m_Enabled)) yield return c;
+					if (!c.m_Destroyed && type.IsInstanceOfType(c)) yield return c;
 			}
 		}
 		internal static Type FindType(string name)
