@@ -1233,7 +1233,7 @@ public class BattlePanel : A2X_UI_Base
         if (WebSocket.IsSendedPacket(PacketIds.ZP_PLAYER_OPTION))
             return;
 
-        if (BattleManager.instance.m_BattleSequence == BattleManager.BATTLE_SEQUENCE.BATTLE_NONE || BattleManager.instance.IsBattleReadyComplete == false)
+        if (BattleManager.instance.m_BattleSequence == BattleSequence.None || BattleManager.instance.IsBattleReadyComplete == false)
             return;
 
         float newBattleSpeed = 0;

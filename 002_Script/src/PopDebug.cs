@@ -495,7 +495,7 @@ public class PopDebug : A2X_PopupBase
                     TutorialData.CreateFromFile(false);
 					string testID = ExtendPlayerPrefs.GetStringUTF8("TestTutorialID", "100");
 					TutorialManager._isDebug = true;
-					TutorialManager.curType = TutorialManager.Type.Null;
+					TutorialManager.curType = 0;
 					PlayerHeros.Account.OptionClear();
 					
 					PopInstantInput pop = PopInstantInput.Pop((str) =>
@@ -517,7 +517,7 @@ public class PopDebug : A2X_PopupBase
 				{
 					TutorialManager._isDebug = false;
 					TutorialManager._isTestScript = false;
-					TutorialManager.curType = TutorialManager.Type.Null;
+					TutorialManager.curType = 0;
 					TutorialManager._autoClickForTest = false;
 					TutorialManager.Stop();
 					MonoSingleton<TutorialManager>.instance.SaveTutorial(0, "MainTutorialComplete");

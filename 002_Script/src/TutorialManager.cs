@@ -22,6 +22,14 @@ public class TutorialManager : MonoSingleton<TutorialManager>
     private Coroutine _curCoroutine = null;
     
     /// <summary>
+    /// Named main tutorial PKs. Main tutorials are numbered in steps of 100, so the second is 200.
+    /// </summary>
+    public enum CurType
+    {
+        SECOND = 200,
+    }
+
+    /// <summary>
     /// Backing store for curType. 0 means no tutorial is running; values below 10000 are main
     /// tutorials and values of 10000 or more are event tutorials.
     /// </summary>
