@@ -1,7 +1,6 @@
 using System ;
 using System.Collections.Generic ;
 using UnityEngine ;
-using Dalsanex.Net ;
 
 public class ArmorInfo : EquipItemBase
 {

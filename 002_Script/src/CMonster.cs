@@ -2,7 +2,6 @@ using UnityEngine;
 using System.Collections;
 using Dalsanex.Net.Constants;
 using System.Collections.Generic;
-using Dalsanex.Net;
 
 public class CMonster : CActor
 {

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Dalsanex.Net ;
 
 public class CashProductPriceInfo
 {

@@ -5,7 +5,6 @@ using System.Linq;
 using UnityEngine;
 using jsonData = fastJSON.JsonData;
 using DalsanexMsgType = Dalsanex.Net.Client.PacketIds;
-using Dalsanex.Net;
 using Dalsanex.Net.Client;
 using Dalsanex.Net.Constants;
 using fastJSON;

@@ -1,5 +1,4 @@
 using UnityEngine;
-using Dalsanex.Net;
 using Dalsanex.Net.Constants;
 using System;
 

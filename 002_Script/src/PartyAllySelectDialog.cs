@@ -1,7 +1,6 @@
 using fastJSON;
 using System;
 using System.Collections.Generic;
-using Dalsanex.Net;
 
 /// <summary>
 /// Lets the player pick a party ally from their ally list and sends the choice to the server; the

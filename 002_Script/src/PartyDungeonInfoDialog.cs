@@ -1,4 +1,3 @@
-using Dalsanex.Net;
 using fastJSON;
 using System;
 using System.Collections.Generic;

@@ -6,7 +6,6 @@ using System.Collections.Generic;
 
 using fastJSON;
 
-using Dalsanex;
 using Dalsanex.Net.Protobuf;
 using Dalsanex.Net.Constants;
 

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using UnityEngine;
 
 using fastJSON;
-using Dalsanex.Net;
 using Dalsanex.Net.Constants;
 
 

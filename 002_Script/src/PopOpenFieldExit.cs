@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using Dalsanex.Net;
 using Dalsanex.Net.Constants;
 using fastJSON;
 using UnityEngine;

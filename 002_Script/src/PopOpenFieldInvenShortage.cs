@@ -1,4 +1,3 @@
-using Dalsanex.Net;
 using Dalsanex.Net.Constants;
 using UnityEngine;
 using fastJSON;

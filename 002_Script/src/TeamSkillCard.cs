@@ -1,5 +1,4 @@
 using System;
-using Dalsanex.Net;
 using UnityEngine;
 
 /// <summary>

@@ -7,7 +7,6 @@ using fastJSON;
 
 using UnityEngine;
 
-using Dalsanex;
 using Facebook.Unity;
   
 
