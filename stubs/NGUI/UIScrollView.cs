@@ -68,6 +68,9 @@ public class UIScrollView : MonoBehaviour
 
 	public bool RestrictWithinBounds(bool instant) { return false; }
 
+	// Content bounds are not tracked here.
+	public void InvalidateBounds() { }
+
 	public void UpdateScrollbars(bool recalculateBounds) { }
 
 	public void SetDragAmount(float x, float y, bool updateScrollbars)

@@ -22,9 +22,10 @@ public class UISprite : UIBasicSprite
 		set { mSpriteName = value; }
 	}
 
-	public bool isGrayScale { get { return m_grayScale; } }
-
+	// Drawn in grey (held only; drawing has no effect).
 	public void GrayScale(bool isGray) { m_grayScale = isGray; }
+
+	public bool IsGray() { return m_grayScale; }
 
 	public override Material material
 	{

@@ -51,6 +51,21 @@ public abstract class UITweener : MonoBehaviour
 	public void PlayForward() { Play(true); }
 	public void PlayReverse() { Play(false); }
 
+	// With reset, the tween first goes back to where the direction starts.
+	public void PlayForward(bool reset)
+	{
+		mForward = true;
+		if (reset) ResetToBeginning();
+		Play(true);
+	}
+
+	public void PlayReverse(bool reset)
+	{
+		mForward = false;
+		if (reset) ResetToBeginning();
+		Play(false);
+	}
+
 	public void Play(bool forward)
 	{
 		mForward = forward;
