@@ -1,0 +1,10 @@
+/// <summary>
+/// The lobby's ribbon banners.
+/// </summary>
+public class LobbyBanner : BannerBase
+{
+	public override void SetData()
+	{
+		SetData(GameEventManager.GetLobbyBannerList());
+	}
+}
