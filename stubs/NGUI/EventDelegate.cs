@@ -1,24 +1,47 @@
 // Stand-in for NGUI's EventDelegate, written from the scripts' calls.
+using System;
 using System.Collections.Generic;
+using System.Reflection;
+using UnityEngine;
 
+// A call to a component's method is kept as its target and method name, so a copy of the object
+// (Instantiate) calls the copy's component; other calls (lambdas) are kept as they are and not copied.
+[Serializable]
 public class EventDelegate
 {
 	public delegate void Callback();
 
-	Callback m_callback;
+	[SerializeField] MonoBehaviour mTarget;
+	[SerializeField] string mMethodName;
+	[NonSerialized] Callback mCallback;
 	public bool oneShot;
 
 	public EventDelegate() { }
-	public EventDelegate(Callback call) { m_callback = call; }
+	public EventDelegate(Callback call) { Set(call); }
 
-	public bool isValid { get { return m_callback != null; } }
+	public bool isValid { get { return mCallback != null || (mTarget != null && !string.IsNullOrEmpty(mMethodName)); } }
 
-	public void Set(Callback call) { m_callback = call; }
+	public void Set(Callback call)
+	{
+		mCallback = call;
+		MonoBehaviour target = call != null ? call.Target as MonoBehaviour : null;
+		mTarget = target;
+		mMethodName = target != null ? call.Method.Name : null;
+	}
 
 	public bool Execute()
 	{
-		if (m_callback == null) return false;
-		m_callback();
+		if (mCallback == null && mTarget != null && !string.IsNullOrEmpty(mMethodName))
+		{
+			for (Type t = mTarget.GetType(); t != null && mCallback == null; t = t.BaseType)
+			{
+				MethodInfo m = t.GetMethod(mMethodName, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly,
+					null, Type.EmptyTypes, null);
+				if (m != null && m.ReturnType == typeof(void)) mCallback = (Callback)Delegate.CreateDelegate(typeof(Callback), mTarget, m);
+			}
+		}
+		if (mCallback == null) return false;
+		mCallback();
 		return true;
 	}
 
@@ -64,11 +87,5 @@ public class EventDelegate
 		if (list == null || del == null) return;
 		del.oneShot = oneShot;
 		list.Add(del);
-	}
-
-	public static bool Remove(List<EventDelegate> list, Callback callback)
-	{
-		if (list == null) return false;
-		return list.RemoveAll(d => d != null && d.m_callback == callback) > 0;
 	}
 }
