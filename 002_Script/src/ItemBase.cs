@@ -30,6 +30,20 @@ public class ItemBase : GameInfo
 	}
 
 	/// <summary>
+	/// The item type the row's table holds: Weapon, Armor, Accessory, Material or Costume; empty
+	/// for others.
+	/// </summary>
+	public static string GetType ( ItemBase info )
+	{
+		if ( info is WeaponInfo )		return "Weapon" ;
+		if ( info is ArmorInfo )		return "Armor" ;
+		if ( info is AccessoryInfo )	return "Accessory" ;
+		if ( info is MaterialInfo )		return "Material" ;
+		if ( info is CostumeInfo )		return "Costume" ;
+		return string.Empty ;
+	}
+
+	/// <summary>
 	/// The row of the item table named by type (Weapon, Armor, Accessory, Material, Costume);
 	/// null for other types or unknown ids.
 	/// </summary>
