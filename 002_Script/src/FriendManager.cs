@@ -7,7 +7,7 @@ using fastJSON;
 /// from the web API, and the players who newly followed (NewFollowerUSN) or followed back
 /// (NewFriendUSN) since the friends popup was last closed.
 /// </summary>
-public class FriendManager
+public class FriendManager : MonoSingleton<FriendManager>
 {
     const int FOLLOWER_PAGE_LIMIT = 20;
     const int RECOMMEND_LIMIT = 10;
@@ -24,6 +24,18 @@ public class FriendManager
         foreach (FriendListType type in Enum.GetValues(typeof(FriendListType)))
             lists.Add(type, new List<FriendCharInfo>());
         return lists;
+    }
+
+    /// <summary>
+    /// A new player session starts with empty lists.
+    /// </summary>
+    public void Init()
+    {
+        foreach (var pair in m_FriendList)
+            Clear(pair.Value);
+        NewFriendUSN.Clear();
+        NewFollowerUSN.Clear();
+        ms_RecommendPage = 1;
     }
 
     public static List<FriendCharInfo> GetList(FriendListType type)
