@@ -29,12 +29,12 @@ public static class NGUIText
 	}
 
 	// Size of the text printed without wrapping.
-	public static Vector2 CalculatePrintedSize(string text, int fontSize, int spacingY)
+	public static Vector2 CalculatePrintedSize(string text, int fontSize)
 	{
 		if (string.IsNullOrEmpty(text)) return Vector2.zero;
 		string[] lines = StripSymbols(text).Split('\n');
 		float w = 0f;
 		foreach (string line in lines) w = Mathf.Max(w, LineWidth(line, fontSize));
-		return new Vector2(w, lines.Length * fontSize + (lines.Length - 1) * spacingY);
+		return new Vector2(w, lines.Length * fontSize);
 	}
 }

@@ -10,6 +10,4 @@ public class UIAtlas : MonoBehaviour
 		get { return material; }
 		set { material = value; }
 	}
-
-	public Texture texture { get { return material != null ? material.mainTexture : null; } }
 }

@@ -7,7 +7,6 @@ public class UIButton : UIButtonColor
 	// The button whose onClick is running.
 	public static UIButton current;
 
-	public bool dragHighlight;
 	public List<EventDelegate> onClick = new List<EventDelegate>();
 
 	[SerializeField] string mNormalSprite;
@@ -22,17 +21,7 @@ public class UIButton : UIButtonColor
 			mNormalSprite = value;
 			if (mSprite == null && tweenTarget != null) mSprite = tweenTarget.GetComponent<UISprite>();
 			if (mSprite == null) mSprite = GetComponent<UISprite>();
-			if (mSprite != null && mState == State.Normal) mSprite.spriteName = value;
-		}
-	}
-
-	public override bool isEnabled
-	{
-		get { return enabled; }
-		set
-		{
-			enabled = value;
-			SetState(value ? State.Normal : State.Disabled, true);
+			if (mSprite != null) mSprite.spriteName = value;
 		}
 	}
 

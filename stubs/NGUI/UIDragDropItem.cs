@@ -4,7 +4,6 @@ using UnityEngine;
 public class UIDragDropItem : MonoBehaviour
 {
 	public bool interactable = true;
-	public bool cloneOnDrag = true;
 
 	protected bool mDragging;
 	protected bool mIsClone;
@@ -23,12 +22,6 @@ public class UIDragDropItem : MonoBehaviour
 	public virtual GameObject StartDragging()
 	{
 		if (!interactable || mDragging) return null;
-		if (!cloneOnDrag)
-		{
-			mDragging = true;
-			OnDragStart();
-			return gameObject;
-		}
 		GameObject clone = NGUITools.AddChild(transform.parent != null ? transform.parent.gameObject : null, gameObject);
 		clone.transform.localPosition = transform.localPosition;
 		UIDragDropItem item = clone.GetComponent<UIDragDropItem>();

@@ -11,24 +11,13 @@ public class UIGrid : UIWidgetContainer
 
 	public Arrangement arrangement = Arrangement.Horizontal;
 	public Sorting sorting = Sorting.None;
-	public UIWidget.Pivot pivot = UIWidget.Pivot.TopLeft;
 	public int maxPerLine;
 	public float cellWidth = 200f;
 	public float cellHeight = 200f;
 	public bool hideInactive;
 	public OnReposition onReposition;
-	public System.Comparison<Transform> onCustomSort;
-
-	protected bool mReposition;
-
-	public bool repositionNow { set { if (value) { mReposition = true; enabled = true; } } }
 
 	protected virtual void Start() { Reposition(); }
-
-	protected virtual void Update()
-	{
-		if (mReposition) Reposition();
-	}
 
 	// The children laid out, in the order of the sorting (inactive ones left out if hideInactive).
 	public List<Transform> GetChildList()
@@ -42,7 +31,6 @@ public class UIGrid : UIWidgetContainer
 		if (sorting == Sorting.Alphabetic) list.Sort((a, b) => string.CompareOrdinal(a.name, b.name));
 		else if (sorting == Sorting.Horizontal) list.Sort((a, b) => a.localPosition.x.CompareTo(b.localPosition.x));
 		else if (sorting == Sorting.Vertical) list.Sort((a, b) => b.localPosition.y.CompareTo(a.localPosition.y));
-		else if (sorting == Sorting.Custom && onCustomSort != null) list.Sort(onCustomSort);
 		return list;
 	}
 
@@ -52,28 +40,10 @@ public class UIGrid : UIWidgetContainer
 		return index < list.Count ? list[index] : null;
 	}
 
-	public int GetIndex(Transform trans) { return GetChildList().IndexOf(trans); }
-
-	public void AddChild(Transform trans)
-	{
-		if (trans == null) return;
-		trans.parent = transform;
-		Reposition();
-	}
-
-	public bool RemoveChild(Transform t)
-	{
-		if (t == null || t.parent != transform) return false;
-		t.parent = null;
-		Reposition();
-		return true;
-	}
-
 	// Places the children cell by cell: along a row (Horizontal) or a column (Vertical),
 	// starting a new line after maxPerLine cells.
 	public virtual void Reposition()
 	{
-		mReposition = false;
 		List<Transform> list = GetChildList();
 		int x = 0, y = 0;
 		for (int i = 0; i < list.Count; ++i)

@@ -4,18 +4,12 @@ using UnityEngine;
 
 public class UIInput : UIWidgetContainer
 {
-	public enum InputType { Standard, AutoCorrect, Password }
-	public enum Validation { None, Integer, Float, Alphanumeric, Username, Name, Filename }
-
-	// The input whose onChange / onSubmit is running.
+	// The input whose onChange is running.
 	public static UIInput current;
 	public static UIInput selection;
 
 	public UILabel label;
-	public InputType inputType = InputType.Standard;
-	public Validation validation = Validation.None;
 	public int characterLimit;
-	public List<EventDelegate> onSubmit = new List<EventDelegate>();
 	public List<EventDelegate> onChange = new List<EventDelegate>();
 
 	[SerializeField] protected string mValue = "";
@@ -48,8 +42,6 @@ public class UIInput : UIWidgetContainer
 		}
 	}
 
-	public string text { get { return value; } set { this.value = value; } }
-
 	public bool isSelected
 	{
 		get { return selection == this; }
@@ -60,20 +52,9 @@ public class UIInput : UIWidgetContainer
 		}
 	}
 
-	// Runs onSubmit, as the return key would.
-	public void Submit()
-	{
-		UIInput previous = current;
-		current = this;
-		try { EventDelegate.Execute(onSubmit); }
-		finally { current = previous; }
-	}
-
-	public void RemoveFocus() { isSelected = false; }
-
 	protected void UpdateLabel()
 	{
 		if (label == null) return;
-		label.text = string.IsNullOrEmpty(mValue) ? mDefaultText : (inputType == InputType.Password ? new string('*', mValue.Length) : mValue);
+		label.text = string.IsNullOrEmpty(mValue) ? mDefaultText : mValue;
 	}
 }

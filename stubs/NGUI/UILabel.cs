@@ -8,10 +8,8 @@ public class UILabel : UIWidget
 
 	[SerializeField] string mText = "";
 	[SerializeField] int mFontSize = 16;
-	[SerializeField] int mSpacingY;
 	[SerializeField] NGUIText.Alignment mAlignment = NGUIText.Alignment.Automatic;
 	[SerializeField] Effect mEffectStyle = Effect.None;
-	[SerializeField] Color mEffectColor = Color.black;
 	[SerializeField] Overflow mOverflow = Overflow.ShrinkContent;
 	[SerializeField] bool mOverflowEllipsis;
 
@@ -31,12 +29,6 @@ public class UILabel : UIWidget
 		set { mFontSize = Mathf.Max(1, value); ProcessText(); }
 	}
 
-	public int spacingY
-	{
-		get { return mSpacingY; }
-		set { mSpacingY = value; }
-	}
-
 	public NGUIText.Alignment alignment
 	{
 		get { return mAlignment; }
@@ -47,12 +39,6 @@ public class UILabel : UIWidget
 	{
 		get { return mEffectStyle; }
 		set { mEffectStyle = value; }
-	}
-
-	public Color effectColor
-	{
-		get { return mEffectColor; }
-		set { mEffectColor = value; }
 	}
 
 	public Overflow overflowMethod
@@ -70,7 +56,7 @@ public class UILabel : UIWidget
 	// Size of the text as printed (wide characters count one font size, others half).
 	public Vector2 printedSize
 	{
-		get { return NGUIText.CalculatePrintedSize(processedText, mFontSize, mSpacingY); }
+		get { return NGUIText.CalculatePrintedSize(processedText, mFontSize); }
 	}
 
 	// The text as shown: under ClampContent, cut to the width (ending in "..." when asked).
@@ -98,7 +84,7 @@ public class UILabel : UIWidget
 	void ProcessText()
 	{
 		if (mOverflow != Overflow.ResizeFreely && mOverflow != Overflow.ResizeHeight) return;
-		Vector2 size = NGUIText.CalculatePrintedSize(mText, mFontSize, mSpacingY);
+		Vector2 size = NGUIText.CalculatePrintedSize(mText, mFontSize);
 		if (mOverflow == Overflow.ResizeFreely) width = Mathf.CeilToInt(size.x);
 		height = Mathf.CeilToInt(size.y);
 	}

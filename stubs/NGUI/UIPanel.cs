@@ -5,15 +5,11 @@ using UnityEngine;
 public class UIPanel : UIRect
 {
 	public enum Clipping { None, TextureMask, SoftClip, ConstrainButDontClip }
-	public enum RenderQueue { Automatic, StartAt, Explicit }
 
 	public delegate void OnClippingMoved(UIPanel panel);
 
-	public static List<UIPanel> list = new List<UIPanel>();
-
 	public OnClippingMoved onClipMove;
 	public List<UIDrawCall> drawCalls = new List<UIDrawCall>();
-	public RenderQueue renderQueue = RenderQueue.Automatic;
 	public int startingRenderQueue = 3000;
 	// Extra draw calls reserved after this panel's own (for effects drawn between panels).
 	public int plusDrawCall;
@@ -24,9 +20,6 @@ public class UIPanel : UIRect
 	[SerializeField] Clipping mClipping = Clipping.None;
 	[SerializeField] Vector4 mClipRange = new Vector4(0f, 0f, 300f, 200f);
 	[SerializeField] Vector2 mClipOffset = Vector2.zero;
-
-	void Awake() { if (!list.Contains(this)) list.Add(this); }
-	void OnDestroy() { list.Remove(this); }
 
 	public override float alpha
 	{
@@ -76,7 +69,6 @@ public class UIPanel : UIRect
 	}
 
 	public float width { get { return GetViewSize().x; } }
-	public float height { get { return GetViewSize().y; } }
 
 	public Vector2 GetViewSize()
 	{

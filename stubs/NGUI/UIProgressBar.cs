@@ -4,31 +4,16 @@ using UnityEngine;
 
 public class UIProgressBar : MonoBehaviour
 {
-	public enum FillDirection { LeftToRight, RightToLeft, BottomToTop, TopToBottom }
-
 	public static UIProgressBar current;
 
 	public List<EventDelegate> onChange = new List<EventDelegate>();
 	public UIWidget foregroundWidget;
-	public UIWidget backgroundWidget;
-	public int numberOfSteps;
 
 	[SerializeField] protected float mValue = 1f;
-	[SerializeField] protected FillDirection mFill = FillDirection.LeftToRight;
-
-	public FillDirection fillDirection
-	{
-		get { return mFill; }
-		set { mFill = value; }
-	}
 
 	public float value
 	{
-		get
-		{
-			if (numberOfSteps > 1) return Mathf.Round(mValue * (numberOfSteps - 1)) / (numberOfSteps - 1);
-			return mValue;
-		}
+		get { return mValue; }
 		set
 		{
 			float v = Mathf.Clamp01(value);
@@ -41,16 +26,6 @@ public class UIProgressBar : MonoBehaviour
 				EventDelegate.Execute(onChange);
 				current = null;
 			}
-		}
-	}
-
-	public float alpha
-	{
-		get { return foregroundWidget != null ? foregroundWidget.alpha : 1f; }
-		set
-		{
-			if (foregroundWidget != null) foregroundWidget.alpha = value;
-			if (backgroundWidget != null) backgroundWidget.alpha = value;
 		}
 	}
 }

@@ -6,32 +6,22 @@ public abstract class UIRect : MonoBehaviour
 	public class AnchorPoint
 	{
 		public Transform target;
-		public float relative;
 		public int absolute;
-
-		public AnchorPoint() { }
-		public AnchorPoint(float relative) { this.relative = relative; }
 	}
 
 	public AnchorPoint leftAnchor = new AnchorPoint();
-	public AnchorPoint rightAnchor = new AnchorPoint(1f);
+	public AnchorPoint rightAnchor = new AnchorPoint();
 	public AnchorPoint bottomAnchor = new AnchorPoint();
-	public AnchorPoint topAnchor = new AnchorPoint(1f);
+	public AnchorPoint topAnchor = new AnchorPoint();
 
 	public GameObject cachedGameObject { get { return gameObject; } }
 	public Transform cachedTransform { get { return transform; } }
 
 	public abstract float alpha { get; set; }
 
-	public bool isAnchored
-	{
-		get { return leftAnchor.target != null || rightAnchor.target != null || bottomAnchor.target != null || topAnchor.target != null; }
-	}
-
 	// Anchors hold their settings only: layout by anchors has no effect here.
 	public virtual void UpdateAnchors() { }
-	public void ResetAnchors() { }
-	public void ResetAndUpdateAnchors() { ResetAnchors(); UpdateAnchors(); }
+	public void ResetAndUpdateAnchors() { UpdateAnchors(); }
 
 	public void Update() { }
 }

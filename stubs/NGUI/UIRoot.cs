@@ -3,6 +3,4 @@ using UnityEngine;
 
 public class UIRoot : MonoBehaviour
 {
-	public int manualHeight = 720;
-	public int manualWidth = 1280;
 }

@@ -8,13 +8,11 @@ public class UIScrollView : MonoBehaviour
 	public delegate void OnDragNotification();
 
 	public Movement movement = Movement.Horizontal;
-	public float scrollWheelFactor = 0.25f;
 	public UIProgressBar horizontalScrollBar;
 	public UIProgressBar verticalScrollBar;
 
 	public OnDragNotification onDragStarted;
 	public OnDragNotification onDragFinished;
-	public OnDragNotification onMomentumMove;
 	public OnDragNotification onStoppedMoving;
 
 	UIPanel m_panel;
@@ -31,7 +29,7 @@ public class UIScrollView : MonoBehaviour
 		}
 	}
 
-	public bool isDragging { get; private set; }
+	bool m_dragging;
 
 	void Awake() { KeepOrigin(); }
 
@@ -51,11 +49,6 @@ public class UIScrollView : MonoBehaviour
 		if (panel != null) panel.clipOffset -= new Vector2(relative.x, relative.y);
 	}
 
-	public void MoveAbsolute(Vector3 absolute)
-	{
-		MoveRelative(transform.InverseTransformPoint(absolute) - transform.InverseTransformPoint(Vector3.zero));
-	}
-
 	// Back to the start: content at its first position, scroll bars at 0.
 	public void ResetPosition()
 	{
@@ -71,22 +64,11 @@ public class UIScrollView : MonoBehaviour
 	// Content bounds are not tracked here.
 	public void InvalidateBounds() { }
 
-	public void UpdateScrollbars(bool recalculateBounds) { }
-
-	public void SetDragAmount(float x, float y, bool updateScrollbars)
-	{
-		if (updateScrollbars)
-		{
-			if (horizontalScrollBar != null) horizontalScrollBar.value = x;
-			if (verticalScrollBar != null) verticalScrollBar.value = y;
-		}
-	}
-
 	// A wheel step: moves along the scroll direction.
 	public void Scroll(float delta)
 	{
 		if (!enabled || delta == 0f) return;
-		float step = delta * scrollWheelFactor * 100f;
+		float step = delta * 25f;
 		if (movement == Movement.Vertical) MoveRelative(new Vector3(0f, -step, 0f));
 		else MoveRelative(new Vector3(step, 0f, 0f));
 		if (onStoppedMoving != null) onStoppedMoving();
@@ -94,8 +76,8 @@ public class UIScrollView : MonoBehaviour
 
 	public void Press(bool pressed)
 	{
-		if (pressed == isDragging) return;
-		isDragging = pressed;
+		if (pressed == m_dragging) return;
+		m_dragging = pressed;
 		if (pressed) { if (onDragStarted != null) onDragStarted(); }
 		else
 		{

@@ -10,9 +10,7 @@ public class UIToggle : UIWidgetContainer
 	public static UIToggle current;
 
 	public int group;
-	public UIWidget activeSprite;
 	public bool startsActive;
-	public bool optionCanBeNone;
 	public List<EventDelegate> onChange = new List<EventDelegate>();
 
 	bool mIsActive;
@@ -32,12 +30,11 @@ public class UIToggle : UIWidgetContainer
 		if (mStarted) return;
 		mStarted = true;
 		mIsActive = startsActive;
-		if (activeSprite != null) activeSprite.alpha = mIsActive ? 1f : 0f;
 	}
 
 	void OnClick()
 	{
-		if (enabled) value = !value || (group != 0 && !optionCanBeNone);
+		if (enabled) value = !value || group != 0;
 	}
 
 	// Sets the state; on a change, the others of the group turn off and onChange runs.
@@ -48,7 +45,7 @@ public class UIToggle : UIWidgetContainer
 			startsActive = state;
 			return;
 		}
-		if (!state && group != 0 && !optionCanBeNone)
+		if (!state && group != 0)
 		{
 			bool other = false;
 			foreach (UIToggle t in list) if (t != this && t.group == group && t.mIsActive) other = true;
@@ -61,17 +58,10 @@ public class UIToggle : UIWidgetContainer
 			foreach (UIToggle t in list.ToArray())
 				if (t != this && t.group == group && t.mIsActive) t.Set(false);
 		}
-		if (activeSprite != null) activeSprite.alpha = state ? 1f : 0f;
 
 		UIToggle previous = current;
 		current = this;
 		try { EventDelegate.Execute(onChange); }
 		finally { current = previous; }
-	}
-
-	public static UIToggle GetActiveToggle(int group)
-	{
-		foreach (UIToggle t in list) if (t.group == group && t.mIsActive) return t;
-		return null;
 	}
 }

@@ -14,10 +14,7 @@ public abstract class UITweener : MonoBehaviour
 
 	public Method method = Method.Linear;
 	public Style style = Style.Once;
-	public float delay;
 	public float duration = 1f;
-	public bool ignoreTimeScale = true;
-	public int tweenGroup;
 	public List<EventDelegate> onFinished = new List<EventDelegate>();
 
 	bool mForward = true;
@@ -28,8 +25,6 @@ public abstract class UITweener : MonoBehaviour
 		get { return mFactor; }
 		set { mFactor = Mathf.Clamp01(value); }
 	}
-
-	public bool isForward { get { return mForward; } }
 
 	void Update()
 	{
@@ -46,7 +41,6 @@ public abstract class UITweener : MonoBehaviour
 	public void SetOnFinished(EventDelegate del) { EventDelegate.Set(onFinished, del); }
 	public void AddOnFinished(EventDelegate.Callback del) { EventDelegate.Add(onFinished, del); }
 	public void AddOnFinished(EventDelegate del) { EventDelegate.Add(onFinished, del); }
-	public void RemoveOnFinished(EventDelegate del) { onFinished.Remove(del); }
 
 	public void PlayForward() { Play(true); }
 	public void PlayReverse() { Play(false); }
@@ -72,8 +66,6 @@ public abstract class UITweener : MonoBehaviour
 		Sample(forward ? 1f : 0f, false);
 		enabled = true;
 	}
-
-	public void Toggle() { Play(!mForward); }
 
 	// Back to the value the play direction starts from.
 	public void ResetToBeginning()

@@ -58,8 +58,6 @@ public class UIWidget : UIRect
 		}
 	}
 
-	public Vector2 localSize { get { return new Vector2(mWidth, mHeight); } }
-
 	public virtual Material material
 	{
 		get { return mMat; }
@@ -79,10 +77,4 @@ public class UIWidget : UIRect
 	}
 
 	public virtual void MakePixelPerfect() { }
-
-	public void SetDimensions(int w, int h)
-	{
-		width = w;
-		height = h;
-	}
 }
