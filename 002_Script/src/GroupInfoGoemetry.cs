@@ -6,7 +6,7 @@ using System.Collections.Generic ;
 //
 public class GroupInfoGoemetry
 {
-	public string	Id ;
+	public int		Id ;
 	public float	X ;
 	public float	Y ;
 	public float	Z ;

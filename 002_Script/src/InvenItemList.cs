@@ -14,6 +14,7 @@ public class InvenItemList : CUIListViewMono
 	public List<string> SelectList = new List<string>();
 
 	string m_clickType = "sell_single";
+	string m_dataType = "all";
 
 	void Awake()
 	{
@@ -28,10 +29,13 @@ public class InvenItemList : CUIListViewMono
 
 	/// <summary>
 	/// type: all, mat_item, soul_stone, equipment, or fieldOverInven (what the open field bag
-	/// could not hold). reset scrolls back to the top.
+	/// could not hold); none keeps the last. reset scrolls back to the top.
 	/// </summary>
-	public void SetData(string type, bool reset)
+	public void SetData(string type = null, bool reset = false)
 	{
+		if (type == null)
+			type = m_dataType;
+		m_dataType = type;
 		List<InvenItem> source = type == "fieldOverInven" ? PlayerOpenFieldInventory.OverflowList : PlayerInventory.InvenItemList;
 		InvenItems = source.FindAll(item =>
 		{

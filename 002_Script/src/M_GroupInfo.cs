@@ -12,7 +12,7 @@ public class M_GroupInfo
 		public List<M_BattleMonsterInfo> BattleMonsters = new List<M_BattleMonsterInfo> () ;
 	}
 
-	public string	Id ;
+	public int		Id ;
 	public int		Grade ;
 	public int		MonsterMaxLv ;
 	public List<Monster> Monsters = new List<Monster> () ;

@@ -15,7 +15,7 @@ public class MapInfo : GameInfo
 	/// <summary>
 	/// Null when the map has no such group.
 	/// </summary>
-	public M_GroupInfo GetGroupInfo ( string groupId )
+	public M_GroupInfo GetGroupInfo ( int groupId )
 	{
 		return Groups.Find ( ( M_GroupInfo g ) => { return g.Id == groupId ; } ) ;
 	}
@@ -42,7 +42,7 @@ public class MapData : GameData_EX<MapData, MapInfo>
 	/// <summary>
 	/// Null when the map or the group is unknown.
 	/// </summary>
-	public static M_GroupInfo GetGroupInfo ( string mapId, string groupId )
+	public static M_GroupInfo GetGroupInfo ( string mapId, int groupId )
 	{
 		MapInfo info = GetData ( mapId ) ;
 		return info == null ? null : info.GetGroupInfo ( groupId ) ;
@@ -51,7 +51,7 @@ public class MapData : GameData_EX<MapData, MapInfo>
 	/// <summary>
 	/// Where the group stands on the map; null when unknown.
 	/// </summary>
-	public static GroupInfoGoemetry GetCustomDataGroupInfo ( string mapId, string groupId )
+	public static GroupInfoGoemetry GetCustomDataGroupInfo ( string mapId, int groupId )
 	{
 		MapInfo info = GetData ( mapId ) ;
 		return info == null ? null : info.CustomData.Find ( ( GroupInfoGoemetry g ) => { return g.Id == groupId ; } ) ;

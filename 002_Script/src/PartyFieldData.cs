@@ -9,6 +9,7 @@ public class PartyFieldInfo : GameInfo
 {
 	public class FieldStep
 	{
+		public int		Step ;
 		public string	MapId ;
 		public int		RecommendLevel ;
 		public ItemInfo	EntryItem = new ItemInfo () ;
@@ -31,13 +32,11 @@ public class PartyFieldInfo : GameInfo
 	public List<FieldStep> Steps = new List<FieldStep> () ;
 
 	/// <summary>
-	/// The step of the difficulty (1 for the first); null out of range.
+	/// The step of the difficulty (its Step, 1 for the first); null when there is none.
 	/// </summary>
 	public FieldStep GetStep ( int difficulty )
 	{
-		if ( difficulty < 1 || difficulty > Steps.Count )
-			return null ;
-		return Steps[difficulty - 1] ;
+		return Steps.Find ( ( FieldStep s ) => { return s.Step == difficulty ; } ) ;
 	}
 }
 

@@ -8,7 +8,7 @@ public class QuestInfo : GameInfo
 	public string	Type ;
 	public string	SceneId ;
 	public string	MapId ;
-	public string	MapGroupId ;
+	public int		MapGroupId ;
 	public string	MapStartPositionId ;
 	public int		Flags ;
 	public ItemInfo	EntryItem = new ItemInfo () ;
