@@ -23,6 +23,11 @@ public class RequireTeamInfo
 		return info.AllowAllyId.Contains ( actor.Status.ID ) ;
 	}
 
+	public bool isPlayableActor ( CAlly actor )
+	{
+		return isPlayableActor ( this, actor ) ;
+	}
+
 	/// <summary>
 	/// True when every member may join and every included ally is in the party.
 	/// </summary>

@@ -10,5 +10,5 @@ public class RewardInfo
 	public string	SubType ;
 	public string	Id ;
 	public int		Count ;
-	public int		Quality ;
+	public string	Quality ;
 }
