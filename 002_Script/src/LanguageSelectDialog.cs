@@ -1,7 +1,6 @@
 using UnityEngine;
 
 using fastJSON;
-using ClientCommon;
 
 public class LanguageSelectDialog : A2X_PopupBase
 {

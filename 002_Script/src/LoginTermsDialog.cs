@@ -1,7 +1,6 @@
 using UnityEngine;
 
 using fastJSON;
-using ClientCommon;
 
 public class LoginTermsDialog : A2X_PopupBase
 {

@@ -1,4 +1,3 @@
-using ClientCommon;
 using fastJSON;
 using System.Linq;
 using UnityEngine;
