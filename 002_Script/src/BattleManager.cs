@@ -10,6 +10,18 @@ using UnityEngine;
 
 public class BattleManager : MonoBehaviour
 {
+	/// <summary>
+	/// Names of the battle events sent through EventManager; listeners may also use the plain strings.
+	/// </summary>
+	public static class BEvents
+	{
+		public const string PlayerTurnAttackReady = "PlayerTurnAttackReady";
+		public const string HeroTeamSkillCast = "HeroTeamSkillCast";
+		public const string HeroTeamSkillEnd = "HeroTeamSkillEnd";
+		public const string NextHeroSelected = "NextHeroSelected";
+		public const string SomeHeroAttackEnd = "SomeHeroAttackEnd";
+	}
+
 	public const float BattleSpeed_Normal = 1.4f;
 
 	public const float BattleSpeed_Fast = 2f;

@@ -49,6 +49,11 @@ public class PartyGroup
         grp.viewer_id = viewer_id;
 	}
 
+    public void SetMember(int index, CAlly ally)
+    {
+        Members[index] = ally;
+    }
+
     public int GetPartyCount()
     {
         int count = 0;

@@ -1210,6 +1210,15 @@ public class ResourceDB : MonoSingleton<ResourceDB>
 	}
 
 	/// <summary>
+	/// Starts the download of bundleName on this component; assetName picks the version.
+	/// </summary>
+	public Coroutine DownloadCoroutine(string assetName, string bundleName, Action<float> onProgress, Action timeOutProcess)
+	{
+		BundleContent bundleContent = AssetBundleManager.bundleControls.GetBundleContent(assetName);
+		return StartCoroutine(DownloadOrLoadAssetBundle(bundleName, bundleContent.version, onProgress, timeOutProcess));
+	}
+
+	/// <summary>
 	/// Bundles already held by the manager are skipped, but curValue still goes up so progress
 	/// counts stay in step.
 	/// </summary>

@@ -50,7 +50,7 @@ public class ServerSelectDialog : MonoBehaviour
 
             // Preselects the entry matching the currently saved server; the label and highlight
             // follow that entry.
-            if (svc == GameSetting.ConnectServer)
+            if (svc == EditedBuildOption.ConnectServer)
             {
                 SelectButton(nick);
             }

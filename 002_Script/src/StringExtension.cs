@@ -1,8 +1,9 @@
 using System;
 using fastJSON;
+using UnityEngine;
 
 /// <summary>
-/// Helpers on string: null-or-empty test, enum parse and JSON parse.
+/// Helpers on string: null-or-empty test, enum and JSON parse, warning log, prefab instance.
 /// </summary>
 public static class StringExtension
 {
@@ -27,5 +28,23 @@ public static class StringExtension
 		if (string.IsNullOrEmpty(str))
 			return new JsonData();
 		return JSON.Parse(str);
+	}
+
+	public static void LogWarning(this string str)
+	{
+		A2X.LogWarning(str);
+	}
+
+	/// <summary>
+	/// An instance of the prefab named str, through ResourceDB.
+	/// </summary>
+	public static GameObject CreateInstance(this string str)
+	{
+		return ResourceDB.CreateInstance(str);
+	}
+
+	public static GameObject CreateInstance(this string str, Vector3 pos, Quaternion rot)
+	{
+		return ResourceDB.CreateInstance(str, pos, rot);
 	}
 }
