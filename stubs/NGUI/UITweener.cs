@@ -42,27 +42,17 @@ public abstract class UITweener : MonoBehaviour
 	public void AddOnFinished(EventDelegate.Callback del) { EventDelegate.Add(onFinished, del); }
 	public void AddOnFinished(EventDelegate del) { EventDelegate.Add(onFinished, del); }
 
-	public void PlayForward() { Play(true); }
-	public void PlayReverse() { Play(false); }
+	public void PlayForward() { Play(true, false); }
+	public void PlayReverse() { Play(false, false); }
+	public void PlayForward(bool reset) { Play(true, reset); }
+	public void PlayReverse(bool reset) { Play(false, reset); }
+	public void Play(bool forward) { Play(forward, false); }
 
 	// With reset, the tween first goes back to where the direction starts.
-	public void PlayForward(bool reset)
-	{
-		mForward = true;
-		if (reset) ResetToBeginning();
-		Play(true);
-	}
-
-	public void PlayReverse(bool reset)
-	{
-		mForward = false;
-		if (reset) ResetToBeginning();
-		Play(false);
-	}
-
-	public void Play(bool forward)
+	public void Play(bool forward, bool reset)
 	{
 		mForward = forward;
+		if (reset) ResetToBeginning();
 		Sample(forward ? 1f : 0f, false);
 		enabled = true;
 	}
