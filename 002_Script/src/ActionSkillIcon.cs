@@ -1,0 +1,6 @@
+/// <summary>
+/// Icon of an active (action) skill; it behaves as SkillIcon.
+/// </summary>
+public class ActionSkillIcon : SkillIcon
+{
+}

@@ -1,0 +1,36 @@
+using System.Collections.Generic;
+using UnityEngine;
+
+/// <summary>
+/// Costume tab of the character detail: the costumes of the shown character, one CostumeCard each.
+/// </summary>
+public class DetailInfo_CostumeList : MonoBehaviour
+{
+	public CUIListView m_ListView;
+
+	private CAlly m_Actor;
+	private List<CostumeInfo> m_List = new List<CostumeInfo>();
+
+	public void Initialize(CAlly actor)
+	{
+		m_Actor = actor;
+		m_List.Clear();
+		List<CostumeInfo> all = CostumeData.InfoList;
+		if (all != null && actor != null)
+		{
+			foreach (CostumeInfo c in all)
+			{
+				if (c.AllyId == actor.Status.ID || (actor is CHero && c.HeroId == actor.Status.JOB))
+					m_List.Add(c);
+			}
+		}
+		if (m_ListView == null)
+			return;
+		m_ListView.OnGetItemCount = () => m_List.Count;
+		m_ListView.OnUpdateItem = (index, go) => go.GetComponent<CostumeCard>().SetData(m_List[index], null, m_Actor);
+		if (!m_ListView.IsInit)
+			m_ListView.Init(-1);
+		m_ListView.Reset();
+		m_ListView.RefreshInitPanelPos();
+	}
+}

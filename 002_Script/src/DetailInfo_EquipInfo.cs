@@ -1,0 +1,68 @@
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+using fastJSON;
+
+/// <summary>
+/// Equipment tab of the character detail: the owned equipment list (EquipInvenIcon rows) and
+/// equipping or taking off an item of the shown character through the server.
+/// </summary>
+public class DetailInfo_EquipInfo : MonoBehaviour
+{
+	public CUIListView m_ListView;
+	public EquipInventory m_EquipInventory;
+	public List<EquipInvenItem> m_ItemList = new List<EquipInvenItem>();
+
+	private CAlly m_Actor;
+
+	public void Initialize(CAlly actor)
+	{
+		m_Actor = actor;
+		List<EquipInvenItem> list = new List<EquipInvenItem>();
+		list.AddRange(PlayerInventory.MakeWeaponList());
+		list.AddRange(PlayerInventory.MakeArmorList());
+		list.AddRange(PlayerInventory.MakeAccessoryList());
+		SetList(list);
+	}
+
+	public void SetList(List<EquipInvenItem> list)
+	{
+		m_ItemList = list ?? new List<EquipInvenItem>();
+		if (m_ListView == null)
+			return;
+		m_ListView.OnGetItemCount = () => m_ItemList.Count;
+		m_ListView.OnUpdateItem = (index, go) => go.GetComponent<EquipInvenIcon>().SetData(m_ItemList[index]);
+		if (!m_ListView.IsInit)
+			m_ListView.Init(-1);
+		m_ListView.Reset();
+		m_ListView.RefreshInitPanelPos();
+	}
+
+	public void EquipItem(EquipInvenItem item, Action<int, JsonData> onEnd = null)
+	{
+		ChangeItem(item, true, onEnd);
+	}
+
+	public void UnEquipItem(EquipInvenItem item, Action<int, JsonData> onEnd = null)
+	{
+		ChangeItem(item, false, onEnd);
+	}
+
+	private void ChangeItem(EquipInvenItem item, bool isEquip, Action<int, JsonData> onEnd)
+	{
+		if (m_Actor == null || item == null)
+			return;
+		ClientNet.webServer.REQ_ItemChange(m_Actor, item, isEquip, (rcode, data) =>
+		{
+			if (rcode == 0)
+			{
+				if (m_ListView != null && m_ListView.IsInit)
+					m_ListView.Refresh(false);
+			}
+			else
+				PopTitleMsgBox.Pop(string.Empty, LocalizeManager.GetErrorString(rcode), PopTitleMsgBox.MT_OK);
+			if (onEnd != null)
+				onEnd(rcode, data);
+		});
+	}
+}
