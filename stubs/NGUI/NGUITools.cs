@@ -12,7 +12,7 @@ public static class NGUITools
 	}
 
 	// A copy of the prefab made a child of the parent, its local transform reset.
-	public static GameObject AddChild(GameObject parent, GameObject prefab)
+	public static GameObject AddChild(this GameObject parent, GameObject prefab)
 	{
 		GameObject go = Object.Instantiate(prefab);
 		Attach(parent, go);
