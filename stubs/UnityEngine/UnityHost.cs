@@ -282,6 +282,8 @@ namespace UnityEngine
 				op?.Finish();
 			}
 		}
+		/// <summary>Loads a scene now (the first scene, before the frame loop): its objects are built by SceneLoader.</summary>
+		public static void LoadScene(string name) { LoadScene(name, LoadSceneMode.Single); }
 		internal static void LoadScene(string name, LoadSceneMode mode)
 		{
 			if (mode == LoadSceneMode.Single)
