@@ -10,12 +10,36 @@ namespace GameServer
 		public string Host { get; set; }
 		public int RealtimePort { get; set; }
 		public string ServerName { get; set; }
+		public int WebPort { get; set; }
+		/// <summary>The game data tables' folder; a relative path is looked up from the working folder and the program's folder upwards.</summary>
+		public string GameDataDir { get; set; }
+		public int GameDataNumber { get; set; }
+		/// <summary>A client version (its build date number) below this one is sent to the store.</summary>
+		public long MinClientVersion { get; set; }
+		public string StoreUrl { get; set; }
+		public string ServiceType { get; set; }
 
 		public ServerSettings()
 		{
 			Host = "127.0.0.1";
 			RealtimePort = 18200;
 			ServerName = "GameServer";
+			WebPort = 18080;
+			GameDataDir = "002_Script/Resources/GameData";
+			GameDataNumber = 1;
+			StoreUrl = "http://127.0.0.1/store";
+			ServiceType = "DEV";
+		}
+
+		public string FindGameDataDir()
+		{
+			if (Path.IsPathRooted(GameDataDir))
+				return GameDataDir;
+			foreach (string start in new[] { Directory.GetCurrentDirectory(), AppContext.BaseDirectory })
+				for (var dir = new DirectoryInfo(start); dir != null; dir = dir.Parent)
+					if (Directory.Exists(Path.Combine(dir.FullName, GameDataDir)))
+						return Path.Combine(dir.FullName, GameDataDir);
+			throw new DirectoryNotFoundException("game data folder not found: " + GameDataDir);
 		}
 
 		/// <summary>Keys match the property names in any letter case.</summary>
