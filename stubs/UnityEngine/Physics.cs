@@ -82,20 +82,22 @@ namespace UnityEngine
 	}
 	public struct LayerMask
 	{
-		static readonly string[] s_Names = { "Default", "TransparentFX", "Ignore Raycast", "", "Water", "UI" };
+		static readonly System.Collections.Generic.List<string> s_Names = new System.Collections.Generic.List<string> { "Default", "TransparentFX", "Ignore Raycast", "", "Water", "UI", "", "" };
 		public int value;
 		public static implicit operator int(LayerMask m) { return m.value; }
 		public static implicit operator LayerMask(int v) { return new LayerMask { value = v }; }
-		// Layers past Unity's built-in ones get fixed numbers by name, the same in every run.
+		// The project's own layers get the next free number (8..31) when first named.
 		public static int NameToLayer(string layerName)
 		{
-			int i = Array.IndexOf(s_Names, layerName);
+			if (string.IsNullOrEmpty(layerName)) return -1;
+			int i = s_Names.IndexOf(layerName);
 			if (i >= 0) return i;
-			return string.IsNullOrEmpty(layerName) ? -1 : 8 + (int)((uint)StableHash(layerName) % 24u);
+			if (s_Names.Count >= 32) return -1;
+			s_Names.Add(layerName);
+			return s_Names.Count - 1;
 		}
-		public static string LayerToName(int layer) { return layer >= 0 && layer < s_Names.Length ? s_Names[layer] : string.Empty; }
+		public static string LayerToName(int layer) { return layer >= 0 && layer < s_Names.Count ? s_Names[layer] : string.Empty; }
 		public static int GetMask(params string[] layerNames) { int m = 0; foreach (string n in layerNames) { int l = NameToLayer(n); if (l >= 0) m |= 1 << l; } return m; }
-		static int StableHash(string s) { int h = 17; foreach (char c in s) h = h * 31 + c; return h; }
 	}
 	public static class Physics
 	{
