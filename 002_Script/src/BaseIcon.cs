@@ -9,8 +9,20 @@ public class BaseIcon : MonoBehaviour
 {
 	private const string IconEffectPath = "Prefabs/In_Asset/Effect/Ef_Icon_01";
 
+	/// <summary>
+	/// Background sprites of the elements.
+	/// </summary>
+	public enum eCharSpriteNames
+	{
+		icon_bg_normal,
+		icon_bg_fire,
+		icon_bg_water,
+		icon_bg_tree,
+	}
+
 	public UISprite m_BaseSprite;
 	public GameObject m_PostMark;
+	public UISprite m_NewSprite;
 
 	protected virtual void Awake()
 	{
@@ -75,6 +87,30 @@ public class BaseIcon : MonoBehaviour
 	{
 		if (m_PostMark != null)
 			m_PostMark.SetActive(isShow);
+	}
+
+	/// <summary>
+	/// Shows or hides the "new" mark.
+	/// </summary>
+	public void NewItem(bool isNew)
+	{
+		if (m_NewSprite != null)
+			m_NewSprite.gameObject.SetActive(isNew);
+	}
+
+	public static string GetFrameSpriteNameByGrade(int grade)
+	{
+		return "icon_frame_grade" + grade;
+	}
+
+	public static string GetBGSpriteNameByQuality(string quality)
+	{
+		return GetBGSpriteNameByQuality(quality.ParseEnum<ItemQualitys>(true));
+	}
+
+	public static string GetFrameSpriteNameByQuality(string quality)
+	{
+		return GetFrameSpriteNameByQuality(quality.ParseEnum<ItemQualitys>(true));
 	}
 
 	public static string GetBGSpriteNameByQuality(ItemQualitys quality)

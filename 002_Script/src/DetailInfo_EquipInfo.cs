@@ -38,6 +38,15 @@ public class DetailInfo_EquipInfo : MonoBehaviour
 		m_ListView.RefreshInitPanelPos();
 	}
 
+	/// <summary>
+	/// Fills the rows again; with reposition the list goes back to its start.
+	/// </summary>
+	public void Refresh(bool reposition)
+	{
+		if (m_ListView != null && m_ListView.IsInit)
+			m_ListView.Refresh(reposition);
+	}
+
 	public void EquipItem(EquipInvenItem item, Action<int, JsonData> onEnd = null)
 	{
 		ChangeItem(item, true, onEnd);

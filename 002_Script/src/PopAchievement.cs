@@ -67,7 +67,7 @@ public class PopAchievement : A2X_PopupBase
 	{
 		fastJSON.JsonData acc = data != null ? data.GetObject("account") : null;
 		if (acc != null)
-			PlayerHeros.Account.SetData(acc);
+			PlayerHeros.Account.SetData(acc, true);
 	}
 
 	protected override void OnDestroy()

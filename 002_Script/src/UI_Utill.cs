@@ -237,20 +237,24 @@ public class UI_Utill : MonoSingleton<UI_Utill>
 
 	/// <summary>
 	/// Destroys every T under the UI root; instantly destroys at once instead of at frame end.
+	/// True when one was found.
 	/// </summary>
-	public static void Destroy<T>(bool instantly = true) where T : Component
+	public static bool Destroy<T>(bool instantly = true) where T : Component
 	{
+		bool found = false;
 		if (NGUIScene.guiRoot == null)
-			return;
+			return false;
 		foreach (T comp in NGUIScene.guiRoot.GetComponentsInChildren<T>(true))
 		{
 			if (comp == null)
 				continue;
+			found = true;
 			if (instantly)
 				DestroyImmediate(comp.gameObject);
 			else
 				Object.Destroy(comp.gameObject);
 		}
+		return found;
 	}
 
 	/// <summary>
