@@ -230,7 +230,7 @@ namespace GameServer
 			item["type"] = type;
 			item["id"] = id;
 			item["item_id"] = NewUid("i");
-			item["level"] = 0;
+			item["level"] = 1;
 			item["reinforce_count"] = 0;
 			item["max_reinforce_count"] = 10;
 			item["created"] = Now;

@@ -246,6 +246,8 @@ namespace GameServer
 			bool allies = gacha == "Ally" || gacha == "Collabo";
 			string table = allies ? "monster_ally_lists" : Account.TableOf(gacha);
 			var pool = Tables.Rows(table).Where(x => !allies || (gacha == "Collabo" ? x.GetString("CollaboId") == r.Str("collabo_id") : string.IsNullOrEmpty(x.GetString("CollaboId")))).ToList();
+			if (allies && r.Bool("own_ally_exclude") && pool.Any(x => acc.Allies.Values.All(a => a.GetString("id") != x.GetString("Id"))))
+				pool = pool.Where(x => acc.Allies.Values.All(a => a.GetString("id") != x.GetString("Id"))).ToList();
 			if (pool.Count == 0)
 				pool = Tables.Rows(table);
 			var best = pool.Where(x => x.GetInt("Grade") >= minGrade).ToList();
