@@ -452,7 +452,7 @@ public class BattleManager : MonoBehaviour
 			{
 				string id = listDatum.GetString("item_id");
 				CAlly cAlly = PlayerAllyCharacterList.Find(id);
-				cAlly.SetActive(isActive: true);
+				cAlly.SetActive(active: true);
 				func_BattleMember(cAlly, listDatum);
 			}
 		}
@@ -1405,7 +1405,7 @@ public class BattleManager : MonoBehaviour
 		foreach (CActor actor in m_ExitWaitActor)
 		{
 			BattleStateTool.Log("<{0}>[EnemyTurnEnd] - 전투중 나간 유저 삭제 : {1}", actor.BattleObjectId, actor.Status.NAME);
-			m_PlayerGroup.RemoveMember(actor.BattleObjectId, destroyMember: true);
+			m_PlayerGroup.RemoveMember(actor.BattleObjectId, isDestroy: true);
 		}
 		m_ExitWaitActor.Clear();
 	}
@@ -2716,16 +2716,16 @@ public class BattleManager : MonoBehaviour
 			{
 				if (battleMember.IsDied)
 				{
-					m_PlayerGroup.RemoveMember(battleMember.BattleObjectId, destroyMember: true);
+					m_PlayerGroup.RemoveMember(battleMember.BattleObjectId, isDestroy: true);
 				}
 				else if (!battleMember.TurnReady && (!battleMember.StartTurn || (battleMember.StartTurn && battleMember.EndTurn)))
 				{
-					m_PlayerGroup.RemoveMember(battleMember.BattleObjectId, destroyMember: true);
+					m_PlayerGroup.RemoveMember(battleMember.BattleObjectId, isDestroy: true);
 				}
 			}
 			else
 			{
-				m_PlayerGroup.RemoveMember(battleMember.BattleObjectId, destroyMember: true);
+				m_PlayerGroup.RemoveMember(battleMember.BattleObjectId, isDestroy: true);
 			}
 		}
 	}
@@ -3360,7 +3360,7 @@ public class BattleManager : MonoBehaviour
 			{
 				string id = item.GetString("item_id");
 				cAlly = PlayerAllyCharacterList.Find(id);
-				cAlly.SetActive(isActive: true);
+				cAlly.SetActive(active: true);
 			}
 			else
 			{

@@ -113,6 +113,11 @@ public class CActor : MonoBehaviour
         get { return gameObject.activeSelf; }
     }
 
+    public bool IsMaxHP
+    {
+        get { return Stats.HP >= Stats.MaxHP; }
+    }
+
     public bool isIdle
     {
         get { return executeState == State_StandIdle; }
@@ -467,6 +472,11 @@ public class CActor : MonoBehaviour
         executeState = State_BattleStand;
     }
 
+    public bool IsBattleStand()
+    {
+        return executeState == State_BattleStand;
+    }
+
     public void FieldBattle()
     {
         executeState = State_FieldBattle;
@@ -523,6 +533,26 @@ public class CActor : MonoBehaviour
     #endregion
 
     #region Battle
+
+    /// <summary>
+    /// A party member starts a dungeon alive, at full hp and without state effects.
+    /// </summary>
+    public void DungeonPrepare()
+    {
+        Status.IsDie = false;
+        m_IsDeadReactionEnd = false;
+        CleanStateEffectObject();
+        RecoveryMaxHP();
+    }
+
+    public void DungeonFinish()
+    {
+        m_HitMeAttackers.Clear();
+        m_RegistHP = -1;
+        m_RegistDied = false;
+        m_CurrentAttack = null;
+        CleanStateEffectObject();
+    }
 
     public void BattleEnter()
     {

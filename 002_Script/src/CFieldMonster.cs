@@ -259,7 +259,7 @@ public class CFieldMonster : CMonster
 
 
         bool isFadeOut = true;
-        actorAlpha.PlayFadeOut(0.5f, validSec:0.1f);
+        actorAlpha.PlayFadeOut(0.5f, value: 0.1f);
         var stime = Time.time;
 
         float retainSec = 0;
@@ -291,7 +291,7 @@ public class CFieldMonster : CMonster
                 isFadeOut = !isFadeOut;
                 if (isFadeOut)
                 {
-                    actorAlpha.PlayFadeOut(0.5f, validSec: 0.1f);
+                    actorAlpha.PlayFadeOut(0.5f, value: 0.1f);
                 }
                 else
                 {
