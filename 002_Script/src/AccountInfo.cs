@@ -298,7 +298,7 @@ public class AccountInfo {
 
 	#region Functions
 
-	public void SetData(JsonData data, bool updatePlayer)
+	public void SetData(JsonData data, bool updatePlayer = true)
     {
         data.FillObject(this);
         

@@ -42,7 +42,7 @@ public class AlchemyScene : MonoBehaviour
 
     }
 
-    public static void Show(bool isShow)
+    public static void Show(bool isShow = true)
     {
         if (Instance != null)
         {

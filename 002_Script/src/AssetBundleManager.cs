@@ -176,7 +176,7 @@ public class AssetBundleManager : MonoSingleton<AssetBundleManager>
 		return assetData;
 	}
 
-	public T GetAssetData<T>(string assetName, bool cache) where T : UnityEngine.Object
+	public T GetAssetData<T>(string assetName, bool cache = true) where T : UnityEngine.Object
 	{
 		T assetData = null;
 		

@@ -103,7 +103,7 @@ public class CAlly : CActor
   /// onCurAnimChanged에 따른 Render 객체처리에 문제가 생기기 쉬우므로 장비 장착 및 해제 이후 호출하는 형태로 처리해야 함
   /// </summary>
   /// <param name="playAnim"></param>
-  public virtual void InstantAnimation(string playAnim, System.Action onEnd, float fade = 0.15f)
+  public virtual void InstantAnimation(string playAnim, System.Action onEnd = null, float fade = 0.15f)
   {
     if (string.IsNullOrEmpty(playAnim))
       return;

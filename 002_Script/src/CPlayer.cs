@@ -580,7 +580,7 @@ public class CPlayer : CHero
 	}
 
 	//a등록된 캐릭터 장착용
-	public void SetAllyModel(string charID, bool isShow)
+	public void SetAllyModel(string charID, bool isShow = true)
 	{
 		// An empty id or the player's own CHARID means "show the hero": the ally id is reset and
 		// any ally model is destroyed.

@@ -50,7 +50,7 @@ public class CharDefault
     /// <summary>
     /// isPlayer is not read here.
     /// </summary>
-    public static CharDefault Create(JsonData char_info, bool isPlayer)
+    public static CharDefault Create(JsonData char_info, bool isPlayer = false)
     {
         CharDefault charDefault = new CharDefault();
         

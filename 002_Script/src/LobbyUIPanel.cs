@@ -638,7 +638,7 @@ public class LobbyUIPanel : A2X_UI_Base
         GetProduceItem(this, pInfo, null);
     }
 
-    public static void GetProduceItem(MonoBehaviour under, string pID, Action onRecv)
+    public static void GetProduceItem(MonoBehaviour under, string pID, Action onRecv = null)
     {
         ItemProduceInfo pInfo = GameData_EX<ItemProduceData, ItemProduceInfo>.GetData(pID);
 

@@ -132,7 +132,7 @@ public static float TextureRate = 1f;
 		}
 	}
 
-	public void setActor (CActor actor, bool isRotate, bool changeLayer = false)
+	public void setActor (CActor actor, bool isRotate = false, bool changeLayer = false)
 	{
 		if (actor == null)
 		{

@@ -682,7 +682,7 @@ public class OtherPlayerManager : MonoSingleton<OtherPlayerManager>
 	/// armor or costume. Each stage waits on its callback flag before the next one starts. If a
 	/// callback never fires, the coroutine waits forever.
 	/// </summary>
-	public static IEnumerator eMakeCharacterAsync(COtherHero other, System.Action onAsyncLoad)
+	public static IEnumerator eMakeCharacterAsync(COtherHero other, System.Action onAsyncLoad = null)
 	{
 		CFeature feature = other.Feature;
 

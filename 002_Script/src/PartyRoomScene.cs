@@ -17,7 +17,7 @@ public class PartyRoomScene : MonoBehaviour
     /// When the scene is not loaded, the action is held until the new scene's Awake runs it; only
     /// the last action given before then is kept.
     /// </summary>
-    public static void ExistCheckAndAction(Action action)
+    public static void ExistCheckAndAction(Action action = null)
     {
         if(Instance == null)
         {

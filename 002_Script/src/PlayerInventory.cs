@@ -116,7 +116,7 @@ public class PlayerInventory : MonoSingleton<PlayerInventory> {
         ms_CacheDropItemsToMail.Clear();
     }
 
-    public static void GetOwnedWeaponList(Action<List<string>> onRecv)
+    public static void GetOwnedWeaponList(Action<List<string>> onRecv = null)
     {
         // The list is created before the request is sent, so calls made while the reply is pending
         // get the empty list back at once and never send a second request.
@@ -149,7 +149,7 @@ public class PlayerInventory : MonoSingleton<PlayerInventory> {
         }
     }
 
-    public static void GetOwnedArmorList(Action<List<string>> onRecv)
+    public static void GetOwnedArmorList(Action<List<string>> onRecv = null)
     {
         if (OwnedArmorList == null)
         {
@@ -178,7 +178,7 @@ public class PlayerInventory : MonoSingleton<PlayerInventory> {
         }
     }
 
-    public static void GetOwnedAccessoryList(Action<List<string>> onRecv)
+    public static void GetOwnedAccessoryList(Action<List<string>> onRecv = null)
     {
         if (OwnedAccessoryList == null)
         {

@@ -49,7 +49,7 @@ public class PopMyDetailInfo : A2X_Full_Popup
     /// reactivated behind a black fade; otherwise the prefab is loaded and on_Open runs once it
     /// arrives.
     /// </summary>
-    public static void Pop(CAlly actor, GameObject goUnder = null, System.Action<PopMyDetailInfo> onLoad = null)
+    public static void Pop(CAlly actor = null, GameObject goUnder = null, System.Action<PopMyDetailInfo> onLoad = null)
     {
         System.Action on_Open = () =>
         {

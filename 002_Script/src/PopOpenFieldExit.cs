@@ -18,7 +18,7 @@ public class PopOpenFieldExit : PopResultBase
     public FreeFieldEventIcon m_goldEventIcon;
     public FreeFieldEventIcon m_expEventIcon;
 
-    public static void Pop(JsonData data, Action<PopOpenFieldExit> onLoad = null)
+    public static void Pop(JsonData data = null, Action<PopOpenFieldExit> onLoad = null)
     {
         // Reset before each request so totals from an earlier exit are never reused. A zero total
         // also stops OnDestroy from overwriting local values.

@@ -12,7 +12,7 @@ public class PopOpenFieldInvenShortage : A2X_PopupBase
 
     public InvenItemList m_itemList;
 
-    public static PopOpenFieldInvenShortage Pop(MonoBehaviour under)
+    public static PopOpenFieldInvenShortage Pop(MonoBehaviour under = null)
     {
 		Instance = A2X_UI_Base.AddUI<PopOpenFieldInvenShortage>("Prefabs/In_Asset/NGUI/OpenField/PopOpenFieldInvenShortage");
         if (under != null)

@@ -28,7 +28,7 @@ public class PopOtherInfo : A2X_PopupBase
 	GameObject m_tempCharRoot;
 	GameObject m_LoadedIllust;
 
-	public static void Pop(string usn, bool isParty, MonoBehaviour goUnder = null)
+	public static void Pop(string usn, bool isParty = false, MonoBehaviour goUnder = null)
 	{
         FriendManager.RemoveNewUser(usn);
 

@@ -9,7 +9,7 @@ public class PopReview : A2X_PopupBase {
 	
 	bool bWaitforReview = false;
 	
-	public static PopReview Pop(MonoBehaviour under) {
+	public static PopReview Pop(MonoBehaviour under = null) {
 		PopReview _ui = AddUI<PopReview>("Prefabs/In_Asset/NGUI/Lobby/PopReview");
 		if (under != null) {
 			UI_Utill.SetPanelDepthUp(under.gameObject, _ui.gameObject, 1);

@@ -20,7 +20,7 @@ public class PopSlotExpand : A2X_PopupBase
 	/// <summary>
 	/// Returns null and shows nothing when no next expansion step exists for the type.
 	/// </summary>
-	public static PopSlotExpand Pop(string type, MonoBehaviour under, Action onRecv)
+	public static PopSlotExpand Pop(string type, MonoBehaviour under, Action onRecv = null)
 	{
 		ExpandInfo info = InvenExpandData.GetNext(type);
 		if (info == null)

@@ -726,7 +726,7 @@ public class RedDotMgr : MonoSingleton<RedDotMgr>
     /// EXP_GROW_CHARGE_CONST gold when checkGold is set. If none exists, the loop runs to the end
     /// and the result is false.
     /// </summary>
-    public static bool isReinforceAlly(bool checkGold, bool deck = false)
+    public static bool isReinforceAlly(bool checkGold = true, bool deck = false)
     {
         int i = 0;
 

@@ -240,7 +240,7 @@ public class ResourceDB : MonoSingleton<ResourceDB>
 	{
 	}
 
-	public void GetBaseWebUrl(Action onComplete, Action<string> onError)
+	public void GetBaseWebUrl(Action onComplete, Action<string> onError = null)
 	{
 		if (StringExtension.IsNullOrEmpty(ClientNet.webServer.BaseURL))
 		{
@@ -490,7 +490,7 @@ public class ResourceDB : MonoSingleton<ResourceDB>
 	/// <summary>
 	/// Unlike the other getters, this does not check assetBundleManager for null.
 	/// </summary>
-	public static T GetResource<T>(string assetName, string bundleName, bool cache = true) where T : UnityEngine.Object
+	public static T GetResource<T>(string assetName, string bundleName = "textures", bool cache = true) where T : UnityEngine.Object
 	{
 		if (IsLoadedAssets == false)
 		{
@@ -590,7 +590,7 @@ public class ResourceDB : MonoSingleton<ResourceDB>
 		}, cache, parent);
 	}
 
-	public static void CreateInstanceAsync(string prefabName, Action<GameObject> onLoad, bool cache, GameObject parent = null)
+	public static void CreateInstanceAsync(string prefabName, Action<GameObject> onLoad, bool cache = true, GameObject parent = null)
 	{
 		GetPrefabAsync(prefabName, 
 			(go)=>

@@ -1177,7 +1177,7 @@ public class TutorialManager : MonoSingleton<TutorialManager>
     /// currMainTutorial is set to this PK, or to MainTutorialCompleteID when the tag is
     /// "MainTutorialComplete".
     /// </summary>
-    public void SaveTutorial(int curPK, string tag, Action onRecv)
+    public void SaveTutorial(int curPK, string tag, Action onRecv = null)
     {
         AccountInfo.TutorialOption option = PlayerHeros.Account.tutorialOption;
 

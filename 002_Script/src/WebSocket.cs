@@ -568,7 +568,7 @@ public class WebSocket : MonoBehaviour, IA2XClientEvent
     /// 필드플레이어 스폰 요청
     /// </summary>
     /// <param name="startPos">시작 벡터</param>
-    public void REQ_FieldPlayerSpawn(Vector3 startPos, Action<int, JsonData> recvCallback)
+    public void REQ_FieldPlayerSpawn(Vector3 startPos, Action<int, JsonData> recvCallback = null)
     {
         JsonData vec = new JsonData();
         vec.Add((float)startPos.x);
