@@ -297,7 +297,7 @@ public class BattleManager : MonoBehaviour
 				string msg = LocalizeManager.Translate("KEY_BattleHostChangeMsg");
 				popSmallNotice.Pop(msg, 2f, isDarkBG: false, isSlideEffect: false);
 			}
-			DungeonPanel.Instance.SetBattleMode(isBattle: true);
+			DungeonPanel.Instance.SetBattleMode(on: true);
 			BattlePanel.Instance.BattleStart();
 			m_IsBattleMode = true;
 			// The request data is cleared once the scene is built. Handlers that check IsBattle
@@ -1470,7 +1470,7 @@ public class BattleManager : MonoBehaviour
 		user.IsWipeOut = true;
 		if (BattlePanel.Instance != null && BattlePanel.Instance.isTeamskillInAuto)
 		{
-			BattlePanel.Instance.SetTeamSKillInAuto(isAuto: false);
+			BattlePanel.Instance.SetTeamSKillInAuto(isSet: false);
 			GameSetting.Battle_Auto = true;
 		}
 		// The wipe-out follow-up waits until every member of the user has a tomb, so the death
@@ -2038,7 +2038,7 @@ public class BattleManager : MonoBehaviour
 			}
 		}
 		m_BattleUsers.Add(battleUser.LeaderObjectId, battleUser);
-		BattlePanel.Instance.SetCooperationBattle(isCooperation: true);
+		BattlePanel.Instance.SetCooperationBattle(isCoop: true);
 		if (On_EnterIntruder != null)
 		{
 			On_EnterIntruder(battleMember.Actor);
@@ -2700,7 +2700,7 @@ public class BattleManager : MonoBehaviour
 		m_BattleUsers.Remove(leave_object_id);
 		if (IsSoloBattle)
 		{
-			BattlePanel.Instance.SetCooperationBattle(isCooperation: false);
+			BattlePanel.Instance.SetCooperationBattle(isCoop: false);
 		}
 		for (int i = 0; i < battleUser.Members.Count; i++)
 		{
@@ -2937,11 +2937,11 @@ public class BattleManager : MonoBehaviour
 			{
 				if (materialInfo.Quality == "Rare" || materialInfo.Quality == "Legend")
 				{
-					icon.ShowEffect(show: true);
+					icon.ShowEffect(isShow: true);
 				}
 				else
 				{
-					icon.ShowEffect(show: false);
+					icon.ShowEffect(isShow: false);
 				}
 			}
 			int iconPlacementWidth = 125;
