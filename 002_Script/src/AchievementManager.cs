@@ -4,7 +4,7 @@ using fastJSON;
 
 /// <summary>
 /// The player's achievements and daily quests as /achievement/list answers them: an array of
-/// { "id", "is_completed" }. A completed one waits for its reward to be taken.
+/// { "id", "is_completed", "is_rewarded" }. A completed one waits until its reward is taken.
 /// </summary>
 public class AchievementManager
 {
@@ -21,7 +21,7 @@ public class AchievementManager
             {
                 JsonData entry = data[i] as JsonData;
                 if (entry != null)
-                    ms_Completed[entry.GetString("id")] = entry.GetBool("is_completed");
+                    ms_Completed[entry.GetString("id")] = entry.GetBool("is_completed") && !entry.GetBool("is_rewarded");
             }
             if (onRecv != null)
                 onRecv();
