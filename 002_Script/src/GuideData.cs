@@ -780,7 +780,7 @@ public class GuideData : GameData_EX<GuideData, GuideInfo>
                 {
                     if (FreeFieldinfoMgr.CheckForRedDot() != null)
                     {
-                        PopOpenField.Pop(isFreeField: true);
+                        PopOpenField.Pop();
                         // The walk to the NPC starts after a random delay of 2 to 25 seconds while
                         // the open-field screen is shown.
                         float time = UnityEngine.Random.RandomRange(2f, 25f);
@@ -999,7 +999,7 @@ public class GuideData : GameData_EX<GuideData, GuideInfo>
                 return true;
             case "invite_party":
                 {
-                    PopPartyField.Pop(isPartySearch: true);
+                    PopPartyField.Pop();
                     // Same as the open-field case, but with a 2 to 12 second delay before walking
                     // to the NPC.
                     float time = UnityEngine.Random.RandomRange(2f, 12f);
@@ -1143,7 +1143,7 @@ public class GuideData : GameData_EX<GuideData, GuideInfo>
             case "trade_center":
                 {
                     if (RedDotMgr.isCanExchangeItem(true))
-                        PopExchangeShop.Pop(isTrade: true);
+                        PopExchangeShop.Pop();
                     return true;
                 }
             case "attack_nearest":

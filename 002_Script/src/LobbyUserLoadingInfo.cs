@@ -22,7 +22,7 @@ public class LobbyUserLoadingInfo : AsyncActorLoader
     public string viewAllyWeaponID;
     public string viewAllyCostumeID;
 
-    public LobbyUserLoadingInfo(string _usn, JsonData _loadingInfo, bool addList)
+    public LobbyUserLoadingInfo(string _usn, JsonData _loadingInfo, bool isCharUpdate)
     {
         this.usn = _usn;
 		this.loadingInfo = _loadingInfo;
@@ -71,7 +71,7 @@ public class LobbyUserLoadingInfo : AsyncActorLoader
                 }
             }
 		}
-        if(addList)
+        if(isCharUpdate)
         {
             // Only listed entries are counted by TotalCachingList, so pass false for entries that
             // should not be preloaded.

@@ -343,7 +343,7 @@ public class PopItemGetList : A2X_PopupBase
         ShowStart(m_iconList, onShowEnd);
     }
 
-    public virtual void SetDataAndRecv(JsonData data, Action<int> onShowEnd)
+    public virtual void SetDataAndRecv(JsonData data, Action<int> onShowEnd = null)
     {
         List<object> itmList = new List<object>();
 

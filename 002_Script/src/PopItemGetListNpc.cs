@@ -49,7 +49,7 @@ public class PopItemGetListNpc : PopItemGetList
     /// Gold and elite point icons are removed because this popup shows them through SetGold and
     /// SetElitePoint.
     /// </summary>
-    public override void SetDataAndRecv(fastJSON.JsonData data, Action<int> onShowEnd)
+    public override void SetDataAndRecv(fastJSON.JsonData data, Action<int> onShowEnd = null)
     {
         List<object> itmList = new List<object>();
 

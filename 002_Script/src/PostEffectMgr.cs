@@ -75,4 +75,33 @@ public partial class PostEffectMgr : MonoBehaviour
 		PostEffectOff<GrayscaleEffect>(PlayerControlManager.BattleCamera);
         PostEffectOff<GrayscaleEffect>(PlayerControlManager.MainCamera);
     }
+
+	/// <summary>
+	/// Turns effect T on for the camera object, adding it with the named shader the first time.
+	/// </summary>
+	static T PostEffectOn<T>(GameObject cam, string shaderName) where T : ImageEffectBase
+	{
+		if (cam == null)
+			return null;
+		T effect = cam.GetComponent<T>();
+		if (effect == null)
+		{
+			effect = cam.AddComponent<T>();
+			effect.shader = Shader.Find(shaderName);
+		}
+		else
+		{
+			effect.enabled = true;
+		}
+		return effect;
+	}
+
+	static void PostEffectOff<T>(GameObject cam) where T : ImageEffectBase
+	{
+		if (cam == null)
+			return;
+		T effect = cam.GetComponent<T>();
+		if (effect != null)
+			effect.enabled = false;
+	}
 }

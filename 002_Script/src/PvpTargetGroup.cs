@@ -182,7 +182,7 @@ public class PvpTargetGroup : BattleGroup {
     {
         base.HitEnd(attacker);
 
-        if (attacker.m_CurrentAttack.SkillInfo.eType == SkillTypes.Active)
+        if (attacker.m_CurrentAttack.SkillInfo.eType == SkillTypes.Normal)
         {
             var mon = attacker as CMonster;
             var hp = HasParent<CActor, BattleHP>.Find(attacker);
@@ -268,9 +268,9 @@ public class PvpTargetGroup : BattleGroup {
 
     public static BattleCell.TeamTypes ConvertCellType(TargetTypes targetType)
     {
-        // Both the Ally and the Alley spelling map to the ally side. Every other target type means
+        // Ally maps to the ally side. Every other target type means
         // enemy.
-        if (targetType == TargetTypes.Ally || targetType == TargetTypes.Alley)
+        if (targetType == TargetTypes.Ally)
         {
             return BattleCell.TeamTypes.Ally;
         }

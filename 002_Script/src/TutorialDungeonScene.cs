@@ -11,6 +11,9 @@ public class TutorialDungeonScene : Scene
     /// Set in Awake and cleared in OnDestroy, so it is non-null only while this scene exists.
     /// </summary>
     public static TutorialDungeonScene Instance = null;
+
+    // Grade the tutorial party plays at; the hero is set to the same grade.
+    const int START_GRADE_DUNGEON = 7;
     
     // Battle
     #region Battle
