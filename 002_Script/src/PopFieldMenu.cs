@@ -94,10 +94,9 @@ public class PopFieldMenu : A2X_PopupBase
         OnClosePopup();
         PopOpenField.Pop();
 
-        // After the field popup opens, the player walks to the NPC following a random delay of 2
-        // to 12 seconds.
+        // After the field popup opens, the player walks to the NPC and stops 2 to 12 units short.
         float moveDelay = UnityEngine.Random.RandomRange(2f, 12f);
-        PlayerHeros.Player.MoveToNpc("npc_dallis", delay: moveDelay);
+        PlayerHeros.Player.MoveToNpc("npc_dallis", null, moveDelay);
     }
 
     public void OnClickParty()
@@ -107,7 +106,7 @@ public class PopFieldMenu : A2X_PopupBase
         PopPartyField.Pop();
 
         float moveDelay = UnityEngine.Random.RandomRange(2f, 12f);
-        PlayerHeros.Player.MoveToNpc("npc_dallis", delay: moveDelay);
+        PlayerHeros.Player.MoveToNpc("npc_dallis", null, moveDelay);
     }
 
 }
