@@ -13,11 +13,12 @@ public class AccountLinkDialog : A2X_PopupBase
 	/// <summary>
 	/// Opens the dialog above `under`. The current account's button is shown as linked.
 	/// </summary>
-	public static void Create(MonoBehaviour under)
+	public static AccountLinkDialog Create(MonoBehaviour under)
 	{
         string resName = "Prefabs/UI_Rsc/Login/AccountLinkDialog_and";
         GameObject newDlg = A2X_UI_Base.AddUIFromResource<AccountLinkDialog>(resName).gameObject;
         UI_Utill.SetPanelDepthUp(under.gameObject, newDlg);
+        return newDlg.GetComponent<AccountLinkDialog>();
 	}
 
 	void Awake()
