@@ -54,6 +54,7 @@ public class CActor : MonoBehaviour
     protected CActorModel m_ActorModel;
 
     StateDelegator m_ExecuteState;
+    bool m_IsStateRunning;
 
     string m_CurAnimation = string.Empty;
 
@@ -139,10 +140,22 @@ public class CActor : MonoBehaviour
         get { return m_ExecuteState; }
         set
         {
+            if (value != null && value == m_ExecuteState && m_IsStateRunning)
+                return;
+
             m_ExecuteState = value;
             if (value != null && gameObject.activeInHierarchy)
-                StartCoroutine(value());
+                StartCoroutine(RunState(value));
         }
+    }
+
+    IEnumerator RunState(StateDelegator state)
+    {
+        m_IsStateRunning = true;
+        yield return StartCoroutine(state());
+
+        if (m_ExecuteState == state)
+            m_IsStateRunning = false;
     }
 
     protected bool IsEndAnimation
@@ -162,6 +175,7 @@ public class CActor : MonoBehaviour
 
     virtual protected void Awake()
     {
+        AllActorList.RemoveAll(actor => actor == null);
         AllActorList.Add(this);
         InitBaseObject();
     }
@@ -460,6 +474,7 @@ public class CActor : MonoBehaviour
     {
         StopAllCoroutines();
         m_ExecuteState = null;
+        m_IsStateRunning = false;
     }
 
     public virtual void FieldStand()
@@ -679,27 +694,28 @@ public class CActor : MonoBehaviour
                 }
             }
 
-            if (!isDamage)
+            if (isDamage)
+            {
+                target.AttachEffect(visual.GetKey(key));
+                if (!isEndKey)
+                    target.HitReaction();
+            }
+
+            if (!isEndKey)
                 continue;
 
-            target.AttachEffect(visual.GetKey(key));
-            if (isEndKey)
+            // The last hit settles what the server decided for this target.
+            if (target.HitFinish(BattleObjectId, isDamage) && isDamage)
             {
-                if (target.HitFinish(BattleObjectId, true))
-                {
-                    target.Status.IsDie = true;
-                    target.TurnOnHitDie();
-                }
-                else
-                {
-                    target.HitReaction();
-                }
-                target.RemoveStateEffectObject(BattleObjectId);
+                target.Status.IsDie = true;
+                target.TurnOnHitDie();
             }
-            else
+            else if (isDamage)
             {
                 target.HitReaction();
             }
+
+            target.ApplyPendingStateEffects(BattleObjectId);
         }
 
         if (isCRI)
@@ -864,6 +880,9 @@ public class CActor : MonoBehaviour
     public void TurnOnHitDie()
     {
         Status.IsDie = true;
+        if (m_IsDeadReactionEnd || executeState == State_HitDie)
+            return;
+
         m_IsDeadReactionEnd = false;
         m_HitMeAttackers.Clear();
         SetHP(0);
@@ -966,7 +985,11 @@ public class CActor : MonoBehaviour
 
     public void SetHP(int hp)
     {
-        Stats.HP = Mathf.Clamp(hp, 0, Mathf.Max(0, Stats.MaxHP));
+        // An hp above max is cut only once the max is known.
+        if (Stats.MaxHP > 0)
+            hp = Mathf.Min(hp, Stats.MaxHP);
+
+        Stats.HP = Mathf.Max(0, hp);
         if (On_HPModified != null)
             On_HPModified(Stats.HP, Stats.MaxHP);
     }
@@ -985,7 +1008,10 @@ public class CActor : MonoBehaviour
 
     public void SetMana(int mana)
     {
-        Stats.Mana = Mathf.Clamp(mana, 0, Mathf.Max(0, Stats.MaxMana));
+        if (Stats.MaxMana > 0)
+            mana = Mathf.Min(mana, Stats.MaxMana);
+
+        Stats.Mana = Mathf.Max(0, mana);
         if (On_ManaModified != null)
             On_ManaModified(Stats.Mana, Stats.MaxMana);
     }
@@ -1134,6 +1160,24 @@ public class CActor : MonoBehaviour
     static EffectFlags GetEffectFlags(JsonData data)
     {
         return data.ContainsKey("effect_abnormals") ? (EffectFlags)data.GetInt("effect_abnormals") : EffectFlags.NONE;
+    }
+
+    /// <summary>
+    /// Shows the state effects the attacker put on or took off, held back until its hit landed.
+    /// </summary>
+    public void ApplyPendingStateEffects(int effector)
+    {
+        foreach (string effectId in new List<string>(StateEffect.StateList))
+        {
+            JsonData addData = StateEffect.GetAddEffectData(effector, effectId);
+            if (addData == null)
+                continue;
+
+            AddStateEffectObject(effectId, addData);
+            StateEffect.DeleteAddEffectData(effector, effectId);
+        }
+
+        RemoveStateEffectObject(effector);
     }
 
     /// <summary>
