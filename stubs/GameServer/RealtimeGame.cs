@@ -1,10 +1,77 @@
-// Stand-in for the game's server: the real-time service's game packets (lobby, channels, fields, dungeons, battles, parties).
+// Stand-in for the game's server: the real-time service's game packets (channels, fields, dig, battles, turns, skills, revive, parties).
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Dalsanex.Net.Client;
+using Dalsanex.Net.Constants;
+using Dalsanex.Net.Protobuf;
+using fastJSON;
+
 namespace GameServer
 {
+	/// <summary>
+	/// Game rules of the real-time service over the web API's accounts: a field is built from its
+	/// map row (a monster a group, the group's field items to dig), a duel is fought in turns
+	/// (the player's members attack, then every living monster), and its end pays the account.
+	/// Handlers run on the real-time thread under the web API's lock.
+	/// </summary>
 	public class RealtimeGame
 	{
+		private class Fighter
+		{
+			public int ObjectId, Hp, MaxHp, Mana, Attack, Defence, Level = 1, Grade = 1;
+			public string Id, ItemId, SkillId = "s_basic";
+			public bool IsDead { get { return Hp <= 0; } }
+		}
+
+		private class FieldMob { public int ObjectId, Level, Grade, GroupId; public string Id; public double[] Pos; public bool Battled; public List<JsonData> Battle; }
+		private class FieldItem { public int ObjectId, Index; public string Type, Id; public int Count; public bool Dug; }
+
+		private class Field
+		{
+			public int Id;
+			public string MapId;
+			public List<FieldMob> Mobs = new List<FieldMob>();
+			public List<FieldItem> Items = new List<FieldItem>();
+		}
+
+		private class Duel
+		{
+			public FieldMob Mob;
+			public List<Fighter> Players = new List<Fighter>(), Monsters = new List<Fighter>();
+			public int Tick = 1;
+		}
+
+		private class Party
+		{
+			public int Id, PublicType, Difficulty, MinLevel, MaxLevel, Status;
+			public string FieldId;
+			public List<RealtimeSession> Members = new List<RealtimeSession>();
+			public Dictionary<RealtimeSession, JsonData> Meta = new Dictionary<RealtimeSession, JsonData>();
+		}
+
+		/// <summary>What the service keeps of one connected player.</summary>
+		private class Player
+		{
+			public string Channel;
+			public double[] Pos = { 0, 0, 0 };
+			public Field Field;
+			public Fighter Hero;
+			public List<Fighter> Allies = new List<Fighter>();
+			public Duel Duel;
+			public Party Party;
+			public string Matching;
+			public int Dungeon = -1;
+		}
+
+		private static readonly string[] Channels = { "Channel 1", "Channel 2", "Channel 3" };
+		private const int ChannelSize = 50;
 		private readonly RealtimeServer m_Server;
 		private readonly WebApiServer m_Web;
+		private readonly Dictionary<RealtimeSession, Player> m_Players = new Dictionary<RealtimeSession, Player>();
+		private readonly List<Party> m_Parties = new List<Party>();
+		private readonly Random m_Random = new Random();
+		private int m_NextId = 1;
 
 		public RealtimeGame(RealtimeServer server, WebApiServer web)
 		{
@@ -14,6 +81,748 @@ namespace GameServer
 
 		public void Register()
 		{
+			On(PacketIds.ZP_ENTER_CHAT_SERVICE, (s, p, d) => Reply(s, p, PacketIds.ZSP_ENTER_CHAT_SERVICE, Ok()));
+			On(PacketIds.ZP_GET_CHANNEL_LIST, OnChannelList);
+			On(PacketIds.ZP_JOIN_CHANNEL, OnJoinChannel);
+			On(PacketIds.ZP_CHANNEL_INFO, (s, p, d) => Reply(s, p, PacketIds.ZSP_CHANNEL_INFO, Ok("ch_id", d.GetString("ch_id"), "user_list", Users(d.GetString("ch_id")))));
+			On(PacketIds.ZP_ENTER_FIELD_SERVICE, OnEnterField);
+			On(PacketIds.ZP_LEAVE_FIELD_SERVICE, (s, p, d) => { Leave(s); Reply(s, p, PacketIds.ZSP_LEAVE_FIELD_SERVICE, Ok()); });
+			On(PacketIds.ZP_FIELD_PLAYER_SPAWN, OnSpawn);
+			On(PacketIds.ZP_FIELD_INFO, (s, p, d) => Reply(s, p, PacketIds.ZSP_FIELD_INFO, Ok("plrs", FieldPlayers(Get(s).Field))));
+			On(PacketIds.ZP_DIG, OnDig);
+			On(PacketIds.ZP_ENTER_DUNGEON, (s, p, d) => { Get(s).Dungeon = d.GetInt("field_id"); Reply(s, p, PacketIds.ZSP_ENTER_DUNGEON, Ok("field_id", d.GetInt("field_id"))); });
+			On(PacketIds.ZP_EXIT_DUNGEON, (s, p, d) => { Get(s).Dungeon = -1; Reply(s, p, PacketIds.ZSP_EXIT_DUNGEON, Ok()); });
+			On(PacketIds.ZP_DUEL_REQUEST, OnDuelRequest);
+			On(PacketIds.ZP_DUEL_READY, OnDuelReady);
+			On(PacketIds.ZP_ATTACK_END, OnAttackEnd);
+			On(PacketIds.ZP_DUEL_LEAVE, (s, p, d) => { EndDuel(s, p, false); Reply(s, p, PacketIds.ZSP_DUEL_LEAVE, Ok("leave_type", d.GetInt("leave_type"))); });
+			On(PacketIds.ZP_REVIVE, OnRevive);
+			On(PacketIds.ZP_REVIVE_ALL, OnRevive);
+			On(PacketIds.ZP_PLAYER_OPTION, (s, p, d) => Reply(s, p, PacketIds.ZSP_BATTLE_SPEED, Ok("battle_speed", d.ContainsKey("battle_speed") ? d.GetFloat("battle_speed") : 1f)));
+			m_Server.Register(PacketIds.ZP_BASIC_ATTACK, (s, p) => Locked(() => OnAttack(s, p)));
+			m_Server.Register(PacketIds.ZP_CAST_SKILL, (s, p) => Locked(() => OnSkill(s, p)));
+			m_Server.Register(PacketIds.ZP_CAST_TEAM_SKILL, (s, p) => Locked(() => OnTeamSkill(s, p)));
+			m_Server.Register(PacketIds.ZP_QUEST_NPC_HELLO, (s, p) => Locked(() =>
+			{
+				var hello = m_Server.ReadProto<ZP_QUEST_NPC_HELLO>(p);
+				m_Server.SendProto(s, (DALSANEX_MESSAGE_TYPES)p.PacketType, PacketIds.ZSP_QUEST_NPC_HELLO, new ZSP_QUEST_NPC_HELLO { NPCId = hello.NPCId, NPCStatus = Account(s) == null ? 0 : 1 });
+			}));
+			On(PacketIds.ZP_CREATE_PARTY, OnCreateParty);
+			On(PacketIds.ZP_JOIN_PARTY, (s, p, d) => JoinParty(s, p, m_Parties.FirstOrDefault(x => x.Id == d.GetInt("party_id")), d, PacketIds.ZSP_JOIN_PARTY));
+			On(PacketIds.ZP_LEAVE_PARTY, (s, p, d) => { LeaveParty(s, p); Reply(s, p, PacketIds.ZSP_LEAVE_PARTY, Ok("service_type", (int)ServiceTypes.SERVICE_TYPE_PARTY)); });
+			On(PacketIds.ZP_UPDATE_PARTY, OnUpdateParty);
+			On(PacketIds.ZP_MEMBER_UPDATE_PARTY, OnMemberUpdate);
+			On(PacketIds.ZP_PARTY_REG_MATCHING, OnRegMatching);
+			On(PacketIds.ZP_PARTY_UNREG_MATCHING, (s, p, d) => { Get(s).Matching = null; Reply(s, p, PacketIds.ZSP_PARTY_UNREG_MATCHING, Ok()); });
+			On(PacketIds.ZP_INVITE_PARTY, OnInvite);
+			On(PacketIds.ZP_DUNGEON_ENTER_PARTY, OnPartyDungeon);
+			On(PacketIds.ZP_DUNGEON_END_PARTY, (s, p, d) =>
+			{
+				Party party = Get(s).Party;
+				if (party != null && party.Status == 1)
+				{
+					party.Status = 0;
+					Account acc = Account(s);
+					int n;
+					acc.PartyClears.TryGetValue(party.FieldId + "/" + party.Difficulty, out n);
+					acc.PartyClears[party.FieldId + "/" + party.Difficulty] = n + 1;
+				}
+				Reply(s, p, PacketIds.ZSP_DUNGEON_END_PARTY, party == null ? Fail(ErrorCodes.ERR_PARTY_DUNGEON_END_FAILED) : Ok("party", PartyJson(party)));
+			});
 		}
+
+		#region Plumbing
+
+		private void Locked(Action a)
+		{
+			lock (m_Web.StateLock)
+				a();
+		}
+
+		private void On(PacketIds id, Action<RealtimeSession, DalsanexPacket, JsonData> handler)
+		{
+			m_Server.Register(id, (s, p) => Locked(() =>
+			{
+				JsonData data = p.Data == null || p.Data.Length == 0 ? new JsonData() : m_Server.ReadJson(p) ?? new JsonData();
+				handler(s, p, data);
+			}));
+		}
+
+		private Player Get(RealtimeSession s)
+		{
+			Player player;
+			if (!m_Players.TryGetValue(s, out player))
+				m_Players[s] = player = new Player();
+			return player;
+		}
+
+		private Account Account(RealtimeSession s)
+		{
+			return m_Web.FindByUsn(s.USN);
+		}
+
+		private void Reply(RealtimeSession s, DalsanexPacket p, PacketIds id, JsonData data)
+		{
+			m_Server.SendJson(s, (DALSANEX_MESSAGE_TYPES)p.PacketType, id, data);
+		}
+
+		private static JsonData Ok(params object[] pairs)
+		{
+			JsonData j = WebApiServer.Obj(pairs);
+			j["rcode"] = 0;
+			return j;
+		}
+
+		private static JsonData Fail(ErrorCodes code)
+		{
+			return WebApiServer.Obj("rcode", (int)code);
+		}
+
+		private static JsonData Vec(double[] v)
+		{
+			return WebApiServer.Arr(v.Select(x => (object)x));
+		}
+
+		private static double[] ToVec(JsonData j)
+		{
+			return j == null || j.ListData == null ? new double[3] : j.ListData.Select(Convert.ToDouble).Concat(new double[3]).Take(3).ToArray();
+		}
+
+		private IEnumerable<RealtimeSession> Others(Func<Player, bool> where, RealtimeSession except)
+		{
+			return m_Server.Sessions.Where(x => x != except && x.IsLoggedIn && m_Players.ContainsKey(x) && where(m_Players[x]));
+		}
+
+		#endregion
+
+		#region Channels
+
+		private JsonData Users(string channel)
+		{
+			return WebApiServer.Arr(m_Players.Where(kv => kv.Value.Channel == channel && kv.Key.IsLoggedIn).Select(kv => (object)UserJson(kv.Key)));
+		}
+
+		private JsonData UserJson(RealtimeSession s)
+		{
+			Account acc = Account(s);
+			var j = WebApiServer.Obj("usn", s.USN, "nick_name", s.Name, "pos", Vec(Get(s).Pos));
+			if (acc != null && acc.Character != null)
+			{
+				j["account"] = acc.ToJson();
+				j["character"] = acc.Character;
+			}
+			return j;
+		}
+
+		private void OnChannelList(RealtimeSession s, DalsanexPacket p, JsonData d)
+		{
+			JsonData reply = Ok("channels", WebApiServer.Arr(Channels.Select(c => (object)WebApiServer.Obj("ch_id", c, "name", c,
+				"users", m_Players.Count(kv => kv.Value.Channel == c), "max_users", ChannelSize))));
+			if (d.ContainsKey("auto_join"))
+				reply["auto_join"] = true;
+			Reply(s, p, PacketIds.ZSP_GET_CHANNEL_LIST, reply);
+		}
+
+		/// <summary>Joining tells the old channel's players of the leave and the new one's of the join.</summary>
+		private void OnJoinChannel(RealtimeSession s, DalsanexPacket p, JsonData d)
+		{
+			string ch = d.GetString("ch_id");
+			if (!Channels.Contains(ch))
+			{
+				Reply(s, p, PacketIds.ZSP_JOIN_CHANNEL, Fail(ErrorCodes.ERR_CHANNEL_JOIN_NOT_EXIST));
+				return;
+			}
+			if (m_Players.Count(kv => kv.Value.Channel == ch) >= ChannelSize)
+			{
+				Reply(s, p, PacketIds.ZSP_JOIN_CHANNEL, Fail(ErrorCodes.ERR_CHANNEL_JOIN_FULL));
+				return;
+			}
+			Player me = Get(s);
+			string old = me.Channel;
+			foreach (RealtimeSession o in Others(x => x.Channel == old && old != null, s))
+				Reply(o, p, PacketIds.ZSP_CHANNEL_EVENT_LEAVE, Ok("usn", s.USN, "ch_id", old));
+			me.Channel = ch;
+			me.Pos = ToVec(d.GetArray("pos"));
+			foreach (RealtimeSession o in Others(x => x.Channel == ch, s))
+				Reply(o, p, PacketIds.ZSP_CHANNEL_EVENT_JOIN, Ok("ch_id", ch, "user", UserJson(s)));
+			Reply(s, p, PacketIds.ZSP_JOIN_CHANNEL, Ok("ch_id", ch, "name", ch, "user_list", WebApiServer.Arr(Others(x => x.Channel == ch, s).Select(o => (object)UserJson(o)))));
+		}
+
+		#endregion
+
+		#region Fields and dig
+
+		/// <summary>The entered group's hero and allies as battle members with their stats.</summary>
+		private void MakeMembers(Account acc, Player me, int groupNum)
+		{
+			Func<JsonData, Fighter> make = actor =>
+			{
+				var stats = actor.GetArray("stats").ListData.Cast<JsonData>().ToDictionary(x => x.GetString("id"), x => (int)x.GetFloat("value"));
+				int hp = stats.ContainsKey("Health") ? stats["Health"] : 100;
+				return new Fighter { ObjectId = m_NextId++, Id = actor.GetString(actor.ContainsKey("hero_id") ? "hero_id" : "id"), ItemId = actor.GetString(actor.ContainsKey("char_id") ? "char_id" : "item_id"),
+					Hp = hp, MaxHp = hp, Attack = stats.ContainsKey("Attack") ? stats["Attack"] : 10, Defence = stats.ContainsKey("Defence") ? stats["Defence"] : 0, Level = actor.GetInt("level") };
+			};
+			me.Hero = make(acc.Character);
+			me.Allies.Clear();
+			JsonData group;
+			if (acc.Groups.TryGetValue(groupNum, out group) || acc.Groups.TryGetValue(acc.GroupNum, out group))
+				foreach (JsonData m in group.GetArray("monsters").ListData)
+					if (!m.GetBool("is_hero") && acc.Allies.ContainsKey(m.GetString("id")))
+						me.Allies.Add(make(acc.Allies[m.GetString("id")]));
+		}
+
+		private JsonData FighterJson(Fighter f, int cell)
+		{
+			return WebApiServer.Obj("object_id", f.ObjectId, "id", f.Id, "item_id", f.ItemId ?? "", "hp", Math.Max(0, f.Hp), "max_hp", f.MaxHp,
+				"mana", f.Mana, "max_mana", 100, "max_fury", 100, "level", f.Level, "grade", f.Grade, "cell_index", cell, "is_died", f.IsDead);
+		}
+
+		private JsonData MeJson(RealtimeSession s)
+		{
+			Player me = Get(s);
+			Account acc = Account(s);
+			JsonData quest = null;
+			if (acc != null)
+				acc.Quests.TryGetValue(acc.LastQuestId, out quest);
+			JsonData j = FighterJson(me.Hero, 0);
+			j["usn"] = s.USN;
+			j["nick_name"] = s.Name;
+			j["pos"] = Vec(me.Pos);
+			j["dungeon_id"] = me.Dungeon;
+			j["is_wipeout"] = me.Hero.IsDead && me.Allies.All(a => a.IsDead);
+			j["quest"] = WebApiServer.Obj("objectives", quest == null ? JsonData.Empty : quest.GetArray("objectives"));
+			j["ally_mobs"] = WebApiServer.Arr(me.Allies.Select((a, i) => (object)FighterJson(a, i + 1)));
+			return j;
+		}
+
+		private JsonData FieldPlayers(Field field)
+		{
+			return WebApiServer.Arr(m_Players.Where(kv => field != null && kv.Value.Field == field && kv.Value.Hero != null).Select(kv => (object)MeJson(kv.Key)));
+		}
+
+		private JsonData MobJson(FieldMob m)
+		{
+			return WebApiServer.Obj("object_id", m.ObjectId, "id", m.Id, "status", m.Battled ? 1 : 0, "group_id", m.GroupId, "is_first_attack", false,
+				"level", m.Level, "pos", Vec(m.Pos), "tpos", Vec(m.Pos), "move_time", 0.0, "move_type", 0, "move_toward_type", 0, "in_battle", false, "is_help_me", false);
+		}
+
+		/// <summary>A field of the map row: each group's first monster at its CustomData point, its item rewards to dig.</summary>
+		private void OnEnterField(RealtimeSession s, DalsanexPacket p, JsonData d)
+		{
+			Account acc = Account(s);
+			JsonData map = m_Web.Tables.Row("map_lists", d.GetString("map_id"));
+			if (acc == null || acc.Character == null || map == null)
+			{
+				Reply(s, p, PacketIds.ZSP_ENTER_FIELD_SERVICE, Fail(ErrorCodes.ERR_ENTER_SERVICE_NO_FIELD));
+				return;
+			}
+			Player me = Get(s);
+			var field = new Field { Id = m_NextId++, MapId = map.GetString("Id") };
+			var points = map.GetArray("CustomData").ListData.Cast<JsonData>().ToList();
+			int index = 0;
+			foreach (JsonData g in map.GetArray("Groups").ListData)
+			{
+				JsonData point = points.FirstOrDefault(c => c.GetInt("Id") == g.GetInt("Id"));
+				double[] pos = point == null ? new double[3] : new[] { point.GetFloat("X"), point.GetFloat("Y"), (double)point.GetFloat("Z") };
+				foreach (JsonData mob in g.GetArray("Monsters").ListData)
+					field.Mobs.Add(new FieldMob { ObjectId = m_NextId++, Id = mob.GetString("Id"), GroupId = g.GetInt("Id"), Level = g.GetInt("MonsterMaxLv"), Grade = g.GetInt("Grade"), Pos = pos,
+						Battle = mob.GetArray("BattleMonsters").ListData.Cast<JsonData>().ToList() });
+				foreach (JsonData r in g.GetArray("FieldItemRewards").ListData)
+					field.Items.Add(new FieldItem { ObjectId = m_NextId++, Index = index++, Type = r.GetString("SubType") == "" ? r.GetString("Type") : r.GetString("SubType"), Id = r.GetString("Id"), Count = Math.Max(1, r.GetInt("Count")) });
+			}
+			me.Field = field;
+			me.Dungeon = -1;
+			MakeMembers(acc, me, d.GetInt("group_id"));
+			s.Services.Add(ServiceTypes.SERVICE_TYPE_BATTLE);
+			Reply(s, p, PacketIds.ZSP_ENTER_FIELD_SERVICE, Ok("server_key", "field" + field.Id, "field_id", field.Id, "map_id", field.MapId,
+				"state", (int)FieldState.ENTERING, "monsters", WebApiServer.Arr(field.Mobs.Select(m => (object)MobJson(m))),
+				"items", WebApiServer.Arr(field.Items.Select(i => (object)WebApiServer.Obj("object_id", i.ObjectId, "index", i.Index, "id", i.Id, "type", (int)FieldObjectTypes.Herb))),
+				"portals", JsonData.Empty, "plrs", FieldPlayers(field), "events", JsonData.Empty));
+		}
+
+		private void OnSpawn(RealtimeSession s, DalsanexPacket p, JsonData d)
+		{
+			Player me = Get(s);
+			if (me.Field == null || me.Hero == null)
+			{
+				Reply(s, p, PacketIds.ZSP_FIELD_PLAYER_SPAWN, Fail(ErrorCodes.ERR_NO_SERVICE));
+				return;
+			}
+			me.Pos = ToVec(d.GetArray("loc"));
+			Reply(s, p, PacketIds.ZSP_FIELD_PLAYER_SPAWN, Ok("state", (int)FieldState.PLAY));
+			Reply(s, p, PacketIds.ZSP_PLAYER_INFO, Ok("me", MeJson(s), "plrs", FieldPlayers(me.Field),
+				"monsters", WebApiServer.Arr(me.Field.Mobs.Select(m => (object)MobJson(m)))));
+			foreach (RealtimeSession o in Others(x => x.Field == me.Field, s))
+				Reply(o, p, PacketIds.ZSP_FIELD_EVENT_JOIN, Ok("plr", MeJson(s)));
+		}
+
+		/// <summary>A field item once: its material goes into the inventory (MaterialLack-free; a full inventory refuses).</summary>
+		private void OnDig(RealtimeSession s, DalsanexPacket p, JsonData d)
+		{
+			Player me = Get(s);
+			Account acc = Account(s);
+			FieldItem item = me.Field == null ? null : me.Field.Items.FirstOrDefault(i => i.Index == d.GetInt("index"));
+			if (item == null || item.Dug || acc == null)
+			{
+				Reply(s, p, PacketIds.ZSP_DIG, Fail(ErrorCodes.ERR_FIELD_DIG_NOT_FOUND));
+				return;
+			}
+			string type = acc.TypeOfId(item.Id);
+			if (type == "" || !acc.HasRoom(type, item.Id))
+			{
+				Reply(s, p, PacketIds.ZSP_DIG, Fail(ErrorCodes.ERR_FIELD_DIG_FAILED));
+				return;
+			}
+			item.Dug = true;
+			JsonData got = acc.AddItem(type, item.Id, item.Count, null);
+			Reply(s, p, PacketIds.ZSP_DIG, Ok("index", item.Index, "object_id", item.ObjectId, "material", WebApiServer.Obj("item_id", got.GetString("item_id"), "id", item.Id, "count", got.GetInt("count"))));
+			foreach (RealtimeSession o in Others(x => x.Field == me.Field, s))
+				Reply(o, p, PacketIds.ZSP_EVENT_DIG, Ok("object_id", item.ObjectId, "index", item.Index));
+		}
+
+		private void Leave(RealtimeSession s)
+		{
+			Player me = Get(s);
+			foreach (RealtimeSession o in Others(x => x.Field == me.Field && me.Field != null, s))
+				m_Server.SendJson(o, DALSANEX_MESSAGE_TYPES.BATTLE_PACKET, PacketIds.ZSP_FIELD_EVENT_LEAVE, Ok("usn", s.USN));
+			me.Field = null;
+			me.Duel = null;
+			s.Services.Remove(ServiceTypes.SERVICE_TYPE_BATTLE);
+		}
+
+		#endregion
+
+		#region Duels
+
+		private JsonData DuelJson(RealtimeSession s, Duel duel)
+		{
+			Player me = Get(s);
+			JsonData plr = MeJson(s);
+			return Ok("mob_object_id", duel.Mob.ObjectId, "dueler", s.USN, "type", "Normal", "challenge", 0, "max_challenge", 0, "turn_tick", duel.Tick,
+				"battle_speed", 1.0, "plrs", WebApiServer.Arr(new object[] { plr }), "monsters", WebApiServer.Arr(duel.Monsters.Select((m, i) => (object)FighterJson(m, i))));
+		}
+
+		/// <summary>The touched monster's battle line-up (its map row's BattleMonsters) against the player's group.</summary>
+		private void OnDuelRequest(RealtimeSession s, DalsanexPacket p, JsonData d)
+		{
+			Player me = Get(s);
+			FieldMob mob = me.Field == null ? null : me.Field.Mobs.FirstOrDefault(m => m.ObjectId == d.GetInt("object_id"));
+			if (mob == null)
+			{
+				Reply(s, p, PacketIds.ZSP_DUEL_REQUEST, WebApiServer.Obj("rcode", 11902));
+				return;
+			}
+			if (mob.Battled)
+			{
+				Reply(s, p, PacketIds.ZSP_DUEL_REQUEST, WebApiServer.Obj("rcode", 12505));
+				return;
+			}
+			if (me.Hero.IsDead && me.Allies.All(a => a.IsDead))
+			{
+				Reply(s, p, PacketIds.ZSP_DUEL_REQUEST, Fail(ErrorCodes.ERR_BATTLE_REQUEST_DEAD));
+				return;
+			}
+			mob.Battled = true;
+			var duel = new Duel { Mob = mob };
+			foreach (JsonData b in mob.Battle)
+			{
+				int lv = Math.Max(1, b.GetInt("Level")), grade = Math.Max(1, b.GetInt("Grade")), hp = 40 + 20 * lv * grade;
+				duel.Monsters.Add(new Fighter { ObjectId = m_NextId++, Id = b.GetString("Id"), Level = lv, Grade = grade, Hp = hp, MaxHp = hp, Attack = 6 + 4 * lv * grade, Defence = 2 * lv });
+			}
+			me.Duel = duel;
+			Reply(s, p, PacketIds.ZSP_DUEL_REQUEST, Ok("object_id", mob.ObjectId));
+			Reply(s, p, PacketIds.ZSP_DUEL_START, DuelJson(s, duel));
+			foreach (RealtimeSession o in Others(x => x.Field == me.Field, s))
+				Reply(o, p, PacketIds.ZSP_DUEL_EVENT_START, Ok("plr_object_id", me.Hero.ObjectId, "monster_object_id", mob.ObjectId, "pos", Vec(mob.Pos)));
+		}
+
+		private void OnDuelReady(RealtimeSession s, DalsanexPacket p, JsonData d)
+		{
+			Duel duel = Get(s).Duel;
+			if (duel == null)
+			{
+				Reply(s, p, PacketIds.ZSP_DUEL_READY, Fail(ErrorCodes.ERR_DUEL_READY_FAILED));
+				return;
+			}
+			Reply(s, p, PacketIds.ZSP_DUEL_READY, DuelJson(s, duel));
+			Reply(s, p, PacketIds.ZSP_PLAYER_TURN, Ok("turn_tick", duel.Tick, "turn_type", BattleTurnTypes.PLAYER_TURN.ToString()));
+		}
+
+		private Fighter Member(Player me, int objectId)
+		{
+			return new[] { me.Hero }.Concat(me.Allies).Concat(me.Duel == null ? new List<Fighter>() : me.Duel.Monsters).FirstOrDefault(f => f != null && f.ObjectId == objectId);
+		}
+
+		/// <summary>The skill row's effect value for its level (a percent of the attack; 100 when none).</summary>
+		private int Power(string skillId, int level, string table = "skill_lists")
+		{
+			JsonData row = m_Web.Tables.Row(table, skillId);
+			JsonData lv = row == null ? null : row.GetArray("LevelEffects").ListData.Cast<JsonData>().FirstOrDefault(e => e.GetInt("Level") == level)
+				?? (row == null ? null : row.GetArray("LevelEffects").ListData.Cast<JsonData>().FirstOrDefault());
+			JsonData effect = lv == null ? null : lv.GetArray("Effects").ListData.Cast<JsonData>().FirstOrDefault();
+			return effect == null ? 100 : Math.Max(1, effect.GetInt("IntValue1"));
+		}
+
+		private PB_TARGET_RESULT Hit(Fighter attacker, Fighter target, int power)
+		{
+			int damage = Math.Max(1, attacker.Attack * power / 100 - target.Defence / 2);
+			target.Hp = Math.Max(0, target.Hp - damage);
+			attacker.Mana = Math.Min(100, attacker.Mana + 10);
+			return new PB_TARGET_RESULT { ObjectId = target.ObjectId, EffectIndex = 0, IsTarget = true, IsActualApply = true,
+				ExtJson = WebApiServer.Obj("hp", target.Hp, "is_died", target.IsDead, "effect_hp", -damage).ToString() };
+		}
+
+		private void OnAttack(RealtimeSession s, DalsanexPacket p)
+		{
+			var req = m_Server.ReadProto<ZP_BASIC_ATTACK>(p);
+			Player me = Get(s);
+			Fighter actor = Member(me, req.ActorObjectId), target = Member(me, req.TargetObjectId);
+			var reply = new ZSP_BASIC_ATTACK { ActorObjectId = req.ActorObjectId, TargetObjectId = req.TargetObjectId, SkillId = "s_basic", SkillLevel = 1, TurnType = (byte)BattleTurnTypes.PLAYER_TURN };
+			if (me.Duel == null || actor == null || target == null || actor.IsDead || !me.Duel.Monsters.Contains(target))
+				reply.ReturnCode = (int)ErrorCodes.ERR_BATTLE_REQUEST_FAILED;
+			else if (target.IsDead)
+				reply.ReturnCode = (int)ErrorCodes.ERR_BATTLE_AREADY_DEAD_MONSTER;
+			else
+				reply.AddTarget(Hit(actor, target, Power(actor.SkillId, 1)));
+			m_Server.SendProto(s, (DALSANEX_MESSAGE_TYPES)p.PacketType, PacketIds.ZSP_BASIC_ATTACK, reply);
+		}
+
+		/// <summary>A learned skill of the hero (its skill_actives level) costs 50 mana and hits with its level's power.</summary>
+		private void OnSkill(RealtimeSession s, DalsanexPacket p)
+		{
+			var req = m_Server.ReadProto<ZP_CAST_SKILL>(p);
+			Player me = Get(s);
+			Fighter actor = Member(me, req.ActorObjectId), target = Member(me, req.TargetObjectId);
+			var reply = new ZSP_CAST_SKILL { ActorObjectId = req.ActorObjectId, TargetObjectId = req.TargetObjectId, SkillId = req.SkillId, SkillLevel = 1, TurnType = (byte)BattleTurnTypes.PLAYER_TURN };
+			if (me.Duel == null || actor == null || target == null || m_Web.Tables.Row("skill_lists", req.SkillId) == null)
+				reply.ReturnCode = (int)ErrorCodes.ERR_CAST_SKILL_FAILED;
+			else if (actor.IsDead || target.IsDead)
+				reply.ReturnCode = (int)ErrorCodes.ERR_CAST_SKILL_DEAD;
+			else if (actor.Mana < 50)
+				reply.ReturnCode = (int)ErrorCodes.ERR_CAST_SKILL_MANA_ENOUGH;
+			else
+			{
+				actor.Mana -= 50;
+				reply.AddTarget(Hit(actor, target, Power(req.SkillId, 1)));
+			}
+			m_Server.SendProto(s, (DALSANEX_MESSAGE_TYPES)p.PacketType, PacketIds.ZSP_CAST_SKILL, reply);
+		}
+
+		/// <summary>The team skill the account opened, at its level, hits every living monster; the hero pays 100 mana.</summary>
+		private void OnTeamSkill(RealtimeSession s, DalsanexPacket p)
+		{
+			var req = m_Server.ReadProto<ZP_CAST_TEAM_SKILL>(p);
+			Player me = Get(s);
+			Account acc = Account(s);
+			int level = 0;
+			var reply = new ZSP_CAST_TEAM_SKILL { Target = req.Target, TeamSkillId = req.TeamSkillId };
+			if (me.Duel == null || acc == null || string.IsNullOrEmpty(req.TeamSkillId) || !acc.TeamSkills.TryGetValue(req.TeamSkillId, out level))
+				reply.ReturnCode = (int)ErrorCodes.ERR_CAST_TEAM_SKILL_NO_ACTIVE;
+			else if (me.Hero.Mana < 100)
+				reply.ReturnCode = (int)ErrorCodes.ERR_CAST_TEAM_SKILL_MANA_ENOUGH;
+			else
+			{
+				me.Hero.Mana -= 100;
+				reply.TeamSkillLevel = level;
+				reply.Casters.Add(me.Hero.ObjectId);
+				foreach (Fighter m in me.Duel.Monsters.Where(m => !m.IsDead))
+					reply.AddTarget(Hit(me.Hero, m, Power(req.TeamSkillId, level, "team_skill_lists")));
+			}
+			m_Server.SendProto(s, (DALSANEX_MESSAGE_TYPES)p.PacketType, PacketIds.ZSP_CAST_TEAM_SKILL, reply);
+		}
+
+		/// <summary>The player's turn ends: a won duel ends; otherwise each living monster hits a living member, then the player's turn comes back (or the party is wiped out).</summary>
+		private void OnAttackEnd(RealtimeSession s, DalsanexPacket p, JsonData d)
+		{
+			Player me = Get(s);
+			Duel duel = me.Duel;
+			if (duel == null)
+			{
+				Reply(s, p, PacketIds.ZSP_ATTACK_END, Fail(ErrorCodes.ERR_ATTACK_END_FAILED));
+				return;
+			}
+			Reply(s, p, PacketIds.ZSP_ATTACK_END, Ok("object_id", me.Hero.ObjectId, "turn_type", d.GetInt("turn_type")));
+			if (duel.Monsters.All(m => m.IsDead))
+			{
+				EndDuel(s, p, true);
+				return;
+			}
+			Reply(s, p, PacketIds.ZSP_PLAYER_TURN_END, Ok("turn_tick", duel.Tick));
+			Reply(s, p, PacketIds.ZSP_MONSTER_TURN, Ok("turn_tick", duel.Tick, "turn_type", BattleTurnTypes.MONSTER_TURN.ToString()));
+			var team = new[] { me.Hero }.Concat(me.Allies).ToList();
+			foreach (Fighter m in duel.Monsters.Where(m => !m.IsDead))
+			{
+				var alive = team.Where(f => !f.IsDead).ToList();
+				if (alive.Count == 0)
+					break;
+				Fighter target = alive[m_Random.Next(alive.Count)];
+				var hit = new ZSP_BASIC_ATTACK { ActorObjectId = m.ObjectId, TargetObjectId = target.ObjectId, SkillId = "s_basic", SkillLevel = 1, TurnType = (byte)BattleTurnTypes.MONSTER_TURN };
+				hit.AddTarget(Hit(m, target, 100));
+				m_Server.SendProto(s, (DALSANEX_MESSAGE_TYPES)p.PacketType, PacketIds.ZSP_BASIC_ATTACK, hit);
+			}
+			Reply(s, p, PacketIds.ZSP_MONSTER_TURN_END, Ok("turn_tick", duel.Tick));
+			if (team.All(f => f.IsDead))
+			{
+				Reply(s, p, PacketIds.ZSP_WIPEOUT, Ok("usn", s.USN));
+				EndDuel(s, p, false);
+				return;
+			}
+			duel.Tick++;
+			Reply(s, p, PacketIds.ZSP_PLAYER_TURN, Ok("turn_tick", duel.Tick, "turn_type", BattleTurnTypes.PLAYER_TURN.ToString()));
+		}
+
+		/// <summary>A win pays gold and exp by the monsters' levels, counts the day's wins and the quest's kill objectives.</summary>
+		private void EndDuel(RealtimeSession s, DalsanexPacket p, bool win)
+		{
+			Player me = Get(s);
+			Duel duel = me.Duel;
+			if (duel == null)
+				return;
+			me.Duel = null;
+			JsonData end = Ok("mob_object_id", duel.Mob.ObjectId, "is_player_win", win, "plrs", WebApiServer.Arr(new object[] { WebApiServer.Obj("usn", s.USN, "is_helper", false) }));
+			Account acc = Account(s);
+			if (win && acc != null)
+			{
+				var reply = new JsonData();
+				int levels = duel.Monsters.Sum(m => m.Level);
+				acc.Grant("Gold", "", "", 10 * levels, reply);
+				acc.Grant("AccountExp", "", "", 5 * levels, reply);
+				foreach (Fighter f in new[] { me.Hero }.Concat(me.Allies).Where(f => !f.IsDead))
+					acc.AddActorExp(acc.Actor(f.ItemId), 5 * levels);
+				acc.KillsToday++;
+				JsonData quest;
+				JsonData row = m_Web.Tables.Row("quest_lists", acc.LastQuestId);
+				if (row != null && acc.Quests.TryGetValue(acc.LastQuestId, out quest) && quest.GetString("status") == "Progress")
+					foreach (JsonData goal in row.GetArray("Objectives").ListData.Cast<JsonData>().Where(o => o.GetString("Type") == "MonsterKill"))
+					{
+						JsonData prog = quest.GetArray("objectives").ListData.Cast<JsonData>().First(o => o.GetInt("idx") == goal.GetInt("Index"));
+						prog["count"] = Math.Min(goal.GetInt("Count"), prog.GetInt("count") + duel.Monsters.Count(m => m.Id == goal.GetString("Id")));
+						prog["is_clear"] = prog.GetInt("count") >= goal.GetInt("Count");
+					}
+				end["increment"] = reply["increment"];
+				end["account"] = acc.ToJson();
+			}
+			Reply(s, p, PacketIds.ZSP_DUEL_END, end);
+			foreach (RealtimeSession o in Others(x => x.Field == me.Field, s))
+				Reply(o, p, PacketIds.ZSP_DUEL_END, end);
+		}
+
+		/// <summary>Revives a dead member (or all) at full health for REVIVE_CRYSTAL_CHARGE crystals each.</summary>
+		private void OnRevive(RealtimeSession s, DalsanexPacket p, JsonData d)
+		{
+			bool all = p.PacketId == (ushort)PacketIds.ZP_REVIVE_ALL;
+			Player me = Get(s);
+			Account acc = Account(s);
+			PacketIds replyId = all ? PacketIds.ZSP_REVIVE_ALL : PacketIds.ZSP_REVIVE;
+			var dead = me.Hero == null ? new List<Fighter>() : new[] { me.Hero }.Concat(me.Allies).Where(f => f.IsDead && (all || f.ObjectId == d.GetInt("object_id"))).ToList();
+			JsonData charge = m_Web.Tables.Row("game_variable_lists", all ? "ALL_REVIVE_CRYSTAL_CHARGE" : "REVIVE_CRYSTAL_CHARGE");
+			int cost = charge == null ? 0 : int.Parse(charge.GetString("Value"));
+			if (acc == null || dead.Count == 0)
+			{
+				Reply(s, p, replyId, Fail(all ? ErrorCodes.ERR_BATTLE_REVIVAL_ALL_NO_COUNT : ErrorCodes.ERR_BATTLE_REVIVAL_FAILED));
+				return;
+			}
+			if (acc.Balance("Crystal") < cost)
+			{
+				Reply(s, p, replyId, Fail(ErrorCodes.ERR_BATTLE_INSUFFICIENT_CRYSTAL_FAILED));
+				return;
+			}
+			acc.Pay("Crystal", cost);
+			dead.ForEach(f => f.Hp = f.MaxHp);
+			JsonData plrs = WebApiServer.Arr(dead.Select(f => (object)WebApiServer.Obj("object_id", f.ObjectId, "hp", f.Hp, "max_hp", f.MaxHp, "is_died", false)));
+			Reply(s, p, replyId, Ok("object_id", dead[0].ObjectId, "hp", dead[0].Hp, "plrs", plrs, "free_crystal", acc.FreeCrystal, "cash_crystal", acc.CashCrystal));
+			Reply(s, p, PacketIds.ZSP_STAT_UPDATE_CRYSTAL, Ok("free_crystal", acc.FreeCrystal, "cash_crystal", acc.CashCrystal));
+			Reply(s, p, all ? PacketIds.ZSP_REVIVE_ALL_EVENT : PacketIds.ZSP_REVIVE_EVENT, Ok("object_id", dead[0].ObjectId, "plrs", plrs));
+		}
+
+		#endregion
+
+		#region Parties
+
+		private JsonData PartyJson(Party party)
+		{
+			RealtimeSession leader = party.Members.FirstOrDefault();
+			return WebApiServer.Obj("party_id", party.Id, "public_type", party.PublicType, "party_field_id", party.FieldId, "difficulty", party.Difficulty,
+				"min_level", party.MinLevel, "max_level", party.MaxLevel, "status", party.Status, "leader_usn", leader == null ? "" : leader.USN, "leader_name", leader == null ? "" : leader.Name,
+				"players", WebApiServer.Arr(party.Members.Select(m => (object)PlayerJson(party, m))));
+		}
+
+		private JsonData PlayerJson(Party party, RealtimeSession m)
+		{
+			JsonData meta;
+			party.Meta.TryGetValue(m, out meta);
+			return WebApiServer.Obj("usn", m.USN, "nick_name", m.Name, "is_leader", party.Members[0] == m, "status", 0, "move_type", 0,
+				"pos", Vec(Get(m).Pos), "tpos", Vec(Get(m).Pos), "meta", meta ?? new JsonData());
+		}
+
+		private void Tell(Party party, RealtimeSession except, DalsanexPacket p, PacketIds id, JsonData data)
+		{
+			foreach (RealtimeSession m in party.Members.Where(m => m != except).ToList())
+				Reply(m, p, id, data);
+		}
+
+		/// <summary>The party field's step (difficulty) asks its entry item's count of runes from each member.</summary>
+		private bool HasEntry(RealtimeSession s, string fieldId, int difficulty)
+		{
+			JsonData row = m_Web.Tables.Row("party_field_lists", fieldId);
+			JsonData step = row == null ? null : row.GetArray("Steps").ListData.Cast<JsonData>().ElementAtOrDefault(difficulty);
+			Account acc = Account(s);
+			if (step == null || acc == null)
+				return false;
+			JsonData entry = step.GetObject("EntryItem");
+			return acc.MaterialCount(entry.GetString("Id")) >= entry.GetInt("Amount");
+		}
+
+		private void OnCreateParty(RealtimeSession s, DalsanexPacket p, JsonData d)
+		{
+			Player me = Get(s);
+			if (me.Party != null || m_Web.Tables.Row("party_field_lists", d.GetString("party_field_id")) == null)
+			{
+				Reply(s, p, PacketIds.ZSP_CREATE_PARTY, Fail(ErrorCodes.ERR_PARTY_CREATE_FAILED));
+				return;
+			}
+			if (!HasEntry(s, d.GetString("party_field_id"), d.GetInt("difficulty")))
+			{
+				Reply(s, p, PacketIds.ZSP_CREATE_PARTY, Fail(ErrorCodes.ERR_PARTY_CREATE_MATERIAL_LACK));
+				return;
+			}
+			var party = new Party { Id = m_NextId++, FieldId = d.GetString("party_field_id"), Difficulty = d.GetInt("difficulty"), PublicType = d.GetBool("is_public") ? 0 : 2,
+				MinLevel = d.GetInt("min_level"), MaxLevel = d.GetInt("max_level") };
+			party.Members.Add(s);
+			party.Meta[s] = d.GetObject("meta");
+			m_Parties.Add(party);
+			me.Party = party;
+			Reply(s, p, PacketIds.ZSP_CREATE_PARTY, Ok("party", PartyJson(party)));
+		}
+
+		private void JoinParty(RealtimeSession s, DalsanexPacket p, Party party, JsonData d, PacketIds replyId)
+		{
+			Player me = Get(s);
+			Account acc = Account(s);
+			ErrorCodes error = party == null ? ErrorCodes.ERR_PARTY_JOIN_NOT_FOUND
+				: party.Members.Count >= 4 ? ErrorCodes.ERR_PARTY_JOIN_FULL
+				: party.Status != 0 ? ErrorCodes.ERR_PARTY_JOIN_NOT_READY
+				: party.PublicType == 2 && string.IsNullOrEmpty(d.GetString("invite_usn")) ? ErrorCodes.ERR_PARTY_JOIN_PRIVATE
+				: acc == null || (party.MaxLevel > 0 && (acc.Level < party.MinLevel || acc.Level > party.MaxLevel)) ? ErrorCodes.ERR_PARTY_JOIN_LIMIT_LEVEL
+				: !HasEntry(s, party.FieldId, party.Difficulty) ? ErrorCodes.ERR_PARTY_JOIN_MATERIAL_LACK
+				: ErrorCodes.MSG_SUCCESS;
+			if (error != ErrorCodes.MSG_SUCCESS || me.Party != null)
+			{
+				Reply(s, p, replyId, Fail(error == ErrorCodes.MSG_SUCCESS ? ErrorCodes.ERR_PARTY_JOIN_FAILED : error));
+				return;
+			}
+			party.Members.Add(s);
+			party.Meta[s] = d.GetObject("meta");
+			me.Party = party;
+			me.Matching = null;
+			Reply(s, p, replyId, Ok("party", PartyJson(party)));
+			Tell(party, s, p, PacketIds.ZSP_PARTY_EVENT_JOIN, Ok("plr", PlayerJson(party, s), "party", PartyJson(party)));
+		}
+
+		private void LeaveParty(RealtimeSession s, DalsanexPacket p)
+		{
+			Player me = Get(s);
+			Party party = me.Party;
+			if (party == null)
+				return;
+			bool wasLeader = party.Members[0] == s;
+			party.Members.Remove(s);
+			party.Meta.Remove(s);
+			me.Party = null;
+			if (party.Members.Count == 0)
+			{
+				m_Parties.Remove(party);
+				return;
+			}
+			Tell(party, s, p, PacketIds.ZSP_PARTY_EVENT_LEAVE, Ok("usn", s.USN, "party", PartyJson(party)));
+			if (wasLeader)
+				Tell(party, s, p, PacketIds.ZSP_PARTY_EVENT_CHANGE_LEADER, Ok("leader_usn", party.Members[0].USN, "party", PartyJson(party)));
+		}
+
+		private void OnUpdateParty(RealtimeSession s, DalsanexPacket p, JsonData d)
+		{
+			Party party = Get(s).Party;
+			if (party == null || party.Members[0] != s)
+			{
+				Reply(s, p, PacketIds.ZSP_UPDATE_PARTY, Fail(party == null ? ErrorCodes.ERR_PARTY_UPDATE_FAILED : ErrorCodes.ERR_PARTY_UPDATE_NO_LEADER));
+				return;
+			}
+			party.PublicType = d.GetInt("public_party") == 1 ? 0 : 2;
+			party.Difficulty = d.GetInt("difficulty");
+			party.MinLevel = d.GetInt("min_level");
+			party.MaxLevel = d.GetInt("max_level");
+			Reply(s, p, PacketIds.ZSP_UPDATE_PARTY, Ok("party", PartyJson(party)));
+			Tell(party, null, p, PacketIds.ZSP_PARTY_EVENT_UPDATE, Ok("party", PartyJson(party)));
+		}
+
+		private void OnMemberUpdate(RealtimeSession s, DalsanexPacket p, JsonData d)
+		{
+			Party party = Get(s).Party;
+			if (party == null)
+			{
+				Reply(s, p, PacketIds.ZSP_MEMBER_UPDATE_PARTY, Fail(ErrorCodes.ERR_PARTY_MEMBER_UPDATE_FAILED));
+				return;
+			}
+			party.Meta[s] = d.GetObject("meta");
+			JsonData plr = PlayerJson(party, s);
+			plr["status"] = d.GetInt("status");
+			Reply(s, p, PacketIds.ZSP_MEMBER_UPDATE_PARTY, Ok("plr", plr));
+			Tell(party, s, p, PacketIds.ZSP_PARTY_EVENT_MEMBER_UPDATE, Ok("plr", plr));
+		}
+
+		/// <summary>Matching joins the first open public party of the field and step, else waits registered.</summary>
+		private void OnRegMatching(RealtimeSession s, DalsanexPacket p, JsonData d)
+		{
+			Player me = Get(s);
+			if (me.Party != null || !HasEntry(s, d.GetString("party_field_id"), d.GetInt("difficulty")))
+			{
+				Reply(s, p, PacketIds.ZSP_PARTY_REG_MATCHING, Fail(me.Party != null ? ErrorCodes.ERR_PARTY_REG_MATCHING_FAILED : ErrorCodes.ERR_PARTY_REG_MATCHING_MATERIAL_LACK));
+				return;
+			}
+			me.Matching = d.GetString("party_field_id") + "/" + d.GetInt("difficulty");
+			Reply(s, p, PacketIds.ZSP_PARTY_REG_MATCHING, Ok());
+			Party party = m_Parties.FirstOrDefault(x => x.PublicType == 0 && x.Status == 0 && x.Members.Count < 4 && x.FieldId == d.GetString("party_field_id") && x.Difficulty == d.GetInt("difficulty"));
+			if (party != null)
+				JoinParty(s, p, party, d, PacketIds.ZSP_PARTY_MATCHING);
+		}
+
+		private void OnInvite(RealtimeSession s, DalsanexPacket p, JsonData d)
+		{
+			Party party = Get(s).Party;
+			if (party == null || party.Members[0] != s)
+			{
+				Reply(s, p, PacketIds.ZSP_INVITE_PARTY, Fail(party == null ? ErrorCodes.ERR_PARTY_INVITE_FAILED : ErrorCodes.ERR_PARTY_INVITE_NO_LEADER));
+				return;
+			}
+			var usns = (d.GetArray("invite_usns") ?? JsonData.Empty).ListData.Select(u => u.ToString()).ToList();
+			var targets = m_Server.Sessions.Where(x => x.IsLoggedIn && usns.Contains(x.USN)).ToList();
+			foreach (RealtimeSession t in targets)
+				Reply(t, p, PacketIds.ZSP_PARTY_EVENT_INVITED, Ok("party_id", party.Id, "usn", s.USN, "nick_name", s.Name, "party_field_id", party.FieldId, "difficulty", party.Difficulty));
+			Reply(s, p, PacketIds.ZSP_INVITE_PARTY, Ok("invited", WebApiServer.Arr(targets.Select(t => (object)t.USN))));
+		}
+
+		/// <summary>The leader takes the party in: each member pays its runes, then all are told to enter.</summary>
+		private void OnPartyDungeon(RealtimeSession s, DalsanexPacket p, JsonData d)
+		{
+			Party party = Get(s).Party;
+			ErrorCodes error = party == null ? ErrorCodes.ERR_PARTY_DUNGEON_ENTER_FAILED
+				: party.Members[0] != s ? ErrorCodes.ERR_PARTY_DUNGEON_ENTER_NO_LEADER
+				: party.Members.Any(m => Get(m).Duel != null) ? ErrorCodes.ERR_PARTY_DUNGEON_ENTER_IN_BATTLE_PLAYER
+				: party.Members.Any(m => !HasEntry(m, party.FieldId, party.Difficulty)) ? ErrorCodes.ERR_PARTY_DUNGEON_ENTER_MATERIAL_LACK
+				: ErrorCodes.MSG_SUCCESS;
+			if (error != ErrorCodes.MSG_SUCCESS)
+			{
+				Reply(s, p, PacketIds.ZSP_DUNGEON_ENTER_PARTY, Fail(error));
+				return;
+			}
+			JsonData entry = m_Web.Tables.Row("party_field_lists", party.FieldId).GetArray("Steps").ListData.Cast<JsonData>().ElementAt(party.Difficulty).GetObject("EntryItem");
+			foreach (RealtimeSession m in party.Members)
+				Account(m).UseMaterial(entry.GetString("Id"), entry.GetInt("Amount"), null);
+			party.Status = 1;
+			Reply(s, p, PacketIds.ZSP_DUNGEON_ENTER_PARTY, Ok("party", PartyJson(party)));
+			Tell(party, null, p, PacketIds.ZSP_PARTY_EVENT_DUNGEON_ENTER, Ok("party", PartyJson(party)));
+		}
+
+		#endregion
 	}
 }

@@ -91,6 +91,8 @@ namespace GameServer
 		}
 
 		public int Port { get; private set; }
+		/// <summary>Held while any handler (web or real-time) reads or changes the accounts.</summary>
+		public object StateLock { get { return m_Lock; } }
 		public string BaseUrl { get { return "http://" + m_Settings.Host + ":" + Port; } }
 		public IEnumerable<string> Paths { get { return m_Routes.Keys.OrderBy(p => p, StringComparer.Ordinal); } }
 
