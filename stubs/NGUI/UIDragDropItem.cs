@@ -7,14 +7,12 @@ public class UIDragDropItem : MonoBehaviour
 
 	protected bool mDragging;
 	protected bool mIsClone;
-	protected bool mPressed;
 
 	protected virtual void Awake() { }
 
 	protected virtual void OnPress(bool isPressed)
 	{
 		if (!interactable) return;
-		mPressed = isPressed;
 		if (!isPressed && mDragging) StopDragging(null);
 	}
 

@@ -19,6 +19,7 @@ public class UIScrollView : MonoBehaviour
 	bool m_hasOrigin;
 	Vector3 m_originPos;
 	Vector2 m_originOffset;
+	bool m_dragging;
 
 	public UIPanel panel
 	{
@@ -28,8 +29,6 @@ public class UIScrollView : MonoBehaviour
 			return m_panel;
 		}
 	}
-
-	bool m_dragging;
 
 	void Awake() { KeepOrigin(); }
 
