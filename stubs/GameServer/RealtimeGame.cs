@@ -99,6 +99,8 @@ namespace GameServer
 			On(PacketIds.ZP_REVIVE, OnRevive);
 			On(PacketIds.ZP_REVIVE_ALL, OnRevive);
 			On(PacketIds.ZP_PLAYER_OPTION, (s, p, d) => Reply(s, p, PacketIds.ZSP_BATTLE_SPEED, Ok("battle_speed", d.ContainsKey("battle_speed") ? d.GetFloat("battle_speed") : 1f)));
+			m_Server.Register(PacketIds.ZP_MOVE_TARGET, (s, p) => Locked(() => OnMove(s, p, PacketIds.ZSP_MOVE_TARGET)));
+			m_Server.Register(PacketIds.ZP_MOVE_STOP, (s, p) => Locked(() => OnMove(s, p, PacketIds.ZSP_MOVE_STOP)));
 			m_Server.Register(PacketIds.ZP_BASIC_ATTACK, (s, p) => Locked(() => OnAttack(s, p)));
 			m_Server.Register(PacketIds.ZP_CAST_SKILL, (s, p) => Locked(() => OnSkill(s, p)));
 			m_Server.Register(PacketIds.ZP_CAST_TEAM_SKILL, (s, p) => Locked(() => OnTeamSkill(s, p)));
@@ -133,10 +135,25 @@ namespace GameServer
 
 		#region Plumbing
 
+		/// <summary>Runs a handler under the state lock, first dropping the players whose connection is gone.</summary>
 		private void Locked(Action a)
 		{
 			lock (m_Web.StateLock)
+			{
+				var live = m_Server.Sessions;
+				foreach (RealtimeSession gone in m_Players.Keys.Where(k => !live.Contains(k)).ToList())
+				{
+					Party party = m_Players[gone].Party;
+					if (party != null)
+					{
+						party.Members.Remove(gone);
+						if (party.Members.Count == 0)
+							m_Parties.Remove(party);
+					}
+					m_Players.Remove(gone);
+				}
 				a();
+			}
 		}
 
 		private void On(PacketIds id, Action<RealtimeSession, DalsanexPacket, JsonData> handler)
@@ -246,6 +263,18 @@ namespace GameServer
 			foreach (RealtimeSession o in Others(x => x.Channel == ch, s))
 				Reply(o, p, PacketIds.ZSP_CHANNEL_EVENT_JOIN, Ok("ch_id", ch, "user", UserJson(s)));
 			Reply(s, p, PacketIds.ZSP_JOIN_CHANNEL, Ok("ch_id", ch, "name", ch, "user_list", WebApiServer.Arr(Others(x => x.Channel == ch, s).Select(o => (object)UserJson(o)))));
+		}
+
+		/// <summary>A move goes to the players of the same field, or else of the same channel, with the mover's usn.</summary>
+		private void OnMove(RealtimeSession s, DalsanexPacket p, PacketIds replyId)
+		{
+			var move = m_Server.ReadProto<PB_REQ_MOVE>(p);
+			Player me = Get(s);
+			me.Pos = new double[] { move.TargetX, move.TargetY, move.TargetZ };
+			var relay = new PB_PLAYER_MOVE { USN = s.USN, LocalX = move.LocalX, LocalY = move.LocalY, LocalZ = move.LocalZ,
+				TargetX = move.TargetX, TargetY = move.TargetY, TargetZ = move.TargetZ, MoveTime = move.MoveTime };
+			foreach (RealtimeSession o in Others(x => me.Field != null ? x.Field == me.Field : x.Channel == me.Channel && me.Channel != null, s))
+				m_Server.SendProto(o, (DALSANEX_MESSAGE_TYPES)p.PacketType, replyId, relay);
 		}
 
 		#endregion

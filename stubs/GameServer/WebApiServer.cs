@@ -199,6 +199,13 @@ namespace GameServer
 					reply["rcode"] = e.Code;
 					reply["message"] = e.Message;
 				}
+				catch (Exception e)
+				{
+					Log("[WebApi] " + path + ": " + e);
+					reply = new JsonData();
+					reply["rcode"] = ApiError.InvalidRequest;
+					reply["message"] = "malformed request";
+				}
 			}
 			if (req.SetSessionId != null)
 				ctx.Response.Headers.Add("Set-Cookie", SessionCookie + "=" + req.SetSessionId + "; Path=/; HttpOnly");
