@@ -25,7 +25,7 @@ namespace GameServer
 		}
 
 		private class FieldMob { public int ObjectId, Level, Grade, GroupId; public string Id; public double[] Pos; public bool Battled; public List<JsonData> Battle; }
-		private class FieldItem { public int ObjectId, Index; public string Type, Id; public int Count; public bool Dug; }
+		private class FieldItem { public int ObjectId, Index, Count; public string Id; public bool Dug; }
 
 		private class Field
 		{
@@ -357,7 +357,7 @@ namespace GameServer
 					field.Mobs.Add(new FieldMob { ObjectId = m_NextId++, Id = mob.GetString("Id"), GroupId = g.GetInt("Id"), Level = g.GetInt("MonsterMaxLv"), Grade = g.GetInt("Grade"), Pos = pos,
 						Battle = mob.GetArray("BattleMonsters").ListData.Cast<JsonData>().ToList() });
 				foreach (JsonData r in g.GetArray("FieldItemRewards").ListData)
-					field.Items.Add(new FieldItem { ObjectId = m_NextId++, Index = index++, Type = r.GetString("SubType") == "" ? r.GetString("Type") : r.GetString("SubType"), Id = r.GetString("Id"), Count = Math.Max(1, r.GetInt("Count")) });
+					field.Items.Add(new FieldItem { ObjectId = m_NextId++, Index = index++, Id = r.GetString("Id"), Count = Math.Max(1, r.GetInt("Count")) });
 			}
 			me.Field = field;
 			me.Dungeon = -1;
