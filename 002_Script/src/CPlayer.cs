@@ -496,7 +496,7 @@ public class CPlayer : CHero
         }
     }
 
-    public virtual void MoveToTouch( Vector3 targetPos, float fArriveMinDist, System.Action callBack = null)
+    public virtual void MoveToTouch( Vector3 targetPos, float fArriveMinDist = -1, System.Action callBack = null)
     {
         m_vTargetPos = targetPos;
 

@@ -265,7 +265,7 @@ public class RedDot : MonoBehaviour
             // Shows the badge when the inventory character can either evolve or equip something.
             CharInvenIcon invenIcon = UI_Utill.GetComponentToParent<CharInvenIcon>(this.gameObject);
 
-            if (RedDotMgr.isEvolutionableActor(invenIcon.GetActor(), false, true) || RedDotMgr.IsCanEquip(invenIcon.GetActor()))
+            if (RedDotMgr.isEvolutionableActor(invenIcon.GetActor() as CAlly, false, true) || RedDotMgr.IsCanEquip(invenIcon.GetActor() as CAlly))
             {
                 this.gameObject.SetActive(true);
             }

@@ -121,7 +121,7 @@ public class SkillIcon : BaseIcon
             // popup opens without an owner.
             if (m_skill != null && m_skill.Owner != null)
             {
-                InstantSkillInfo.PopOpen(m_skill_info.Id, m_nLv, m_skill.Owner, this);
+                InstantSkillInfo.PopOpen(m_skill_info.Id, m_nLv, m_skill.Owner as CAlly, this);
             }
             else
             {

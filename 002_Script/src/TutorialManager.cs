@@ -825,7 +825,7 @@ public class TutorialManager : MonoSingleton<TutorialManager>
                         break;
                     }
 
-                    uiBase.RefreshActor(charIcon.GetActor());
+                    uiBase.RefreshActor(charIcon.GetActor() as CAlly);
                 }
 
                 GameObject gobtn = UI_Utill.findGameObjectRecursively(uiBase.gameObject, "2_EquipButton");
