@@ -1242,7 +1242,7 @@ public class CActor : MonoBehaviour
 
     #region Skills
 
-    public bool IsSkillActive(SkillInfo skillInfo)
+    public bool IsSkillActive(BaseSkillInfo skillInfo)
     {
         return Status.GRADE >= GetSkillOpenActorGrade(skillInfo);
     }
@@ -1250,7 +1250,7 @@ public class CActor : MonoBehaviour
     /// <summary>
     /// Grade from which the skill can be used: the n-th active skill opens at grade n.
     /// </summary>
-    public int GetSkillOpenActorGrade(SkillInfo skillInfo)
+    public int GetSkillOpenActorGrade(BaseSkillInfo skillInfo)
     {
         foreach (KeyValuePair<int, CSkill> pair in Skill.ActiveSkills)
         {
