@@ -823,23 +823,23 @@ public class CActor : MonoBehaviour
             return;
         }
 
-        if (hitDamage.IsCRI)
-            CriticalValue.Damage(this, hitDamage.Damage);
-        else
-            DamageValue.Damage(this, hitDamage.Damage);
-
         // The shown hp never drops below what the server settled.
         int hp = Stats.HP - hitDamage.Damage;
         if (m_RegistHP >= 0)
             hp = Mathf.Max(hp, m_RegistHP);
 
         SetHP(hp);
+
+        if (hitDamage.IsCRI)
+            CriticalValue.Damage(this, hitDamage.Damage);
+        else
+            DamageValue.Damage(this, hitDamage.Damage);
     }
 
     public void HitDamage(int damage)
     {
-        DamageValue.Damage(this, damage);
         SetHP(Stats.HP - damage);
+        DamageValue.Damage(this, damage);
     }
 
     public void HealEffect(int heal)
@@ -897,15 +897,14 @@ public class CActor : MonoBehaviour
         while (!IsEndAnimation && executeState == State_HitDie)
             yield return null;
 
+        m_IsDeadReactionEnd = true;
         ShowBattleHP(false);
         CleanStateEffectObject();
+        SetActive(false);
 
-        // A fallen party member leaves a tomb on its cell.
+        // A fallen party member leaves a tomb where it stood.
         if (Status.IFF != IFFType.Enemy)
             Tomb.CreateTomb(this);
-
-        m_IsDeadReactionEnd = true;
-        SetActive(false);
     }
 
     public bool IsDeadReactionEnd()
