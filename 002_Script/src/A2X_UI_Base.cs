@@ -60,30 +60,38 @@ public class A2X_UI_Base : MonoBehaviour
 		if (!ms_UIList.Contains(this))
 			ms_UIList.Add(this);
 
-		if (UseBackKey && !m_isBackKeySubscribed)
-		{
-			BackKeyManager.Subscribe(BackKeyManager.BackKeyAction.ClosePopup, OnClosePopup);
-			m_isBackKeySubscribed = true;
-		}
+		if (UseBackKey)
+			SubscribeBackKeyHandler();
 	}
 
 	protected virtual void OnDisable()
 	{
+		UnsubscribeBackKeyHandler();
+	}
+
+	/// <summary>
+	/// The back key closes this screen through OnClosePopup (once, however often called).
+	/// </summary>
+	protected void SubscribeBackKeyHandler()
+	{
 		if (m_isBackKeySubscribed)
-		{
-			BackKeyManager.Unsubscribe(BackKeyManager.BackKeyAction.ClosePopup, OnClosePopup);
-			m_isBackKeySubscribed = false;
-		}
+			return;
+		BackKeyManager.Subscribe(BackKeyManager.BackKeyAction.ClosePopup, OnClosePopup);
+		m_isBackKeySubscribed = true;
+	}
+
+	protected void UnsubscribeBackKeyHandler()
+	{
+		if (!m_isBackKeySubscribed)
+			return;
+		BackKeyManager.Unsubscribe(BackKeyManager.BackKeyAction.ClosePopup, OnClosePopup);
+		m_isBackKeySubscribed = false;
 	}
 
 	protected virtual void OnDestroy()
 	{
 		ms_UIList.Remove(this);
-		if (m_isBackKeySubscribed)
-		{
-			BackKeyManager.Unsubscribe(BackKeyManager.BackKeyAction.ClosePopup, OnClosePopup);
-			m_isBackKeySubscribed = false;
-		}
+		UnsubscribeBackKeyHandler();
 	}
 
 	/// <summary>

@@ -385,7 +385,7 @@ public class AccountInfo {
             for (int i = 0; i < gachaData.Count; i++)
             {
                 var gachaInfo = new TicketGachaInfo();
-                gachaData[i].FillObject(gachaInfo);
+                ((fastJSON.JsonData)gachaData[i]).FillObject(gachaInfo);
                 gachas.Add(gachaInfo);
             }
         }

@@ -10,6 +10,9 @@ public class HasParent<KEY, T> : Has_Parent_Base where T : HasParent<KEY, T>
 	public static GameObject m_Parent = null;
 	protected static Dictionary<KEY, T> m_ChildList = new Dictionary<KEY, T>();
 
+	// Every live overlay by its key.
+	public static Dictionary<KEY, T> List { get { return m_ChildList; } }
+
 	protected KEY m_Key;
 	private bool m_HasKey = false;
 

@@ -27,7 +27,7 @@ public class InstantEquipItemInfoNoStat : A2X_PopupBase
     /// </summary>
     public static InstantEquipItemInfoNoStat Pop(EquipInvenItem itm, MonoBehaviour clickedUi, MonoBehaviour under)
     {
-        return Pop(itm.GetStaticInfo(), itm.Quality.ToString(), clickedUi, under);
+        return Pop(itm.GetStaticInfo<EquipItemBase>(), itm.Quality.ToString(), clickedUi, under);
     }
     public static InstantEquipItemInfoNoStat Pop(EquipItemBase itm, string Quality, MonoBehaviour clickedUi, MonoBehaviour under)
     {

@@ -123,7 +123,7 @@ public class MaterialIcon : BaseIcon
         SetLock(m_item.is_lock);
 	}
 
-	public virtual void SetData(MaterialInfo info, int nCount)
+	public virtual void SetData(MaterialInfo info, int nCount = 0)
 	{
 		m_info = info;
         if (m_info == null)

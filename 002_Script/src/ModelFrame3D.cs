@@ -132,7 +132,9 @@ public static float TextureRate = 1f;
 		}
 	}
 
-	public void setActor (CActor actor, bool isRotate = false, bool changeLayer = false)
+	// isBoss frames a boss-sized model (twice as large) from twice as far; isStable holds the
+	// model still, with no drag turning.
+	public void setActor (CActor actor, bool isRotate = false, bool changeLayer = false, bool isBoss = false, bool isStable = false)
 	{
 		if (actor == null)
 		{
@@ -140,12 +142,12 @@ public static float TextureRate = 1f;
 		}
 		m_actor = actor;
         m_actor.SetActive(true);
-		setModel (m_actor.gameObject, isRotate, changeLayer);
+		setModel (m_actor.gameObject, isRotate, changeLayer, isBoss, isStable);
 		SetRotRoot (m_actor.ActorModel.gameObject);
 		m_actor.ActorModel.transform.localRotation = Quaternion.identity;
 	}
 
-	public void setModel (GameObject model, bool isRotate, bool changeLayer = false)
+	public void setModel (GameObject model, bool isRotate = false, bool changeLayer = false, bool isBoss = false, bool isStable = false)
 	{
 		// Switching models restores the previous one first; setting the same model again keeps its
 		// layer and rotation.
@@ -154,7 +156,7 @@ public static float TextureRate = 1f;
 		    Restore();
 		}
 
-		m_isActorRotate = isRotate; 
+		m_isActorRotate = isRotate && !isStable; 
 		MakeRenderTexture();
 		
 		m_model = model;
@@ -163,7 +165,7 @@ public static float TextureRate = 1f;
 		// that model.
 		m_cam.transform.parent   = m_model.transform;
 
-        m_cam.transform.localPosition = m_camPosDummy.localPosition;
+        m_cam.transform.localPosition = m_camPosDummy.localPosition * (isBoss ? 2f : 1f);
 		m_cam.transform.localRotation = m_camPosDummy.localRotation;
 
 		// dummy의 localScale이 -1.0, 1.0, 1.0이여서 뒤집힌 상태로 모델링이 그려진다.

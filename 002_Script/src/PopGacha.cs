@@ -906,7 +906,7 @@ public class PopGacha : A2X_Full_Popup
 			}else if(gachaID=="Weapon" || gachaID == "Armor" || gachaID == "Accessory")
 			{
 				EquipInvenItem itm = ids[i] as EquipInvenItem;
-				EquipItemBase info = itm.GetStaticInfo();
+				EquipItemBase info = itm.GetStaticInfo<EquipItemBase>();
 				nGrade = info.Grade;
 			}
 			// Grades 2 to 4 each get their own burst sound. Other grades get none.

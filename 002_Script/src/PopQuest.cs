@@ -25,8 +25,9 @@ public class PopQuest : A2X_Full_Popup
 
     string lastChapter = string.Empty;
     public string lastScene = string.Empty;
+    System.Action m_OnClosePopup;
 
-    public static void Pop(MonoBehaviour under = null, bool fade = true, string sceneID = null, System.Action OnOpen = null)
+    public static void Pop(MonoBehaviour under = null, bool fade = true, string sceneID = null, System.Action OnOpen = null, System.Action onClosePopup = null, bool isEvent = false, string questId = null)
     {
         System.Action<string, System.Action> popUI = (sID, OnLoad) =>
         {
@@ -35,7 +36,7 @@ public class PopQuest : A2X_Full_Popup
             {
                 A2X_Full_Popup.AddFullUI<PopQuest>("Prefabs/In_Asset/NGUI/Quest/PopQuest", pop =>
                 {
-                    pop.Init(sID);
+                    pop.Init(sID, isEvent, onClosePopup);
                     if (under != null)
                         UI_Utill.SetPanelDepthUp(under.gameObject, pop.gameObject, 1);
                     if (OnLoad != null)
@@ -50,7 +51,7 @@ public class PopQuest : A2X_Full_Popup
             else
             {
                 var pop = A2X_UI_Base.AddUI<PopQuest>("Prefabs/In_Asset/NGUI/Quest/PopQuest");
-                pop.Init(sID);
+                pop.Init(sID, isEvent, onClosePopup);
                 // Without an owner panel, the popup is raised above the GUI root. The fade branch
                 // only raises it when an owner is given.
                 if (under != null)
@@ -68,8 +69,13 @@ public class PopQuest : A2X_Full_Popup
 
 
 
-        // A given scene skips the server request for the last quest.
-        if (sceneID != null)
+        // A given quest opens on its scene.
+        var questInfo = questId != null ? GameData_EX<QuestData, QuestInfo>.GetData(questId) : null;
+        if (questInfo != null)
+            sceneID = questInfo.SceneId;
+
+        // A given scene, or the event tab, skips the server request for the last quest.
+        if (sceneID != null || isEvent)
         {
             popUI(sceneID, OnOpen);
             return;
@@ -150,6 +156,8 @@ public class PopQuest : A2X_Full_Popup
             {
                 PopFieldMenu.Pop();
             }
+            if (m_OnClosePopup != null)
+                m_OnClosePopup();
         });
     }
 
@@ -260,8 +268,9 @@ public class PopQuest : A2X_Full_Popup
         });
     }
 
-    public void Init(string sceneID = null)
+    public void Init(string sceneID = null, bool isEvent = false, System.Action onClosePopup = null)
     {
+        m_OnClosePopup = onClosePopup;
         lastScene = string.Empty;
         lastChapter = string.Empty;
         // During the main tutorial or a test script, any requested scene is ignored so the popup
@@ -279,6 +288,10 @@ public class PopQuest : A2X_Full_Popup
         {
             lastScene = sceneID;
             lastChapter = QuestChapterData.GetChapterID(sceneID);
+        }
+        else if (isEvent)
+        {
+            lastChapter = "Event";
         }
 
         // Only the chapter id "Event" selects the event tab. Anything else, including empty, shows

@@ -285,7 +285,7 @@ public class PopQuestResult : PopResultBase
         {
             for (int i = 0; i < mailItems.Count; ++i)
             {
-                fastJSON.JsonData val = mailItems[i];
+                fastJSON.JsonData val = (fastJSON.JsonData)mailItems[i];
                 string type = val.GetString("type");
                 string id = val.GetString("id");
                 int count = val.GetInt("amount");

@@ -716,6 +716,18 @@ public class UI_Utill : MonoSingleton<UI_Utill>
 	}
 
 	/// <summary>
+	/// An ally's picture from its table record, before any actor is made.
+	/// </summary>
+	public static void SetJobTexture(UITexture texture, AllyCharacterInfo info, string type)
+	{
+		if (texture == null || info == null)
+			return;
+		Texture2D tex = ResourceDB.GetTextureData(info.Icon + "_" + type);
+		if (tex != null)
+			texture.mainTexture = tex;
+	}
+
+	/// <summary>
 	/// The actor's picture prefab of the given kind, made as a new object (null when missing).
 	/// </summary>
 	public static GameObject GetJobImagePrefab(CActor actor, string type)
@@ -1103,6 +1115,12 @@ public class UI_Utill : MonoSingleton<UI_Utill>
 		if (withHour)
 			return string.Format("{0:D2}:{1:D2}:{2:D2}", sec / 3600, (sec / 60) % 60, sec % 60);
 		return string.Format("{0:D2}:{1:D2}", sec / 60, sec % 60);
+	}
+
+	// Countdowns kept in double seconds show the whole seconds.
+	public static string SecToTimeStr(double sec, bool withHour = true)
+	{
+		return SecToTimeStr((int)sec, withHour);
 	}
 
 	public static string RandomString(int length)

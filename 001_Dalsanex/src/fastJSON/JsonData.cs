@@ -10,7 +10,7 @@ namespace fastJSON
     /// does not fit), double, null, or a nested JsonData. A new instance is an empty object; Add
     /// without a key turns an empty one into an array.
     /// </summary>
-    public class JsonData
+    public class JsonData : IEnumerable
     {
         private Dictionary<string, object> m_Data;
         public List<object> m_ListData;
@@ -162,6 +162,14 @@ namespace fastJSON
         public void FillObject<T>()
         {
             JSON.Fill(null, typeof(T), this, true);
+        }
+
+        /// <summary>
+        /// The items of an array, or the values of an object.
+        /// </summary>
+        public IEnumerator GetEnumerator()
+        {
+            return m_ListData != null ? (IEnumerator)m_ListData.GetEnumerator() : m_Data.Values.GetEnumerator();
         }
 
         /// <summary>
