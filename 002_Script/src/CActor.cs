@@ -23,8 +23,6 @@ public class CActor : MonoBehaviour
         public int Damage;
         public bool IsCRI;
         public bool IsResist;
-        public int HitIndex;
-        public bool IsLastHit;
     }
 
     public static List<CActor> AllActorList = new List<CActor>();
@@ -787,9 +785,7 @@ public class CActor : MonoBehaviour
         hitCount = Mathf.Max(1, hitCount);
 
         _HitDamage hit = new _HitDamage();
-        hit.HitIndex = hitIndex;
-        hit.IsLastHit = hitIndex >= hitCount;
-        hit.Damage = hit.IsLastHit ? total - (total / hitCount) * (hitCount - 1) : total / hitCount;
+        hit.Damage = hitIndex >= hitCount ? total - (total / hitCount) * (hitCount - 1) : total / hitCount;
         hit.IsCRI = ext.ContainsKey("is_critical") && ext.GetBool("is_critical");
         hit.IsResist = ext.ContainsKey("is_resist") && ext.GetBool("is_resist");
         return hit;
