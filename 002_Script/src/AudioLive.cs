@@ -464,11 +464,14 @@ public class AudioLive : MonoSingleton<AudioLive>
         }
     }
 
-    public static void PlayClip(string audioClipName, bool q = true)
+    public static void PlayClip(string audioClipName, bool q = true, bool mute = false)
     {
         if (string.IsNullOrEmpty(audioClipName)) return;
 
-        if (q)
+        // Muted, the clip plays silently: it is loaded now, ahead of its first heard use.
+        if (mute)
+            instance.fxMusicSource.PlayOneShot(instance.GetAudioClip(audioClipName), 0f);
+        else if (q)
             instance.playOneShotSounds.Enqueue(audioClipName);
         else
             instance.fxMusicSource.PlayOneShot(instance.GetAudioClip(audioClipName), fxVolume);

@@ -295,7 +295,7 @@ public class BattleManager : MonoBehaviour
 			{
 				m_BattleType = BattleType.Normal;
 				string msg = LocalizeManager.Translate("KEY_BattleHostChangeMsg");
-				popSmallNotice.Pop(msg, 2f, false, false);
+				popSmallNotice.Pop(msg, 2f, isDarkBG: false, isSlideEffect: false);
 			}
 			DungeonPanel.Instance.SetBattleMode(on: true);
 			BattlePanel.Instance.BattleStart();
@@ -544,7 +544,7 @@ public class BattleManager : MonoBehaviour
 		{
 			m_BattleMonParentObject = new GameObject("BattleMon");
 		}
-		ClientNet.webServer.REQ_CharacterInfoDetail("58aa496a7dcd9e67365deb5d", "Detail", false, delegate(int rcode, JsonData data2)
+		ClientNet.webServer.REQ_CharacterInfoDetail("58aa496a7dcd9e67365deb5d", "Detail", showProgress: false, delegate(int rcode, JsonData data2)
 		{
 			if (rcode == 0)
 			{
@@ -829,7 +829,7 @@ public class BattleManager : MonoBehaviour
 			OnBattleEnd();
 			return;
 		}
-		AudioLive.PlayClip("Hit_Critical", true);
+		AudioLive.PlayClip("Hit_Critical", mute: true);
 		IsBattleReadyComplete = true;
 		Action<JsonData, bool> action = delegate(JsonData memberData, bool isAlly)
 		{
@@ -1825,7 +1825,7 @@ public class BattleManager : MonoBehaviour
 			if (battleUser.IsWipeOut)
 			{
 				string msg = LocalizeManager.GetErrorString(13401);
-				popSmallNotice.Pop(msg, 2f, true, false);
+				popSmallNotice.Pop(msg, 2f, isDarkBG: true, isSlideEffect: false);
 				return;
 			}
 			if (IsBattleEnd)
@@ -2389,7 +2389,7 @@ public class BattleManager : MonoBehaviour
 		Action OnWaitRevive = delegate
 		{
 			string msg = LocalizeManager.Translate("KEY_TryReviveNextPlayerTurn");
-			popSmallNotice.Pop(msg, 2f, true, false);
+			popSmallNotice.Pop(msg, 2f, isDarkBG: true, isSlideEffect: false);
 			BattleUser battleUser = m_BattleUsers[PlayerHeros.Player.BattleObjectId];
 			battleUser.IsReviveWait = true;
 		};
@@ -2930,7 +2930,7 @@ public class BattleManager : MonoBehaviour
 			{
 				smallNoticeStr = staticInfo.Name;
 			}
-			popSmallNotice.Pop(smallNoticeStr, noticeTime, false, true);
+			popSmallNotice.Pop(smallNoticeStr, noticeTime, isDarkBG: false, isSlideEffect: true);
 			DropItemIcon icon = DropItemIcon.Create(id, type, amount, pos, quality);
 			MaterialInfo materialInfo = staticInfo as MaterialInfo;
 			if (materialInfo != null)
@@ -3310,7 +3310,7 @@ public class BattleManager : MonoBehaviour
 			if (showMessage)
 			{
 				string msg = LocalizeManager.Translate("KEY_ChangeBattleSpeed", (int)battle_speed);
-				popSmallNotice.Pop(msg, 2f, false, false);
+				popSmallNotice.Pop(msg, 2f, isDarkBG: false, isSlideEffect: false);
 			}
 		}
 	}
@@ -3419,7 +3419,7 @@ public class BattleManager : MonoBehaviour
 					BattlePanel.Instance.ShowTeamSkill(true);
 					m_BattleType = BattleType.Normal;
 					string msg = LocalizeManager.Translate("KEY_BattleHostChangeMsg");
-					popSmallNotice.Pop(msg, 2f, false, false);
+					popSmallNotice.Pop(msg, 2f, isDarkBG: false, isSlideEffect: false);
 					BattlePanel.Instance.SetToggleUnlock();
 				}
 				if (flag)

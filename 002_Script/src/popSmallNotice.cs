@@ -36,21 +36,26 @@ public class popSmallNotice : A2X_PopupBase
     {
         public string text;
         public float time;
+        public bool isDarkBG;       // dark backing behind the text
+        public bool isSlideEffect;  // slides in from the right as it scales in
     }
+
+    private Color m_BGColor = Color.white;
+    private Vector3 m_TotalPos;
 
     public static popSmallNotice Instance = null;
 
     /// <summary>
     /// The shared instance is created on first use. Later calls only enqueue.
     /// </summary>
-    public static popSmallNotice Pop(string text, float popTime = 2.0f, bool isNow = false, bool isEach = false)
+    public static popSmallNotice Pop(string text, float popTime = 2.0f, bool isNow = false, bool isEach = false, bool isDarkBG = false, bool isSlideEffect = false)
     {
         if (Instance == null)
         {
             Instance = A2X_UI_Base.AddUIFromResource<popSmallNotice>("Prefabs/UI_Rsc/popSmallNotice");
         }
 
-        Instance.SetData(text, popTime, isNow,isEach);
+        Instance.SetData(text, popTime, isNow,isEach, isDarkBG, isSlideEffect);
 
         return Instance;
     }
@@ -73,6 +78,10 @@ public class popSmallNotice : A2X_PopupBase
     void Awake()
     {
         UseBackKey = false;
+        UIWidget bg = m_BGScaleTween.GetComponent<UIWidget>();
+        if (bg != null)
+            m_BGColor = bg.color;
+        m_TotalPos = m_TotalWidget.transform.localPosition;
 
         // Starts fully transparent if PopSkillTitle exists when the popup is created.
         if (PopSkillTitle.Instance != null)
@@ -122,6 +131,16 @@ public class popSmallNotice : A2X_PopupBase
         m_TotalWidget.alpha = 1;
 
         m_MsgLabel.gameObject.SetActive(false);
+
+        UIWidget bg = m_BGScaleTween.GetComponent<UIWidget>();
+        if (bg != null)
+            bg.color = m_CurrentNotice.isDarkBG ? new Color(0f, 0f, 0f, m_BGColor.a) : m_BGColor;
+        m_TotalWidget.transform.localPosition = m_TotalPos;
+        if (m_CurrentNotice.isSlideEffect)
+        {
+            m_TotalWidget.transform.localPosition = m_TotalPos + Vector3.right * m_TotalWidget.width;
+            TweenPosition.Begin(m_TotalWidget.gameObject, m_BGScaleTween.duration, m_TotalPos);
+        }
 
         m_BGScaleTween.PlayForward();
 
@@ -196,7 +215,9 @@ public class popSmallNotice : A2X_PopupBase
     public void SetData(string text,
         float popTime = 2.0f,
         bool isNow = false,
-        bool isEach = false // 중복허용
+        bool isEach = false, // 중복허용
+        bool isDarkBG = false,
+        bool isSlideEffect = false
         )
     {
         NoticeData data = null;
@@ -218,6 +239,8 @@ public class popSmallNotice : A2X_PopupBase
         data = new NoticeData();
         data.text = text;
         data.time = popTime;
+        data.isDarkBG = isDarkBG;
+        data.isSlideEffect = isSlideEffect;
 
         if (isNow)
         {
