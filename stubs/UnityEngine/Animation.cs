@@ -6,16 +6,13 @@ using System.Collections.Generic;
 namespace UnityEngine
 {
 	public enum PlayMode { StopSameLayer = 0, StopAll = 4 }
-	public enum QueueMode { CompleteOthers = 0, PlayNow = 2 }
 	public enum WrapMode { Once = 1, Loop = 2, PingPong = 4, Default = 0, ClampForever = 8, Clamp = 1 }
 	public enum AnimationCullingType { AlwaysAnimate = 0, BasedOnRenderers = 1 }
 
 	public class AnimationClip : Object
 	{
 		public float length { get; set; }
-		public float frameRate { get; set; } = 30f;
 		public WrapMode wrapMode { get; set; }
-		public bool legacy { get; set; } = true;
 	}
 
 	public class AnimationState
@@ -47,14 +44,11 @@ namespace UnityEngine
 	{
 		readonly List<AnimationState> m_States = new List<AnimationState>();
 		public AnimationClip clip;
-		public bool playAutomatically = true;
 		public WrapMode wrapMode;
-		public bool animatePhysics;
 		public AnimationCullingType cullingType;
 
 		public AnimationState this[string name] { get { return m_States.Find(s => s.name == name); } }
 		public IEnumerator GetEnumerator() { return m_States.ToArray().GetEnumerator(); }
-		public int GetClipCount() { return m_States.Count; }
 		public bool isPlaying { get { return m_States.Exists(s => s.Playing); } }
 		public bool IsPlaying(string name) { AnimationState s = this[name]; return s != null && s.Playing; }
 
@@ -83,18 +77,13 @@ namespace UnityEngine
 		public void CrossFade(string animation) { Play(animation); }
 		public void CrossFade(string animation, float fadeLength) { Play(animation); }
 		public void CrossFade(string animation, float fadeLength, PlayMode mode) { Play(animation, mode); }
-		public AnimationState CrossFadeQueued(string animation) { return CrossFadeQueued(animation, 0.3f); }
-		public AnimationState CrossFadeQueued(string animation, float fadeLength) { return CrossFadeQueued(animation, fadeLength, QueueMode.CompleteOthers); }
-		public AnimationState CrossFadeQueued(string animation, float fadeLength, QueueMode queue)
+		public AnimationState CrossFadeQueued(string animation, float fadeLength)
 		{
-			if (queue == QueueMode.PlayNow || !isPlaying) Play(animation);
+			if (!isPlaying) Play(animation);
 			return this[animation];
 		}
-		public AnimationState PlayQueued(string animation) { return CrossFadeQueued(animation, 0f); }
-		public void Blend(string animation, float targetWeight = 1f, float fadeLength = 0.3f) { AnimationState s = this[animation]; if (s != null) s.weight = targetWeight; }
 		public void Stop() { foreach (AnimationState s in m_States) { s.enabled = false; s.time = 0f; } }
 		public void Stop(string name) { AnimationState s = this[name]; if (s != null) { s.enabled = false; s.time = 0f; } }
-		public void Rewind() { foreach (AnimationState s in m_States) s.time = 0f; }
 		public void Sample() { }
 	}
 
@@ -104,8 +93,6 @@ namespace UnityEngine
 		public float length { get; internal set; }
 		public float speed { get { return 1f; } }
 		internal string m_Name;
-		public bool IsName(string name) { return m_Name == name; }
-		public int shortNameHash { get { return m_Name == null ? 0 : Animator.StringToHash(m_Name); } }
 	}
 	public struct AnimatorClipInfo
 	{
@@ -118,7 +105,6 @@ namespace UnityEngine
 		string m_State;
 		readonly Dictionary<string, object> m_Params = new Dictionary<string, object>();
 		public float speed { get; set; } = 1f;
-		public static int StringToHash(string name) { int h = 17; foreach (char c in name) h = h * 31 + c; return h; }
 		public void Play(string stateName) { m_State = stateName; }
 		public void Play(string stateName, int layer) { m_State = stateName; }
 		public void CrossFade(string stateName, float transitionDuration) { m_State = stateName; }
@@ -127,28 +113,21 @@ namespace UnityEngine
 		public AnimatorStateInfo GetNextAnimatorStateInfo(int layerIndex) { return new AnimatorStateInfo(); }
 		public AnimatorClipInfo[] GetCurrentAnimatorClipInfo(int layerIndex) { return new AnimatorClipInfo[0]; }
 		public AnimatorClipInfo[] GetNextAnimatorClipInfo(int layerIndex) { return new AnimatorClipInfo[0]; }
-		public void SetTrigger(string name) { m_Params[name] = true; }
 		public void SetBool(string name, bool value) { m_Params[name] = value; }
 		public bool GetBool(string name) { return m_Params.TryGetValue(name, out object v) && (bool)v; }
 		public void SetFloat(string name, float value) { m_Params[name] = value; }
-		public void SetInteger(string name, int value) { m_Params[name] = value; }
 	}
 
 	public class ParticleSystem : Component
 	{
 		public float startSize { get; set; } = 1f;
-		public float startSpeed { get; set; } = 5f;
-		public float startLifetime { get; set; } = 5f;
-		public Color startColor { get; set; } = Color.white;
 		public bool loop { get; set; } = true;
 		public float duration { get; set; } = 5f;
-		public float playbackSpeed { get; set; } = 1f;
 		public bool isPlaying { get; private set; }
 		public void Play() { isPlaying = true; }
 		public void Play(bool withChildren) { isPlaying = true; }
 		public void Stop() { isPlaying = false; }
 		public void Stop(bool withChildren) { isPlaying = false; }
 		public void Clear() { }
-		public void Simulate(float t) { }
 	}
 }

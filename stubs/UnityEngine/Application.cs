@@ -17,21 +17,14 @@ namespace UnityEngine
 
 		public static bool isPlaying { get { return !UnityHost.QuitRequested; } }
 		public static bool isEditor { get { return false; } }
-		public static bool isMobilePlatform { get { return false; } }
 		public static RuntimePlatform platform { get; set; } = RuntimePlatform.LinuxPlayer;
 		public static string version { get; set; } = "1.0";
-		public static string productName { get; set; } = string.Empty;
 		public static string identifier { get; set; } = string.Empty;
-		public static string bundleIdentifier { get { return identifier; } }
-		public static string unityVersion { get { return "stand-in"; } }
-		public static SystemLanguage systemLanguage { get; set; } = SystemLanguage.English;
 		public static NetworkReachability internetReachability { get; set; } = NetworkReachability.ReachableViaLocalAreaNetwork;
 		public static int targetFrameRate { get; set; } = -1;
 		public static bool runInBackground { get; set; }
-		public static string dataPath { get { return Folder("data"); } }
 		public static string persistentDataPath { get { return Folder("persistent"); } }
 		public static string temporaryCachePath { get { return Folder("cache"); } }
-		public static string streamingAssetsPath { get { return Folder("streaming"); } }
 		static string Folder(string sub)
 		{
 			string p = Path.Combine(UnityHost.DataFolder, sub);
@@ -42,7 +35,6 @@ namespace UnityEngine
 		public static void Quit() { UnityHost.Quit(); }
 	}
 
-	public enum SystemLanguage { Korean = 23, English = 10, Japanese = 22, ChineseSimplified = 40, ChineseTraditional = 41, Unknown = 42 }
 
 	public static class Debug
 	{
@@ -52,19 +44,14 @@ namespace UnityEngine
 		public static void LogFormat(string format, params object[] args) { Write(LogType.Log, string.Format(format, args)); }
 		public static void LogWarning(object message) { Write(LogType.Warning, message); }
 		public static void LogWarning(object message, Object context) { Write(LogType.Warning, message); }
-		public static void LogWarningFormat(string format, params object[] args) { Write(LogType.Warning, string.Format(format, args)); }
 		public static void LogError(object message) { Write(LogType.Error, message); }
 		public static void LogError(object message, Object context) { Write(LogType.Error, message); }
-		public static void LogErrorFormat(string format, params object[] args) { Write(LogType.Error, string.Format(format, args)); }
 		public static void LogException(Exception exception) { Write(LogType.Exception, exception); }
 		public static void LogException(Exception exception, Object context) { Write(LogType.Exception, exception); }
 		public static void Assert(bool condition) { if (!condition) Write(LogType.Assert, "Assertion failed"); }
 		public static void Assert(bool condition, object message) { if (!condition) Write(LogType.Assert, message); }
 		public static void DrawLine(Vector3 start, Vector3 end) { }
 		public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration = 0f) { }
-		public static void DrawRay(Vector3 start, Vector3 dir) { }
-		public static void DrawRay(Vector3 start, Vector3 dir, Color color, float duration = 0f) { }
-		public static void Break() { }
 
 		static void Write(LogType type, object message)
 		{
@@ -83,12 +70,7 @@ namespace UnityEngine
 		public static float deltaTime { get; private set; }
 		public static float unscaledTime { get; private set; }
 		public static float unscaledDeltaTime { get; private set; }
-		public static float smoothDeltaTime { get { return deltaTime; } }
 		public static float timeScale { get; set; } = 1f;
-		public static float fixedDeltaTime { get; set; } = 0.02f;
-		public static float fixedTime { get { return time; } }
-		public static float maximumDeltaTime { get; set; } = 0.3333333f;
-		public static float timeSinceLevelLoad { get { return time - s_LevelLoadTime; } }
 		public static float realtimeSinceStartup { get { return (float)UnityHost.s_Clock.Elapsed.TotalSeconds; } }
 		public static int frameCount { get; internal set; }
 		internal static void Reset() { time = deltaTime = unscaledTime = unscaledDeltaTime = s_LevelLoadTime = 0f; frameCount = 0; timeScale = 1f; }
@@ -107,16 +89,13 @@ namespace UnityEngine
 		public const int SystemSetting = -2;
 	}
 
-	public enum ScreenOrientation { Unknown = 0, Portrait = 1, PortraitUpsideDown = 2, LandscapeLeft = 3, LandscapeRight = 4, AutoRotation = 5, Landscape = 3 }
 
 	public static class Screen
 	{
 		public static int width { get; set; } = 1280;
 		public static int height { get; set; } = 720;
-		public static float dpi { get; set; } = 160f;
 		public static int sleepTimeout { get; set; } = SleepTimeout.SystemSetting;
 		public static bool fullScreen { get; set; }
-		public static ScreenOrientation orientation { get; set; } = ScreenOrientation.LandscapeLeft;
 		public static void SetResolution(int width, int height, bool fullscreen) { Screen.width = width; Screen.height = height; fullScreen = fullscreen; }
 	}
 
@@ -130,7 +109,6 @@ namespace UnityEngine
 		public static int maxTextureSize { get { return 4096; } }
 		public static string operatingSystem { get { return Environment.OSVersion.ToString(); } }
 		public static int systemMemorySize { get { return 4096; } }
-		public static int processorCount { get { return Environment.ProcessorCount; } }
 	}
 
 	public enum QualityLevel { Fastest = 0, Fast = 1, Simple = 2, Good = 3, Beautiful = 4, Fantastic = 5 }
@@ -139,8 +117,5 @@ namespace UnityEngine
 	{
 		public static QualityLevel currentLevel { get; set; } = QualityLevel.Good;
 		public static int vSyncCount { get; set; }
-		public static int GetQualityLevel() { return (int)currentLevel; }
-		public static void SetQualityLevel(int index) { currentLevel = (QualityLevel)index; }
-		public static void SetQualityLevel(int index, bool applyExpensiveChanges) { currentLevel = (QualityLevel)index; }
 	}
 }

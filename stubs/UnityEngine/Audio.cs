@@ -20,13 +20,10 @@ namespace UnityEngine
 		public bool isPlaying { get; private set; }
 		public void Play() { isPlaying = clip != null; }
 		public void Play(ulong delay) { Play(); }
-		public void PlayDelayed(float delay) { Play(); }
 		public void PlayOneShot(AudioClip clip) { }
 		public void PlayOneShot(AudioClip clip, float volumeScale) { }
 		public void Stop() { isPlaying = false; }
 		public void Pause() { isPlaying = false; }
-		public void UnPause() { isPlaying = clip != null; }
-		public static void PlayClipAtPoint(AudioClip clip, Vector3 position) { }
 	}
 	public class AudioListener : Behaviour
 	{

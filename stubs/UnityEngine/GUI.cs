@@ -8,24 +8,8 @@ namespace UnityEngine
 		public Material material { get; set; }
 		public bool dynamic { get { return true; } }
 		public int fontSize { get; set; } = 16;
-		public static event Action<Font> textureRebuilt;
 		public Font() { }
 		public Font(string name) { this.name = name; }
-		public bool HasCharacter(char c) { return true; }
-		public void RequestCharactersInTexture(string characters, int size = 0, FontStyle style = FontStyle.Normal) { }
-		public bool GetCharacterInfo(char ch, out CharacterInfo info, int size = 0, FontStyle style = FontStyle.Normal)
-		{
-			int w = size > 0 ? size / 2 : fontSize / 2;
-			info = new CharacterInfo { index = ch, advance = w, glyphWidth = w, glyphHeight = size > 0 ? size : fontSize, size = size, style = style };
-			return true;
-		}
-	}
-	public enum FontStyle { Normal = 0, Bold = 1, Italic = 2, BoldAndItalic = 3 }
-	public struct CharacterInfo
-	{
-		public int index, size, advance, glyphWidth, glyphHeight, minX, maxX, minY, maxY;
-		public FontStyle style;
-		public Vector2 uvBottomLeft, uvBottomRight, uvTopLeft, uvTopRight;
 	}
 
 	public sealed class GUILayoutOption { internal GUILayoutOption() { } }
@@ -38,7 +22,6 @@ namespace UnityEngine
 		public static int depth { get; set; }
 		public static void Label(Rect position, string text) { }
 		public static bool Button(Rect position, string text) { return false; }
-		public static void DrawTexture(Rect position, Texture image) { }
 		public static string TextField(Rect position, string text) { return text; }
 	}
 	public static class GUILayout
@@ -47,8 +30,6 @@ namespace UnityEngine
 		public static GUILayoutOption Height(float height) { return new GUILayoutOption(); }
 		public static void BeginHorizontal(params GUILayoutOption[] options) { }
 		public static void EndHorizontal() { }
-		public static void BeginVertical(params GUILayoutOption[] options) { }
-		public static void EndVertical() { }
 		public static void Label(string text, params GUILayoutOption[] options) { }
 		public static bool Button(string text, params GUILayoutOption[] options) { return false; }
 		public static string TextField(string text, params GUILayoutOption[] options) { return text; }
@@ -58,7 +39,6 @@ namespace UnityEngine
 	public static class Gizmos
 	{
 		public static Color color { get; set; } = Color.white;
-		public static Matrix4x4 matrix { get; set; } = Matrix4x4.identity;
 		public static void DrawLine(Vector3 from, Vector3 to) { }
 		public static void DrawCube(Vector3 center, Vector3 size) { }
 		public static void DrawWireCube(Vector3 center, Vector3 size) { }
@@ -67,7 +47,7 @@ namespace UnityEngine
 	}
 	public static class GL
 	{
-		public const int TRIANGLES = 4, QUADS = 7, LINES = 1;
+		public const int QUADS = 7;
 		public static void PushMatrix() { }
 		public static void PopMatrix() { }
 		public static void LoadOrtho() { }
@@ -75,6 +55,5 @@ namespace UnityEngine
 		public static void End() { }
 		public static void Color(Color c) { }
 		public static void Vertex3(float x, float y, float z) { }
-		public static void TexCoord2(float x, float y) { }
 	}
 }

@@ -33,7 +33,6 @@ namespace UnityEngine
 		public string tag { get; set; } = "Untagged";
 		public int layer { get; set; }
 		public Scene scene { get { return new Scene(m_Scene); } }
-		public bool isStatic { get; set; }
 		public bool activeSelf { get { return m_ActiveSelf; } }
 		public bool activeInHierarchy
 		{
@@ -54,11 +53,6 @@ namespace UnityEngine
 			m_ActiveSelf = value;
 			bool after = activeInHierarchy;
 			if (before != after) UnityHost.ActiveChanged(this, after);
-		}
-		public void SetActiveRecursively(bool state)
-		{
-			SetActive(state);
-			for (int i = 0; i < m_Transform.childCount; i++) m_Transform.GetChild(i).gameObject.SetActiveRecursively(state);
 		}
 
 		public bool CompareTag(string tag) { return this.tag == tag; }
@@ -196,13 +190,6 @@ namespace UnityEngine
 			foreach (GameObject go in UnityHost.Objects())
 				if (go.activeInHierarchy && go.tag == tag) return go;
 			return null;
-		}
-		public static GameObject[] FindGameObjectsWithTag(string tag)
-		{
-			var list = new List<GameObject>();
-			foreach (GameObject go in UnityHost.Objects())
-				if (go.activeInHierarchy && go.tag == tag) list.Add(go);
-			return list.ToArray();
 		}
 
 		public static GameObject CreatePrimitive(PrimitiveType type)

@@ -17,11 +17,9 @@ namespace UnityEngine
 
 	public struct Touch
 	{
-		public int fingerId { get; set; }
 		public Vector2 position { get; set; }
 		public Vector2 deltaPosition { get; set; }
 		public float deltaTime { get; set; }
-		public int tapCount { get; set; }
 		public TouchPhase phase { get; set; }
 	}
 
@@ -31,10 +29,6 @@ namespace UnityEngine
 		public static readonly HashSet<KeyCode> HeldKeys = new HashSet<KeyCode>();
 		public static readonly List<Touch> Touches = new List<Touch>();
 		public static Vector3 mousePosition { get; set; }
-		public static bool multiTouchEnabled { get; set; } = true;
-		public static bool anyKey { get { return HeldKeys.Count > 0; } }
-		public static bool anyKeyDown { get { return false; } }
-		public static string inputString { get { return string.Empty; } }
 		public static int touchCount { get { return Touches.Count; } }
 		public static Touch[] touches { get { return Touches.ToArray(); } }
 		public static Touch GetTouch(int index) { return Touches[index]; }
@@ -42,14 +36,10 @@ namespace UnityEngine
 		public static bool GetKey(string name) { return false; }
 		public static bool GetKeyDown(KeyCode key) { return false; }
 		public static bool GetKeyDown(string name) { return false; }
-		public static bool GetKeyUp(KeyCode key) { return false; }
 		public static bool GetMouseButton(int button) { return HeldKeys.Contains(KeyCode.Mouse0 + button); }
 		public static bool GetMouseButtonDown(int button) { return false; }
 		public static bool GetMouseButtonUp(int button) { return false; }
-		public static float GetAxis(string axisName) { return 0f; }
-		public static float GetAxisRaw(string axisName) { return 0f; }
 		public static bool GetButton(string buttonName) { return false; }
-		public static bool GetButtonDown(string buttonName) { return false; }
 	}
 
 	public enum TouchScreenKeyboardType { Default = 0, ASCIICapable = 1, NumbersAndPunctuation = 2, URL = 3, NumberPad = 4, PhonePad = 5, NamePhonePad = 6, EmailAddress = 7 }
@@ -57,7 +47,6 @@ namespace UnityEngine
 	public class TouchScreenKeyboard
 	{
 		public static bool hideInput { get; set; }
-		public static bool isSupported { get { return false; } }
 		public static bool visible { get { return false; } }
 		public string text { get; set; }
 		public bool active { get; set; }

@@ -9,9 +9,7 @@ namespace UnityEngine
 	public class MonoBehaviour : Behaviour
 	{
 		internal bool m_Started;
-		public bool useGUILayout { get; set; } = true;
 
-		public static void print(object message) { Debug.Log(message); }
 
 		// ---- Invoke ----
 		public void Invoke(string methodName, float time) { UnityHost.AddInvoke(this, methodName, time, -1f); }
@@ -44,7 +42,6 @@ namespace UnityEngine
 			var routine = (IEnumerator)m.Invoke(this, m.GetParameters().Length == 0 ? null : new[] { value });
 			return StartCoroutine(routine, methodName);
 		}
-		public Coroutine StartCoroutine_Auto(IEnumerator routine) { return StartCoroutine(routine); }
 		public void StopCoroutine(IEnumerator routine) { UnityHost.StopCoroutines(this, c => c.m_Root == routine); }
 		public void StopCoroutine(Coroutine routine) { UnityHost.StopCoroutines(this, c => c == routine); }
 		public void StopCoroutine(string methodName) { UnityHost.StopCoroutines(this, c => c.m_MethodName == methodName); }
@@ -86,32 +83,6 @@ namespace UnityEngine
 		public object Current { get { return null; } }
 		public bool MoveNext() { return keepWaiting; }
 		public virtual void Reset() { }
-	}
-	public class WaitForSecondsRealtime : CustomYieldInstruction
-	{
-		readonly float m_Seconds;
-		float m_End = -1f;
-		public WaitForSecondsRealtime(float time) { m_Seconds = time; }
-		public override bool keepWaiting
-		{
-			get
-			{
-				if (m_End < 0) m_End = Time.realtimeSinceStartup + m_Seconds;
-				return Time.realtimeSinceStartup < m_End;
-			}
-		}
-	}
-	public sealed class WaitUntil : CustomYieldInstruction
-	{
-		readonly Func<bool> m_Predicate;
-		public WaitUntil(Func<bool> predicate) { m_Predicate = predicate; }
-		public override bool keepWaiting { get { return !m_Predicate(); } }
-	}
-	public sealed class WaitWhile : CustomYieldInstruction
-	{
-		readonly Func<bool> m_Predicate;
-		public WaitWhile(Func<bool> predicate) { m_Predicate = predicate; }
-		public override bool keepWaiting { get { return m_Predicate(); } }
 	}
 
 	// A scene load or other background work; done when the host has finished it.

@@ -8,7 +8,6 @@ namespace UnityEngine
 		public bool enabled { get; set; } = true;
 		public bool isTrigger { get; set; }
 		public Bounds bounds { get { return new Bounds(transform.position, Vector3.zero); } }
-		public Rigidbody attachedRigidbody { get { return GetComponent<Rigidbody>(); } }
 	}
 	public class BoxCollider : Collider
 	{
@@ -26,7 +25,6 @@ namespace UnityEngine
 		public float radius = 0.5f;
 		public float height = 2f;
 	}
-	public class MeshCollider : Collider { }
 	public class CharacterController : Collider
 	{
 		public Vector3 center;
@@ -34,7 +32,6 @@ namespace UnityEngine
 		public float radius = 0.5f;
 		public float slopeLimit = 45f;
 		public float stepOffset = 0.3f;
-		public bool isGrounded { get { return true; } }
 		public Vector3 velocity { get; private set; }
 		public CollisionFlags Move(Vector3 motion)
 		{
@@ -42,7 +39,6 @@ namespace UnityEngine
 			velocity = Time.deltaTime > 0 ? motion / Time.deltaTime : Vector3.zero;
 			return CollisionFlags.None;
 		}
-		public bool SimpleMove(Vector3 speed) { Move(speed * Time.deltaTime); return true; }
 	}
 	[Flags] public enum CollisionFlags { None = 0, Sides = 1, Above = 2, Below = 4 }
 	[Flags]
@@ -56,21 +52,13 @@ namespace UnityEngine
 		public RigidbodyConstraints constraints;
 		public bool isKinematic;
 		public bool useGravity = true;
-		public float mass = 1f;
 		public Vector3 velocity;
-		public void AddForce(Vector3 force) { }
-		public void MovePosition(Vector3 position) { transform.position = position; }
 	}
 	public class ControllerColliderHit
 	{
 		public Collider collider { get; internal set; }
 		public GameObject gameObject { get { return collider?.gameObject; } }
 		public Vector3 point { get; internal set; }
-	}
-	public class Collision
-	{
-		public Collider collider { get; internal set; }
-		public GameObject gameObject { get { return collider?.gameObject; } }
 	}
 	public struct RaycastHit
 	{
@@ -96,13 +84,10 @@ namespace UnityEngine
 			s_Names.Add(layerName);
 			return s_Names.Count - 1;
 		}
-		public static string LayerToName(int layer) { return layer >= 0 && layer < s_Names.Count ? s_Names[layer] : string.Empty; }
 		public static int GetMask(params string[] layerNames) { int m = 0; foreach (string n in layerNames) { int l = NameToLayer(n); if (l >= 0) m |= 1 << l; } return m; }
 	}
 	public static class Physics
 	{
-		public const int DefaultRaycastLayers = -5;
-		public const int AllLayers = -1;
 		public static Vector3 gravity { get; set; } = new Vector3(0, -9.81f, 0);
 		public static bool Raycast(Ray ray, out RaycastHit hitInfo) { hitInfo = default(RaycastHit); return false; }
 		public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance) { hitInfo = default(RaycastHit); return false; }
@@ -116,8 +101,5 @@ namespace UnityEngine
 		public static RaycastHit[] RaycastAll(Ray ray, float maxDistance) { return new RaycastHit[0]; }
 		public static RaycastHit[] RaycastAll(Ray ray, float maxDistance, int layerMask) { return new RaycastHit[0]; }
 		public static RaycastHit[] RaycastAll(Vector3 origin, Vector3 direction, float maxDistance, int layerMask) { return new RaycastHit[0]; }
-		public static Collider[] OverlapSphere(Vector3 position, float radius) { return new Collider[0]; }
-		public static Collider[] OverlapSphere(Vector3 position, float radius, int layerMask) { return new Collider[0]; }
-		public static void IgnoreLayerCollision(int layer1, int layer2, bool ignore = true) { }
 	}
 }

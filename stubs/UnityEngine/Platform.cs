@@ -25,10 +25,6 @@ namespace UnityEngine
 		public AndroidJavaClass(string className) : base(className) { }
 	}
 
-	public static class Handheld
-	{
-		public static void Vibrate() { }
-	}
 }
 
 namespace UnityEngine.SocialPlatforms
@@ -84,6 +80,5 @@ namespace UnityEngine
 	{
 		public Vector3[] corners { get; internal set; } = new Vector3[0];
 		public NavMeshPathStatus status { get; internal set; } = NavMeshPathStatus.PathInvalid;
-		public void ClearCorners() { corners = new Vector3[0]; }
 	}
 }

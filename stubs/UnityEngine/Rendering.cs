@@ -19,26 +19,20 @@ namespace UnityEngine
 			}
 		}
 		public static Camera current { get { return main; } }
-		public static Camera[] allCameras { get { return Array.ConvertAll(Object.FindObjectsOfType(typeof(Camera)), o => (Camera)o); } }
-		public static int allCamerasCount { get { return allCameras.Length; } }
 
 		public Color backgroundColor = new Color(0.19f, 0.3f, 0.47f, 0f);
 		public CameraClearFlags clearFlags = CameraClearFlags.Skybox;
 		public int cullingMask = -1;
-		public int eventMask = -1;
 		public float depth;
 		public float nearClipPlane = 0.3f;
-		public float farClipPlane = 1000f;
 		public float fieldOfView = 60f;
 		public bool orthographic;
 		public float orthographicSize = 5f;
 		public RenderTexture targetTexture;
 		public Rect rect = new Rect(0, 0, 1, 1);
-		public bool useOcclusionCulling = true;
 		public float aspect { get { return pixelHeight == 0 ? 1f : (float)pixelWidth / pixelHeight; } set { } }
 		public int pixelWidth { get { return Screen.width; } }
 		public int pixelHeight { get { return Screen.height; } }
-		public Rect pixelRect { get { return new Rect(rect.x * Screen.width, rect.y * Screen.height, rect.width * Screen.width, rect.height * Screen.height); } set { } }
 
 		// Orthographic projection around the camera: enough for the code's screen/world conversions.
 		float HalfHeight(float z) { return orthographic ? orthographicSize : Math.Max(z, nearClipPlane) * (float)Math.Tan(fieldOfView * 0.5f * Mathf.Deg2Rad); }
@@ -75,8 +69,6 @@ namespace UnityEngine
 		public ShadowCastingMode shadowCastingMode { get; set; } = ShadowCastingMode.On;
 		public bool useLightProbes { get; set; }
 		public int sortingOrder { get; set; }
-		public int sortingLayerID { get; set; }
-		public string sortingLayerName { get; set; } = "Default";
 		public Bounds bounds { get { return new Bounds(transform.position, Vector3.zero); } }
 		public Material sharedMaterial { get { return m_Materials.Length > 0 ? m_Materials[0] : null; } set { m_Materials = new[] { value }; } }
 		public Material[] sharedMaterials { get { return m_Materials; } set { m_Materials = value ?? new Material[0]; } }
@@ -93,23 +85,18 @@ namespace UnityEngine
 		public Transform[] bones = new Transform[0];
 		public Transform rootBone;
 		public bool updateWhenOffscreen;
-		public Mesh sharedMesh;
 	}
 	public class ParticleSystemRenderer : Renderer { }
 	public class ParticleRenderer : Renderer { }
-	public class LineRenderer : Renderer { }
-	public class TrailRenderer : Renderer { }
 	public class MeshFilter : Component
 	{
 		public Mesh mesh;
-		public Mesh sharedMesh;
 	}
 	public class Mesh : Object { }
 
 	public class Shader : Object
 	{
 		public static Shader Find(string name) { return new Shader { name = name }; }
-		public static int PropertyToID(string name) { return name.GetHashCode(); }
 		public int renderQueue { get; set; } = 2000;
 	}
 
@@ -132,27 +119,16 @@ namespace UnityEngine
 		public bool SetPass(int pass) { return true; }
 	}
 
-	public enum FilterMode { Point = 0, Bilinear = 1, Trilinear = 2 }
-	public enum TextureWrapMode { Repeat = 0, Clamp = 1 }
-	public enum TextureFormat { Alpha8 = 1, RGB24 = 3, RGBA32 = 4, ARGB32 = 5 }
 
 	public class Texture : Object
 	{
 		public virtual int width { get; set; }
 		public virtual int height { get; set; }
-		public FilterMode filterMode { get; set; } = FilterMode.Bilinear;
-		public TextureWrapMode wrapMode { get; set; }
-		public int anisoLevel { get; set; }
 	}
 	public class Texture2D : Texture
 	{
 		public Texture2D(int width, int height) { this.width = width; this.height = height; }
-		public Texture2D(int width, int height, TextureFormat format, bool mipmap) : this(width, height) { }
-		public bool LoadImage(byte[] data) { return data != null && data.Length > 0; }
 		public byte[] EncodeToPNG() { return new byte[0]; }
-		public void Apply() { }
-		public Color GetPixel(int x, int y) { return Color.clear; }
-		public void SetPixel(int x, int y, Color color) { }
 	}
 	public class RenderTexture : Texture
 	{

@@ -12,15 +12,7 @@ namespace UnityEngine.SceneManagement
 		internal Scene(string name) { m_Name = name; }
 		public string name { get { return m_Name ?? string.Empty; } }
 		public bool isLoaded { get { return m_Name != null && SceneManager.s_Loaded.Contains(m_Name); } }
-		public int buildIndex { get { return -1; } }
 		public bool IsValid() { return m_Name != null; }
-		public GameObject[] GetRootGameObjects()
-		{
-			var list = new List<GameObject>();
-			foreach (GameObject go in UnityHost.Objects())
-				if (go.transform.parent == null && go.m_Scene == m_Name) list.Add(go);
-			return list.ToArray();
-		}
 		public static bool operator ==(Scene a, Scene b) { return a.m_Name == b.m_Name; }
 		public static bool operator !=(Scene a, Scene b) { return a.m_Name != b.m_Name; }
 		public override bool Equals(object o) { return o is Scene s && s == this; }
@@ -34,9 +26,7 @@ namespace UnityEngine.SceneManagement
 		internal static readonly List<string> s_Loaded = new List<string>();
 		internal static string CurrentSceneName { get { return s_Loading ?? s_Active; } }
 
-		public static int sceneCount { get { return s_Loaded.Count; } }
 		public static Scene GetActiveScene() { return new Scene(s_Active ?? string.Empty); }
-		public static Scene GetSceneByName(string name) { return s_Loaded.Contains(name) ? new Scene(name) : default(Scene); }
 
 		// Unity finishes a load at the end of the frame; so does the stand-in.
 		public static void LoadScene(string sceneName) { LoadScene(sceneName, LoadSceneMode.Single); }
@@ -49,12 +39,5 @@ namespace UnityEngine.SceneManagement
 			return op;
 		}
 		public static bool UnloadScene(string sceneName) { UnityHost.UnloadScene(sceneName); return true; }
-		public static AsyncOperation UnloadSceneAsync(string sceneName)
-		{
-			UnityHost.UnloadScene(sceneName);
-			var op = new AsyncOperation();
-			op.Finish();
-			return op;
-		}
 	}
 }

@@ -84,10 +84,8 @@ namespace UnityEngine
 		public string url { get; private set; }
 		public bool isDone { get { return m_Done; } }
 		public float progress { get { return m_Done ? 1f : 0f; } }
-		public float uploadProgress { get { return m_Done ? 1f : 0f; } }
 		public string error { get { return m_Done ? m_Error : null; } }
 		public byte[] bytes { get { return m_Done ? m_Bytes : new byte[0]; } }
-		public int bytesDownloaded { get { return bytes.Length; } }
 		public string text
 		{
 			get
@@ -105,8 +103,6 @@ namespace UnityEngine
 
 		public static WWW LoadFromCacheOrDownload(string url, int version) { return new WWW(url); }
 		public static WWW LoadFromCacheOrDownload(string url, int version, uint crc) { return new WWW(url); }
-		public static string EscapeURL(string s) { return Uri.EscapeDataString(s); }
-		public static string UnEscapeURL(string s) { return Uri.UnescapeDataString(s); }
 
 		async Task Fetch(string url, byte[] postData, Dictionary<string, string> headers)
 		{
@@ -154,7 +150,6 @@ namespace UnityEngine
 		static readonly HashSet<string> s_Cached = new HashSet<string>();
 		public static bool ready { get { return true; } }
 		public static long maximumAvailableDiskSpace { get; set; } = long.MaxValue;
-		public static long spaceOccupied { get { return 0; } }
 		public static bool CleanCache() { s_Cached.Clear(); return true; }
 		public static bool IsVersionCached(string url, int version) { return s_Cached.Contains(url + "#" + version); }
 		public static bool MarkAsUsed(string url, int version) { s_Cached.Add(url + "#" + version); return true; }
@@ -163,7 +158,6 @@ namespace UnityEngine
 	// A downloaded bundle: the stand-in holds no assets in it.
 	public class AssetBundle : Object
 	{
-		public Object mainAsset { get { return null; } }
 		public string[] GetAllAssetNames() { return new string[0]; }
 		public bool Contains(string name) { return false; }
 		public Object LoadAsset(string name) { return null; }
