@@ -5,20 +5,21 @@ using UnityEngine;
 // The start: does Unity's part for the game scripts. It names the resources folder, makes what the
 // Splash scene holds, answers LoadScene(name) with the scene script of that name, and runs the
 // frame loop until Ctrl-C or the frame limit given as the first argument.
-static class Program
+public static class Program
 {
 	static void Main(string[] args)
 	{
 		int frames = args.Length > 0 ? int.Parse(args[0]) : int.MaxValue;
 		UnityHost.ResourcesFolder = Path.Combine(AppContext.BaseDirectory, "Resources");
 		UnityHost.SceneLoader = MakeScene;
+		UnityHost.BlankPrefabs = true;
 		Console.CancelKeyPress += (s, e) => { e.Cancel = true; Application.Quit(); };
 		MakeScene("Splash");
 		UnityHost.Run(frames);
 	}
 
 	// A scene holds its scene script ("Login" -> LoginScene) and the UI Root with its camera on the NGUI layer.
-	static void MakeScene(string name)
+	public static void MakeScene(string name)
 	{
 		GameObject root = new GameObject("UI Root");
 		root.AddComponent<UIRoot>();
@@ -31,6 +32,6 @@ static class Program
 		if (scene == null)
 			Debug.LogError("no scene script for " + name);
 		else
-			new GameObject(name).AddComponent(scene);
+			UnityHost.AddBlank(new GameObject(name), scene);
 	}
 }

@@ -11,6 +11,7 @@ namespace UnityEngine
 		internal readonly List<Component> m_Components = new List<Component>();
 		internal bool m_ActiveSelf = true;
 		internal bool m_Kept;
+		internal bool m_Registered;
 		internal string m_Scene;
 		Transform m_Transform;
 
@@ -25,7 +26,8 @@ namespace UnityEngine
 			this.name = name;
 			m_Scene = SceneManager.CurrentSceneName;
 			m_Transform = (Transform)AttachComponent(typeof(Transform));
-			UnityHost.Register(this);
+			m_Registered = register;
+			if (register) UnityHost.Register(this);
 		}
 
 		public Transform transform { get { return m_Transform; } }

@@ -41,7 +41,7 @@ namespace UnityEngine
 		public static Object Load(string path, Type systemTypeInstance)
 		{
 			string file = FindFile(path);
-			if (file == null) return null;
+			if (file == null) return UnityHost.BlankPrefabs && systemTypeInstance.IsAssignableFrom(typeof(GameObject)) ? BlankPrefab(path) : null;
 			if (!s_Cache.TryGetValue(file, out Object asset))
 			{
 				asset = LoadFile(file);
@@ -93,6 +93,18 @@ namespace UnityEngine
 			foreach (string f in Directory.GetFiles(dir, stem + ".*"))
 				if (Path.GetFileNameWithoutExtension(f) == stem && !f.EndsWith(".meta")) return f;
 			return null;
+		}
+		// A prefab the project does not ship (an engine asset): a blank placeholder named after the path,
+		// carrying the script of that name, whose object fields hold blank children.
+		static GameObject BlankPrefab(string path)
+		{
+			if (s_Cache.TryGetValue("blank:" + path, out Object cached)) return (GameObject)cached;
+			string leaf = Path.GetFileName(path);
+			var go = new GameObject(leaf, false);
+			Type script = UnityHost.FindType(leaf, true);
+			if (script != null && !script.IsAbstract) UnityHost.AddBlank(go, script, false);
+			s_Cache["blank:" + path] = go;
+			return go;
 		}
 		static Object LoadFile(string file)
 		{

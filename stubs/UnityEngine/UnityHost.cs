@@ -29,6 +29,8 @@ namespace UnityEngine
 		public static float FrameDeltaTime;
 		/// <summary>Run() sleeps to keep Application.targetFrameRate (60 when unset).</summary>
 		public static bool Paced = true;
+		/// <summary>Resources.Load of a prefab that is not shipped gives a blank placeholder instead of null.</summary>
+		public static bool BlankPrefabs;
 		/// <summary>Set by Application.Quit; Run stops.</summary>
 		public static bool QuitRequested { get; internal set; }
 
@@ -111,6 +113,24 @@ namespace UnityEngine
 			if (mb.m_Started && IsLive(mb)) Call(mb, message);
 		}
 
+		/// <summary>Adds the script with its object fields holding blank children, as a scene or prefab
+		/// the project does not ship would hold them.</summary>
+		public static Component AddBlank(GameObject go, Type script, bool awake = true)
+		{
+			Component c = go.AttachComponent(script);
+			for (Type t = script; t != typeof(MonoBehaviour) && t != null; t = t.BaseType)
+				foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.DeclaredOnly))
+				{
+					bool isGo = f.FieldType == typeof(GameObject);
+					if (f.GetValue(c) != null || (!isGo && (!typeof(Component).IsAssignableFrom(f.FieldType) || f.FieldType.IsAbstract))) continue;
+					var child = new GameObject(f.Name, go.m_Registered);
+					child.transform.AttachTo(go.transform);
+					f.SetValue(c, isGo ? (object)child : awake ? child.AddComponent(f.FieldType) : child.AttachComponent(f.FieldType));
+				}
+			if (awake && go.activeInHierarchy) AwakeComponent(c);
+			return c;
+		}
+
 		// ---- registry ----
 		internal static void Register(GameObject go) { s_Objects.Add(go); }
 		internal static void RegisterBehaviour(MonoBehaviour mb) { s_Behaviours.Add(mb); }
@@ -128,12 +148,13 @@ namespace UnityEngine
 					if (!c.m_Destroyed && type.IsInstanceOfType(c)) yield return c;
 			}
 		}
-		internal static Type FindType(string name)
+		internal static Type FindType(string name, bool ignoreCase = false)
 		{
+			StringComparison cmp = ignoreCase ? StringComparison.OrdinalIgnoreCase : StringComparison.Ordinal;
 			foreach (Assembly a in AppDomain.CurrentDomain.GetAssemblies())
 			{
 				Type t;
-				try { t = a.GetTypes().FirstOrDefault(x => x.Name == name && typeof(Component).IsAssignableFrom(x)); }
+				try { t = a.GetTypes().FirstOrDefault(x => string.Equals(x.Name, name, cmp) && typeof(Component).IsAssignableFrom(x)); }
 				catch (ReflectionTypeLoadException) { continue; }
 				if (t != null) return t;
 			}
