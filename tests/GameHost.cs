@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Runtime.CompilerServices;
+using ClientCommon;
 using GameServer;
 using UnityEngine;
 using Xunit;
@@ -44,6 +45,51 @@ namespace Tests
 		public void Until(Func<bool> done, string what, int maxFrames = 2000)
 		{
 			Assert.True(UnityHost.RunUntil(done, maxFrames), "timed out waiting for " + what);
+		}
+
+		/// <summary>
+		/// Brings the game to a signed-in guest account with a character, as a player does: the Login
+		/// scene (version check), a first guest sign-in (device create, auth, game data download,
+		/// character login) or the touch of a returning one, then the requests the character creation
+		/// popup sends (account create, character create, character login into PlayerHeros). Idempotent.
+		/// </summary>
+		public void SignIn()
+		{
+			if (PlayerHeros.Player != null && !string.IsNullOrEmpty(UserAccount.AuthToken))
+				return;
+			UnityHost.SceneLoader = Program.MakeScene;
+			if (LoginScene.Instance == null)
+				UnityHost.LoadScene("Splash");
+			Until(() => LoginScene.Instance != null && !string.IsNullOrEmpty(ClientNet.webServer.BaseURL), "the Login scene");
+
+			LoginScene.CharacterLoginRcode = -1;
+			if (string.IsNullOrEmpty(UserAccount.accountID))	// the Login scene's first-login check
+				FirstLoginDialog.GuestLogin();		// what the terms dialog's OK starts
+			else
+				LoginScene.Instance.m_LoginPanel.OnClick_TouchScreen();
+			Until(() => LoginScene.CharacterLoginRcode != -1, "sign-in and character login");
+			if (LoginScene.CharacterLoginRcode == 0)
+			{
+				Until(() => PlayerHeros.Player != null, "the player");
+				return;
+			}
+
+			int rcode = -1;
+			if (LoginScene.CharacterLoginRcode == 1100)
+			{
+				ClientNet.webServer.REQ_AccountCreate("???_" + UI_Utill.RandomString(6), true, (r, d) => rcode = r);
+				Until(() => rcode != -1, "account create");
+				Assert.Equal(0, rcode);
+			}
+			rcode = -1;
+			var feature = new CFeature { Gender = "Man", FaceType = "face_01", HairStyle = "hair_01", BodyColorId = "skin_01", HairColorId = "hair_color_01" };
+			ClientNet.webServer.REQ_CharacterCreate(HeroData.InfoList[0].Id, feature, (r, d) => rcode = r);
+			Until(() => rcode != -1, "character create");
+			Assert.Equal(0, rcode);
+			bool saved = false;
+			ClientNet.webServer.REQ_CharacterLogin((r, d) => { LoginScene.CharacterLoginRcode = r; if (r == 0) PlayerHeros.InitializePlayer(d, () =>
+				MonoSingleton<TutorialManager>.instance.SaveTutorial(0, "MainTutorialComplete", () => saved = true)); });	// as a tutorial skip
+			Until(() => saved, "the player");
 		}
 
 		public void Dispose()

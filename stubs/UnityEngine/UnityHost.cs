@@ -63,6 +63,8 @@ namespace UnityEngine
 		{
 			double start = s_Clock.Elapsed.TotalSeconds;
 			RunFrame();
+			// Unpaced frames of a set length do not run ahead of the real clock while a request is under way (its timeout counts frame time).
+			while (!Paced && WWW.s_InFlight > 0 && s_Clock.Elapsed.TotalSeconds - start < FrameDeltaTime) System.Threading.Thread.Sleep(1);
 			if (!Paced) return;
 			double frame = 1.0 / (Application.targetFrameRate > 0 ? Application.targetFrameRate : 60);
 			double left = frame - (s_Clock.Elapsed.TotalSeconds - start);
@@ -118,18 +120,21 @@ namespace UnityEngine
 		public static Component AddBlank(GameObject go, Type script, bool awake = true)
 		{
 			Component c = go.AttachComponent(script);
+			s_Wiring.Add(script);	// scripts nest (a scene's panel holds its own widgets); a type already on the path stays empty
 			for (Type t = script; t != typeof(MonoBehaviour) && t != null; t = t.BaseType)
 				foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.DeclaredOnly))
 				{
 					bool isGo = f.FieldType == typeof(GameObject);
-					if (f.GetValue(c) != null || (!isGo && (!typeof(Component).IsAssignableFrom(f.FieldType) || f.FieldType.IsAbstract))) continue;
+					if (f.GetValue(c) != null || (!isGo && (!typeof(Component).IsAssignableFrom(f.FieldType) || f.FieldType.IsAbstract || s_Wiring.Contains(f.FieldType)))) continue;
 					var child = new GameObject(f.Name, go.m_Registered);
 					child.transform.AttachTo(go.transform);
-					f.SetValue(c, isGo ? (object)child : awake ? child.AddComponent(f.FieldType) : child.AttachComponent(f.FieldType));
+					f.SetValue(c, isGo ? (object)child : typeof(MonoBehaviour).IsAssignableFrom(f.FieldType) ? AddBlank(child, f.FieldType, awake) : awake ? child.AddComponent(f.FieldType) : child.AttachComponent(f.FieldType));
 				}
+			s_Wiring.Remove(script);
 			if (awake && go.activeInHierarchy) AwakeComponent(c);
 			return c;
 		}
+		static readonly HashSet<Type> s_Wiring = new HashSet<Type>();
 
 		// ---- registry ----
 		internal static void Register(GameObject go) { s_Objects.Add(go); }

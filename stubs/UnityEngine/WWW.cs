@@ -5,6 +5,7 @@ using System.IO;
 using System.Net.Http;
 using System.Text;
 using System.Threading.Tasks;
+using System.Threading;
 
 namespace UnityEngine
 {
@@ -78,6 +79,7 @@ namespace UnityEngine
 		public WWW(string url, byte[] postData, Dictionary<string, string> headers)
 		{
 			this.url = url;
+			Interlocked.Increment(ref s_InFlight);
 			Task.Run(() => Fetch(url, postData, headers));
 		}
 
@@ -141,8 +143,9 @@ namespace UnityEngine
 			{
 				m_Error = ex.InnerException?.Message ?? ex.Message;
 			}
-			finally { m_Done = true; }
+			finally { m_Done = true; Interlocked.Decrement(ref s_InFlight); }
 		}
+		internal static int s_InFlight;	// requests under way (unpaced frames wait for them, see UnityHost)
 	}
 
 	public static class Caching
