@@ -51,45 +51,50 @@ namespace Tests
 		/// Brings the game to a signed-in guest account with a character, as a player does: the Login
 		/// scene (version check), a first guest sign-in (device create, auth, game data download,
 		/// character login) or the touch of a returning one, then the requests the character creation
-		/// popup sends (account create, character create, character login into PlayerHeros). Idempotent.
+		/// popup sends (account create, character create, character login into PlayerHeros) and a
+		/// tutorial skip. Idempotent. The hero's model is an engine asset (PlayerHeros.Player stays null):
+		/// it ends once the login handler has filled the account, payment and inventory.
 		/// </summary>
 		public void SignIn()
 		{
-			if (PlayerHeros.Player != null && !string.IsNullOrEmpty(UserAccount.AuthToken))
+			if (!string.IsNullOrEmpty(UserAccount.AuthToken) && PlayerHeros.Account.usn == UserAccount.USN
+				&& PlayerHeros.Account.tutorialOption.currMainTutorial == TutorialManager.MainTutorialCompleteID)
 				return;
 			UnityHost.SceneLoader = Program.MakeScene;
 			if (LoginScene.Instance == null)
 				UnityHost.LoadScene("Splash");
 			Until(() => LoginScene.Instance != null && !string.IsNullOrEmpty(ClientNet.webServer.BaseURL), "the Login scene");
 
+			PlayerHeros.Account.usn = null;
 			LoginScene.CharacterLoginRcode = -1;
 			if (string.IsNullOrEmpty(UserAccount.accountID))	// the Login scene's first-login check
 				FirstLoginDialog.GuestLogin();		// what the terms dialog's OK starts
 			else
 				LoginScene.Instance.m_LoginPanel.OnClick_TouchScreen();
 			Until(() => LoginScene.CharacterLoginRcode != -1, "sign-in and character login");
-			if (LoginScene.CharacterLoginRcode == 0)
+			if (LoginScene.CharacterLoginRcode != 0)
 			{
-				Until(() => PlayerHeros.Player != null, "the player");
-				return;
-			}
-
-			int rcode = -1;
-			if (LoginScene.CharacterLoginRcode == 1100)
-			{
-				ClientNet.webServer.REQ_AccountCreate("???_" + UI_Utill.RandomString(6), true, (r, d) => rcode = r);
-				Until(() => rcode != -1, "account create");
+				int rcode = -1;
+				if (LoginScene.CharacterLoginRcode == 1100)
+				{
+					ClientNet.webServer.REQ_AccountCreate("???_" + UI_Utill.RandomString(6), true, (r, d) => rcode = r);
+					Until(() => rcode != -1, "account create");
+					Assert.Equal(0, rcode);
+				}
+				rcode = -1;
+				var feature = new CFeature { Gender = "Man", FaceType = "face_01", HairStyle = "hair_01", BodyColorId = "skin_01", HairColorId = "hair_color_01" };
+				ClientNet.webServer.REQ_CharacterCreate(HeroData.InfoList[0].Id, feature, (r, d) => rcode = r);
+				Until(() => rcode != -1, "character create");
 				Assert.Equal(0, rcode);
+				ClientNet.webServer.REQ_CharacterLogin((r, d) => { LoginScene.CharacterLoginRcode = r; if (r == 0) PlayerHeros.InitializePlayer(d); });
 			}
-			rcode = -1;
-			var feature = new CFeature { Gender = "Man", FaceType = "face_01", HairStyle = "hair_01", BodyColorId = "skin_01", HairColorId = "hair_color_01" };
-			ClientNet.webServer.REQ_CharacterCreate(HeroData.InfoList[0].Id, feature, (r, d) => rcode = r);
-			Until(() => rcode != -1, "character create");
-			Assert.Equal(0, rcode);
-			bool saved = false;
-			ClientNet.webServer.REQ_CharacterLogin((r, d) => { LoginScene.CharacterLoginRcode = r; if (r == 0) PlayerHeros.InitializePlayer(d, () =>
-				MonoSingleton<TutorialManager>.instance.SaveTutorial(0, "MainTutorialComplete", () => saved = true)); });	// as a tutorial skip
-			Until(() => saved, "the player");
+			Until(() => PlayerHeros.Account.usn == UserAccount.USN, "the account of the character login");
+			if (PlayerHeros.Account.tutorialOption.currMainTutorial != TutorialManager.MainTutorialCompleteID)
+			{
+				bool saved = false;
+				MonoSingleton<TutorialManager>.instance.SaveTutorial(0, "MainTutorialComplete", () => saved = true);	// as a tutorial skip
+				Until(() => saved, "the tutorial save");
+			}
 		}
 
 		public void Dispose()
