@@ -88,7 +88,7 @@ namespace GameServer
 			On(PacketIds.ZP_ENTER_FIELD_SERVICE, OnEnterField);
 			On(PacketIds.ZP_LEAVE_FIELD_SERVICE, (s, p, d) => { Leave(s); Reply(s, p, PacketIds.ZSP_LEAVE_FIELD_SERVICE, Ok()); });
 			On(PacketIds.ZP_FIELD_PLAYER_SPAWN, OnSpawn);
-			On(PacketIds.ZP_FIELD_INFO, (s, p, d) => Reply(s, p, PacketIds.ZSP_FIELD_INFO, Ok("plrs", FieldPlayers(Get(s).Field))));
+			On(PacketIds.ZP_FIELD_INFO, (s, p, d) => Reply(s, p, PacketIds.ZSP_FIELD_INFO, Ok("plrs", FieldPlayers(Get(s).Field, s))));
 			On(PacketIds.ZP_DIG, OnDig);
 			On(PacketIds.ZP_ENTER_DUNGEON, (s, p, d) => { Get(s).Dungeon = d.GetInt("field_id"); Reply(s, p, PacketIds.ZSP_ENTER_DUNGEON, Ok("field_id", d.GetInt("field_id"))); });
 			On(PacketIds.ZP_EXIT_DUNGEON, (s, p, d) => { Get(s).Dungeon = -1; Reply(s, p, PacketIds.ZSP_EXIT_DUNGEON, Ok()); });
@@ -321,12 +321,19 @@ namespace GameServer
 			j["is_wipeout"] = me.Hero.IsDead && me.Allies.All(a => a.IsDead);
 			j["quest"] = WebApiServer.Obj("objectives", quest == null ? JsonData.Empty : quest.GetArray("objectives"));
 			j["ally_mobs"] = WebApiServer.Arr(me.Allies.Select((a, i) => (object)FighterJson(a, i + 1)));
+			// What other clients build this player's hero from (the hero shows as itself).
+			j["is_viewer"] = true;
+			j["rank_level"] = acc == null ? 1 : acc.Level;
+			if (acc != null && acc.Character != null)
+				j["data"] = WebApiServer.Obj("usn", s.USN, "nick_name", s.Name, "level", acc.Character.GetInt("level"), "job_id", acc.Character.GetString("job_id"),
+					"element_id", acc.Character.GetString("element_id"), "appearance", acc.Character.GetObject("appearance"));
 			return j;
 		}
 
-		private JsonData FieldPlayers(Field field)
+		/// <summary>The other players of the field.</summary>
+		private JsonData FieldPlayers(Field field, RealtimeSession except)
 		{
-			return WebApiServer.Arr(m_Players.Where(kv => field != null && kv.Value.Field == field && kv.Value.Hero != null).Select(kv => (object)MeJson(kv.Key)));
+			return WebApiServer.Arr(m_Players.Where(kv => field != null && kv.Value.Field == field && kv.Value.Hero != null && kv.Key != except).Select(kv => (object)MeJson(kv.Key)));
 		}
 
 		private JsonData MobJson(FieldMob m)
@@ -366,7 +373,7 @@ namespace GameServer
 			Reply(s, p, PacketIds.ZSP_ENTER_FIELD_SERVICE, Ok("server_key", "field" + field.Id, "field_id", field.Id, "map_id", field.MapId,
 				"state", (int)FieldState.ENTERING, "monsters", WebApiServer.Arr(field.Mobs.Select(m => (object)MobJson(m))),
 				"items", WebApiServer.Arr(field.Items.Select(i => (object)WebApiServer.Obj("object_id", i.ObjectId, "index", i.Index, "id", i.Id, "type", (int)FieldObjectTypes.Herb))),
-				"portals", JsonData.Empty, "plrs", FieldPlayers(field), "events", JsonData.Empty));
+				"portals", JsonData.Empty, "plrs", FieldPlayers(field, s), "events", JsonData.Empty));
 		}
 
 		private void OnSpawn(RealtimeSession s, DalsanexPacket p, JsonData d)
@@ -379,7 +386,7 @@ namespace GameServer
 			}
 			me.Pos = ToVec(d.GetArray("loc"));
 			Reply(s, p, PacketIds.ZSP_FIELD_PLAYER_SPAWN, Ok("state", (int)FieldState.PLAY));
-			Reply(s, p, PacketIds.ZSP_PLAYER_INFO, Ok("me", MeJson(s), "plrs", FieldPlayers(me.Field),
+			Reply(s, p, PacketIds.ZSP_PLAYER_INFO, Ok("me", MeJson(s), "plrs", FieldPlayers(me.Field, s),
 				"monsters", WebApiServer.Arr(me.Field.Mobs.Select(m => (object)MobJson(m)))));
 			foreach (RealtimeSession o in Others(x => x.Field == me.Field, s))
 				Reply(o, p, PacketIds.ZSP_FIELD_EVENT_JOIN, Ok("plr", MeJson(s)));
@@ -404,7 +411,8 @@ namespace GameServer
 			}
 			item.Dug = true;
 			JsonData got = acc.AddItem(type, item.Id, item.Count, null);
-			Reply(s, p, PacketIds.ZSP_DIG, Ok("index", item.Index, "object_id", item.ObjectId, "material", WebApiServer.Obj("item_id", got.GetString("item_id"), "id", item.Id, "count", got.GetInt("count"))));
+			Reply(s, p, PacketIds.ZSP_DIG, Ok("index", item.Index, "object_id", item.ObjectId, "material", WebApiServer.Obj("item_id", got.GetString("item_id"), "id", item.Id, "count", got.GetInt("count")),
+				"item", WebApiServer.Obj("id", item.Id, "num", item.Count)));
 			foreach (RealtimeSession o in Others(x => x.Field == me.Field, s))
 				Reply(o, p, PacketIds.ZSP_EVENT_DIG, Ok("object_id", item.ObjectId, "index", item.Index));
 		}
