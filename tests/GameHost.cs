@@ -71,7 +71,10 @@ namespace Tests
 				FirstLoginDialog.GuestLogin();		// what the terms dialog's OK starts
 			else
 				LoginScene.Instance.m_LoginPanel.OnClick_TouchScreen();
-			Until(() => LoginScene.CharacterLoginRcode != -1, "sign-in and character login");
+			Until(() => LoginScene.CharacterLoginRcode != -1 || UnityEngine.Object.FindObjectOfType<PopTitleMsgBox>() != null, "sign-in");
+			if (LoginScene.CharacterLoginRcode == -1)
+				UnityEngine.Object.FindObjectOfType<PopTitleMsgBox>().OnOK();	// the first start's download prompt
+			Until(() => LoginScene.CharacterLoginRcode != -1, "the game data, assets and character login");
 			if (LoginScene.CharacterLoginRcode != 0)
 			{
 				int rcode = -1;
@@ -89,6 +92,7 @@ namespace Tests
 				ClientNet.webServer.REQ_CharacterLogin((r, d) => { LoginScene.CharacterLoginRcode = r; if (r == 0) PlayerHeros.InitializePlayer(d); });
 			}
 			Until(() => PlayerHeros.Account.usn == UserAccount.USN, "the account of the character login");
+			Until(() => PlayerHeros.Player != null, "the player");
 			if (PlayerHeros.Account.tutorialOption.currMainTutorial != TutorialManager.MainTutorialCompleteID)
 			{
 				bool saved = false;

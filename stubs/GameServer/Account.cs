@@ -142,9 +142,9 @@ namespace GameServer
 			JsonData group;
 			if (Groups.TryGetValue(GroupNum, out group))
 				foreach (JsonData m in group.GetArray("monsters").ListData)
-					if (((JsonData)m).GetBool("is_viewer"))
+					if (((JsonData)m).GetBool("is_viewer") && !((JsonData)m).GetBool("is_hero"))
 						return ((JsonData)m).GetString("id");
-			return Character.GetString("char_id");
+			return "";	// the hero's own look: no leader to show
 		}
 
 		public int ExpandAdd(string type)

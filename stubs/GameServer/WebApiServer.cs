@@ -148,8 +148,10 @@ namespace GameServer
 					body = Tables.Payload;
 					contentType = "text/plain; charset=utf-8";
 				}
-				else if (path == "/bundles/BundleControlFile.txt")
-					body = "{\"build\":" + Tables.Number + ",\"resetControl\":false,\"cleanCache\":false,\"bundleContents\":[]}";
+				else if (path == "/bundles/BundleControlFile.txt")	// one bundle the client takes at start: the engine stand-in's blank assets
+					body = "{\"build\":" + Tables.Number + ",\"resetControl\":false,\"cleanCache\":false,\"bundleContents\":[{\"bundleName\":\"models\",\"version\":1,\"loadType\":\"Start\"}]}";
+				else if (path == "/bundles/models")
+					body = "models";
 				else if (m_Routes.ContainsKey(path))
 					body = Answer(ctx, path);
 				else

@@ -158,21 +158,33 @@ namespace UnityEngine
 		public static bool MarkAsUsed(string url, int version) { s_Cached.Add(url + "#" + version); return true; }
 	}
 
-	// A downloaded bundle: the stand-in holds no assets in it.
+	// A downloaded bundle. Its assets are engine assets the project does not ship: with blank prefabs on,
+	// a GameObject asset is the blank placeholder of that name, carrying the renderer, animation and
+	// character controller a model holds; sounds and textures are blank; other assets are absent.
 	public class AssetBundle : Object
 	{
 		public string[] GetAllAssetNames() { return new string[0]; }
-		public bool Contains(string name) { return false; }
-		public Object LoadAsset(string name) { return null; }
-		public Object LoadAsset(string name, Type type) { return null; }
-		public T LoadAsset<T>(string name) where T : Object { return null; }
+		public bool Contains(string name) { return UnityHost.BlankPrefabs; }
+		public Object LoadAsset(string name) { return LoadAsset(name, typeof(Object)); }
+		public Object LoadAsset(string name, Type type)
+		{
+			if (!UnityHost.BlankPrefabs) return null;
+			if (type == typeof(AudioClip)) return new AudioClip { name = name };
+			if (typeof(Texture).IsAssignableFrom(type)) return new Texture2D(2, 2) { name = name };
+			if (!type.IsAssignableFrom(typeof(GameObject))) return null;
+			var go = (GameObject)Resources.Load(name, typeof(GameObject));
+			if (go != null && go.GetComponent<Animation>() == null)
+				foreach (Type part in new[] { typeof(SkinnedMeshRenderer), typeof(Animation), typeof(CharacterController) }) go.AttachComponent(part);
+			return go;
+		}
+		public T LoadAsset<T>(string name) where T : Object { return LoadAsset(name, typeof(T)) as T; }
 		public AssetBundleRequest LoadAssetAsync(string name) { return LoadAssetAsync(name, typeof(Object)); }
 		public AssetBundleRequest LoadAssetAsync<T>(string name) { return LoadAssetAsync(name, typeof(T)); }
-		public AssetBundleRequest LoadAssetAsync(string name, Type type) { var r = new AssetBundleRequest(); r.Finish(); return r; }
+		public AssetBundleRequest LoadAssetAsync(string name, Type type) { var r = new AssetBundleRequest { asset = LoadAsset(name, type) }; r.Finish(); return r; }
 		public void Unload(bool unloadAllLoadedObjects) { }
 	}
 	public class AssetBundleRequest : AsyncOperation
 	{
-		public Object asset { get { return null; } }
+		public Object asset { get; internal set; }
 	}
 }
