@@ -76,6 +76,7 @@ public static class ActorManager
         monster.Status.NAME = info.Name;
         monster.Status.ATTR = info.ElementId;
         monster.Status.IFF = IFFType.Enemy;
+        monster.Skill.SetBaseAttack(info.BasicSkillId, string.Empty);
         return monster;
     }
 

@@ -6,7 +6,7 @@ using UnityEngine.SceneManagement;
 /// <summary>
 /// Script of the "Loading" scene. Once the fade into it ends (StartLoadLevel), it loads
 /// ms_AdditiveLevelName and the scenes added to it, runs every registered LoadingInterface in turn,
-/// then dispatches "LoadingScene end" and removes itself.
+/// starts the level's scene script, then dispatches "LoadingScene end" and removes itself.
 /// </summary>
 public class LoadingScene : MonoBehaviour
 {
@@ -83,6 +83,11 @@ public class LoadingScene : MonoBehaviour
 			m_Rate = (float)(i + 1) / loadings.Count;
 		}
 		m_Rate = 1f;
+
+		// The loaded level's scene script starts once its data is ready (a direct load starts itself).
+		Scene scene = FindObjectOfType<Scene>();
+		if (scene != null && !Scene.IsLoadSceneDirect)
+			scene.SceneStart(null);
 
 		ms_AdditiveScenes.Clear();
 		ms_LoadingInterfaces.Clear();
