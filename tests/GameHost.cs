@@ -52,8 +52,7 @@ namespace Tests
 		/// scene (version check), a first guest sign-in (device create, auth, game data download,
 		/// character login) or the touch of a returning one, then the requests the character creation
 		/// popup sends (account create, character create, character login into PlayerHeros) and a
-		/// tutorial skip. Idempotent. The hero's model is an engine asset (PlayerHeros.Player stays null):
-		/// it ends once the login handler has filled the account, payment and inventory.
+		/// tutorial skip, ending with PlayerHeros' account, inventory and player made. Idempotent.
 		/// </summary>
 		public void SignIn()
 		{

@@ -74,6 +74,9 @@ namespace GameServer
 
 		public readonly GameTables Tables;
 		public readonly List<Account> Accounts = new List<Account>();
+		/// <summary>While set, a server block (maintenance): every request but the system ones answers rcode 900 with this message.</summary>
+		public string Block;
+		public const int ServerBlock = 900;
 		/// <summary>The real-time service's port, handed out as lobby_port.</summary>
 		public int RealtimePort;
 		public Action<string> Log = Console.WriteLine;
@@ -192,6 +195,8 @@ namespace GameServer
 					?? (sid == null ? null : Accounts.FirstOrDefault(a => a.SessionId == sid.Value));
 				try
 				{
+					if (Block != null && !path.StartsWith("/system/"))
+						throw new ApiError(ServerBlock, Block);
 					reply["rcode"] = 0;
 					reply["data"] = m_Routes[path](req) ?? new JsonData();
 				}

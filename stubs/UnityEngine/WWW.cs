@@ -103,8 +103,9 @@ namespace UnityEngine
 		public override bool keepWaiting { get { return !m_Done; } }
 		public void Dispose() { }
 
-		public static WWW LoadFromCacheOrDownload(string url, int version) { return new WWW(url); }
-		public static WWW LoadFromCacheOrDownload(string url, int version, uint crc) { return new WWW(url); }
+		public static WWW LoadFromCacheOrDownload(string url, int version) { return new WWW(url, null, (Dictionary<string, string>)null) { m_CacheVersion = version }; }
+		public static WWW LoadFromCacheOrDownload(string url, int version, uint crc) { return LoadFromCacheOrDownload(url, version); }
+		int m_CacheVersion = -1;	// a download kept in the cache under this version once it succeeds
 
 		async Task Fetch(string url, byte[] postData, Dictionary<string, string> headers)
 		{
@@ -143,7 +144,11 @@ namespace UnityEngine
 			{
 				m_Error = ex.InnerException?.Message ?? ex.Message;
 			}
-			finally { m_Done = true; Interlocked.Decrement(ref s_InFlight); }
+			finally
+			{
+				if (m_Error == null && m_CacheVersion >= 0) Caching.MarkAsUsed(url, m_CacheVersion);
+				m_Done = true; Interlocked.Decrement(ref s_InFlight);
+			}
 		}
 		internal static int s_InFlight;	// requests under way (unpaced frames wait for them, see UnityHost)
 	}
@@ -153,9 +158,9 @@ namespace UnityEngine
 		static readonly HashSet<string> s_Cached = new HashSet<string>();
 		public static bool ready { get { return true; } }
 		public static long maximumAvailableDiskSpace { get; set; } = long.MaxValue;
-		public static bool CleanCache() { s_Cached.Clear(); return true; }
-		public static bool IsVersionCached(string url, int version) { return s_Cached.Contains(url + "#" + version); }
-		public static bool MarkAsUsed(string url, int version) { s_Cached.Add(url + "#" + version); return true; }
+		public static bool CleanCache() { lock (s_Cached) s_Cached.Clear(); return true; }
+		public static bool IsVersionCached(string url, int version) { lock (s_Cached) return s_Cached.Contains(url + "#" + version); }
+		public static bool MarkAsUsed(string url, int version) { lock (s_Cached) s_Cached.Add(url + "#" + version); return true; }
 	}
 
 	// A downloaded bundle. Its assets are engine assets the project does not ship: with blank prefabs on,
