@@ -110,6 +110,7 @@ namespace Tests
 			Assert.Equal(UserAccount.USN, PlayerHeros.Account.usn);
 
 			ChatManager.Initialize();
+			ClientNet.webSocket.Disconnect();
 			WebSocket.channelId = null;
 			ClientNet.webSocket.LobbyConnect();
 			m_Host.Until(() => ClientNet.webSocket.IsConnectSocket && WebSocket.channelId != null, "lobby login and the first channel");
@@ -120,7 +121,6 @@ namespace Tests
 			ChatData chat = ChatManager.ms_ChatDataList.Values.SelectMany(l => l).First(c => c.msg == line);
 			Assert.Equal(UserAccount.USN, chat.usn);
 			Assert.Equal(WebSocket.channelId, chat.channel);
-			ClientNet.webSocket.Disconnect();
 		}
 
 		[Fact]
