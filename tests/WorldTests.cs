@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Net.Http;
 using ClientCommon;
+using Dalsanex.Net.Client;
 using fastJSON;
 using UnityEngine;
 using Xunit;
@@ -122,6 +123,42 @@ namespace Tests
 			Assert.Equal("Daily Attendance", pop.m_lblTitle.text);
 		}
 
+		/// <summary>Another player's real-time client (its own connection, logged in by usn).</summary>
+		sealed class Peer : IA2XClientEvent
+		{
+			public readonly A2XNetClient Client = new A2XNetClient();
+			readonly List<A2XClientMessage> m_Received = new List<A2XClientMessage>();
+
+			public Peer(string usn, int port)
+			{
+				Client.USN = usn;
+				Client.Name = "other_" + usn;
+				Client.SetEventSink(this);
+				Client.Connect("127.0.0.1", port);
+			}
+
+			public A2XClientMessage WaitFor(PacketIds id)
+			{
+				var clock = System.Diagnostics.Stopwatch.StartNew();
+				A2XClientMessage found;
+				while ((found = m_Received.FirstOrDefault(m => m.PacketId == id)) == null)
+				{
+					Assert.True(clock.Elapsed.TotalSeconds < 10, "timed out waiting for " + id);
+					Client.Update();
+					System.Threading.Thread.Sleep(5);
+				}
+				m_Received.Remove(found);
+				return found;
+			}
+
+			public void OnReceiveUserMessage(A2XNetClient conn, DalsanexPacket pkt) { m_Received.Add(A2XClientMessage.FromPacket(pkt)); }
+			public void OnConnected(A2XNetClient conn, string strReason) { }
+			public void OnConnectFailed(A2XNetClient conn, string strReason) { }
+			public void OnDisconnect(A2XNetClient conn, string strReason) { }
+			public void OnReceiveProxyMessage(A2XNetClient conn, Lidgren.Network.NetIncomingMessage msg) { }
+			public void OnReceiveSystemMessage(A2XNetClient conn, Lidgren.Network.NetIncomingMessage msg) { }
+		}
+
 		/// <summary>The real-time lobby login the lobby starts (LobbyConnect, then the chat service).</summary>
 		void LobbyLogin()
 		{
@@ -141,6 +178,15 @@ namespace Tests
 				{
 					Program.MakeScene("Blank");
 					UnityHost.AddBlank(new GameObject(name), typeof(DungeonSceneAttacher));
+					var root = new GameObject("Map");
+					root.transform.parent = new GameObject("Field").transform;
+					new GameObject("Start_Position").transform.parent = root.transform;
+					for (int i = 0; i < map.Groups.Sum(g => g.FieldItemRewards.Count); i++)
+					{
+						var dummy = new GameObject("Item" + i);
+						dummy.transform.parent = root.transform;
+						dummy.AddComponent<ItemSpawnArea>().m_Index = i;
+					}
 				}
 				else if (name == map.BattleSceneName)
 					new GameObject("Battle").transform.parent = null;
@@ -149,6 +195,61 @@ namespace Tests
 			};
 			LobbyScene.GoToDungeon(mapId);
 			m_Host.Until(() => DungeonScene.Instance != null && PlayerHeros.Player.BattleObjectId != 0, "the field spawn");
+		}
+
+		/// <summary>A player's runes, the party fields' entry item.</summary>
+		void GiveRunes(string usn, int count)
+		{
+			lock (m_Host.Web.StateLock)
+				m_Host.Web.FindByUsn(usn).AddItem("Material", "event_rune", count, null);
+		}
+
+		[Fact]
+		public void PartyCreateAndJoin()
+		{
+			LobbyLogin();
+			GiveRunes(UserAccount.USN, 1);
+			if (PlayerAllyCharacterList.Find(a => a.Status.ID == "A001") == null)
+			{
+				lock (m_Host.Web.StateLock)	// the ally the party game takes along, summoned from the book
+					m_Host.Web.FindByUsn(UserAccount.USN).AddItem("Material", "soul_a001", 10, null);
+				bool summoned = false;
+				ClientNet.webServer.REQ_BookSummon("A001", (r, d) => { PlayerAllyCharacterList.Add(PlayerHeros.JsonToAllyCharacter(d.GetObject("ally"))); summoned = true; });
+				m_Host.Until(() => summoned, "the ally summon");
+			}
+			int rcode = -1;
+			PartyGameManager.EnterPartyService(ok => ClientNet.webSocket.REQ_CreateParty(true, "PF1", 1, 0, 0, PlayerHeros.Level, (r, d) =>
+			{
+				rcode = r;
+				if (r == 0)
+					MonoSingleton<PartyGameManager>.instance.CreatePartyRoom(d);	// as the create dialog's answer
+			}));
+			m_Host.Until(() => rcode != -1, "party create");
+			Assert.Equal(0, rcode);
+			PartyRoomData room = PartyGameManager.PartyRoomData;
+			Assert.Equal(UserAccount.USN, room.leader_usn);
+			Assert.True(PartyGameManager.MyPartyRoomPlayer.is_leader);
+
+			string other = OtherPlayer()[0];
+			GiveRunes(other, 1);
+			var peer = new Peer(other, m_Host.Realtime.Port);
+			try
+			{
+				Assert.Equal(0, peer.WaitFor(PacketIds.ZSP_LOGIN).ReturnCode);
+				var join = new JsonData();
+				join["party_id"] = room.party_id;
+				join["level"] = 1;
+				peer.Client.SendPartyMsg(PacketIds.ZP_JOIN_PARTY, join);
+				Assert.Equal(0, peer.WaitFor(PacketIds.ZSP_JOIN_PARTY).ReturnCode);
+				m_Host.Until(() => room.GetPlayer(other) != null, "the join event");
+				Assert.Equal(2, room.players.Count);
+			}
+			finally
+			{
+				peer.Client.Client.Shutdown("");
+				ClientNet.webSocket.REQ_LeaveParty();
+				MonoSingleton<PartyGameManager>.instance.ClearPartyInfo();
+			}
 		}
 	}
 }

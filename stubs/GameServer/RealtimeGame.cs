@@ -676,12 +676,13 @@ namespace GameServer
 
 		#region Parties
 
-		private JsonData PartyJson(Party party)
+		/// <summary>The party; its players but the one it answers (a creator or joiner adds itself).</summary>
+		private JsonData PartyJson(Party party, RealtimeSession except = null)
 		{
 			RealtimeSession leader = party.Members.FirstOrDefault();
 			return WebApiServer.Obj("party_id", party.Id, "public_type", party.PublicType, "party_field_id", party.FieldId, "difficulty", party.Difficulty,
 				"min_level", party.MinLevel, "max_level", party.MaxLevel, "status", party.Status, "leader_usn", leader == null ? "" : leader.USN, "leader_name", leader == null ? "" : leader.Name,
-				"players", WebApiServer.Arr(party.Members.Select(m => (object)PlayerJson(party, m))));
+				"players", WebApiServer.Arr(party.Members.Where(m => m != except).Select(m => (object)PlayerJson(party, m))));
 		}
 
 		private JsonData PlayerJson(Party party, RealtimeSession m)
@@ -698,11 +699,17 @@ namespace GameServer
 				Reply(m, p, id, data);
 		}
 
+		/// <summary>The party field's step of the difficulty (its Step, from 1), or null.</summary>
+		private JsonData Step(string fieldId, int difficulty)
+		{
+			JsonData row = m_Web.Tables.Row("party_field_lists", fieldId);
+			return row == null ? null : row.GetArray("Steps").ListData.Cast<JsonData>().FirstOrDefault(x => x.GetInt("Step") == difficulty);
+		}
+
 		/// <summary>The party field's step (difficulty) asks its entry item's count of runes from each member.</summary>
 		private bool HasEntry(RealtimeSession s, string fieldId, int difficulty)
 		{
-			JsonData row = m_Web.Tables.Row("party_field_lists", fieldId);
-			JsonData step = row == null ? null : row.GetArray("Steps").ListData.Cast<JsonData>().ElementAtOrDefault(difficulty);
+			JsonData step = Step(fieldId, difficulty);
 			Account acc = Account(s);
 			if (step == null || acc == null)
 				return false;
@@ -723,13 +730,13 @@ namespace GameServer
 				Reply(s, p, PacketIds.ZSP_CREATE_PARTY, Fail(ErrorCodes.ERR_PARTY_CREATE_MATERIAL_LACK));
 				return;
 			}
-			var party = new Party { Id = m_NextId++, FieldId = d.GetString("party_field_id"), Difficulty = d.GetInt("difficulty"), PublicType = d.GetBool("is_public") ? 0 : 2,
+			var party = new Party { Id = m_NextId++, FieldId = d.GetString("party_field_id"), Difficulty = d.GetInt("difficulty"), PublicType = d.GetInt("public_party") == 1 ? 0 : 2,
 				MinLevel = d.GetInt("min_level"), MaxLevel = d.GetInt("max_level") };
 			party.Members.Add(s);
 			party.Meta[s] = d.GetObject("meta");
 			m_Parties.Add(party);
 			me.Party = party;
-			Reply(s, p, PacketIds.ZSP_CREATE_PARTY, Ok("party", PartyJson(party)));
+			Reply(s, p, PacketIds.ZSP_CREATE_PARTY, Ok("party", PartyJson(party, s)));
 		}
 
 		private void JoinParty(RealtimeSession s, DalsanexPacket p, Party party, JsonData d, PacketIds replyId)
@@ -752,7 +759,7 @@ namespace GameServer
 			party.Meta[s] = d.GetObject("meta");
 			me.Party = party;
 			me.Matching = null;
-			Reply(s, p, replyId, Ok("party", PartyJson(party)));
+			Reply(s, p, replyId, Ok("party", PartyJson(party, s)));
 			Tell(party, s, p, PacketIds.ZSP_PARTY_EVENT_JOIN, Ok("plr", PlayerJson(party, s), "party", PartyJson(party)));
 		}
 
@@ -852,7 +859,7 @@ namespace GameServer
 				Reply(s, p, PacketIds.ZSP_DUNGEON_ENTER_PARTY, Fail(error));
 				return;
 			}
-			JsonData entry = m_Web.Tables.Row("party_field_lists", party.FieldId).GetArray("Steps").ListData.Cast<JsonData>().ElementAt(party.Difficulty).GetObject("EntryItem");
+			JsonData entry = Step(party.FieldId, party.Difficulty).GetObject("EntryItem");
 			foreach (RealtimeSession m in party.Members)
 				Account(m).UseMaterial(entry.GetString("Id"), entry.GetInt("Amount"), null);
 			party.Status = 1;

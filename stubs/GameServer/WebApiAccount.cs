@@ -246,7 +246,7 @@ namespace GameServer
 					Wear(acc, acc.Character, item, true);
 			}
 			acc.Character["stats"] = acc.Stats(acc.Character);
-			for (int g = 1; g <= 5; g++)
+			foreach (int g in new[] { 1, 2, 3, 4, 5, 100 })	// the five teams and the party game's (PARTY_INDEX)
 			{
 				var monsters = JsonData.Empty;
 				monsters.Add(Obj("idx", 0, "id", acc.Character.GetString("char_id"), "is_hero", true, "is_viewer", true));
