@@ -197,6 +197,19 @@ namespace Tests
 			m_Host.Until(() => DungeonScene.Instance != null && PlayerHeros.Player.BattleObjectId != 0, "the field spawn");
 		}
 
+		[Fact]
+		public void RefusedQuestFollowAndReward()
+		{
+			m_Host.SignIn();
+			int rcode;
+			Wait(cb => ClientNet.webServer.REQ_QuestComplete("Q1_2", cb), "complete of a quest not started", out rcode);
+			Assert.NotEqual(0, rcode);
+			Wait(cb => ClientNet.webServer.REQ_FriendFollow("nobody", cb), "follow of no player", out rcode);
+			Assert.NotEqual(0, rcode);
+			Wait(cb => ClientNet.webServer.REQ_AchievementReward("ach_ally_1", cb), "reward of an achievement not reached", out rcode);
+			Assert.NotEqual(0, rcode);
+		}
+
 		/// <summary>A player's runes, the party fields' entry item.</summary>
 		void GiveRunes(string usn, int count)
 		{
