@@ -372,7 +372,7 @@ namespace GameServer
 			s.Services.Add(ServiceTypes.SERVICE_TYPE_BATTLE);
 			Reply(s, p, PacketIds.ZSP_ENTER_FIELD_SERVICE, Ok("server_key", "field" + field.Id, "field_id", field.Id, "map_id", field.MapId,
 				"state", (int)FieldState.ENTERING, "monsters", WebApiServer.Arr(field.Mobs.Select(m => (object)MobJson(m))),
-				"items", WebApiServer.Arr(field.Items.Select(i => (object)WebApiServer.Obj("object_id", i.ObjectId, "index", i.Index, "id", i.Id, "type", (int)FieldObjectTypes.Herb))),
+				"items", JsonData.Empty,
 				"portals", JsonData.Empty, "plrs", FieldPlayers(field, s), "events", JsonData.Empty));
 		}
 
@@ -388,11 +388,14 @@ namespace GameServer
 			Reply(s, p, PacketIds.ZSP_FIELD_PLAYER_SPAWN, Ok("state", (int)FieldState.PLAY));
 			Reply(s, p, PacketIds.ZSP_PLAYER_INFO, Ok("me", MeJson(s), "plrs", FieldPlayers(me.Field, s),
 				"monsters", WebApiServer.Arr(me.Field.Mobs.Select(m => (object)MobJson(m)))));
+			// The field's gatherables spawn on the player's dummies (the map data's items are dungeon tiles).
+			foreach (FieldItem i in me.Field.Items.Where(i => !i.Dug))
+				Reply(s, p, PacketIds.ZP_FIELD_ITEM_RESPAWN, Ok("index", i.Index, "id", i.Id, "type", (int)FieldObjectTypes.Herb));
 			foreach (RealtimeSession o in Others(x => x.Field == me.Field, s))
 				Reply(o, p, PacketIds.ZSP_FIELD_EVENT_JOIN, Ok("plr", MeJson(s)));
 		}
 
-		/// <summary>A field item once: its material goes into the inventory (MaterialLack-free; a full inventory refuses).</summary>
+		/// <summary>A field item once: its material goes into the inventory (a full inventory refuses with 2201, the item left to dig).</summary>
 		private void OnDig(RealtimeSession s, DalsanexPacket p, JsonData d)
 		{
 			Player me = Get(s);
@@ -404,9 +407,14 @@ namespace GameServer
 				return;
 			}
 			string type = acc.TypeOfId(item.Id);
-			if (type == "" || !acc.HasRoom(type, item.Id))
+			if (type == "")
 			{
 				Reply(s, p, PacketIds.ZSP_DIG, Fail(ErrorCodes.ERR_FIELD_DIG_FAILED));
+				return;
+			}
+			if (!acc.HasRoom(type, item.Id))
+			{
+				Reply(s, p, PacketIds.ZSP_DIG, WebApiServer.Obj("rcode", 2201));	// the item stays: the client keeps it touchable
 				return;
 			}
 			item.Dug = true;
@@ -414,7 +422,7 @@ namespace GameServer
 			Reply(s, p, PacketIds.ZSP_DIG, Ok("index", item.Index, "object_id", item.ObjectId, "material", WebApiServer.Obj("item_id", got.GetString("item_id"), "id", item.Id, "count", got.GetInt("count")),
 				"item", WebApiServer.Obj("id", item.Id, "num", item.Count)));
 			foreach (RealtimeSession o in Others(x => x.Field == me.Field, s))
-				Reply(o, p, PacketIds.ZSP_EVENT_DIG, Ok("object_id", item.ObjectId, "index", item.Index));
+				Reply(o, p, PacketIds.ZSP_EVENT_DIG, Ok("object_id", me.Hero.ObjectId, "index", item.Index));
 		}
 
 		private void Leave(RealtimeSession s)

@@ -101,7 +101,7 @@ namespace UnityEngine
 			if (s_Cache.TryGetValue("blank:" + path, out Object cached)) return (GameObject)cached;
 			string leaf = Path.GetFileName(path);
 			var go = new GameObject(leaf, false);
-			Type script = UnityHost.FindType(leaf, true);
+			Type script = UnityHost.FindType(leaf, true) ?? (leaf.Contains('_') ? UnityHost.FindType(leaf.Substring(0, leaf.LastIndexOf('_')), true) : null);	// a variant (Name_Mon) carries its base's script
 			if (script != null && !script.IsAbstract) UnityHost.AddBlank(go, script, false);
 			s_Cache["blank:" + path] = go;
 			return go;
