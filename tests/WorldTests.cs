@@ -197,6 +197,64 @@ namespace Tests
 			m_Host.Until(() => DungeonScene.Instance != null && PlayerHeros.Player.BattleObjectId != 0, "the field spawn");
 		}
 
+		/// <summary>A material the server grants, as the client learns it from its item list.</summary>
+		void Give(string id, int count)
+		{
+			JsonData json;
+			lock (m_Host.Web.StateLock)
+				json = JSON.Parse(m_Host.Web.FindByUsn(UserAccount.USN).AddItem("Material", id, count, null).ToString());
+			PlayerInventory.AddItem(PlayerHeros.JsonToItem(json), true);
+		}
+
+		/// <summary>The player touches a field item (its collider child tagged Item, as the prefab holds it).</summary>
+		static void Touch(RandomTile.FieldItemDropData item)
+		{
+			item.go.AddComponent<BoxCollider>();
+			var hit = new GameObject("hit") { tag = "Item" };
+			hit.transform.parent = item.go.transform;
+			DungeonScene.Instance.SendMessage("OnCollision", hit);
+		}
+
+		[Fact]
+		public void FieldSpawnAndDig()
+		{
+			LobbyLogin();
+			EnterDungeon("M1");
+			List<RandomTile.FieldItemDropData> items = RandomTile.ms_Instance.m_MapInfo.field_objects;
+			m_Host.Until(() => items.Count == 2, "the field items' spawn");
+			Give("hoe", 1);
+			var full = new List<string>();	// a full material bag: the server answers 2201, the item stays to dig
+			RandomTile.FieldItemDropData first, second;
+			lock (m_Host.Web.StateLock)
+			{
+				var acc = m_Host.Web.FindByUsn(UserAccount.USN);
+				second = items.First(i => acc.FindMaterial(i.Id) == null);	// a material not held takes a slot
+				first = items.First(i => i != second);
+				for (int i = 0; acc.HasRoom("Material", second.Id); i++)
+				{
+					full.Add("filler" + i);
+					acc.Items[full[i]] = GameServer.WebApiServer.Obj("type", "Material", "id", full[i]);
+				}
+			}
+			try
+			{
+				Touch(second);
+				m_Host.Until(() => UnityEngine.Object.FindObjectOfType<PopTitleMsgBox>() != null, "the refused dig");
+				UnityEngine.Object.FindObjectOfType<PopTitleMsgBox>().OnOK();
+				Assert.True(second.go.GetComponent<Collider>().enabled);
+				Assert.Contains(second, items);
+			}
+			finally
+			{
+				lock (m_Host.Web.StateLock)
+					full.ForEach(f => m_Host.Web.FindByUsn(UserAccount.USN).Items.Remove(f));
+			}
+			Give(first.Id, 1);
+			int had = PlayerInventory.GetMaterialCount(first.Id);
+			Touch(first);
+			m_Host.Until(() => PlayerInventory.GetMaterialCount(first.Id) == had + 1, "the dig");
+		}
+
 		[Fact]
 		public void RefusedQuestFollowAndReward()
 		{
