@@ -65,6 +65,16 @@ public class DetailInfo_EquipInfo : MonoBehaviour
 		{
 			if (rcode == 0)
 			{
+				// The reply holds the character as the server now dresses it.
+				if (m_Actor == PlayerHeros.Player)
+					PlayerHeros.UpdatePlayer(data);
+				else
+				{
+					if (!isEquip)
+						m_Actor.UnEquipItem(CAlly.GetEquipSlot(item));
+					PlayerHeros.JsonToAllyCharacter(data.GetObject("ally"), true, m_Actor);
+				}
+				item.is_equip = isEquip;
 				if (m_ListView != null && m_ListView.IsInit)
 					m_ListView.Refresh(false);
 			}

@@ -63,9 +63,10 @@ namespace GameServer
 			return prefix + Usn + "_" + (m_NextUid++);
 		}
 
+		/// <summary>Creation times in milliseconds, as the client keeps them (long).</summary>
 		public static long Now
 		{
-			get { return DateTimeOffset.UtcNow.ToUnixTimeSeconds(); }
+			get { return DateTimeOffset.UtcNow.ToUnixTimeMilliseconds(); }
 		}
 
 		#region Account JSON
@@ -485,7 +486,7 @@ namespace GameServer
 			ally["exp"] = 0;
 			ally["level"] = 1;
 			ally["grade"] = Math.Max(1, row.GetInt("Grade"));
-			ally["appearance"] = new JsonData();
+			ally["appearance"] = WebApiServer.Obj("costume", WebApiServer.Obj("id", "", "item_id", ""));	// the client reads an ally's costume entry unchecked
 			ally["skill_actives"] = SkillList(row, "SkillActives");
 			ally["skill_passives"] = SkillList(row, "SkillPassives");
 			ally["stats"] = Stats(ally);

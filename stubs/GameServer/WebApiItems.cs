@@ -191,12 +191,12 @@ namespace GameServer
 			Route("/grow/useExpCharacter", r => grow(r, Player(r).Character));
 			Route("/grow/useExpAlly", r => grow(r, Player(r).Actor(r.Str("ally_id"))));
 
-			// Grade + 1 for the soulstone row of the current grade: EvolveGold and (allies) their EvolveSoulstone.
+			// Grade + 1 for the soulstone row of that next grade (as the client prices it): EvolveGold and (allies) their EvolveSoulstone.
 			Func<WebRequest, JsonData, object> evolve = (r, actor) =>
 			{
 				Account acc = Player(r);
-				JsonData row = Tables.Rows("soulstone_lists").FirstOrDefault(s => s.GetInt("Grade") == actor.GetInt("grade"));
-				if (row == null || Tables.Rows("soulstone_lists").All(s => s.GetInt("Grade") != actor.GetInt("grade") + 1))
+				JsonData row = Tables.Rows("soulstone_lists").FirstOrDefault(s => s.GetInt("Grade") == actor.GetInt("grade") + 1);
+				if (row == null)
 					throw new ApiError(ApiError.InvalidRequest, "highest grade");
 				var reply = new JsonData();
 				var stones = actor == acc.Character ? new JsonData[0] : new[] { Obj("Id", SoulstoneOf(actor.GetString("id")), "Count", row.GetInt("EvolveSoulstone")) };
@@ -436,7 +436,7 @@ namespace GameServer
 				look["costume"] = Obj("id", costume.GetString("id"), "item_id", costume.GetString("item_id"));
 			}
 			else
-				look.Data.Remove("costume");
+				look["costume"] = Obj("id", "", "item_id", "");
 			return ActorReply(acc, actor == acc.Character ? CharacterJson(acc) : actor, new JsonData());
 		}
 	}
