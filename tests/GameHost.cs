@@ -56,7 +56,7 @@ namespace Tests
 		/// </summary>
 		public void SignIn()
 		{
-			if (!string.IsNullOrEmpty(UserAccount.AuthToken) && PlayerHeros.Account.usn == UserAccount.USN
+			if (!string.IsNullOrEmpty(UserAccount.AuthToken) && PlayerHeros.Account.usn == UserAccount.USN && PlayerHeros.Player != null
 				&& PlayerHeros.Account.tutorialOption.currMainTutorial == TutorialManager.MainTutorialCompleteID)
 				return;
 			UnityHost.SceneLoader = Program.MakeScene;
