@@ -255,6 +255,33 @@ namespace Tests
 			m_Host.Until(() => PlayerInventory.GetMaterialCount(first.Id) == had + 1, "the dig");
 		}
 
+		/// <summary>Touching a field monster: the duel request's start reaches the BattleManager (the battle scene's prefabs are engine assets).</summary>
+		[Fact]
+		public void DungeonDuelStart()
+		{
+			LobbyLogin();
+			EnterDungeon("M1");
+			RandomTile.FieldMonsterData mob = RandomTile.ms_Instance.m_MapInfo.field_monsters.First(m => !m.WasBattled);
+			DungeonScene.Instance.Req_BattleRequest(mob.Monster);
+			m_Host.Until(() => mob.WasBattled, "the duel start");
+			JsonData duel = BattleManager.instance.GetBattleData();
+			Assert.Equal(mob.ObjectId, duel.GetInt("mob_object_id"));
+			Assert.Equal(UserAccount.USN, duel.GetString("dueler"));
+			Assert.Equal(2, duel.GetArray("monsters").Count);	// the monster's battle line-up of its map row
+		}
+
+		[Fact]
+		public void ElementRuleAndHitSplit()
+		{
+			Assert.Equal(new[] { "Fire", "Tree", "Water" }, new[] { "Water", "fire", "Tree" }.Select(e => CActor.CalcAttribute(e, "weak")));
+			Assert.Equal(new[] { "Tree", "Water", "Fire" }, new[] { "Water", "Fire", "Tree" }.Select(e => CActor.CalcAttribute(e, "strong")));
+			Assert.Equal("None", CActor.CalcAttribute("None", "weak"));
+			var hit = new Dalsanex.Net.Protobuf.PB_TARGET_RESULT { ExtJson = "{\"damage\":100,\"is_critical\":true}" };
+			Assert.Equal(new[] { 33, 33, 34 }, Enumerable.Range(1, 3).Select(i => CActor.MakeHitDamage(hit, i, 3).Damage));
+			Assert.True(CActor.MakeHitDamage(hit, 1, 3).IsCRI);
+			Assert.Equal(100, CActor.MakeHitDamage(hit, 1, 0).Damage);
+		}
+
 		[Fact]
 		public void RefusedQuestFollowAndReward()
 		{

@@ -514,7 +514,7 @@ namespace GameServer
 			target.Hp = Math.Max(0, target.Hp - damage);
 			attacker.Mana = Math.Min(100, attacker.Mana + 10);
 			return new PB_TARGET_RESULT { ObjectId = target.ObjectId, EffectIndex = 0, IsTarget = true, IsActualApply = true,
-				ExtJson = WebApiServer.Obj("hp", target.Hp, "is_died", target.IsDead, "effect_hp", -damage).ToString() };
+				ExtJson = WebApiServer.Obj("damage", damage, "hp", target.Hp, "is_died", target.IsDead, "is_resist", false, "is_fury_dirty", false).ToString() };
 		}
 
 		private void OnAttack(RealtimeSession s, DalsanexPacket p)
