@@ -113,7 +113,7 @@ namespace Tests
 			CAlly ally = GiveAlly("A001");
 			SoulStoneInfo cost = SoulStoneData.GetData(ally.Status.GRADE + 1);
 			SetWallet(cost.EvolveGold + 100, 0);
-			Give("Material", "soul_a001", cost.EvolveSoulstone + 1);
+			int stones = Give("Material", "soul_a001", cost.EvolveSoulstone).Count;
 			var (rcode, data) = Send(cb => ClientNet.webServer.REQ_Evolve(ally, cb));
 			Assert.Equal(0, rcode);
 			// PopEvolutionConfirm.OnClickOk's handling
@@ -123,7 +123,7 @@ namespace Tests
 
 			Assert.Equal(2, ally.Status.GRADE);
 			Assert.Equal(100, PlayerHeros.Gold);
-			Assert.Equal(1, Count("soul_a001"));
+			Assert.Equal(stones - cost.EvolveSoulstone, Count("soul_a001"));
 		}
 
 		[Fact]
@@ -132,9 +132,9 @@ namespace Tests
 			CPlayer hero = PlayerHeros.Player;
 			CSkill skill = hero.Skill.ActiveSkills.Values.First();
 			int level = skill.Level;
+			SkillUpgradeChargeInfo cost = SkillUpgradeChargeData.GetData(level + 1);
 			SetWallet(5000, 0);
-			Give("Material", "skill_book_1", 5);
-			int books = Count("skill_book_1");
+			int books = Give("Material", "skill_book_1", 5).Count;
 			var (rcode, data) = Send(cb => ClientNet.webServer.REQ_SkillUpgrade(hero, skill.SkillInfo.ActivationType, skill.Index.ToString(), cb));
 			Assert.Equal(0, rcode);
 			// PopSkillUpgrade.OnClickUpgrade's handling
@@ -143,8 +143,8 @@ namespace Tests
 			PlayerHeros.HeroSkillSetting(hero, data.GetObject("character"));
 
 			Assert.Equal(level + 1, hero.Skill.GetActiveSkill(skill.Index).Level);
-			Assert.True(PlayerHeros.Gold < 5000);
-			Assert.True(Count("skill_book_1") < books);
+			Assert.Equal(5000 - cost.Gold, PlayerHeros.Gold);
+			Assert.Equal(books - cost.Materials[0].Count, Count("skill_book_1"));
 		}
 
 		[Fact]
@@ -204,23 +204,23 @@ namespace Tests
 		{
 			SetWallet(0, 0);
 			InvenItem weapon = Give("Weapon", "w_archer_1");
-			InvenItem runes = Give("Material", "rye_bread", 5);
-			int left = runes.Count - 2;
+			InvenItem bread = Give("Material", "rye_bread", 5);
+			int left = bread.Count - 2;
 			var (rcode, data) = Send(cb => ClientNet.webServer.REQ_ItemSellOne(weapon, 1, cb));
 			Assert.Equal(0, rcode);
 			// PopEquipItemInfo.OnClickSell's handling
 			PlayerInventory.RemoveItem(weapon.UID);
 			Receive(data);
 			int gold = PlayerHeros.Gold;
-			(rcode, data) = Send(cb => ClientNet.webServer.REQ_ItemSellOne(runes, 2, cb));
+			(rcode, data) = Send(cb => ClientNet.webServer.REQ_ItemSellOne(bread, 2, cb));
 			Assert.Equal(0, rcode);
 			// PopSellMaterialItem.OnClickSell's handling
-			PlayerInventory.RemoveMaterialItem(runes.UID, 2);
+			PlayerInventory.RemoveMaterialItem(bread.UID, 2);
 			Receive(data);
 
 			Assert.Null(PlayerInventory.GetItemByUID(weapon.UID));
 			Assert.Equal(weapon.GetPrice(), gold);
-			Assert.Equal(gold + 2 * runes.GetStaticInfo().SalePrice, PlayerHeros.Gold);
+			Assert.Equal(gold + 2 * bread.GetStaticInfo().SalePrice, PlayerHeros.Gold);
 			Assert.Equal(left, Count("rye_bread"));
 		}
 
@@ -253,14 +253,14 @@ namespace Tests
 			((JsonData)rows[0]).FillObject(slot);
 			Assert.True(slot.quantity > 0);
 			ProductInfo product = ProductData.GetData(slot.product_id);
-			int runes = Count(product.Items[0].Id);
+			int held = Count(product.Items[0].Id);
 			JsonData data;
 			(rcode, data) = Send(cb => ClientNet.webServer.REQ_ShopBuy("ItemShop", slot.product_id, slot.product_idx, cb));
 			Assert.Equal(0, rcode);
 			// ShopProductCard.BuyProduct's handling, goods in place
 			Receive(data);
 
-			Assert.Equal(runes + product.Items[0].Amount, Count(product.Items[0].Id));
+			Assert.Equal(held + product.Items[0].Amount, Count(product.Items[0].Id));
 			Assert.Equal(1000 - product.Prices[0].Price, PlayerHeros.Gold);
 		}
 
@@ -286,7 +286,7 @@ namespace Tests
 			string mailId;
 			lock (m_Host.Web.StateLock)
 				mailId = Server.AddMail("gift", "Material", "rye_bread", 3, 500, 0).GetString("id");
-			int runes = Count("rye_bread");
+			int bread = Count("rye_bread");
 			// PopPost.GetAllMailList's handling, page by page
 			var mails = new List<PopPost.PostMsg>();
 			for (int page = 1, pages = 1; page <= pages; page++)
@@ -308,7 +308,7 @@ namespace Tests
 			Receive(data, "items", "list");	// PopPost.OnClickRecv through PopMailGet.SetDataAndRecv
 
 			Assert.Equal(500, PlayerHeros.Gold);
-			Assert.Equal(runes + 3, Count("rye_bread"));
+			Assert.Equal(bread + 3, Count("rye_bread"));
 		}
 
 		[Fact]
@@ -341,8 +341,10 @@ namespace Tests
 			var weapon = (WeaponItem)Give("Weapon", "w_archer_1");
 			Give("Material", "upgrade_stone_1", 50);
 			CSkill skill = PlayerHeros.Player.Skill.ActiveSkills.Values.First();
+			string books;
 			lock (m_Host.Web.StateLock)
-				Server.Items.Remove(Server.FindMaterial("skill_book_1")?.GetString("item_id") ?? "");
+				Server.Items.Remove(books = Server.FindMaterial("skill_book_1")?.GetString("item_id") ?? "");
+			PlayerInventory.RemoveItem(books);
 
 			Assert.Equal(ApiError.NotEnoughGold, Send(cb => ClientNet.webServer.REQ_CharGrow(PlayerHeros.Player, potion.UID, 1, cb)).rcode);
 			Assert.Equal(ApiError.NotEnoughGold, Send(cb => ClientNet.webServer.REQ_ItemUpgrade(weapon.UID, string.Empty, cb)).rcode);
@@ -390,12 +392,12 @@ namespace Tests
 		public void FreeGachaOncePerDayAndLockedOrWornItemsAreNotSold()
 		{
 			SetWallet(0, 0);
-			int allies = PlayerAllyCharacterList.AllyCharacterList.Count;
 			var (rcode, data) = Send(cb => ClientNet.webServer.REQ_GachaFree("Ally", "Ally_Free", string.Empty, true, cb));
 			Assert.Equal(0, rcode);
 			Receive(data);
-			Assert.True(PlayerAllyCharacterList.AllyCharacterList.Count > allies || data.GetArray("show_gachas").ListData.Cast<JsonData>().Any(g => g.GetString("sub_id") != ""));
-			Assert.NotEqual(0, Send(cb => ClientNet.webServer.REQ_GachaFree("Ally", "Ally_Free", string.Empty, true, cb)).rcode);
+			JsonData shown = (JsonData)data.GetArray("show_gachas")[0];	// a new ally, or an owned one's soulstones
+			Assert.True(shown.GetString("sub_id") == "" ? PlayerAllyCharacterList.FindByID(shown.GetString("id")) != null : Count(shown.GetString("sub_id")) > 0);
+			Assert.Equal(ApiError.InvalidRequest, Send(cb => ClientNet.webServer.REQ_GachaFree("Ally", "Ally_Free", string.Empty, true, cb)).rcode);
 
 			InvenItem weapon = Give("Weapon", "w_archer_1");
 			Assert.Equal(0, Send(cb => ClientNet.webServer.REQ_ItemLock("Weapon", weapon.UID, true, cb)).rcode);
