@@ -34,6 +34,11 @@ namespace Tests
 		void NewGuest()
 		{
 			m_Host.SignIn();
+			if (LoginScene.Instance == null)	// a returning player's sign-in goes on to the Lobby
+			{
+				UnityHost.LoadScene("Splash");
+				m_Host.Until(() => LoginScene.Instance != null && (LoginScene.Instance.m_LoginPanel.m_StartButtons.activeSelf || LoginScene.Instance.m_LoginPanel.m_TouchBg.activeSelf), "the Login scene");
+			}
 			UI_Utill.Destroy<PopTitleMsgBox>();
 			PlatformServiceInst.ClearSocialInstance();
 			UserAccount.accountID = UserAccount.accountTYPE = UserAccount.AuthToken = UserAccount.USN = string.Empty;
