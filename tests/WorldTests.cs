@@ -216,12 +216,12 @@ namespace Tests
 		}
 
 		[Fact]
-		public void FieldSpawnAndDig()
+		public void FieldSpawnDigAndDuelStart()
 		{
 			LobbyLogin();
 			EnterDungeon("M1");
 			List<RandomTile.FieldItemDropData> items = RandomTile.ms_Instance.m_MapInfo.field_objects;
-			m_Host.Until(() => items.Count == 2, "the field items' spawn");
+			m_Host.Until(() => items.Count == 2 && PlayerControlManager.IsControl, "the field items' spawn");
 			Give("hoe", 1);
 			var full = new List<string>();	// a full material bag: the server answers 2201, the item stays to dig
 			RandomTile.FieldItemDropData first, second;
@@ -253,14 +253,8 @@ namespace Tests
 			int had = PlayerInventory.GetMaterialCount(first.Id);
 			Touch(first);
 			m_Host.Until(() => PlayerInventory.GetMaterialCount(first.Id) == had + 1, "the dig");
-		}
 
-		/// <summary>Touching a field monster: the duel request's start reaches the BattleManager (the battle scene's prefabs are engine assets).</summary>
-		[Fact]
-		public void DungeonDuelStart()
-		{
-			LobbyLogin();
-			EnterDungeon("M1");
+			// Touching a field monster: the duel's start reaches the BattleManager (the battle scene's prefabs are engine assets).
 			RandomTile.FieldMonsterData mob = RandomTile.ms_Instance.m_MapInfo.field_monsters.First(m => !m.WasBattled);
 			DungeonScene.Instance.Req_BattleRequest(mob.Monster);
 			m_Host.Until(() => mob.WasBattled, "the duel start");
