@@ -264,6 +264,74 @@ namespace Tests
 			Assert.Equal(2, duel.GetArray("monsters").Count);	// the monster's battle line-up of its map row
 		}
 
+		/// <summary>
+		/// A duel's turn at the level the game joins while its battle scene (engine prefabs) is not built: the
+		/// WebSocket's attack and skill requests (targets are enemy cells), their replies as the game decodes them,
+		/// the turn's end with the monsters' hits, and the duel's leave.
+		/// </summary>
+		[Fact]
+		public void DungeonBattleTurnWithAttackAndSkill()
+		{
+			LobbyLogin();
+			EnterDungeon("M1");
+			m_Host.Until(() => PlayerControlManager.IsControl, "the field control");
+			RandomTile.FieldMonsterData mob = RandomTile.ms_Instance.m_MapInfo.field_monsters.First(m => !m.WasBattled);
+			DungeonScene.Instance.Req_BattleRequest(mob.Monster);
+			m_Host.Until(() => mob.WasBattled, "the duel start");
+			JsonData duel = BattleManager.instance.GetBattleData(), hero = (JsonData)duel.GetArray("plrs").ListData[0];
+			List<JsonData> monsters = duel.GetArray("monsters").ListData.Cast<JsonData>().ToList();
+			int heroId = hero.GetInt("object_id"), mana = hero.GetInt("mana");
+			var hits = new List<Dalsanex.Net.Protobuf.ZSP_BASIC_ATTACK>();
+			var casts = new List<Dalsanex.Net.Protobuf.ZSP_CAST_SKILL>();
+			Action<A2XClientMessage> onHit = m => hits.Add(WebSocket.CastPacket<Dalsanex.Net.Protobuf.ZSP_BASIC_ATTACK>(m));
+			Action<A2XClientMessage> onCast = m => casts.Add(WebSocket.CastPacket<Dalsanex.Net.Protobuf.ZSP_CAST_SKILL>(m));
+			WebSocket.SubscribeHandler(PacketIds.ZSP_BASIC_ATTACK, onHit);
+			WebSocket.SubscribeHandler(PacketIds.ZSP_CAST_SKILL, onCast);
+			try
+			{
+				int[] hp = monsters.Select(m => m.GetInt("hp")).ToArray();
+				Func<Dalsanex.Net.Protobuf.PB_TARGET_RESULT, int> land = t =>	// the hit's target loses the damage the game reads from it
+				{
+					int cell = monsters.FindIndex(m => m.GetInt("object_id") == t.ObjectId), left = JSON.Parse(t.ExtJson).GetInt("hp");
+					Assert.Equal(Math.Max(0, hp[cell] - CActor.MakeHitDamage(t, 1, 1).Damage), left);
+					return hp[cell] = left;
+				};
+				string skill = PlayerHeros.Player.Skill.ActiveSkills.Values.First().ID;
+				Func<int> cast = () =>
+				{
+					ClientNet.webSocket.REQ_UseSkill(skill, heroId, Array.FindIndex(hp, h => h > 0));
+					m_Host.Until(() => !WebSocket.IsSendedPacket(PacketIds.ZP_CAST_SKILL), "the skill");
+					return casts.Last().ReturnCode;
+				};
+				Assert.Equal(mana < 50 ? (int)ErrorCodes.ERR_CAST_SKILL_MANA_ENOUGH : 0, cast());	// a skill costs 50 mana
+				for (; mana < 50; mana += 10)	// each attack on the first living monster's cell earns 10
+				{
+					int cell = Array.FindIndex(hp, h => h > 0), n = hits.Count;
+					ClientNet.webSocket.REQ_Attack(heroId, cell);
+					m_Host.Until(() => hits.Count > n && !WebSocket.IsSendedPacket(PacketIds.ZP_BASIC_ATTACK), "the attack");
+					Assert.Equal(monsters[cell].GetInt("object_id"), hits[n].Targets.Single().ObjectId);
+					land(hits[n].Targets[0]);
+				}
+				Assert.Equal(0, cast());
+				Assert.True(land(casts.Last().Targets.Single()) < monsters.Max(m => m.GetInt("hp")));
+
+				// The turn's end: each living monster hits a member on its turn.
+				int living = hp.Count(h => h > 0), had = hits.Count;
+				ClientNet.webSocket.Req_AttackEnd(Dalsanex.Net.Constants.BattleTurnTypes.PLAYER_TURN);
+				m_Host.Until(() => hits.Count == had + living, "the monsters' turn");
+				Assert.All(hits.Skip(had), h => Assert.Equal((byte)Dalsanex.Net.Constants.BattleTurnTypes.MONSTER_TURN, h.TurnType));
+				var team = hero.GetArray("ally_mobs").ListData.Cast<JsonData>().Select(a => a.GetInt("object_id")).Append(heroId);
+				Assert.All(hits.Skip(had), h => Assert.Contains(h.Targets.Single().ObjectId, team));
+			}
+			finally
+			{
+				WebSocket.UnsubscribeHandler(PacketIds.ZSP_BASIC_ATTACK, onHit);
+				WebSocket.UnsubscribeHandler(PacketIds.ZSP_CAST_SKILL, onCast);
+				ClientNet.webSocket.REQ_Duel_Leave(Dalsanex.Net.Constants.BattleLeaveTypes.None);
+			}
+			m_Host.Until(() => !WebSocket.IsSendedPacket(PacketIds.ZP_DUEL_LEAVE) && BattleManager.IsBattleEnd, "the duel leave");
+		}
+
 		[Fact]
 		public void ElementRuleAndHitSplit()
 		{

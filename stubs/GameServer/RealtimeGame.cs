@@ -498,6 +498,12 @@ namespace GameServer
 			return new[] { me.Hero }.Concat(me.Allies).Concat(me.Duel == null ? new List<Fighter>() : me.Duel.Monsters).FirstOrDefault(f => f != null && f.ObjectId == objectId);
 		}
 
+		/// <summary>The monster on an enemy cell (the client's attack and skill targets are cell indexes).</summary>
+		private Fighter Target(Player me, int cell)
+		{
+			return me.Duel == null ? null : me.Duel.Monsters.ElementAtOrDefault(cell);
+		}
+
 		/// <summary>The skill row's effect value for its level (a percent of the attack; 100 when none).</summary>
 		private int Power(string skillId, int level, string table = "skill_lists")
 		{
@@ -521,7 +527,7 @@ namespace GameServer
 		{
 			var req = m_Server.ReadProto<ZP_BASIC_ATTACK>(p);
 			Player me = Get(s);
-			Fighter actor = Member(me, req.ActorObjectId), target = Member(me, req.TargetObjectId);
+			Fighter actor = Member(me, req.ActorObjectId), target = Target(me, req.TargetObjectId);
 			var reply = new ZSP_BASIC_ATTACK { ActorObjectId = req.ActorObjectId, TargetObjectId = req.TargetObjectId, SkillId = "s_basic", SkillLevel = 1, TurnType = (byte)BattleTurnTypes.PLAYER_TURN };
 			if (me.Duel == null || actor == null || target == null || actor.IsDead || !me.Duel.Monsters.Contains(target))
 				reply.ReturnCode = (int)ErrorCodes.ERR_BATTLE_REQUEST_FAILED;
@@ -537,7 +543,7 @@ namespace GameServer
 		{
 			var req = m_Server.ReadProto<ZP_CAST_SKILL>(p);
 			Player me = Get(s);
-			Fighter actor = Member(me, req.ActorObjectId), target = Member(me, req.TargetObjectId);
+			Fighter actor = Member(me, req.ActorObjectId), target = Target(me, req.TargetObjectId);
 			var reply = new ZSP_CAST_SKILL { ActorObjectId = req.ActorObjectId, TargetObjectId = req.TargetObjectId, SkillId = req.SkillId, SkillLevel = 1, TurnType = (byte)BattleTurnTypes.PLAYER_TURN };
 			if (me.Duel == null || actor == null || target == null || m_Web.Tables.Row("skill_lists", req.SkillId) == null)
 				reply.ReturnCode = (int)ErrorCodes.ERR_CAST_SKILL_FAILED;
