@@ -214,17 +214,7 @@ public class CUIListView : MonoBehaviour
 			return;
 		}
 		foreach (CListViewItem item in m_listItem)
-		{
-			item.m_GameObject.name = item.m_Index.ToString();
-			if (item.m_Index >= 0 && item.m_Index < count)
-			{
-				item.m_GameObject.SetActive(true);
-				if (OnUpdateItem != null)
-					OnUpdateItem(item.m_Index, item.m_GameObject);
-			}
-			else
-				item.m_GameObject.SetActive(false);
-		}
+			ShowSlot(item, count);
 		if (m_ScrollView != null)
 			m_ScrollView.InvalidateBounds();
 	}
@@ -302,10 +292,9 @@ public class CUIListView : MonoBehaviour
 		}
 	}
 
-	private void MoveSlot(CListViewItem item, int step, int count, bool toEnd)
+	// A slot shows the row of its index, or hides past the list's ends.
+	private void ShowSlot(CListViewItem item, int count)
 	{
-		item.m_Index += step;
-		item.m_GameObject.transform.localPosition = GetItemPos(item.m_Index);
 		item.m_GameObject.name = item.m_Index.ToString();
 		if (item.m_Index >= 0 && item.m_Index < count)
 		{
@@ -315,6 +304,13 @@ public class CUIListView : MonoBehaviour
 		}
 		else
 			item.m_GameObject.SetActive(false);
+	}
+
+	private void MoveSlot(CListViewItem item, int step, int count, bool toEnd)
+	{
+		item.m_Index += step;
+		item.m_GameObject.transform.localPosition = GetItemPos(item.m_Index);
+		ShowSlot(item, count);
 
 		if (toEnd)
 		{
