@@ -168,31 +168,10 @@ namespace Tests
 			m_Host.Until(() => ClientNet.webSocket.IsConnectSocket, "the lobby login");
 		}
 
-		/// <summary>The map's scenes as the engine holds them: the field scene's DungeonSceneAttacher, the battle scene's "Battle/Battle".</summary>
+		/// <summary>The map's scenes, as the start makes them.</summary>
 		void EnterDungeon(string mapId)
 		{
-			MapInfo map = MapData.GetData(mapId);
-			UnityHost.SceneLoader = name =>
-			{
-				if (name == map.SceneName)
-				{
-					Program.MakeScene("Blank");
-					UnityHost.AddBlank(new GameObject(name), typeof(DungeonSceneAttacher));
-					var root = new GameObject("Map");
-					root.transform.parent = new GameObject("Field").transform;
-					new GameObject("Start_Position").transform.parent = root.transform;
-					for (int i = 0; i < map.Groups.Sum(g => g.FieldItemRewards.Count); i++)
-					{
-						var dummy = new GameObject("Item" + i);
-						dummy.transform.parent = root.transform;
-						dummy.AddComponent<ItemSpawnArea>().m_Index = i;
-					}
-				}
-				else if (name == map.BattleSceneName)
-					new GameObject("Battle").transform.parent = null;
-				else
-					Program.MakeScene(name);
-			};
+			UnityHost.SceneLoader = Program.MakeScene;
 			LobbyScene.GoToDungeon(mapId);
 			m_Host.Until(() => DungeonScene.Instance != null && PlayerHeros.Player.BattleObjectId != 0, "the field spawn");
 		}

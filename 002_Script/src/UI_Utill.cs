@@ -978,7 +978,7 @@ public class UI_Utill : MonoSingleton<UI_Utill>
 	{
 		if (root == null)
 			return null;
-		Transform t = Utils.FindChildByName(name, root.transform);
+		Transform t = Utils.FindChildByName(name, root.transform) ?? root.transform.Find(name);
 		return t != null ? t.gameObject : null;
 	}
 

@@ -47,7 +47,15 @@ namespace UnityEngine
 		public WrapMode wrapMode;
 		public AnimationCullingType cullingType;
 
-		public AnimationState this[string name] { get { return m_States.Find(s => s.name == name); } }
+		public AnimationState this[string name]
+		{
+			get
+			{
+				AnimationState found = m_States.Find(s => s.name == name);
+				if (found == null && gameObject != null && gameObject.m_Blank) { AddClip(new AnimationClip { name = name }, name); found = m_States[m_States.Count - 1]; }	// a blank model holds the clip asked for
+				return found;
+			}
+		}
 		public IEnumerator GetEnumerator() { return m_States.ToArray().GetEnumerator(); }
 		public bool isPlaying { get { return m_States.Exists(s => s.Playing); } }
 		public bool IsPlaying(string name) { AnimationState s = this[name]; return s != null && s.Playing; }

@@ -12,6 +12,7 @@ namespace UnityEngine
 		internal bool m_ActiveSelf = true;
 		internal bool m_Kept;
 		internal bool m_Registered;
+		internal bool m_Blank;	// part of an asset the project does not ship: lookups answer as it would hold them
 		internal string m_Scene;
 		Transform m_Transform;
 
@@ -74,7 +75,7 @@ namespace UnityEngine
 			if (componentType == typeof(Transform)) return m_Transform;
 			foreach (RequireComponent req in componentType.GetCustomAttributes(typeof(RequireComponent), true))
 				foreach (Type r in new[] { req.m_Type0, req.m_Type1, req.m_Type2 })
-					if (r != null && GetComponent(r) == null) AddComponent(r);
+					if (r != null && FindComponent(r) == null) AddComponent(r);
 			Component c = AttachComponent(componentType);
 			if (activeInHierarchy) UnityHost.AwakeComponent(c);
 			return c;
@@ -82,11 +83,21 @@ namespace UnityEngine
 		public T AddComponent<T>() where T : Component { return (T)AddComponent(typeof(T)); }
 		public Component AddComponent(string className) { return AddComponent(UnityHost.FindType(className)); }
 
-		public Component GetComponent(Type type)
+		internal Component FindComponent(Type type)
 		{
 			foreach (Component c in m_Components)
 				if (!c.m_Destroyed && type.IsInstanceOfType(c)) return c;
 			return null;
+		}
+		// A blank object holds the concrete component asked of it (not nested in one of its own kind).
+		public Component GetComponent(Type type)
+		{
+			Component found = FindComponent(type);
+			if (found != null || !m_Blank || m_Destroyed || !typeof(Component).IsAssignableFrom(type) || type.IsAbstract || type == typeof(Transform)) return found;
+			for (Transform t = m_Transform.parent; t != null; t = t.parent)
+				if (t.gameObject.FindComponent(type) != null) return null;
+			bool awake = m_Registered && activeInHierarchy;
+			return typeof(MonoBehaviour).IsAssignableFrom(type) ? UnityHost.AddBlank(this, type, awake) : awake ? AddComponent(type) : AttachComponent(type);
 		}
 		public T GetComponent<T>() { return (T)(object)GetComponent(typeof(T)); }
 		public Component GetComponent(string type)
@@ -108,12 +119,16 @@ namespace UnityEngine
 		public Component GetComponentInChildren(Type type) { return GetComponentInChildren(type, false); }
 		public Component GetComponentInChildren(Type type, bool includeInactive)
 		{
+			return FindInChildren(type, includeInactive) ?? (m_Blank && (includeInactive || activeInHierarchy) ? GetComponent(type) : null);
+		}
+		Component FindInChildren(Type type, bool includeInactive)
+		{
 			if (!includeInactive && !activeInHierarchy) return null;
-			Component c = GetComponent(type);
+			Component c = FindComponent(type);
 			if (c != null) return c;
 			for (int i = 0; i < m_Transform.childCount; i++)
 			{
-				c = m_Transform.GetChild(i).gameObject.GetComponentInChildren(type, includeInactive);
+				c = m_Transform.GetChild(i).gameObject.FindInChildren(type, includeInactive);
 				if (c != null) return c;
 			}
 			return null;
@@ -145,7 +160,7 @@ namespace UnityEngine
 			for (Transform t = m_Transform; t != null; t = t.parent)
 			{
 				if (!t.gameObject.activeInHierarchy) continue;
-				Component c = t.gameObject.GetComponent(type);
+				Component c = t.gameObject.FindComponent(type);
 				if (c != null) return c;
 			}
 			return null;

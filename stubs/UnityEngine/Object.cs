@@ -77,7 +77,7 @@ namespace UnityEngine
 		{
 			var dst = new GameObject(src.name, true);
 			map[src] = dst;
-			dst.tag = src.tag; dst.layer = src.layer; dst.m_ActiveSelf = src.m_ActiveSelf;
+			dst.tag = src.tag; dst.layer = src.layer; dst.m_ActiveSelf = src.m_ActiveSelf; dst.m_Blank = src.m_Blank;
 			Transform st = src.transform, dt = dst.transform;
 			map[st] = dt;
 			dt.localPosition = st.localPosition; dt.localRotation = st.localRotation; dt.localScale = st.localScale;
@@ -87,6 +87,7 @@ namespace UnityEngine
 				Component n = dst.AttachComponent(c.GetType());
 				map[c] = n;
 				if (c is Behaviour b) ((Behaviour)n).m_Enabled = b.m_Enabled;
+				if (c is Animation a) foreach (AnimationState st2 in a) ((Animation)n).AddClip(st2.clip, st2.name);	// named clips stay
 			}
 			for (int i = 0; i < st.childCount; i++)
 			{

@@ -41,7 +41,7 @@ namespace UnityEngine
 		public static Object Load(string path, Type systemTypeInstance)
 		{
 			string file = FindFile(path);
-			if (file == null) return UnityHost.BlankPrefabs && systemTypeInstance.IsAssignableFrom(typeof(GameObject)) ? BlankPrefab(path) : null;
+			if (file == null) return UnityHost.BlankPrefabs ? BlankAsset(path, systemTypeInstance) : null;
 			if (!s_Cache.TryGetValue(file, out Object asset))
 			{
 				asset = LoadFile(file);
@@ -94,14 +94,23 @@ namespace UnityEngine
 				if (Path.GetFileNameWithoutExtension(f) == stem && !f.EndsWith(".meta")) return f;
 			return null;
 		}
-		// A prefab the project does not ship (an engine asset): a blank placeholder named after the path,
-		// carrying the script of that name, whose object fields hold blank children.
+		// An engine asset the project does not ship: a blank texture or sound, or a prefab's component.
+		internal static Object BlankAsset(string path, Type type)
+		{
+			if (typeof(Texture).IsAssignableFrom(type)) return new Texture2D(2, 2) { name = Path.GetFileName(path) };
+			if (type == typeof(AudioClip)) return new AudioClip { name = Path.GetFileName(path) };
+			if (typeof(Component).IsAssignableFrom(type)) return BlankPrefab(path).GetComponent(type);
+			return type.IsAssignableFrom(typeof(GameObject)) ? BlankPrefab(path) : null;
+		}
+		// A prefab the project does not ship: a blank placeholder named after the path, carrying the
+		// script of that name (or the one its layout names), whose object fields hold blank children.
 		static GameObject BlankPrefab(string path)
 		{
 			if (s_Cache.TryGetValue("blank:" + path, out Object cached)) return (GameObject)cached;
 			string leaf = Path.GetFileName(path);
-			var go = new GameObject(leaf, false);
-			Type script = UnityHost.FindType(leaf, true) ?? (leaf.Contains('_') ? UnityHost.FindType(leaf.Substring(0, leaf.LastIndexOf('_')), true) : null);	// a variant (Name_Mon) carries its base's script
+			var go = new GameObject(leaf, false) { m_Blank = true };
+			string named = UnityHost.LayoutScript(leaf);
+			Type script = named != null ? UnityHost.FindType(named) : UnityHost.FindType(leaf, true) ?? (leaf.Contains('_') ? UnityHost.FindType(leaf.Substring(0, leaf.LastIndexOf('_')), true) : null);	// a variant (Name_Mon) carries its base's script
 			if (script != null && !script.IsAbstract) UnityHost.AddBlank(go, script, false);
 			s_Cache["blank:" + path] = go;
 			return go;

@@ -116,24 +116,70 @@ namespace UnityEngine
 		}
 
 		/// <summary>Adds the script with its object fields holding blank children, as a scene or prefab
-		/// the project does not ship would hold them.</summary>
+		/// the project does not ship would hold them; an array or list field holds as many as the
+		/// placeholder layouts give for the script (none given: empty, as Unity serializes it).</summary>
 		public static Component AddBlank(GameObject go, Type script, bool awake = true)
 		{
+			go.m_Blank = true;
 			Component c = go.AttachComponent(script);
 			s_Wiring.Add(script);	// scripts nest (a scene's panel holds its own widgets); a type already on the path stays empty
 			for (Type t = script; t != typeof(MonoBehaviour) && t != null; t = t.BaseType)
 				foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.DeclaredOnly))
 				{
-					bool isGo = f.FieldType == typeof(GameObject);
-					if (f.GetValue(c) != null || (!isGo && (!typeof(Component).IsAssignableFrom(f.FieldType) || f.FieldType.IsAbstract || s_Wiring.Contains(f.FieldType)))) continue;
-					var child = new GameObject(f.Name, go.m_Registered);
-					child.transform.AttachTo(go.transform);
-					f.SetValue(c, isGo ? (object)child : typeof(MonoBehaviour).IsAssignableFrom(f.FieldType) ? AddBlank(child, f.FieldType, awake) : awake ? child.AddComponent(f.FieldType) : child.AttachComponent(f.FieldType));
+					if (f.GetValue(c) != null || f.IsInitOnly) continue;
+					Type ft = f.FieldType, et = ft.IsArray ? ft.GetElementType() : ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>) ? ft.GetGenericArguments()[0] : null;
+					if (et != null)
+					{
+						int n = LayoutCount(script, t, f.Name);
+						IList list = ft.IsArray ? Array.CreateInstance(et, n) : (IList)Activator.CreateInstance(ft);
+						for (int i = 0; i < n; i++)
+						{
+							object e = BlankValue(go, f.Name + i, et, awake);
+							if (ft.IsArray) list[i] = e; else list.Add(e);
+						}
+						f.SetValue(c, list);
+					}
+					else if (!s_Wiring.Contains(ft)) f.SetValue(c, BlankValue(go, f.Name, ft, awake));
 				}
 			s_Wiring.Remove(script);
 			if (awake && go.activeInHierarchy) AwakeComponent(c);
 			return c;
 		}
+		/// <summary>Marks an object a scene or prefab the project does not ship holds: lookups under it answer.</summary>
+		public static GameObject MakeBlank(GameObject go) { go.m_Blank = true; return go; }
+		// A blank child holding the object a field of that type refers to; other values stay unset.
+		static object BlankValue(GameObject go, string name, Type type, bool awake)
+		{
+			bool isGo = type == typeof(GameObject);
+			if (!isGo && (!typeof(Component).IsAssignableFrom(type) || type.IsAbstract || s_Wiring.Contains(type)))
+				return type.IsValueType ? Activator.CreateInstance(type) : null;
+			var child = new GameObject(name, go.m_Registered) { m_Blank = true };
+			child.transform.AttachTo(go.transform);
+			return isGo ? (object)child : typeof(MonoBehaviour).IsAssignableFrom(type) ? AddBlank(child, type, awake) : awake ? child.AddComponent(type) : child.AttachComponent(type);
+		}
+
+		/// <summary>What the project writes down of its placeholders (placeholders.json in the resources
+		/// folder): per script or prefab name, the count of an array or list field, and "script" for a
+		/// prefab whose name is not the script it carries.</summary>
+		internal static string LayoutScript(string prefab) { return Layout(prefab)?.TryGetProperty("script", out var v) == true ? v.GetString() : null; }
+		static int LayoutCount(Type script, Type declaring, string field)
+		{
+			foreach (Type t in new[] { script, declaring })
+				if (Layout(t.Name)?.TryGetProperty(field, out var v) == true) return v.GetInt32();
+			return 0;
+		}
+		static System.Text.Json.JsonElement? Layout(string name)
+		{
+			if (s_Layouts == null || s_LayoutsFolder != ResourcesFolder)
+			{
+				string file = Path.Combine(ResourcesFolder, "placeholders.json");
+				s_LayoutsFolder = ResourcesFolder;
+				s_Layouts = File.Exists(file) ? System.Text.Json.JsonDocument.Parse(File.ReadAllText(file)).RootElement : default(System.Text.Json.JsonElement?);
+			}
+			return s_Layouts?.TryGetProperty(name, out var v) == true ? v : null;
+		}
+		static System.Text.Json.JsonElement? s_Layouts;
+		static string s_LayoutsFolder;
 		static readonly HashSet<Type> s_Wiring = new HashSet<Type>();
 
 		// ---- registry ----

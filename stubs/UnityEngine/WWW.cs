@@ -153,14 +153,24 @@ namespace UnityEngine
 		internal static int s_InFlight;	// requests under way (unpaced frames wait for them, see UnityHost)
 	}
 
+	// The bundle versions downloaded, kept in the data folder across starts.
 	public static class Caching
 	{
-		static readonly HashSet<string> s_Cached = new HashSet<string>();
+		static string File { get { return Path.Combine(UnityHost.DataFolder, "Caching.txt"); } }
 		public static bool ready { get { return true; } }
 		public static long maximumAvailableDiskSpace { get; set; } = long.MaxValue;
-		public static bool CleanCache() { lock (s_Cached) s_Cached.Clear(); return true; }
-		public static bool IsVersionCached(string url, int version) { lock (s_Cached) return s_Cached.Contains(url + "#" + version); }
-		public static bool MarkAsUsed(string url, int version) { lock (s_Cached) s_Cached.Add(url + "#" + version); return true; }
+		public static bool CleanCache() { lock (typeof(Caching)) System.IO.File.Delete(File); return true; }
+		public static bool IsVersionCached(string url, int version) { lock (typeof(Caching)) return System.IO.File.Exists(File) && Array.IndexOf(System.IO.File.ReadAllLines(File), url + "#" + version) >= 0; }
+		public static bool MarkAsUsed(string url, int version)
+		{
+			lock (typeof(Caching))
+			{
+				if (System.IO.File.Exists(File) && Array.IndexOf(System.IO.File.ReadAllLines(File), url + "#" + version) >= 0) return true;
+				Directory.CreateDirectory(UnityHost.DataFolder);
+				System.IO.File.AppendAllLines(File, new[] { url + "#" + version });
+			}
+			return true;
+		}
 	}
 
 	// A downloaded bundle. Its assets are engine assets the project does not ship: with blank prefabs on,
@@ -174,11 +184,9 @@ namespace UnityEngine
 		public Object LoadAsset(string name, Type type)
 		{
 			if (!UnityHost.BlankPrefabs) return null;
-			if (type == typeof(AudioClip)) return new AudioClip { name = name };
-			if (typeof(Texture).IsAssignableFrom(type)) return new Texture2D(2, 2) { name = name };
-			if (!type.IsAssignableFrom(typeof(GameObject))) return null;
+			if (!type.IsAssignableFrom(typeof(GameObject))) return Resources.BlankAsset(name, type);
 			var go = (GameObject)Resources.Load(name, typeof(GameObject));
-			if (go != null && go.GetComponent<Animation>() == null)
+			if (go != null && go.FindComponent(typeof(Animation)) == null)
 				foreach (Type part in new[] { typeof(SkinnedMeshRenderer), typeof(Animation), typeof(CharacterController) }) go.AttachComponent(part);
 			return go;
 		}
