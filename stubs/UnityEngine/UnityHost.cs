@@ -158,8 +158,8 @@ namespace UnityEngine
 			return isGo ? (object)child : typeof(MonoBehaviour).IsAssignableFrom(type) ? AddBlank(child, type, awake) : awake ? child.AddComponent(type) : child.AttachComponent(type);
 		}
 
-		/// <summary>What the project writes down of its placeholders (placeholders.json in the resources
-		/// folder): per script or prefab name, the count of an array or list field, and "script" for a
+		/// <summary>What the project writes down of a placeholder (Placeholders/NAME.json in the resources
+		/// folder, NAME a script or prefab): the count of an array or list field, and "script" for a
 		/// prefab whose name is not the script it carries.</summary>
 		internal static string LayoutScript(string prefab) { return Layout(prefab)?.TryGetProperty("script", out var v) == true ? v.GetString() : null; }
 		static int LayoutCount(Type script, Type declaring, string field)
@@ -170,16 +170,12 @@ namespace UnityEngine
 		}
 		static System.Text.Json.JsonElement? Layout(string name)
 		{
-			if (s_Layouts == null || s_LayoutsFolder != ResourcesFolder)
-			{
-				string file = Path.Combine(ResourcesFolder, "placeholders.json");
-				s_LayoutsFolder = ResourcesFolder;
-				s_Layouts = File.Exists(file) ? System.Text.Json.JsonDocument.Parse(File.ReadAllText(file)).RootElement : default(System.Text.Json.JsonElement?);
-			}
-			return s_Layouts?.TryGetProperty(name, out var v) == true ? v : null;
+			string file = Path.Combine(ResourcesFolder, "Placeholders", name + ".json");
+			if (!s_Layouts.TryGetValue(file, out var layout))
+				s_Layouts[file] = layout = File.Exists(file) ? System.Text.Json.JsonDocument.Parse(File.ReadAllText(file)).RootElement : default(System.Text.Json.JsonElement?);
+			return layout;
 		}
-		static System.Text.Json.JsonElement? s_Layouts;
-		static string s_LayoutsFolder;
+		static readonly Dictionary<string, System.Text.Json.JsonElement?> s_Layouts = new Dictionary<string, System.Text.Json.JsonElement?>();
 		static readonly HashSet<Type> s_Wiring = new HashSet<Type>();
 
 		// ---- registry ----
