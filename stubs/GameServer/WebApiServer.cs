@@ -72,6 +72,7 @@ namespace GameServer
 		private Thread m_Thread;
 		private int m_NextUsn = 100001;
 
+		static readonly string[] s_Bundles = { "models", "textures", "bg_products", "character_npc", "recommend_banner" };
 		public readonly GameTables Tables;
 		public readonly List<Account> Accounts = new List<Account>();
 		/// <summary>While set, a server block (maintenance): every request but the system ones answers rcode 900 with this message.</summary>
@@ -151,10 +152,11 @@ namespace GameServer
 					body = Tables.Payload;
 					contentType = "text/plain; charset=utf-8";
 				}
-				else if (path == "/bundles/BundleControlFile.txt")	// one bundle the client takes at start: the engine stand-in's blank assets
-					body = "{\"build\":" + Tables.Number + ",\"resetControl\":false,\"cleanCache\":false,\"bundleContents\":[{\"bundleName\":\"models\",\"version\":1,\"loadType\":\"Start\"}]}";
-				else if (path == "/bundles/models")
-					body = "models";
+				else if (path == "/bundles/BundleControlFile.txt")	// the bundles the client takes at start (models, and those it names): the engine stand-in's blank assets
+					body = "{\"build\":" + Tables.Number + ",\"resetControl\":false,\"cleanCache\":false,\"bundleContents\":["
+						+ string.Join(",", Array.ConvertAll(s_Bundles, b => "{\"bundleName\":\"" + b + "\",\"version\":1,\"loadType\":\"Start\"}")) + "]}";
+				else if (path.StartsWith("/bundles/") && Array.IndexOf(s_Bundles, path.Substring(9)) >= 0)
+					body = path.Substring(9);
 				else if (m_Routes.ContainsKey(path))
 					body = Answer(ctx, path);
 				else
