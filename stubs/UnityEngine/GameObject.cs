@@ -97,7 +97,11 @@ namespace UnityEngine
 			for (Transform t = m_Transform.parent; t != null; t = t.parent)
 				if (t.gameObject.FindComponent(type) != null) return null;
 			bool awake = m_Registered && activeInHierarchy;
-			return typeof(MonoBehaviour).IsAssignableFrom(type) ? UnityHost.AddBlank(this, type, awake) : awake ? AddComponent(type) : AttachComponent(type);
+			if (typeof(MonoBehaviour).IsAssignableFrom(type)) return UnityHost.AddBlank(this, type, awake);
+			Component c = awake ? AddComponent(type) : AttachComponent(type);
+			foreach (FieldInfo f in type.GetFields(BindingFlags.Instance | BindingFlags.Public))	// an animation or a sound holds its clip
+				if ((f.FieldType == typeof(AnimationClip) || f.FieldType == typeof(AudioClip)) && f.GetValue(c) == null) f.SetValue(c, Resources.BlankAsset(f.Name, f.FieldType));
+			return c;
 		}
 		public T GetComponent<T>() { return (T)(object)GetComponent(typeof(T)); }
 		public Component GetComponent(string type)

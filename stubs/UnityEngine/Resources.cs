@@ -94,13 +94,17 @@ namespace UnityEngine
 				if (Path.GetFileNameWithoutExtension(f) == stem && !f.EndsWith(".meta")) return f;
 			return null;
 		}
-		// An engine asset the project does not ship: a blank texture or sound, or a prefab's component.
+		// An engine asset the project does not ship: a prefab (or its component), or a blank texture,
+		// sound, clip ... (not a text: that is the project's data).
 		internal static Object BlankAsset(string path, Type type)
 		{
-			if (typeof(Texture).IsAssignableFrom(type)) return new Texture2D(2, 2) { name = Path.GetFileName(path) };
-			if (type == typeof(AudioClip)) return new AudioClip { name = Path.GetFileName(path) };
 			if (typeof(Component).IsAssignableFrom(type)) return BlankPrefab(path).GetComponent(type);
-			return type.IsAssignableFrom(typeof(GameObject)) ? BlankPrefab(path) : null;
+			if (type.IsAssignableFrom(typeof(GameObject))) return BlankPrefab(path);
+			if (type == typeof(Texture) || type == typeof(Texture2D)) return new Texture2D(2, 2) { name = Path.GetFileName(path) };
+			if (type == typeof(TextAsset) || type.IsAbstract || type.GetConstructor(Type.EmptyTypes) == null) return null;
+			Object asset = (Object)Activator.CreateInstance(type);
+			asset.name = Path.GetFileName(path);
+			return asset;
 		}
 		// A prefab the project does not ship: a blank placeholder named after the path, carrying the
 		// script of that name (or the one its layout names), whose object fields hold blank children.

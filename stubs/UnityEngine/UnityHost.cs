@@ -147,10 +147,12 @@ namespace UnityEngine
 		}
 		/// <summary>Marks an object a scene or prefab the project does not ship holds: lookups under it answer.</summary>
 		public static GameObject MakeBlank(GameObject go) { go.m_Blank = true; return go; }
-		// A blank child holding the object a field of that type refers to; other values stay unset.
+		// A blank child holding the object a field of that type refers to, or a blank asset; other values stay unset.
 		static object BlankValue(GameObject go, string name, Type type, bool awake)
 		{
 			bool isGo = type == typeof(GameObject);
+			if (typeof(Object).IsAssignableFrom(type) && !isGo && !typeof(Component).IsAssignableFrom(type))
+				return Resources.BlankAsset(name, type);	// a clip, texture, sound ...
 			if (!isGo && (!typeof(Component).IsAssignableFrom(type) || type.IsAbstract || s_Wiring.Contains(type)))
 				return type.IsValueType ? Activator.CreateInstance(type) : null;
 			var child = new GameObject(name, go.m_Registered) { m_Blank = true };
