@@ -19,14 +19,10 @@ public class DetailInfo_CostumeList : MonoBehaviour
 	{
 		m_Actor = actor;
 		m_List.Clear();
-		List<CostumeInfo> all = CostumeData.InfoList;
-		if (all != null && actor != null)
+		if (CostumeData.InfoList != null && actor != null)
 		{
-			foreach (CostumeInfo c in all)
-			{
-				if (c.AllyId == actor.Status.ID || (actor is CHero && c.HeroId == actor.Status.JOB))
-					m_List.Add(c);
-			}
+			m_List.AddRange(CostumeData.GetList(actor, true));
+			m_List.AddRange(CostumeData.GetList(actor, false));
 		}
 		if (m_ListView == null)
 		{

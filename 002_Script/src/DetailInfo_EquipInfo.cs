@@ -61,10 +61,13 @@ public class DetailInfo_EquipInfo : MonoBehaviour
 	{
 		if (m_Actor == null || item == null)
 			return;
+		EquipInvenItem worn = m_Actor.GetEquipedItem(CAlly.GetEquipSlot(item));
 		ClientNet.webServer.REQ_ItemChange(m_Actor, item, isEquip, (rcode, data) =>
 		{
 			if (rcode == 0)
 			{
+				if (worn != null)
+					worn.is_equip = false;
 				// The reply holds the character as the server now dresses it.
 				if (m_Actor == PlayerHeros.Player)
 					PlayerHeros.UpdatePlayer(data);

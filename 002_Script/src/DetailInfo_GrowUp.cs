@@ -24,7 +24,7 @@ public class DetailInfo_GrowUp : MonoBehaviour
 		{
 			foreach (MaterialInfo m in all)
 			{
-				if (m.Type == "Exp")
+				if (m.GrowExp > 0)
 					m_List.Add(m);
 			}
 		}

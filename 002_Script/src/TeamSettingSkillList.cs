@@ -2,15 +2,16 @@ using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
-/// Team skill tab of the team setting: the player's team skills, one TeamSkillCard each.
+/// Team skill tab of the team setting: every team skill, one TeamSkillCard each (an owned one as
+/// the player has it, the others to be opened).
 /// </summary>
 public class TeamSettingSkillList : CUIListViewMono
 {
-	private List<TeamSkill> m_List = new List<TeamSkill>();
+	private List<TeamSkillInfo> m_List = new List<TeamSkillInfo>();
 
 	public void SetData()
 	{
-		m_List = new List<TeamSkill>(PlayerTeamSkillList.TeamSKillList_Dic.Values);
+		m_List = new List<TeamSkillInfo>(GameData_EX<TeamSkillData, TeamSkillInfo>.InfoList);
 		if (!IsInit)
 			Init(-1);
 		Reset();
@@ -24,6 +25,11 @@ public class TeamSettingSkillList : CUIListViewMono
 
 	protected override void UpdateList(int idx, GameObject listObj)
 	{
-		listObj.GetComponent<TeamSkillCard>().SetData(m_List[idx]);
+		TeamSkillCard card = listObj.GetComponent<TeamSkillCard>();
+		card.m_teamSkill = PlayerTeamSkillList.GetTeamSkill(m_List[idx].Id);
+		if (card.m_teamSkill != null)
+			card.SetData(card.m_teamSkill);
+		else
+			card.SetData(m_List[idx], 1);
 	}
 }

@@ -902,9 +902,9 @@ public class UI_Utill : MonoSingleton<UI_Utill>
 
 	/// <summary>
 	/// Applies the items a reply says were used up: "delete_items" (uids) leave the inventory, and
-	/// with isMaterialUpdate "materials" ({uid, count}) set the material counts.
+	/// "materials" ({uid, count}) set the material counts (unless isMaterialUpdate is false).
 	/// </summary>
-	public static void MakeDeleteItemList(JsonData data, bool isMaterialUpdate = false)
+	public static void MakeDeleteItemList(JsonData data, bool isMaterialUpdate = true)
 	{
 		if (data == null)
 			return;

@@ -114,11 +114,12 @@ namespace GameServer
 			j["free_gachas"] = gachas;
 			j["gachas"] = WebApiServer.Arr(Tickets.Select(t => (object)WebApiServer.Obj("gacha_type", t.Key, "count", t.Value)));
 			var produces = JsonData.Empty;
-			foreach (var p in ProducedAt)
+			foreach (JsonData row in Tables.Rows("item_produce_lists"))	// each producer, from the last receipt or the account's start
 			{
+				DateTime at;
 				var o = new JsonData();
-				o["produce_id"] = p.Key;
-				o["last_at"] = p.Value.ToString("yyyy-MM-dd HH:mm:ss");
+				o["produce_id"] = row.GetString("Id");
+				o["last_at"] = (ProducedAt.TryGetValue(row.GetString("Id"), out at) ? at : Created).ToString("yyyy-MM-dd HH:mm:ss");
 				produces.Add(o);
 			}
 			j["item_produces"] = produces;

@@ -228,7 +228,7 @@ namespace GameServer
 			acc.NickName = name;
 		}
 
-		/// <summary>The hero of the hero table row, wearing its base equipment; five groups with the hero leading.</summary>
+		/// <summary>The hero of the hero table row, wearing its base equipment; five groups with the hero leading and the first team skill.</summary>
 		private void CreateCharacter(Account acc, WebRequest r)
 		{
 			JsonData hero = Tables.Row("hero_lists", r.Str("hero_id"));
@@ -246,11 +246,14 @@ namespace GameServer
 					Wear(acc, acc.Character, item, true);
 			}
 			acc.Character["stats"] = acc.Stats(acc.Character);
+			string teamSkill = Tables.Rows("team_skill_lists").Select(t => t.GetString("Id")).FirstOrDefault() ?? "";
+			if (teamSkill != "")
+				acc.TeamSkills[teamSkill] = 1;
 			foreach (int g in new[] { 1, 2, 3, 4, 5, 100 })	// the five teams and the party game's (PARTY_INDEX)
 			{
 				var monsters = JsonData.Empty;
 				monsters.Add(Obj("idx", 0, "id", acc.Character.GetString("char_id"), "is_hero", true, "is_viewer", true));
-				acc.Groups[g] = Obj("group_num", g, "monsters", monsters, "team_skill", "");
+				acc.Groups[g] = Obj("group_num", g, "monsters", monsters, "team_skill", teamSkill);
 			}
 		}
 

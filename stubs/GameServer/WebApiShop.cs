@@ -111,7 +111,7 @@ namespace GameServer
 			Route("/shop/gachaFree", r => Gacha(r, "Free"));
 			Route("/shop/gachaTicket", r => Gacha(r, "Ticket"));
 			Route("/shop/gachaStep", r => Obj("gacha_step", Arr(Player(r).GachaSteps.Select(s =>
-				(object)Obj("gacha_id", Tables.Row("gacha_product_lists", s.Key).GetString("GachaId"), "product_id", s.Key, "step", s.Value)))));
+				(object)Obj("gacha_id", s.Key.Split('/')[0], "product_id", s.Key.Split('/')[1], "step", s.Value)))));
 			// A helper card offered after a battle: the code the real-time service handed out, paid as its product.
 			Route("/helper/selectCard", r =>
 			{
@@ -209,20 +209,21 @@ namespace GameServer
 		}
 
 		/// <summary>
-		/// Pulls of a gacha product: Ten gives ten, others one; Rare/ThreeGrade/FourGrade only draw
-		/// rows of at least that grade. An ally already owned turns into its soulstones.
+		/// Pulls of a gacha's product (its kind): Ten gives ten, others one; Rare/ThreeGrade/FourGrade only draw
+		/// rows of at least that grade. The day's free pull is the single one; products costing nothing are
+		/// drawn with tickets. An ally already owned turns into its soulstones.
 		/// </summary>
 		private object Gacha(WebRequest r, string kind)
 		{
 			Account acc = Player(r);
-			JsonData product = Tables.Row("gacha_product_lists", r.Str("product_id"));
-			if (product == null || product.GetString("GachaId") != r.Str("gacha_id"))
+			JsonData product = Tables.Rows("gacha_product_lists").FirstOrDefault(p => p.GetString("GachaId") == r.Str("gacha_id") && p.GetString("Id") == r.Str("product_id"));
+			if (product == null)
 				throw new ApiError(ApiError.NotFound, "no gacha product " + r.Str("product_id"));
 			string gacha = product.GetString("GachaId"), type = product.GetString("Type");
 			if (kind == "Free")
 			{
 				DateTime at;
-				if (type != "Free" || (acc.FreeGachaAt.TryGetValue(gacha, out at) && at > DateTime.UtcNow))
+				if (type != "Once" || (acc.FreeGachaAt.TryGetValue(gacha, out at) && at > DateTime.UtcNow))
 					throw new ApiError(ApiError.InvalidRequest, "no free pull now");
 				acc.FreeGachaAt[gacha] = DateTime.UtcNow.AddDays(1);
 			}
@@ -235,12 +236,12 @@ namespace GameServer
 			}
 			else
 			{
-				if (type == "Free")
-					throw new ApiError(ApiError.InvalidRequest, "free product");
+				if (product.GetInt("Cost") <= 0)
+					throw new ApiError(ApiError.InvalidRequest, "a ticket product");
 				acc.Pay("Crystal", product.GetInt("Cost"));
 				int step;
-				acc.GachaSteps.TryGetValue(product.GetString("Id"), out step);
-				acc.GachaSteps[product.GetString("Id")] = step + 1;
+				acc.GachaSteps.TryGetValue(gacha + "/" + product.GetString("Id"), out step);
+				acc.GachaSteps[gacha + "/" + product.GetString("Id")] = step + 1;
 			}
 			int minGrade = type == "FourGrade" ? 4 : type == "ThreeGrade" ? 3 : type == "Rare" ? 2 : 1;
 			bool allies = gacha == "Ally" || gacha == "Collabo";

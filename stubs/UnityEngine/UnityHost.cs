@@ -126,8 +126,9 @@ namespace UnityEngine
 			for (Type t = script; t != typeof(MonoBehaviour) && t != null; t = t.BaseType)
 				foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.DeclaredOnly))
 				{
-					if (f.GetValue(c) != null || f.IsInitOnly) continue;
 					Type ft = f.FieldType, et = ft.IsArray ? ft.GetElementType() : ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>) ? ft.GetGenericArguments()[0] : null;
+					object set = f.GetValue(c);	// a list the script starts empty holds what the asset serialized
+					if ((set != null && !(et != null && set is IList held && held.Count == 0)) || f.IsInitOnly) continue;
 					if (et != null)
 					{
 						int n = LayoutCount(script, t, f.Name);
