@@ -107,6 +107,24 @@ namespace Tests
 			PlayerHeros.CashCrystal = 0;
 		}
 
+		// A button pressed: NGUI sets UIButton.current to it while its onClick runs.
+		static void Press(GameObject button, Action handler)
+		{
+			UIButton previous = UIButton.current;
+			UIButton.current = button.GetComponent<UIButton>();
+			try { handler(); }
+			finally { UIButton.current = previous; }
+		}
+
+		// A tab told by its caption (the prefab's label under the toggle, here given its text).
+		static void Tab(UIToggle toggle, string captionKey, Action handler)
+		{
+			UI_Utill.GetComponentRecursively<UILabel>(toggle.gameObject).text = LM.Tr(captionKey);
+			Check(toggle, handler);
+		}
+
+		void Ok() { Opened<PopTitleMsgBox>("the message box").OnOK(); }
+
 		int Count(string materialId) { return PlayerInventory.GetMaterialCount(materialId); }
 
 		/// <summary>MyInfo from the Lobby, then the actor's detail (the long press on the actor there).</summary>
@@ -195,6 +213,111 @@ namespace Tests
 			m_Host.Until(() => team.Level == teamLevel + 1, "the team skill upgrade");
 			ResultAfterClip<PopSkillReinforceResult>(() => AlchemyScene.Instance?.m_Animator);
 			Assert.Equal(gold - teamCost.Gold, PlayerHeros.Gold);
+		}
+
+		[Fact]
+		public void ShopSellsForGoldAndCrystalsUntilSoldOut()
+		{
+			Lobby().OnBtnShop();
+			SetWallet(5000, 20);
+			PopShop shop = Opened<PopShop>("the shop");
+			Tab(shop.m_togETC, "KEY_ShopETC", shop.OnClickToggle);
+			m_Host.Until(() => shop.m_EtcList.m_ListView.GetItem(0)?.GetComponent<ShopProductCardETC>().m_Info != null, "the item shop's stock");
+			var card = shop.m_EtcList.m_ListView.GetItem(0).GetComponent<ShopProductCardETC>();
+			var slot = (ShopItemInfo)card.m_Info;
+			ProductInfo rune = ProductData.GetData(slot.product_id);
+			int runes = Count(rune.Items[0].Id), stock = slot.quantity;
+			for (int n = stock; n > 0; n--)
+			{
+				card.OnClickBuy();
+				Ok();
+				m_Host.Until(() => ((ShopItemInfo)card.m_Info).quantity == n - 1, "the purchase");
+				Frames(25);	// the card's double-tap guard
+			}
+			Assert.Equal(runes + stock * rune.Items[0].Amount, Count(rune.Items[0].Id));
+			Assert.Equal(5000 - stock * rune.Prices[0].Price, PlayerHeros.Gold);
+			card.OnClickBuy();	// sold out: the card tells so and sends nothing
+			Opened<PopTitleMsgBox>("the sold-out box").OnOK();
+			Frames();
+			Assert.Equal(runes + stock * rune.Items[0].Amount, Count(rune.Items[0].Id));
+
+			Tab(shop.transform.Find("GoldTab").GetComponent<UIToggle>(), "KEY_Gold", shop.OnClickToggle);	// gold for crystals, a tab with no field
+			m_Host.Until(() => shop.m_goldList.m_ListView.GetItem(0)?.GetComponent<ShopProductCardGold>().m_Info != null, "the gold products");
+			int gold = PlayerHeros.Gold;
+			ProductInfo bag = ProductData.GetData(((ShopPropertyInfo)shop.m_goldList.m_ListView.GetItem(0).GetComponent<ShopProductCardGold>().m_Info).product_id);
+			shop.m_goldList.m_ListView.GetItem(0).GetComponent<ShopProductCardGold>().OnClickBuy();
+			m_Host.Until(() => PlayerHeros.Gold != gold, "the gold");
+			Assert.Equal(gold + bag.Items[0].Amount, PlayerHeros.Gold);
+			Assert.Equal(20 - bag.Prices[0].Price, PlayerHeros.Crystal);
+		}
+
+		[Fact]
+		public void GachaFreeDrawThenPaidUntilCrystalsRunShort()
+		{
+			Lobby().OnBtnGacha();
+			PopGacha gacha = Opened<PopGacha>("the gacha");
+			SetWallet(0, 40);
+			int allies = PlayerAllyCharacterList.AllyCharacterList.Count, stones = PlayerInventory.InvenItemList.Count;
+			Check(gacha.m_togAlly, gacha.OnToggleChar);
+			Action draw = () =>
+			{
+				gacha.OnClickOnce();
+				Ok();
+			};
+			Action skipToGoods = () =>
+			{
+				m_Host.Until(() => gacha.m_btnTenSkip.gameObject.activeSelf, "the draw");
+				gacha.OnClickTenSkip();
+				Opened<PopItemGetList>("the drawn goods").OnClickConfirm();
+				m_Host.Until(() => UnityEngine.Object.FindObjectOfType<PopItemGetList>() == null && gacha.m_btnOne.enabled, "the draw's end");
+			};
+			draw();	// the day's free single draw
+			skipToGoods();
+			Assert.Equal(40, PlayerHeros.Crystal);
+			Assert.True(PlayerAllyCharacterList.AllyCharacterList.Count + PlayerInventory.InvenItemList.Count > allies + stones);
+			draw();
+			skipToGoods();
+			Assert.Equal(10, PlayerHeros.Crystal);
+			draw();	// too few crystals (2000): the game offers the crystal shop
+			PopTitleMsgBox offer = Opened<PopTitleMsgBox>("the crystal shop offer", b => b._msg.text != LM.Tr("KEY_1GachaAskCrystal"));
+			Assert.Equal(LM.Tr("KEY_Shop"), UI_Utill.GetComponentRecursively<UILabel>(offer._btnOk.gameObject).text);
+			Assert.Equal(10, PlayerHeros.Crystal);
+		}
+
+		[Fact]
+		public void MailReceiveAndReceiveAllWithAFullBag()
+		{
+			LobbyUIPanel lobby = Lobby();
+			SetWallet(0, 0);
+			var fillers = new System.Collections.Generic.List<string>();
+			lock (m_Host.Web.StateLock)
+			{
+				Server.Mails.Clear();
+				Server.AddMail("gift", "Material", "rye_bread", 3, 500, 0);
+				Server.AddMail("sword", "Weapon", "w_archer_1", 1, 0, 0);
+				while (Server.HasRoom("Weapon", "w_archer_1"))
+					fillers.Add(Server.AddItem("Weapon", "w_archer_1", 1, null).GetString("item_id"));
+			}
+			int bread = Count("rye_bread"), weapons = PlayerInventory.MakeWeaponList().Count;
+			lobby.onClickPost();
+			PopPost post = Opened<PopPost>("the mailbox");
+			Func<PostSlot> first = () => UI_Utill.GetComponentRecursively<PostSlot>(post.m_ListView.GetItem(0));
+			Assert.Equal("gift", first().m_noti.desc);
+			Press(first().gameObject, post.OnClickRecv);
+			m_Host.Until(() => PlayerHeros.Gold == 500, "the gift");
+			Assert.Equal(bread + 3, Count("rye_bread"));
+
+			Press(first().gameObject, post.OnClickRecv);	// the bag is full: the sword stays in the mail
+			Opened<PopTitleMsgBox>("the full bag's box").OnOK();
+			Assert.Equal("sword", first().m_noti.desc);
+			Assert.Equal(weapons, PlayerInventory.MakeWeaponList().Count);
+
+			lock (m_Host.Web.StateLock)
+				fillers.ForEach(uid => Server.Items.Remove(uid));
+			post.OnClickRecvAll();
+			m_Host.Until(() => PlayerInventory.MakeWeaponList().Count == weapons + 1, "the sword");
+			lock (m_Host.Web.StateLock)
+				Assert.Empty(Server.Mails);
 		}
 	}
 }
