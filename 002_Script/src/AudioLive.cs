@@ -466,12 +466,9 @@ public class AudioLive : MonoSingleton<AudioLive>
 
     public static void PlayClip(string audioClipName, bool q = true, bool mute = false)
     {
-        if (string.IsNullOrEmpty(audioClipName)) return;
+        if (string.IsNullOrEmpty(audioClipName) || mute) return;
 
-        // Muted, the clip plays silently: it is loaded now, ahead of its first heard use.
-        if (mute)
-            instance.fxMusicSource.PlayOneShot(instance.GetAudioClip(audioClipName), 0f);
-        else if (q)
+        if (q)
             instance.playOneShotSounds.Enqueue(audioClipName);
         else
             instance.fxMusicSource.PlayOneShot(instance.GetAudioClip(audioClipName), fxVolume);

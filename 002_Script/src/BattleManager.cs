@@ -544,7 +544,7 @@ public class BattleManager : MonoBehaviour
 		{
 			m_BattleMonParentObject = new GameObject("BattleMon");
 		}
-		ClientNet.webServer.REQ_CharacterInfoDetail("58aa496a7dcd9e67365deb5d", "Detail", showProgress: false, delegate(int rcode, JsonData data2)
+		ClientNet.webServer.REQ_CharacterInfoDetail("58aa496a7dcd9e67365deb5d", "Detail", false, delegate(int rcode, JsonData data2)
 		{
 			if (rcode == 0)
 			{

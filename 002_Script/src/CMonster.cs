@@ -86,7 +86,7 @@ public class CMonster : CActor
             {
                 if (info.Type == MonsterSkillCastTypes.BattleTurn.ToString())
                 {
-                    // Only TURN-triggered term skills whose turn is still ahead count; past turns
+                    // Only BattleTurn-triggered term skills whose turn is still ahead count; past turns
                     // give negative values and are skipped.
                     int nearestTurn = info.ValueInt1 - currentTurn;
                     if (nearestTurn >= 0)

@@ -33,7 +33,7 @@ public class CStats
   }
 
   /// <summary>
-  /// MaxHP lives in the stat table under MHP, while HP lives in its own field; lowering MaxHP
+  /// MaxHP lives in the stat table under Health, while HP lives in its own field; lowering MaxHP
   /// clamps HP down to it.
   /// </summary>
   public int MaxHP

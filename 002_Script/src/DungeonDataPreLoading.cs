@@ -267,7 +267,7 @@ public class DungeonDataPreLoading : MonoBehaviour, LoadingInterface
 				gameObject = ResourceDB.CreateInstance("Tile_Prisma_Crate", ms_PreLoadingParent);
 			}
 			// 보물상자인경우
-			else if(objType == FieldObjectTypes.Box || 
+			else if(objType == FieldObjectTypes.TreasureBox || 
 			        objType == FieldObjectTypes.TreasureBoss )
 			{
 				gameObject = ResourceDB.CreateInstance("Tile_Treasure", ms_PreLoadingParent);

@@ -339,8 +339,8 @@ public class DungeonScene : Scene //동적맵 씬
             }
         });
 
-		// While the field is WAITING, control stays paused and the waiting overlay stays up until
-		// the server reports READY. Any other reply state leaves both in place.
+		// While the field is ENTERING, control stays paused and the waiting overlay stays up until
+		// the server reports PLAY. Any other reply state leaves both in place.
 		if (fieldState == FieldState.ENTERING)
 		{
 			GameObject wait = NGUIScene.AddChild("Prefabs/In_Asset/UI/Dungeon/PlayerEnterWaiting", true);

@@ -132,8 +132,6 @@ public static float TextureRate = 1f;
 		}
 	}
 
-	// isBoss frames a boss-sized model (twice as large) from twice as far; isStable holds the
-	// model still, with no drag turning.
 	public void setActor (CActor actor, bool isRotate = false, bool changeLayer = false, bool isBoss = false, bool isStable = false)
 	{
 		if (actor == null)
@@ -165,7 +163,7 @@ public static float TextureRate = 1f;
 		// that model.
 		m_cam.transform.parent   = m_model.transform;
 
-        m_cam.transform.localPosition = m_camPosDummy.localPosition * (isBoss ? 2f : 1f);
+        m_cam.transform.localPosition = m_camPosDummy.localPosition;
 		m_cam.transform.localRotation = m_camPosDummy.localRotation;
 
 		// dummy의 localScale이 -1.0, 1.0, 1.0이여서 뒤집힌 상태로 모델링이 그려진다.

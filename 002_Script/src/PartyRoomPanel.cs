@@ -224,7 +224,7 @@ public class PartyRoomPanel : A2X_PopupBase
         {
             var status = (PartyPlayerStatus)PartyGameManager.MyPartyRoomPlayer.status;
 
-            // Ready toggles between WAITING and READY; any other status is sent back unchanged.
+            // Ready toggles between NONE and READY; any other status is sent back unchanged.
             if (status == PartyPlayerStatus.NONE)
                 status = PartyPlayerStatus.READY;
             else if (status == PartyPlayerStatus.READY)

@@ -61,13 +61,10 @@ public class PlayerAllyCharacterList : MonoSingleton<PlayerAllyCharacterList>
 
 	/// <summary>
 	/// Passing true deactivates the parent and so hides every ally. Passing false shows them.
-	/// withDestory also destroys the allies and empties the list.
 	/// </summary>
 	public static void HideAll(bool isShow = true, bool withDestory = false)
 	{
 		instance.gameObject.SetActive(!isShow);
-		if (withDestory)
-			Clear();
 	}
 
 	/// <summary>

@@ -500,7 +500,7 @@ public class PlayerGroup : BattleGroup
         SkillEffectInfo effectInfo = SkillEffectData.GetData(mainEffect.EffectId);
         // Delayed heal and regen areas show as Select rather than Hit, so a heal preview does not
         // look like an attack.
-        if (effectInfo.eEffectType == SkillEffectTypes.HealTurn || effectInfo.eEffectType == SkillEffectTypes.HealTurn)
+        if (effectInfo.eEffectType == SkillEffectTypes.DelayHeal || effectInfo.eEffectType == SkillEffectTypes.HealTurn)
             isSelect = true;
 
         for (int i = 0; i < hitCells.Count; i++)
@@ -902,7 +902,7 @@ public class PlayerGroup : BattleGroup
                 if (effectInfo.eEffectType == SkillEffectTypes.SetPosture)
                     continue;
                 
-                if (effectInfo.eEffectType == SkillEffectTypes.HealTurn ||
+                if (effectInfo.eEffectType == SkillEffectTypes.DelayHeal ||
                     effectInfo.eEffectType == SkillEffectTypes.HealTurn)
                     heal_skills.Add(skill);
                 else
@@ -1101,7 +1101,7 @@ public class PlayerGroup : BattleGroup
                 continue;
             }
 
-            if (effectInfo.eEffectType == SkillEffectTypes.HealTurn ||
+            if (effectInfo.eEffectType == SkillEffectTypes.DelayHeal ||
                 effectInfo.eEffectType == SkillEffectTypes.HealTurn)
             {
                 // 현재 체력 50% 이상의 사람들 제외

@@ -417,7 +417,7 @@ public class PopDebug : A2X_PopupBase
 			new PopDebug.Func("AttackInLobby", (f) =>
 			{
                 PlayerHeros.Player.AttackInLobby();
-                ClientNet.webSocket.REQ_Chat("emo_attack", ChatTypes.CHAT_TALK);
+                ClientNet.webSocket.REQ_Chat("emo_attack", ChatTypes.CHAT_TALK_LOBBY);
 			})
 		);
 

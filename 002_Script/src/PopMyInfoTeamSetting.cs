@@ -404,7 +404,7 @@ public class PopMyInfoTeamSetting : A2X_Full_Popup
 		// 현재 보유 캐릭터를 전투력에 따라 나열 처리
         var partyList = PlayerAllyCharacterList.AllyCharacterList.OrderByDescending(a => DetailInfo_StatusInfo.TotalStats(a).GetStat(StatTypes.Attack)).ToList(); ;
 
-        // Candidates are sorted by POW, highest first. A quest requirement first drops allies it
+        // Candidates are sorted by Attack, highest first. A quest requirement first drops allies it
         // does not allow, then moves its included allies to the front.
         if( m_refQuestInfo != null && m_refQuestInfo.RequireTeam != null )
         {

@@ -25,7 +25,6 @@ public class PopQuest : A2X_Full_Popup
 
     string lastChapter = string.Empty;
     public string lastScene = string.Empty;
-    System.Action m_OnClosePopup;
 
     public static void Pop(MonoBehaviour under = null, bool fade = true, string sceneID = null, System.Action OnOpen = null, System.Action onClosePopup = null, bool isEvent = false, string questId = null)
     {
@@ -36,7 +35,7 @@ public class PopQuest : A2X_Full_Popup
             {
                 A2X_Full_Popup.AddFullUI<PopQuest>("Prefabs/In_Asset/NGUI/Quest/PopQuest", pop =>
                 {
-                    pop.Init(sID, isEvent, onClosePopup);
+                    pop.Init(sID, isEvent);
                     if (under != null)
                         UI_Utill.SetPanelDepthUp(under.gameObject, pop.gameObject, 1);
                     if (OnLoad != null)
@@ -51,7 +50,7 @@ public class PopQuest : A2X_Full_Popup
             else
             {
                 var pop = A2X_UI_Base.AddUI<PopQuest>("Prefabs/In_Asset/NGUI/Quest/PopQuest");
-                pop.Init(sID, isEvent, onClosePopup);
+                pop.Init(sID, isEvent);
                 // Without an owner panel, the popup is raised above the GUI root. The fade branch
                 // only raises it when an owner is given.
                 if (under != null)
@@ -74,8 +73,8 @@ public class PopQuest : A2X_Full_Popup
         if (questInfo != null)
             sceneID = questInfo.SceneId;
 
-        // A given scene, or the event tab, skips the server request for the last quest.
-        if (sceneID != null || isEvent)
+        // A given scene skips the server request for the last quest.
+        if (sceneID != null)
         {
             popUI(sceneID, OnOpen);
             return;
@@ -156,8 +155,6 @@ public class PopQuest : A2X_Full_Popup
             {
                 PopFieldMenu.Pop();
             }
-            if (m_OnClosePopup != null)
-                m_OnClosePopup();
         });
     }
 
@@ -268,9 +265,8 @@ public class PopQuest : A2X_Full_Popup
         });
     }
 
-    public void Init(string sceneID = null, bool isEvent = false, System.Action onClosePopup = null)
+    public void Init(string sceneID = null, bool isEvent = false)
     {
-        m_OnClosePopup = onClosePopup;
         lastScene = string.Empty;
         lastChapter = string.Empty;
         // During the main tutorial or a test script, any requested scene is ignored so the popup

@@ -21,9 +21,6 @@ public class TutorialManager : MonoSingleton<TutorialManager>
 
     private Coroutine _curCoroutine = null;
     
-    /// <summary>
-    /// Named main tutorial PKs. Main tutorials are numbered in steps of 100, so the second is 200.
-    /// </summary>
     public enum CurType
     {
         SECOND = 200,
@@ -2314,7 +2311,7 @@ public class TutorialManager : MonoSingleton<TutorialManager>
         switch (id)
         {
             #region Packet
-            case PacketIds.ZSP_DUEL_START: // 결투 시작..
+            case PacketIds.ZP_BATTLE_READY: // 결투 시작..
                 AnalyticsTJ.TrackEvent("FirstUser", "Tutorial", "Battle", 1);
                 JsonData data2 = act.meta.GetObject("data");
                 data2["dueler"] = UserAccount.USN;

@@ -838,17 +838,6 @@ public class WebServer : MonoBehaviour
 		});
 	}
  
-    // As above, outside a party unless told, choosing whether the progress mark shows.
-    public void REQ_CharacterInfoDetail(string target_usn, string type, bool showProgress, Action<int, JsonData> On_Recv, bool isParty = false)
-    {
-        var args = new Dictionary<string, object>();
-        args.Add("target_usn", target_usn);
-        if (isParty)
-            args.Add("group_num", 100);
-        args.Add("type", type);
-        PostRequest("/character/infoDetail", args, showProgress, (string strJson) => { PublicReturnHandler(strJson, On_Recv); });
-    }
-
     // RP소환
     public void REQ_BookSummon(string ally_id, Action<int, JsonData> On_Recv = null)
     {

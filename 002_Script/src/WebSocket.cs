@@ -467,7 +467,7 @@ public class WebSocket : MonoBehaviour, IA2XClientEvent
             serverType = ServerType.Party;
         else if (chatType == ChatTypes.CHAT_TALK_BATTLE)
             serverType = ServerType.Battle;
-        else if (chatType == ChatTypes.CHAT_TALK || chatType == ChatTypes.CHAT_TALK)
+        else if (chatType == ChatTypes.CHAT_TALK || chatType == ChatTypes.CHAT_TALK_LOBBY)
         {
             if (DungeonScene.Instance != null)
                 serverType = ServerType.Battle;
@@ -1987,7 +1987,7 @@ public class WebSocket : MonoBehaviour, IA2XClientEvent
     void RECV_FieldStateChanged(A2XClientMessage msg)
     {
         var state = (FieldState)(byte)msg.GetInt("state");
-        // Only the CLOSED state is recorded, and only into cached map data.
+        // Only the EXITING state is recorded, and only into cached map data.
         if (state == FieldState.EXITING && RandomTile.ms_MapDataJson != null)
         {
             RandomTile.ms_MapDataJson["state"] = (int)state;

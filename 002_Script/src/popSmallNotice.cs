@@ -36,12 +36,9 @@ public class popSmallNotice : A2X_PopupBase
     {
         public string text;
         public float time;
-        public bool isDarkBG;       // dark backing behind the text
-        public bool isSlideEffect;  // slides in from the right as it scales in
+        public bool isDarkBG;
+        public bool isSlideEffect;
     }
-
-    private Color m_BGColor = Color.white;
-    private Vector3 m_TotalPos;
 
     public static popSmallNotice Instance = null;
 
@@ -78,10 +75,6 @@ public class popSmallNotice : A2X_PopupBase
     void Awake()
     {
         UseBackKey = false;
-        UIWidget bg = m_BGScaleTween.GetComponent<UIWidget>();
-        if (bg != null)
-            m_BGColor = bg.color;
-        m_TotalPos = m_TotalWidget.transform.localPosition;
 
         // Starts fully transparent if PopSkillTitle exists when the popup is created.
         if (PopSkillTitle.Instance != null)
@@ -134,13 +127,9 @@ public class popSmallNotice : A2X_PopupBase
 
         UIWidget bg = m_BGScaleTween.GetComponent<UIWidget>();
         if (bg != null)
-            bg.color = m_CurrentNotice.isDarkBG ? new Color(0f, 0f, 0f, m_BGColor.a) : m_BGColor;
-        m_TotalWidget.transform.localPosition = m_TotalPos;
+            bg.color = m_CurrentNotice.isDarkBG ? Color.black : Color.white;
         if (m_CurrentNotice.isSlideEffect)
-        {
-            m_TotalWidget.transform.localPosition = m_TotalPos + Vector3.right * m_TotalWidget.width;
-            TweenPosition.Begin(m_TotalWidget.gameObject, m_BGScaleTween.duration, m_TotalPos);
-        }
+            TweenPosition.Begin(m_TotalWidget.gameObject, m_BGScaleTween.duration, m_TotalWidget.transform.localPosition).from += Vector3.right * m_TotalWidget.width;
 
         m_BGScaleTween.PlayForward();
 

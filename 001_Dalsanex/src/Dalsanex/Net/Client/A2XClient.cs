@@ -345,6 +345,7 @@ namespace Dalsanex.Net.Client
         ZSP_DUEL_EVENT_READY = 0x2411,
         ZSP_CREATE_ITEM = 0x2412,
         ZSP_BATTLE_PLAYER_ENTER = 0x2413,
+        ZP_BATTLE_READY = 0x2414,
         ZSP_DROP_GOLD = 0x2415,
         ZSP_DROP_ITEMS = 0x2416,
         ZSP_FIELD_EVENT_TIME = 0x2417,

@@ -187,7 +187,8 @@ namespace Dalsanex.Net.Constants
         /// The numbering skips 10 to 15 (0xa to 0xf), so CHAT_ERROR is 16 and CHAT_EMOTE is 17.
         /// </summary>
         CHAT_ERROR = 0x10,
-        CHAT_EMOTE
+        CHAT_EMOTE,
+        CHAT_TALK_LOBBY
     }
 
     public enum ClassIds : byte
@@ -351,11 +352,11 @@ namespace Dalsanex.Net.Constants
         Herb,
         Stone,
         Max,
-        // Dungeon map tiles (DungeonDataPreLoading), past Max.
         Rift,
         Monster,
         Potion,
         PrismaCrate,
+        TreasureBox,
         TreasureBoss,
         Stair,
         Select,

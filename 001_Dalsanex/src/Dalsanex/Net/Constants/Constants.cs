@@ -468,7 +468,8 @@ namespace Dalsanex.Net.Constants
     OnOff = 0x24,
     SetPosture = 0x25,
     StateEffect = 0x26,
-    DrawCard = 0x27
+    DrawCard = 0x27,
+    DelayHeal = 0x28
   }
 
   /// <summary>
@@ -545,7 +546,6 @@ namespace Dalsanex.Net.Constants
 
     Max = 15,
 
-    // Past Max: read by the stat screens only, no RefStats counterpart.
     EscapeSkill = 16,
 
     MoveSpeed = 17,
