@@ -10,23 +10,16 @@ using Dalsanex.Net.Constants;
 /// </summary>
 public class AutoMoveManager : MonoSingleton<AutoMoveManager>
 {
-    static bool ms_IsObstacleField;
-    static GameObject ms_ObstacleTarget;
-
     public void init()
     {
         StopAllCoroutines();
-        ms_IsObstacleField = false;
-        ms_ObstacleTarget = null;
     }
 
     /// <summary>
-    /// While on, the field monsters other than the target are obstacles for the path.
+    /// Path obstacles are the engine's navigation: nothing to keep here.
     /// </summary>
     public static void EnableNavMeshObstacleField(bool enable, GameObject target = null)
     {
-        ms_IsObstacleField = enable;
-        ms_ObstacleTarget = enable ? target : null;
     }
 
     /// <summary>

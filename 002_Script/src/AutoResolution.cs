@@ -11,11 +11,6 @@ public class AutoResolution
 
 	private static Rect ms_ViewRect = new Rect(0f, 0f, 1f, 1f);
 
-	public static Rect ViewRect
-	{
-		get { return ms_ViewRect; }
-	}
-
 	/// <summary>
 	/// Works out the viewport for the current screen: bars top and bottom on a taller screen,
 	/// left and right on a wider one.

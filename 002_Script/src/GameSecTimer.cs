@@ -17,11 +17,6 @@ public class GameSecTimer : MonoSingleton<GameSecTimer>
 		m_UnscaledAcc = 0f;
 	}
 
-	public void stopSecTimer()
-	{
-		m_isRun = false;
-	}
-
 	void Update()
 	{
 		if (!m_isRun)

@@ -19,15 +19,6 @@ public class LoadingScene : MonoBehaviour
 	private static List<LoadingInterface> ms_LoadingInterfaces = new List<LoadingInterface>();
 
 	private bool m_isStarted = false;
-	private float m_Rate = 0f;
-
-	/// <summary>
-	/// Overall progress from 0 to 1.
-	/// </summary>
-	public static float Rate
-	{
-		get { return Instance != null ? Instance.m_Rate : 0f; }
-	}
 
 	public static void AddAdditiveScene(string sceneName)
 	{
@@ -64,7 +55,6 @@ public class LoadingScene : MonoBehaviour
 
 	private IEnumerator LoadLevel()
 	{
-		m_Rate = 0f;
 		yield return null;
 
 		SceneManager.LoadScene(ms_AdditiveLevelName);
@@ -78,11 +68,7 @@ public class LoadingScene : MonoBehaviour
 
 		List<LoadingInterface> loadings = new List<LoadingInterface>(ms_LoadingInterfaces);
 		for (int i = 0; i < loadings.Count; i++)
-		{
 			yield return StartCoroutine(loadings[i].Loading());
-			m_Rate = (float)(i + 1) / loadings.Count;
-		}
-		m_Rate = 1f;
 
 		// The loaded level's scene script starts once its data is ready (a direct load starts itself).
 		Scene scene = FindObjectOfType<Scene>();

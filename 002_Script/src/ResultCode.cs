@@ -4,7 +4,6 @@
 /// </summary>
 public enum ResultCode
 {
-    SUCCESS = 0,
     // Not enough runes (the party dungeon's entry item): the server's material-lack code.
     REQUIRE_MORE_QUEST_ITEM = 0x1131,
 }

@@ -6,19 +6,6 @@ using UnityEngine;
 /// </summary>
 public class SocialAuth_IOS_GameCenter : MonoBehaviour, SocialAuthInterface
 {
-    private static SocialAuthInterface _instance = null;
-
-    public static SocialAuthInterface InitInstance()
-    {
-        if (_instance == null)
-        {
-            GameObject obj = new GameObject("SocialAuth_IOS_GameCenter");
-            GameObject.DontDestroyOnLoad(obj);
-            _instance = obj.AddComponent<SocialAuth_IOS_GameCenter>();
-        }
-        return _instance;
-    }
-
     public void Init(Action onInitComplete = null, Action onHideUnity = null)
     {
         if (onInitComplete != null) onInitComplete();
@@ -47,6 +34,5 @@ public class SocialAuth_IOS_GameCenter : MonoBehaviour, SocialAuthInterface
     public void Release()
     {
         Destroy(gameObject);
-        _instance = null;
     }
 }

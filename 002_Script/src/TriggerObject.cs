@@ -12,11 +12,6 @@ public class TriggerObject : MonoBehaviour
 	protected bool m_IsSwitchOn = false;
 	protected bool m_IsIgonreTrigger = false;
 
-	public bool IsSwitchOn
-	{
-		get { return m_IsSwitchOn; }
-	}
-
 	protected virtual void Start()
 	{
 		SetTriggerEffect(!m_IsSwitchOn);

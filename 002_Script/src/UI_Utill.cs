@@ -644,12 +644,6 @@ public class UI_Utill : MonoSingleton<UI_Utill>
 		}
 	}
 
-	public static void SetGrayScale(Component comp, bool isGray)
-	{
-		if (comp != null)
-			SetGrayScale(comp.gameObject, isGray);
-	}
-
 	public static void SetMonoBehaviourEnable<T>(GameObject go, bool enable) where T : MonoBehaviour
 	{
 		if (go == null)
