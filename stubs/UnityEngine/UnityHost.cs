@@ -115,7 +115,7 @@ namespace UnityEngine
 			if (mb.m_Started && IsLive(mb)) Call(mb, message);
 		}
 
-		/// <summary>Adds the script with its object fields holding blank children, as a scene or prefab
+		/// <summary>Adds the script with its serialized object fields holding blank children, as a scene or prefab
 		/// the project does not ship would hold them; an array or list field holds as many as the
 		/// placeholder layouts give for the script (none given: empty, as Unity serializes it).</summary>
 		public static Component AddBlank(GameObject go, Type script, bool awake = true)
@@ -124,9 +124,9 @@ namespace UnityEngine
 			Component c = go.AttachComponent(script);
 			s_Wiring.Add(script);	// scripts nest (a scene's panel holds its own widgets); a type already on the path stays empty
 			for (Type t = script; t != typeof(MonoBehaviour) && t != null; t = t.BaseType)
-				foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.DeclaredOnly))
+				foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
 				{
-					if (f.GetValue(c) != null || f.IsInitOnly) continue;
+					if (f.GetValue(c) != null || f.IsInitOnly || !(f.IsPublic || f.IsDefined(typeof(SerializeField), true))) continue;
 					Type ft = f.FieldType, et = ft.IsArray ? ft.GetElementType() : ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>) ? ft.GetGenericArguments()[0] : null;
 					if (et != null)
 					{
