@@ -81,7 +81,7 @@ namespace Tests
 			Assert.False(JsonUtil.TryGetInt(null, "i", out v));
 			Assert.True(JsonUtil.TryGetInt(j, "i", out v) && v == 5);
 
-			Assert.ThrowsAny<Exception>(() => JSON.Parse("plain text reason"));
+			Assert.ThrowsAny<System.Text.Json.JsonException>(() => JSON.Parse("plain text reason"));
 			Assert.Throws<FormatException>(() => JSON.Parse("123"));
 			Assert.Throws<InvalidOperationException>(() => j.Add(1));
 		}

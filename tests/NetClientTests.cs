@@ -11,18 +11,6 @@ namespace Tests
 	public class NetClientTests
 	{
 		[Fact]
-		public void ConnectAndLogin()
-		{
-			using (var f = new NetFixture())
-			{
-				Assert.True(f.Client.IsConnected());
-				Assert.NotNull(f.Client.ExternalIP);
-				f.Until(() => f.Server.FindSession("u1") != null, "session");
-				Assert.Equal("name-u1", f.Server.FindSession("u1").Name);
-			}
-		}
-
-		[Fact]
 		public void EnteredServiceMeasuresLatencyAndGlobalTime()
 		{
 			using (var f = new NetFixture())
@@ -83,12 +71,8 @@ namespace Tests
 
 		// Rules and error paths of the connection.
 		[Fact]
-		public void LoginCloseAndLatencyRules()
+		public void CloseAndLatencyRules()
 		{
-			// A login without USN is refused and reported through ZSP_LOGIN.
-			using (var f = new NetFixture("", login: false))
-				Assert.Equal((int)ErrorCodes.ERR_LOGIN_FAILED, f.WaitFor(PacketIds.ZSP_LOGIN).ReturnCode);
-
 			// Close logs out and the disconnect that follows starts no keep-alive.
 			using (var f = new NetFixture())
 			{

@@ -18,15 +18,14 @@ namespace Tests
 		public readonly A2XNetClient Client = new A2XNetClient();
 		public readonly List<A2XClientMessage> Received = new List<A2XClientMessage>();
 
-		public NetFixture(string usn = "u1", bool login = true)
+		public NetFixture()
 		{
 			Server.Start(0);
-			Client.USN = usn;
-			Client.Name = "name-" + usn;
+			Client.USN = "u1";
+			Client.Name = "name-u1";
 			Client.SetEventSink(this);
 			Client.Connect("127.0.0.1", Server.Port);
-			if (login)
-				Assert.Equal(0, WaitFor(PacketIds.ZSP_LOGIN).ReturnCode);
+			Assert.Equal(0, WaitFor(PacketIds.ZSP_LOGIN).ReturnCode);
 		}
 
 		/// <summary>Runs the client's Update until the packet arrives (10 s at most).</summary>

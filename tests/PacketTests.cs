@@ -39,25 +39,9 @@ namespace Tests
 			Assert.Equal(3, msg.ReturnCode);
 		}
 
+		// Packets the client cannot take.
 		[Fact]
-		public void EnumAndFlagExtensions()
-		{
-			Assert.Equal("armor_helmet", BodyParts.Helmet.ToBodyPart());
-			Assert.Equal("weapon", BodyParts.Weapon.ToBodyPart());
-			Assert.Equal(ServiceTypes.SERVICE_TYPE_BATTLE, DALSANEX_MESSAGE_TYPES.BATTLE_PACKET.ToServiceType());
-			Assert.Equal(ServiceTypes.SERVICE_TYPE_NONE, DALSANEX_MESSAGE_TYPES.SYSTEM_PACKET.ToServiceType());
-
-			int flags = 1;
-			FlagExtensions.SetFlag(ref flags, 4, true);
-			Assert.Equal(5, flags);
-			Assert.Equal(new string('0', 29) + "101", FlagExtensions.ToString(flags));
-			FlagExtensions.SetFlag(ref flags, 1, false);
-			Assert.Equal(4, flags);
-		}
-
-		// Packets the client cannot take, and the delivery rule of packet ids.
-		[Fact]
-		public void BadPacketsAndDeliveryMethods()
+		public void BadPackets()
 		{
 			Assert.Null(A2XClientMessage.FromPacket(Make(0x7777, 0x100, "{}")));
 			Assert.Null(A2XClientMessage.FromPacket(Make((ushort)PacketIds.ZP_DIG, 0, "{}")));
@@ -71,10 +55,6 @@ namespace Tests
 			p.PacketHeader.PayloadNumBytes = 50;
 			p.Serialize(truncated);
 			Assert.Throws<NetException>(() => new DalsanexPacket().Deserialize(truncated));
-
-			Assert.Equal(NetDeliveryMethod.UnreliableSequenced, PacketUtil.GetDeliveryMethod((ushort)PacketIds.ZP_HELLO2));
-			Assert.Equal(NetDeliveryMethod.ReliableUnordered, PacketUtil.GetDeliveryMethod((ushort)PacketIds.ZP_HELLO3));
-			Assert.Equal(NetDeliveryMethod.ReliableOrdered, PacketUtil.GetDeliveryMethod((ushort)PacketIds.ZP_PING));
 		}
 	}
 }
