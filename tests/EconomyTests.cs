@@ -3,6 +3,7 @@ using System.Linq;
 using ClientCommon;
 using fastJSON;
 using GameServer;
+using OnePF;
 using UnityEngine;
 using Xunit;
 
@@ -25,6 +26,7 @@ namespace Tests
 		{
 			bool init = false;
 			EventManager.addEventListener("LobbyScene init", e => { init = true; EventManager.removeEventListener(e); });
+			m_Host.Until(() => !AutoFade.isFading, "the last screen's fade");
 			AutoFade.LoadLevelWithLoadingScene("Lobby", 0, 1f, 0, Color.black, null);
 			m_Host.Until(() =>
 			{
@@ -63,10 +65,10 @@ namespace Tests
 			m_Host.Until(() => UnityEngine.Object.FindObjectOfType<TResult>() == null && !AutoFade.isFading, "the result closed");
 		}
 
-		// A tab's toggle checked, its handler run as NGUI runs onChange.
-		static void Check(UIToggle toggle, Action handler)
+		// A toggle checked (or cleared), its handler run as NGUI runs onChange.
+		static void Check(UIToggle toggle, Action handler, bool value = true)
 		{
-			toggle.value = true;
+			toggle.value = value;
 			UIToggle previous = UIToggle.current;
 			UIToggle.current = toggle;
 			try { handler(); }
@@ -215,6 +217,71 @@ namespace Tests
 			Assert.Equal(gold - teamCost.Gold, PlayerHeros.Gold);
 		}
 
+		// The inventory's slot showing the item (its icon is the slot's button).
+		static GameObject Slot(InvenItemList list, InvenItem item)
+		{
+			for (int i = 0; i < list.GetItemCount(); i++)
+			{
+				GameObject slot = list.GetItem(i);
+				if (slot == null)
+					continue;
+				GameObject icon = slot.transform.Find(item is EquipInvenItem ? "EquipInvenIcon" : "MaterialIcon").gameObject;
+				if (item is EquipInvenItem ? icon.GetComponent<EquipInvenIcon>().Item == item : icon.GetComponent<MaterialIcon>().m_item == item)
+					return icon;
+			}
+			return null;
+		}
+
+		[Fact]
+		public void InventoryLockSaleAndTrade()
+		{
+			LobbyUIPanel lobby = Lobby();
+			SetWallet(1000, 0);
+			var weapon = (EquipInvenItem)Give("Weapon", "w_archer_1");
+			EquipInvenItem worn = PlayerHeros.Player.GetEquipedItem(EquipSlot.Weapon);
+			int stones = Give("Material", "upgrade_stone_1", 6).Count, books = Count("skill_book_1");
+			lobby.OnBtnInven();
+			PopInvenItemList inven = Opened<PopInvenItemList>("the inventory");
+			Tab(inven.transform.Find("EquipmentTab").GetComponent<UIToggle>(), "KEY_Equipment", inven.OnClickToggle);
+			Assert.Equal(PlayerInventory.InvenItemList.OfType<EquipInvenItem>().Count(), inven.m_itemList.GetItemCount());
+
+			// A worn or a locked item is not sold (its sale button greyed; pressed anyway, the sale is refused and the item kept).
+			Action refused = () =>
+			{
+				Opened<PopTitleMsgBox>("the refusal").OnOK();
+				Assert.Equal(1000, PlayerHeros.Gold);
+			};
+			Press(Slot(inven.m_itemList, worn), inven.m_itemList.OnClickItem);
+			Opened<PopEquipItemInfo>("the worn weapon").OnClickSell();
+			refused();
+			Assert.Same(worn, PlayerInventory.GetItemByUID(worn.UID));
+			UI_Utill.Destroy<PopEquipItemInfo>(false);
+			Press(Slot(inven.m_itemList, weapon), inven.m_itemList.OnClickItem);
+			PopEquipItemInfo info = Opened<PopEquipItemInfo>("the weapon");
+			Check(info.m_togLock, info.OnToggleLock);
+			m_Host.Until(() => weapon.is_lock, "the lock");
+			info.OnClickSell();
+			refused();
+			Assert.Same(weapon, PlayerInventory.GetItemByUID(weapon.UID));
+			Check(info.m_togLock, info.OnToggleLock, false);
+			m_Host.Until(() => !weapon.is_lock, "the unlock");
+			info.OnClickSell();
+			m_Host.Until(() => PlayerInventory.GetItemByUID(weapon.UID) == null, "the sale");
+			Assert.Equal(1000 + weapon.GetPrice(), PlayerHeros.Gold);
+
+			// Two skill books at the exchange, each for three stones and 500 gold.
+			inven.OnClickExchange();
+			PopExchangeShop exchange = Opened<PopExchangeShop>("the exchange");
+			Press(exchange.m_exchangeList.m_ListView.GetItem(0), exchange.OnClickSlot);
+			exchange.OnClickPlus();
+			Frames();
+			int gold = PlayerHeros.Gold;
+			exchange.OnClickExchange();
+			m_Host.Until(() => Count("skill_book_1") == books + 2, "the trade");
+			Assert.Equal(stones - 6, Count("upgrade_stone_1"));
+			Assert.Equal(gold - 1000, PlayerHeros.Gold);
+		}
+
 		[Fact]
 		public void ShopSellsForGoldAndCrystalsUntilSoldOut()
 		{
@@ -249,6 +316,34 @@ namespace Tests
 			m_Host.Until(() => PlayerHeros.Gold != gold, "the gold");
 			Assert.Equal(gold + bag.Items[0].Amount, PlayerHeros.Gold);
 			Assert.Equal(20 - bag.Prices[0].Price, PlayerHeros.Crystal);
+		}
+
+		[Fact]
+		public void CashProductThroughBillingAnswersUnpaid()
+		{
+			LobbyUIPanel lobby = Lobby();
+			SetWallet(0, 0);
+			Func<bool> asked = () => { lock (m_Host.Web.StateLock) return Server.PaymentCode != null; };
+			Action unpaid = () =>
+			{
+				m_Host.Until(asked, "the payment request");
+				Frames();
+				Assert.Equal(0, PlayerHeros.Crystal);
+				Assert.Empty(OpenIAB.Consumed);
+				lock (m_Host.Web.StateLock)
+				{
+					Assert.Equal(0, Server.FreeCrystal + Server.CashCrystal);
+					Server.PaymentCode = null;
+				}
+			};
+			lobby.OnBtnShop();
+			PopShop shop = Opened<PopShop>("the shop");
+			Tab(shop.m_togCrystal, "KEY_Crystal", shop.OnClickToggle);
+			m_Host.Until(() => shop.m_crystalList.m_ListView.GetItem(0)?.GetComponent<ShopProductCardCrystal>().m_Info != null, "the crystal products");
+			shop.m_crystalList.m_ListView.GetItem(0).GetComponent<ShopProductCardCrystal>().OnClickBuy();
+			unpaid();
+			shop.OnClosePopup();
+
 		}
 
 		[Fact]

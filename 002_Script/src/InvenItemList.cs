@@ -135,7 +135,8 @@ public class InvenItemList : CUIListViewMono
 	}
 
 	/// <summary>
-	/// In sell-all mode a click marks or unmarks the item; otherwise it shows the item.
+	/// In sell-all mode a click marks or unmarks the item; otherwise it opens the item's popup (lock,
+	/// sale).
 	/// </summary>
 	public void OnClickItem()
 	{
@@ -156,9 +157,10 @@ public class InvenItemList : CUIListViewMono
 			return;
 		}
 
+		A2X_UI_Base under = UI_Utill.GetComponentToParent<A2X_UI_Base>(gameObject);
 		if (equip != null)
-			InstantEquipItemInfoNoStat.Pop(equip.Item, equip, this);
-		else if (mat != null)
-			InstantMaterialItemInfo.Pop(mat.m_info, mat, this);
+			PopEquipItemInfo.Pop(equip.Item, "inven", under);
+		else if (mat != null && mat.m_item != null)
+			PopSellMaterialItem.Pop(under, mat.m_item);
 	}
 }

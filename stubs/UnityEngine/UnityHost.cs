@@ -140,7 +140,14 @@ namespace UnityEngine
 						}
 						f.SetValue(c, list);
 					}
-					else if (!s_Wiring.Contains(ft)) f.SetValue(c, BlankValue(go, f.Name, ft, awake));
+					else if (!s_Wiring.Contains(ft))
+					{
+						object v = BlankValue(go, f.Name, ft, awake);
+						f.SetValue(c, v);
+						Transform holder = (v as GameObject)?.transform ?? (v as Component)?.transform;	// a grid the script walks holds the layout's count of children
+						for (int i = 0, n = holder == null ? 0 : LayoutCount(script, t, f.Name); i < n; i++)
+							new GameObject(f.Name + i, go.m_Registered) { m_Blank = true }.transform.AttachTo(holder);
+					}
 				}
 			s_Wiring.Remove(script);
 			if (awake && go.activeInHierarchy) AwakeComponent(c);
@@ -162,7 +169,8 @@ namespace UnityEngine
 		}
 
 		/// <summary>What the project writes down of a placeholder (Placeholders/NAME.json in the resources
-		/// folder, NAME a script or prefab): the count of an array or list field, and "script" for a
+		/// folder, NAME a script or prefab): the count of an array or list field (of an object field: the
+		/// children its object holds), and "script" for a
 		/// prefab whose name is not the script it carries.</summary>
 		internal static string LayoutScript(string prefab) { return Layout(prefab)?.TryGetProperty("script", out var v) == true ? v.GetString() : null; }
 		static int LayoutCount(Type script, Type declaring, string field)
