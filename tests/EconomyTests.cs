@@ -217,6 +217,72 @@ namespace Tests
 			Assert.Equal(gold - teamCost.Gold, PlayerHeros.Gold);
 		}
 
+		[Fact]
+		public void EquipUpgradeAndUnequipFromTheEquipTab()
+		{
+			CPlayer hero = PlayerHeros.Player;
+			EquipInvenItem worn = hero.GetEquipedItem(EquipSlot.Weapon);
+			PopMyDetailInfo detail = Detail(hero);
+			var weapon = (EquipInvenItem)Give("Weapon", worn.Id);
+			Check(detail.m_EquipToggle, detail.OnToggleEquip);
+			Func<PopEquipItemInfo> item = () => PopEquipItemInfo.Pop(weapon, "MyInfo", detail);	// an item of the tab's list pressed
+			item().OnClickEquip();
+			m_Host.Until(() => hero.GetEquipedItem(EquipSlot.Weapon) == weapon, "the equip");
+			Assert.True(weapon.is_equip);
+			Assert.False(worn.is_equip);	// the replaced one is taken off
+			Assert.Null(worn.GetEquipedActor());
+
+			// The upgrade, refused for gold once.
+			int price = PopItemReinforce.calcReinforcePrice(weapon);
+			int stones = Give("Material", "upgrade_stone_1", 5).Count;
+			SetWallet(price - 1, 0);
+			item().OnClickReinforce();
+			PopItemReinforce reinforce = Opened<PopItemReinforce>("the upgrade");
+			reinforce.OnClickUpgrade();
+			Opened<PopTitleMsgBox>("the gold shortage").OnOK();
+			Assert.Equal(1, weapon.ItemLv);
+			reinforce.OnClosePopup();
+			m_Host.Until(() => reinforce == null && !AutoFade.isFading, "the upgrade closed");
+			SetWallet(price, 0);
+			item().OnClickReinforce();
+			Opened<PopItemReinforce>("the upgrade").OnClickUpgrade();
+			m_Host.Until(() => weapon.ItemLv == 2, "the upgrade");
+			ResultAfterClip<PopItemReinforceResult>(() => ForgeScene.Instance?.m_Animator);
+			Assert.Equal(0, PlayerHeros.Gold);
+			Assert.Equal(stones - ItemUpgradeData.GetData(2, weapon.Grade).Materials[0].Count, Count("upgrade_stone_1"));
+			UI_Utill.Destroy<PopItemReinforce>(false);
+
+			item().OnClickEquip();	// worn by the shown hero: taken off
+			m_Host.Until(() => hero.GetEquipedItem(EquipSlot.Weapon) == null, "the unequip");
+			Assert.False(weapon.is_equip);
+			PopEquipItemInfo.Pop(worn, "MyInfo", detail).OnClickEquip();	// the hero's own weapon back
+			m_Host.Until(() => hero.GetEquipedItem(EquipSlot.Weapon) == worn, "the weapon back");
+		}
+
+		[Fact]
+		public void TeamAutoSetUpPutsTheAlliesInTheTeam()
+		{
+			CAlly ally = GiveAlly("A002");
+			PopMyDetailInfo detail = Detail(PlayerHeros.Player);
+			detail.OnOpenTeamSetting();
+			PopMyInfoTeamSetting setting = Opened<PopMyInfoTeamSetting>("the team setting");
+			setting.OnClickAutoSetUpTeam();
+			setting.OnClosePopup();	// the team is sent as it leaves
+			m_Host.Until(() => PlayerHeros.partyGroup.Members.Contains(ally), "the team change");
+			Assert.Same(PlayerHeros.Player, PlayerHeros.partyGroup.Members[0]);
+			lock (m_Host.Web.StateLock)
+				Assert.Contains(Server.Groups[PlayerHeros.Account.group_num].GetArray("monsters").ListData.Cast<JsonData>(), m => m.GetString("id") == ally.Status.CHARID);
+		}
+
+		[Fact]
+		public void CostumeTabListsTheCostumesTheHeroCanWear()
+		{
+			PopMyDetailInfo detail = Detail(PlayerHeros.Player);
+			Check(detail.m_CostumeToggle, detail.OnToggleCostume);
+			Assert.True(detail.m_CostumeList.gameObject.activeSelf);
+			Assert.Equal(CostumeData.GetList(PlayerHeros.Player, false).Single().Id, detail.m_CostumeList.m_ListView.GetItem(0).GetComponent<CostumeCard>().m_info.Id);
+		}
+
 		// The inventory's slot showing the item (its icon is the slot's button).
 		static GameObject Slot(InvenItemList list, InvenItem item)
 		{
@@ -238,7 +304,7 @@ namespace Tests
 			LobbyUIPanel lobby = Lobby();
 			SetWallet(1000, 0);
 			var weapon = (EquipInvenItem)Give("Weapon", "w_archer_1");
-			EquipInvenItem worn = PlayerHeros.Player.GetEquipedItem(EquipSlot.Weapon);
+			EquipInvenItem worn = PlayerHeros.Player.GetEquipedItem(EquipSlot.Armor_Body);
 			int stones = Give("Material", "upgrade_stone_1", 6).Count, books = Count("skill_book_1");
 			lobby.OnBtnInven();
 			PopInvenItemList inven = Opened<PopInvenItemList>("the inventory");
@@ -252,7 +318,7 @@ namespace Tests
 				Assert.Equal(1000, PlayerHeros.Gold);
 			};
 			Press(Slot(inven.m_itemList, worn), inven.m_itemList.OnClickItem);
-			Opened<PopEquipItemInfo>("the worn weapon").OnClickSell();
+			Opened<PopEquipItemInfo>("the worn armor").OnClickSell();
 			refused();
 			Assert.Same(worn, PlayerInventory.GetItemByUID(worn.UID));
 			UI_Utill.Destroy<PopEquipItemInfo>(false);
