@@ -28,6 +28,7 @@ namespace Tests
 			Web = new WebApiServer(settings, new GameTables(Path.Combine(repo, settings.GameDataDir), settings.GameDataNumber)) { RealtimePort = Realtime.Port, Log = s => { } };
 			Web.Start(0);
 			new RealtimeGame(Realtime, Web).Register();
+			Realtime.CheckToken = Web.CheckToken;
 
 			UnityHost.Reset();
 			UnityHost.ResourcesFolder = Path.Combine(repo, "002_Script", "Resources");
@@ -45,6 +46,15 @@ namespace Tests
 		public void Until(Func<bool> done, string what, int maxFrames = 2000)
 		{
 			Assert.True(UnityHost.RunUntil(done, maxFrames), "timed out waiting for " + what);
+		}
+
+		/// <summary>The game from its first scene, as the start loads it (a new device keeps no account).</summary>
+		public void Start(bool newDevice = false)
+		{
+			if (newDevice)
+				UserAccount.ClearSavingAccount();
+			UnityHost.SceneLoader = Program.MakeScene;
+			UnityHost.LoadScene("Splash");
 		}
 
 		/// <summary>

@@ -1,23 +1,102 @@
+using System;
+using System.Linq;
+using ClientCommon;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
 
 namespace Tests
 {
+	/// <summary>A new player's first start: Splash, Login, guest sign-in, the Create pages, the first tutorial in the Lobby.</summary>
 	[Collection("game")]
 	public class StartTests
 	{
 		readonly GameHost m_Host;
 		public StartTests(GameHost host) { m_Host = host; }
 
-		[Fact]
-		public void SplashLoadsSettingsAndGoesToLogin()
+		// A press as NGUI makes it: the pressed widget is current while its handler runs.
+		static void Press(UIButton button, Action handler)
 		{
-			UnityHost.SceneLoader = Program.MakeScene;
-			UnityHost.LoadScene("Splash");
+			UIButton.current = button;
+			try { handler(); } finally { UIButton.current = null; }
+		}
+		static void Press(UIToggle toggle, Action handler)
+		{
+			toggle.value = true;
+			UIToggle.current = toggle;
+			try { handler(); } finally { UIToggle.current = null; }
+		}
+
+		static T Find<T>() where T : UnityEngine.Object { return UnityEngine.Object.FindObjectsOfType<T>().LastOrDefault(); }
+
+		[Fact]
+		public void NewGuestCreatesACharacterAndReachesTheLobby()
+		{
+			m_Host.Start(newDevice: true);
 			m_Host.Until(() => SceneManager.GetActiveScene().name == "Login", "the Login scene");
 			Assert.Equal("http://127.0.0.1:18080/", GameSetting.WebSite);	// read from the ConnectURL resource
-			Assert.NotNull(LoginScene.Instance);
+			m_Host.Until(() => !string.IsNullOrEmpty(ClientNet.webServer.BaseURL), "the version check");
+
+			LoginScene.Instance.m_LoginPanel.OnBtnFirstGame();
+			Find<LoginTermsDialog>().OnBtnOK();
+			Assert.True(LoginTermsDialog.IsTermsAccept);
+			Find<FirstLoginDialog>().OnBtnGuestLogin();
+			m_Host.Until(() => Find<PopTitleMsgBox>() != null, "the download prompt");
+			Find<PopTitleMsgBox>().OnOK();
+			m_Host.Until(() => CreateScene.instance != null && Find<Create1Page>() != null, "the Create scene");
+
+			// The Create pages: a class, the next class by the arrow, a man, a look, the confirmation.
+			Find<Create1Page>().OnClickGunner();
+			Create2Page page2 = Find<Create2Page>();
+			Assert.Equal("Gunner", CreateScene.CreateActor.Status.CLASS);
+			page2.OnClickClassRight();
+			Assert.Equal("BlackKnight", CreateScene.CreateActor.Status.CLASS);
+			page2.m_toggleMale.value = true;
+			page2.OnClickToggleMale();
+			page2.OnClickNext();
+			Create3Page page3 = Find<Create3Page>();
+			Press(page3.m_toggles[2], page3.OnClickToggleFace);
+			StyleIcon face = page3.m_itmList.GetComponentsInChildren<StyleIcon>().First(i => i.m_id == "face_02_m");
+			Press(face.GetComponent<UIButton>(), page3.OnClickItem);
+			Assert.Equal("face_02", CreateScene.CreateActor.Feature.FaceType);
+			page3.OnClickNext();
+			Find<PopCreateComplete>().OnClickComplete();
+			m_Host.Until(() => PopTutorialScript.instance != null, "the first tutorial's script in the Lobby");
+			Assert.Equal("???", PlayerHeros.Player.Status.NAME);
+			Assert.False(ClientNet.webSocket.IsConnectSocket);	// the lobby connection waits for the tutorial
+			string line = PopTutorialScript.instance.m_lblScript.text;
+			PopTutorialScript.instance.OnClickDimmed(null);
+			m_Host.Until(() => Find<PopNickNameInput>() != null, "the nickname input");
+			PopNickNameInput nickname = Find<PopNickNameInput>();
+			nickname.m_Input.value = " ";
+			nickname.OnClickOK();
+			Assert.Equal(LM.Tr("KEY_NickNameError"), Find<PopTitleMsgBox>()._msg.text);
+			UI_Utill.Destroy<PopTitleMsgBox>();
+			string taken = "taken_" + UI_Utill.RandomString(6), name = "hero_" + UI_Utill.RandomString(6);
+			lock (m_Host.Web.StateLock)
+				m_Host.Web.NewAccount("Guest", "other_" + taken).NickName = taken;
+			nickname.m_Input.value = taken;
+			nickname.OnClickOK();
+			m_Host.Until(() => Find<PopTitleMsgBox>() != null, "the refusal");
+			Assert.Equal(LocalizeManager.GetErrorString(203), Find<PopTitleMsgBox>()._msg.text);
+			Assert.Equal("???", PlayerHeros.Player.Status.NAME);
+			UI_Utill.Destroy<PopTitleMsgBox>();
+			nickname.m_Input.value = name;
+			nickname.OnClickOK();
+			m_Host.Until(() => PopTutorialScript.instance.m_lblScript.text != line, "the tutorial's next line");
+			PopTutorialScript.instance.OnClickDimmed(null);
+			m_Host.Until(() => ClientNet.webSocket.IsConnectSocket, "the lobby's real-time login");
+
+			Assert.Equal(name, PlayerHeros.Player.Status.NAME);
+			Assert.Equal(TutorialManager.MainTutorialCompleteID, PlayerHeros.Account.tutorialOption.currMainTutorial);
+			lock (m_Host.Web.StateLock)
+			{
+				GameServer.Account account = m_Host.Web.FindByUsn(UserAccount.USN);
+				Assert.Equal(name, account.NickName);
+				Assert.Equal("BlackKnight", account.Character.GetString("job_id"));
+				Assert.Equal("face_02", account.Character.GetObject("appearance").GetString("face_type"));
+				Assert.Contains(TutorialManager.MainTutorialCompleteID.ToString(), account.Option.GetString("tutorial"));
+			}
 		}
 	}
 }

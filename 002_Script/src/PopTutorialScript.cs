@@ -2,7 +2,7 @@ using UnityEngine;
 
 /// <summary>
 /// A tutorial step's lines in a speech box (the lines of the player's language from the action's
-/// meta); tapping closes it.
+/// meta); a tap goes on to the tutorial's next step (the CloseScript step closes it).
 /// </summary>
 public class PopTutorialScript : A2X_PopupBase
 {
@@ -37,6 +37,11 @@ public class PopTutorialScript : A2X_PopupBase
 			m_lblScript.text = TutorialManager.GetLines(act.meta);
 		if (m_lblName != null && act.meta != null && act.meta.ContainsKey("Name"))
 			m_lblName.text = LocalizeManager.Translate(act.meta.GetString("Name"));
+	}
+
+	public override void OnClickDimmed(GameObject kBtn)
+	{
+		EventManager.dispatchEvent("touchTutorialScript");
 	}
 
 	public override void OnClosePopup()

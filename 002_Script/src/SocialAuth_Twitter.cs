@@ -1,9 +1,10 @@
 using System;
+using TwitterKit.Unity;
 using UnityEngine;
 
 /// <summary>
-/// Twitter sign-in. No Twitter SDK is part of this build, so Login answers failure (code 1) and
-/// the login dialogs stay open for another choice.
+/// Twitter sign-in through the Twitter Kit SDK; a failed sign-in answers code 1 and the login
+/// dialogs stay open for another choice.
 /// </summary>
 public class SocialAuth_Twitter : MonoBehaviour, SocialAuthInterface
 {
@@ -22,22 +23,24 @@ public class SocialAuth_Twitter : MonoBehaviour, SocialAuthInterface
 
     public void Init(Action onInitComplete = null, Action onHideUnity = null)
     {
+        Twitter.Init();
         if (onInitComplete != null) onInitComplete();
     }
 
     public string GetLoginID()
     {
-        return string.Empty;
+        return Twitter.Session == null ? string.Empty : Twitter.Session.id;
     }
 
     public void Login(Action<int, object> onResult)
     {
-        A2X.LogWarning("SocialAuth_Twitter - Login Failed : no Twitter SDK");
-        if (onResult != null) onResult(1, "Login Failed");
+        Twitter.LogIn(session => { if (onResult != null) onResult(0, "Login Success"); },
+            error => { A2X.LogWarning("SocialAuth_Twitter - Login Failed : " + error); if (onResult != null) onResult(1, "Login Failed"); });
     }
 
     public void Logout(Action<int, object> onResult)
     {
+        Twitter.LogOut();
         if (onResult != null) onResult(0, null);
     }
 

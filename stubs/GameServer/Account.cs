@@ -54,6 +54,8 @@ namespace GameServer
 		public readonly Dictionary<string, DateTime> ProducedAt = new Dictionary<string, DateTime>();
 		public readonly Dictionary<string, int> AttendDays = new Dictionary<string, int>();
 		public readonly Dictionary<string, DateTime> AttendAt = new Dictionary<string, DateTime>();
+		/// <summary>The end of a bought month or newbie card ("month", "newbie").</summary>
+		public readonly Dictionary<string, DateTime> CardEnds = new Dictionary<string, DateTime>();
 		public int HelpsToday, KillsToday;
 		public JsonData Bag;
 		private int m_NextUid = 1;
@@ -70,6 +72,14 @@ namespace GameServer
 		}
 
 		#region Account JSON
+
+		/// <summary>A card as the client reads it: applied while its end is ahead, with the days left.</summary>
+		private JsonData Card(string kind)
+		{
+			DateTime end;
+			bool on = CardEnds.TryGetValue(kind, out end) && end > DateTime.UtcNow;
+			return WebApiServer.Obj("is_apply", on, "end_date", on ? end.ToString("yyyy-MM-dd HH:mm:ss") : "", "daily_count", on ? (int)Math.Ceiling((end - DateTime.UtcNow).TotalDays) : 0);
+		}
 
 		public JsonData ToJson()
 		{
@@ -101,6 +111,8 @@ namespace GameServer
 			monthly["accrue_cash"] = 0;
 			j["monthly_reset"] = monthly;
 			j["option"] = Option;
+			j["month_card"] = Card("month");
+			j["newbie_card"] = Card("newbie");
 			j["inven_bag"] = Bag ?? EmptyBag();
 			var gachas = JsonData.Empty;
 			foreach (JsonData row in Tables.Rows("gacha_product_lists").Where(r => r.GetString("Type") == "Free"))

@@ -15,6 +15,7 @@ namespace GameServer
 			var web = new WebApiServer(settings, new GameTables(settings.FindGameDataDir(), settings.GameDataNumber)) { RealtimePort = realtime.Port };
 			web.Start(settings.WebPort);
 			new RealtimeGame(realtime, web).Register();
+			realtime.CheckToken = web.CheckToken;
 			Console.WriteLine("[GameServer] web API on {0} ({1} paths), game data #{2} crc {3}", web.BaseUrl, web.Paths.Count(), web.Tables.Number, web.Tables.Crc);
 			Console.WriteLine("[GameServer] real-time service '{0}' on {1}:{2} (UDP), packets: {3}",
 				settings.ServerName, settings.Host, realtime.Port, string.Join(", ", realtime.HandledPackets));

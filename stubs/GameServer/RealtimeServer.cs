@@ -31,6 +31,8 @@ namespace GameServer
 
 		/// <summary>Where the server reports what it does; Console by default.</summary>
 		public Action<string> Log = Console.WriteLine;
+		/// <summary>Whether a USN's auth token is the one the web API gave (set by the host that joins them).</summary>
+		public Func<string, string, bool> CheckToken;
 
 		public RealtimeServer(string host = "127.0.0.1", string serverName = "GameServer")
 		{
@@ -232,7 +234,7 @@ namespace GameServer
 		}
 
 		/// <summary>
-		/// Login needs a USN; a USN already logged in elsewhere is dropped with DUPLICATE_LOGIN. The
+		/// Login needs a USN and its auth token; a USN already logged in elsewhere is dropped with DUPLICATE_LOGIN. The
 		/// first-logon flag echoes the client's, so a re-login after a drop completes its keep-alive.
 		/// </summary>
 		private void OnSystemMessage(RealtimeSession session, NetIncomingMessage msg)
@@ -245,8 +247,9 @@ namespace GameServer
 				session.Name = msg.ReadString();
 				session.DeviceType = msg.ReadString();
 				bool firstLogin = msg.ReadBoolean();
-				int error = string.IsNullOrEmpty(session.USN) ? (int)ErrorCodes.ERR_LOGIN_FAILED : 0;
-				string text = error == 0 ? "" : "USN is empty";
+				bool tokenOk = CheckToken == null || CheckToken(session.USN, session.Token);
+				int error = string.IsNullOrEmpty(session.USN) || !tokenOk ? (int)ErrorCodes.ERR_LOGIN_FAILED : 0;
+				string text = error == 0 ? "" : tokenOk ? "USN is empty" : "auth token mismatch";
 				if (error == 0)
 				{
 					RealtimeSession old = FindSession(session.USN);

@@ -69,7 +69,7 @@ namespace GameServer
 			Route("/account/auth", r =>
 			{
 				Account acc = r.Bool("is_guest_code")
-					? Accounts.FirstOrDefault(a => a.GuestCode != null && a.GuestCode == r.Str("guest_code"))
+					? Accounts.FirstOrDefault(a => a.GuestCode != null && a.GuestCode == r.Str("guest_code") && a.PlatformId == r.Str("platform_id"))
 					: Accounts.FirstOrDefault(a => a.Platform == r.Str("platform") && a.PlatformId == r.Str("platform_id"));
 				if (acc == null && r.Bool("is_guest_code"))
 					throw new ApiError(ApiError.GuestCodeInvalid, "unknown guest code");

@@ -232,6 +232,12 @@ namespace GameServer
 			return Accounts.FirstOrDefault(a => a.Usn == usn);
 		}
 
+		public bool CheckToken(string usn, string token)
+		{
+			lock (m_Lock)
+				return FindByUsn(usn)?.AuthToken is string t && t == token;
+		}
+
 		public static string NewToken()
 		{
 			return Convert.ToHexString(RandomNumberGenerator.GetBytes(16)).ToLowerInvariant();
