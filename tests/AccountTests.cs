@@ -1,17 +1,17 @@
 using System;
-using System.IO;
 using System.Linq;
 using ClientCommon;
-using Dalsanex.Net.Client;
-using fastJSON;
+using Facebook.Unity;
+using GooglePlayGames;
+using TwitterKit.Unity;
 using UnityEngine;
 using Xunit;
 
 namespace Tests
 {
 	/// <summary>
-	/// Sign-in, game data, account and character, lobby with channel chat, options and tutorial: the
-	/// game's requests and the handlers that keep their answers.
+	/// A returning player's touch, the Lobby's first tutorials, the option menu (game options, account
+	/// link, logout), the guest code and the server block, through the screens.
 	/// </summary>
 	[Collection("game")]
 	public class AccountTests
@@ -19,231 +19,243 @@ namespace Tests
 		readonly GameHost m_Host;
 		public AccountTests(GameHost host) { m_Host = host; }
 
-		(int rcode, JsonData data) Send(Action<Action<int, JsonData>> request)
+		static T Last<T>() where T : UnityEngine.Object { return UnityEngine.Object.FindObjectsOfType<T>().LastOrDefault(); }
+
+		static void Press(UIButton button, Action handler)
 		{
-			int rcode = -1;
-			JsonData data = null;
-			request((r, d) => { rcode = r; data = d; });
-			m_Host.Until(() => rcode != -1, "the reply");
-			return (rcode, data);
+			UIButton.current = button;
+			try { handler(); } finally { UIButton.current = null; }
+		}
+		static void Press(UIToggle toggle, bool value, Action handler)
+		{
+			toggle.value = value;
+			UIToggle.current = toggle;
+			try { handler(); } finally { UIToggle.current = null; }
 		}
 
-		static PopTitleMsgBox NewestBox() { return UnityEngine.Object.FindObjectsOfType<PopTitleMsgBox>().LastOrDefault(); }
-
-		// A new device: no stored account, no social sign-in.
-		void NewGuest()
+		// The Lobby's option button, then the menu's row of that label (scrolled to, as a player does).
+		PopMenu Menu(string key)
 		{
-			m_Host.SignIn();
-			if (LoginScene.Instance == null)	// a returning player's sign-in goes on to the Lobby
-			{
-				UnityHost.LoadScene("Splash");
-				m_Host.Until(() => LoginScene.Instance != null && (LoginScene.Instance.m_LoginPanel.m_StartButtons.activeSelf || LoginScene.Instance.m_LoginPanel.m_TouchBg.activeSelf), "the Login scene");
-			}
-			UI_Utill.Destroy<PopTitleMsgBox>();
-			PlatformServiceInst.ClearSocialInstance();
-			UserAccount.accountID = UserAccount.accountTYPE = UserAccount.AuthToken = UserAccount.USN = string.Empty;
-			LoginScene.CharacterLoginRcode = -1;
-			FirstLoginDialog.GuestLogin();
-			m_Host.Until(() => LoginScene.CharacterLoginRcode != -1, "the guest's character login");
+			LobbyUIPanel.instance.OnBtnOption();
+			PopMenu menu = Last<PopMenu>();
+			Func<GameObject> row = () => menu.m_ListView.CurList.Select(i => i.m_GameObject)
+				.FirstOrDefault(go => go.activeSelf && go.GetComponentInChildren<UILabel>().text == LM.Tr(key));
+			m_Host.Until(() => menu.m_ListView.IsInit, "the menu");
+			for (int i = 0; row() == null && menu.m_ListView.SetFocus(i, true) != null; i++)
+				UnityHost.RunUntil(() => row() != null, 3);
+			Assert.NotNull(row());
+			Press(row().GetComponent<UIButton>(), menu.OnClickBtn);
+			return menu;
 		}
 
-		[Fact]
-		public void VersionCheckAndGameDataDownloadFillTheTables()
+		GameServer.Account Server()
 		{
-			m_Host.SignIn();
-			ClientNet.webServer.BaseURL = null;
-			File.Delete(Application.temporaryCachePath + "/client_game_data.json");
-			ResourceDB.ClearFlag();
-			GameData<HeroData, HeroInfo>.Create("hero_lists", null);
-			ResourceDB.Download();
-			m_Host.Until(() => ResourceDB.IsLoadedFinish, "the game data");
-
-			Assert.Equal(m_Host.Web.BaseUrl, ClientNet.webServer.BaseURL);	// the version check's service_url
-			Assert.Equal(m_Host.Web.Tables.Rows("hero_lists").Count, HeroData.InfoList.Count);
-			Assert.Equal("Paladin", GameData_EX<HeroData, HeroInfo>.GetData("H001").JobId);
-			Assert.Equal(m_Host.Web.Tables.Number, ExtendPlayerPrefs.GetInt("game_data_num"));
-		}
-
-		[Fact]
-		public void GuestSignInMakesTheDeviceAccountThenTheAccount()
-		{
-			NewGuest();	// auth answers 1000 (no device account): device create, then auth again
-
-			Assert.StartsWith("guest_", UserAccount.accountID);
-			Assert.Equal("Guest", UserAccount.accountTYPE);
-			Assert.Equal(m_Host.Realtime.Port, UserAccount.LobbyPORT);
-			Assert.True(LoginScene.IsThisNewAccount);
-			Assert.Equal(1100, LoginScene.CharacterLoginRcode);	// no account yet: character creation
 			lock (m_Host.Web.StateLock)
-				Assert.Equal(UserAccount.accountID, m_Host.Web.FindByUsn(UserAccount.USN).PlatformId);
-
-			var (rcode, data) = Send(cb => ClientNet.webServer.REQ_AccountCreate("acc_" + UI_Utill.RandomString(6), true, cb));
-			Assert.Equal(0, rcode);
-			Assert.Equal(103, Send(cb => ClientNet.webServer.REQ_AccountCreate("again", true, cb)).rcode);	// one account a device
-			Assert.Equal(1200, Send(ClientNet.webServer.REQ_CharacterLogin).rcode);	// now only the character is missing
+				return m_Host.Web.FindByUsn(UserAccount.USN);
 		}
 
-		[Fact]
-		public void CharacterCreateAndLoginMakeThePlayer()
+		// The game from its first scene with the stored account, to the touch.
+		void Restart()
 		{
-			NewGuest();
-			string nick = "hero_" + UI_Utill.RandomString(6);
-			Assert.Equal(0, Send(cb => ClientNet.webServer.REQ_AccountCreate(nick, true, cb)).rcode);
-			HeroInfo hero = HeroData.InfoList[1];
-			var feature = new CFeature { Gender = "Woman", FaceType = "face_02", HairStyle = "hair_02", BodyColorId = "skin_01", HairColorId = "hair_color_02" };
-			Assert.Equal(0, Send(cb => ClientNet.webServer.REQ_CharacterCreate(hero.Id, feature, cb)).rcode);
-
-			bool made = false;
-			ClientNet.webServer.REQ_CharacterLogin((r, d) => PlayerHeros.InitializePlayer(d, () => made = true));
-			m_Host.Until(() => made, "the player");
-
-			Assert.Equal(UserAccount.USN, PlayerHeros.Account.usn);
-			Assert.Equal(nick, PlayerHeros.Player.Status.NAME);
-			Assert.Equal(hero.JobId, PlayerHeros.Player.Status.JOB);
-			Assert.Equal("Woman", PlayerHeros.Player.Feature.Gender);
-			foreach (var equip in hero.BaseEquipment)	// the hero comes wearing its base equipment
-				Assert.Contains(PlayerInventory.InvenItemList, i => i.Id == equip.ItemId);
+			m_Host.Start();
+			m_Host.Until(() => LoginScene.Instance != null && !string.IsNullOrEmpty(ClientNet.webServer.BaseURL), "the Login scene");
 		}
 
 		[Fact]
-		public void LobbyEnterAndRealtimeLobbyLoginWithChannelChat()
+		public void ReturningPlayerTouchGoesToTheLobbyWithItsCards()
 		{
 			m_Host.SignIn();
-			var (rcode, data) = Send(ClientNet.webServer.REQ_LobbyEnter);
-			Assert.Equal(0, rcode);
-			PlayerHeros.Account.SetData(data.GetObject("account"));	// as the lobby scene keeps it
-			Assert.Equal(UserAccount.USN, PlayerHeros.Account.usn);
+			string usn = UserAccount.USN, name = PlayerHeros.Player.Status.NAME;
+			lock (m_Host.Web.StateLock)
+				Server().CardEnds["newbie"] = DateTime.UtcNow.AddDays(2.5);	// as a bought newbie card
 
-			ChatManager.Initialize();
+			Restart();
+			m_Host.UntilLobby(LoginScene.Instance.m_LoginPanel.OnClick_TouchScreen, "the Lobby and its real-time login");
+
+			Assert.Equal(usn, UserAccount.USN);
+			Assert.Equal(name, PlayerHeros.Player.Status.NAME);
+			Assert.True(PlayerHeros.Account.newbie_card.is_apply);
+			Assert.True(LobbyUIPanel.instance.m_btnNewbiePackage.activeSelf);
+			Assert.Equal(LM.Tr("KEY_PostRemainDayTime", 3), LobbyUIPanel.instance.m_btnNewbiePackage.GetComponentInChildren<UILabel>().text);
+			Assert.False(PlayerHeros.Account.month_card.is_apply);
+
+			// A real-time login with a token the web API no longer holds (signed in elsewhere) is refused.
+			string token = Server().AuthToken;
+			lock (m_Host.Web.StateLock)
+				Server().AuthToken = GameServer.WebApiServer.NewToken();
 			ClientNet.webSocket.Disconnect();
-			WebSocket.channelId = null;
 			ClientNet.webSocket.LobbyConnect();
-			m_Host.Until(() => ClientNet.webSocket.IsConnectSocket && WebSocket.channelId != null, "lobby login and the first channel");
-
-			string line = "hello " + UI_Utill.RandomString(4);
-			ClientNet.webSocket.REQ_Chat(line);
-			m_Host.Until(() => ChatManager.ms_ChatDataList.Values.Any(l => l.Any(c => c.msg == line)), "the chat line relayed back");
-			ChatData chat = ChatManager.ms_ChatDataList.Values.SelectMany(l => l).First(c => c.msg == line);
-			Assert.Equal(UserAccount.USN, chat.usn);
-			Assert.Equal(WebSocket.channelId, chat.channel);
+			UnityHost.RunUntil(() => ClientNet.webSocket.IsConnectSocket, 100);
+			Assert.False(ClientNet.webSocket.IsConnectSocket);
+			lock (m_Host.Web.StateLock)
+				Server().AuthToken = token;
+			ClientNet.webSocket.Disconnect();
+			ClientNet.webSocket.LobbyConnect();
+			m_Host.Until(() => ClientNet.webSocket.IsConnectSocket, "the real-time login with the token");
 		}
 
 		[Fact]
-		public void OptionUpdateIsKeptForTheNextLogin()
+		public void LobbyTutorialsPostBoxThenFirstQuestOpenTheFieldMenuOnce()
 		{
 			m_Host.SignIn();
-			bool deny = !PlayerHeros.Account.option.is_intrude_deny;
-			PlayerHeros.Account.option.is_intrude_deny = deny;
-			Assert.Equal(0, Send(ClientNet.webServer.REQ_OptionUpdate).rcode);
-			Assert.Equal(PlayerHeros.Account.option.ToString(), PlayerHeros.Account.option.CachedOptionString);
+			LobbyUIPanel lobby = LobbyUIPanel.instance;
+			Assert.True(RedDotMgr.isNewMail());	// the welcome mail
 
-			PlayerHeros.Account.option.is_intrude_deny = !deny;
-			var (rcode, data) = Send(ClientNet.webServer.REQ_CharacterLogin);
-			PlayerHeros.JsonToAccountInfo(data.GetObject("account"));
-			Assert.Equal(deny, PlayerHeros.Account.option.is_intrude_deny);
+			lobby.OnBtnQuest();
+			m_Host.Until(() => TutorialManager.curID == "PostBox" && TutorialFocus.Get().GetComponentsInChildren<UILabel>().Any(l => l.text.Contains("post box")), "the post box focus");
+			GameObject post = UI_Utill.findGameObjectRecursively(lobby.gameObject, "ButtonPost");
+			post.SendMessage("OnClick");	// the focused post button
+			m_Host.Until(() => TutorialManager.curID == "FirstQuest" && PopTutorialScript.instance != null, "the first quest's lines");
+			m_Host.Until(() => { PopTutorialScript.instance?.OnClickDimmed(null); return Last<PopFieldMenu>() != null && TutorialManager.curType == 0; }, "the field menu");
+
+			Assert.True(TutorialManager.isCompleteEventTutorial("PostBox"));
+			Assert.True(TutorialManager.isCompleteEventTutorial("FirstQuest"));
+			Assert.Contains(GameData_EX<TutorialData, TutorialInfo>.GetData("FirstQuest").PK.ToString(), Server().Option.GetString("tutorial"));
+			UI_Utill.Destroy<PopFieldMenu>();
+			lobby.OnBtnQuest();		// done: the quest button opens the field menu itself
+			Assert.NotNull(Last<PopFieldMenu>());
+			Assert.Equal(0, TutorialManager.curType);
+			UI_Utill.Destroy<PopFieldMenu>();
 		}
 
 		[Fact]
-		public void TutorialStepIsSavedAndAFinishedEventTutorialDoesNotRestart()
+		public void GameOptionPopupKeepsTheNicknameSetting()
 		{
 			m_Host.SignIn();
-			TutorialManager tutorial = MonoSingleton<TutorialManager>.instance;
-			bool saved = false;
-			tutorial.SaveTutorial(200, "", () => saved = true);
-			m_Host.Until(() => saved, "the tutorial save");
-			saved = false;
-			tutorial.SaveTutorial(10001, "", () => saved = true);	// an event tutorial
-			m_Host.Until(() => saved, "the event tutorial save");
+			Menu("KEY_GameOption");
+			PopGameOptionLobby option = Last<PopGameOptionLobby>();
+			Assert.NotNull(option);
+			Press(option._togNickName, false, option.OnToggleHideNickName);
+			option.OnClose();
+			m_Host.Until(() => Last<PopGameOptionLobby>() == null, "the option popup closed");
 
-			PlayerHeros.Account.tutorialOption.currMainTutorial = 0;
-			var (rcode, data) = Send(ClientNet.webServer.REQ_CharacterLogin);
-			PlayerHeros.JsonToAccountInfo(data.GetObject("account"));
-			Assert.Equal(200, PlayerHeros.Account.tutorialOption.currMainTutorial);
-			Assert.Contains(10001, PlayerHeros.Account.tutorialOption.eventTutorial);
-			Assert.False(TutorialManager.TutorialStart(10001));
-
-			saved = false;
-			tutorial.SaveTutorial(0, "MainTutorialComplete", () => saved = true);
-			m_Host.Until(() => saved, "the tutorial completion");
-			Assert.Equal(TutorialManager.MainTutorialCompleteID, PlayerHeros.Account.tutorialOption.currMainTutorial);
+			PopGameOptionLobby.showNickName = true;
+			PopGameOptionLobby.LoadGameOption();	// as the next start reads it
+			Assert.False(PopGameOptionLobby.showNickName);
+			PopGameOptionLobby.showNickName = true;
+			ExtendPlayerPrefs.SetBool("showNickName", true);
+			UI_Utill.Destroy<PopMenu>();
 		}
 
 		[Fact]
-		public void ServerBlockStopsRequestsUntilItsMessageIsConfirmed()
+		public void AccountLinkWithFacebookGoogleAndTwitterHeldByAnother()
 		{
 			m_Host.SignIn();
+			string usn = UserAccount.USN;
+			lock (m_Host.Web.StateLock)
+				m_Host.Web.NewAccount("Twitter", TwitterSettings.UserId);	// another account holds this Twitter id
+
+			foreach (var link in new (string type, string id, Action<AccountLinkDialog> press)[] {
+				("Facebook", FacebookSettings.UserId, d => d.OnBtnFacebook()),
+				("Google", PlayGamesSettings.UserId, d => d.OnBtnGoogle()),
+				("Twitter", TwitterSettings.UserId, d => d.OnBtnTwitter()) })
+			{
+				m_Host.Until(() => GameHost.InLobby(), "the Lobby");
+				UI_Utill.Destroy<PopTitleMsgBox>();
+				Menu("KEY_DataBackup");
+				AccountLinkDialog dialog = Last<AccountLinkDialog>();
+				link.press(dialog);
+				Last<PopTitleMsgBox>().OnOK();		// link this account?
+				if (link.type == "Twitter")
+				{
+					m_Host.Until(() => Last<PopTitleMsgBox>()?._msg.text == LocalizeManager.Translate("KEY_AccountChangeConfirmMsg"), "the used account's confirmation");
+					Last<PopTitleMsgBox>().OnOK();
+				}
+				m_Host.Until(() => UserAccount.accountTYPE == link.type, "the link to " + link.type);
+				Assert.Equal(link.id, UserAccount.accountID);
+				Assert.Equal(usn, UserAccount.USN);
+				lock (m_Host.Web.StateLock)
+				{
+					Assert.Equal(link.type, Server().Platform);
+					Assert.Equal(link.id, Server().PlatformId);
+				}
+				UI_Utill.Destroy<PopMenu>();
+			}
+		}
+
+		[Fact]
+		public void LogoutAsksForTheCodeThenGoesBackToLogin()
+		{
+			m_Host.SignIn();
+			Menu("KEY_Logout");
+			LogOutDialog dialog = Last<LogOutDialog>();
+			dialog.OnBtnLogout1();
+			dialog.m_Input.value = "0";
+			dialog.OnBtnLogout2();
+			Assert.Equal(LocalizeManager.Translate("KEY_LogoutInputError"), Last<PopTitleMsgBox>()._msg.text);
+			Assert.NotNull(PlayerHeros.Player);
+			UI_Utill.Destroy<PopTitleMsgBox>();
+
+			dialog.m_Input.value = dialog.m_RandomCount.text;
+			dialog.OnBtnLogout2();
+			m_Host.Until(() => LoginScene.Instance != null && LobbyScene.Instance == null, "the Login scene");
+			Assert.Equal(string.Empty, UserAccount.accountID);
+			Assert.False(ClientNet.webSocket.IsConnectSocket);
+			m_Host.Until(() => LoginScene.Instance.IsFirstLogin, "the first start's buttons");
+		}
+
+		[Fact]
+		public void ServerBlockShowsItsMessageAndTheTouchGoesOnOnceLifted()
+		{
+			m_Host.SignIn();
+			Restart();
 			UI_Utill.Destroy<PopTitleMsgBox>();
 			m_Host.Web.Block = "Maintenance until noon";
 			try
 			{
-				Assert.Equal(900, Send(ClientNet.webServer.REQ_LobbyEnter).rcode);
+				LoginScene.Instance.m_LoginPanel.OnClick_TouchScreen();
+				m_Host.Until(() => Last<PopTitleMsgBox>() != null, "the block's message");
+				PopTitleMsgBox[] boxes = UnityEngine.Object.FindObjectsOfType<PopTitleMsgBox>();
+				Assert.Contains(boxes, b => b._msg.text == "Maintenance until noon");
 				Assert.True(WebServer.isServerStop);
-				PopTitleMsgBox box = NewestBox();
-				Assert.Equal("Maintenance until noon", box._msg.text);
-
-				int dropped = -1;
-				ClientNet.webServer.REQ_LobbyEnter((r, d) => dropped = r);	// not sent while the block shows
-				UnityHost.RunUntil(() => dropped != -1, 40);
-				Assert.Equal(-1, dropped);
+				Assert.Null(LobbyScene.Instance);
 
 				m_Host.Web.Block = null;
-				box.OnOK();	// on the Login scene: the social sign-in is cleared, sending resumes
+				foreach (PopTitleMsgBox box in boxes)
+					box.OnOK();		// on the Login scene: the social sign-in is cleared, sending resumes
 				Assert.False(WebServer.isServerStop);
-				Assert.Null(PlatformServiceInst.GetSocial());
-				Assert.Equal(0, Send(ClientNet.webServer.REQ_LobbyEnter).rcode);
+				m_Host.UntilLobby(LoginScene.Instance.m_LoginPanel.OnClick_TouchScreen, "the Lobby");
 			}
 			finally { m_Host.Web.Block = null; WebServer.isServerStop = false; }
 		}
 
 		[Fact]
-		public void GuestCodeRestoresTheAccountAndABadOneIsRefused()
+		public void GuestCodeRestoresOnlyTheAccountOfTheGivenId()
 		{
 			m_Host.SignIn();
 			string id = UserAccount.accountID;
-			var (rcode, data) = Send(ClientNet.webServer.REQ_GuestCode);
-			Assert.Equal(0, rcode);
-			string code = data.GetString("guest_code");
+			Menu("KEY_DataBackup");
+			Last<AccountLinkDialog>().OnBtnGuestCode();
+			GuestCodeIssuedDialog issued = Last<GuestCodeIssuedDialog>();
+			issued.OnBtnGetGusetCode();
+			m_Host.Until(() => !string.IsNullOrEmpty(issued.m_GuestCodeLabel.text), "the issued guest code");
+			string code = issued.m_GuestCodeLabel.text;
+			UI_Utill.Destroy<GuestCodeIssuedDialog>();
+			UI_Utill.Destroy<PopMenu>();
+
+			Restart();
+			LoginScene.Instance.m_LoginPanel.OnBtnContinueGame();
+			Last<ContinueLoginDialog>().OnBtnGuestCodeLogin();
+			GuestCodeInputDialog dialog = Last<GuestCodeInputDialog>();
+			foreach (var (userId, guestCode) in new[] { (id, "not-a-code"), ("guest_someone_else", code) })
+			{
+				UI_Utill.Destroy<PopTitleMsgBox>();
+				dialog.m_UserIDInput.value = userId;
+				dialog.m_GuestCodeInput.value = guestCode;
+				dialog.OnBtnGetGameData();
+				m_Host.Until(() => Last<PopTitleMsgBox>() != null, "the refusal");
+				Assert.Equal(LocalizeManager.GetErrorString(1700), Last<PopTitleMsgBox>()._msg.text);
+			}
 
 			UI_Utill.Destroy<PopTitleMsgBox>();
-			GuestCodeInputDialog.Create();
-			GuestCodeInputDialog dialog = UnityEngine.Object.FindObjectsOfType<GuestCodeInputDialog>().Last();
 			dialog.m_UserIDInput.value = id;
-			dialog.m_GuestCodeInput.value = "not-a-code";
-			dialog.OnBtnGetGameData();
-			m_Host.Until(() => NewestBox() != null, "the refusal");
-			Assert.Equal(LocalizeManager.GetErrorString(1700), NewestBox()._msg.text);
-
-			UI_Utill.Destroy<PopTitleMsgBox>();
 			dialog.m_GuestCodeInput.value = code;
 			dialog.OnBtnGetGameData();
-			m_Host.Until(() => NewestBox() != null, "the restore");
-			Assert.Equal(LocalizeManager.Translate("KEY_GetGameDataSuccessMsg"), NewestBox()._msg.text);
+			m_Host.Until(() => Last<PopTitleMsgBox>() != null, "the restore");
+			Assert.Equal(LocalizeManager.Translate("KEY_GetGameDataSuccessMsg"), Last<PopTitleMsgBox>()._msg.text);
 			Assert.True(dialog == null);	// closed; the box's OK goes on as a sign-in
 			Assert.Equal(id, UserAccount.accountID);
-			UI_Utill.Destroy<PopTitleMsgBox>();
-		}
-
-		[Fact]
-		public void NicknameInUseIsRefusedAndAFreeOneTaken()
-		{
-			m_Host.SignIn();
-			string taken = "taken_" + UI_Utill.RandomString(6), free = "free_" + UI_Utill.RandomString(6);
-			lock (m_Host.Web.StateLock)
-				m_Host.Web.NewAccount("Guest", "other_" + taken).NickName = taken;
-			string ended = null;
-			PopNickNameInput pop = PopNickNameInput.Pop(null, n => ended = n);
-
-			UI_Utill.Destroy<PopTitleMsgBox>();
-			pop.m_Input.value = taken;
-			pop.OnClickOK();
-			m_Host.Until(() => NewestBox() != null, "the refusal");
-			Assert.Equal(LocalizeManager.GetErrorString(203), NewestBox()._msg.text);
-			Assert.Null(ended);
-
-			pop.m_Input.value = free;
-			pop.OnClickOK();
-			m_Host.Until(() => ended != null, "the new name");
-			Assert.Equal(free, PlayerHeros.Player.Status.NAME);
+			m_Host.UntilLobby(Last<PopTitleMsgBox>().OnOK, "the Lobby of the restored account");
 		}
 	}
 }

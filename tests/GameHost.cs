@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Runtime.CompilerServices;
 using ClientCommon;
 using GameServer;
@@ -38,7 +39,11 @@ namespace Tests
 			UnityHost.FrameDeltaTime = 0.05f;
 			GameSetting.Init();
 			GameSetting.ConnectInitURL = Web.BaseUrl;
+			EventManager.addEventListener("LobbyScene init", e => LobbyInits++);
 		}
+
+		/// <summary>How many times the Lobby scene finished its start ("LobbyScene init").</summary>
+		public int LobbyInits;
 
 		static string SourceFile([CallerFilePath] string path = null) { return path; }
 
@@ -58,57 +63,79 @@ namespace Tests
 		}
 
 		/// <summary>
-		/// Brings the game to a signed-in guest account with a character, as a player does: the Login
-		/// scene (version check), a first guest sign-in (device create, auth, game data download,
-		/// character login) or the touch of a returning one, then the requests the character creation
-		/// popup sends (account create, character create, character login into PlayerHeros) and a
-		/// tutorial skip, ending with PlayerHeros' account, inventory and player made. Idempotent.
+		/// Brings the game to a signed-in guest whose main tutorial is done, in the Lobby with its
+		/// real-time login, as a player gets there: from the Login scene a first start (terms, guest
+		/// sign-in) or a returning player's touch, then what the screens ask on the way (the download
+		/// prompt, the Create pages, the first tutorial's lines and nickname). Idempotent: a signed-in
+		/// player past the Login scene stays where it is.
 		/// </summary>
 		public void SignIn()
 		{
 			if (!string.IsNullOrEmpty(UserAccount.AuthToken) && PlayerHeros.Account.usn == UserAccount.USN && PlayerHeros.Player != null
-				&& PlayerHeros.Account.tutorialOption.currMainTutorial == TutorialManager.MainTutorialCompleteID)
+				&& PlayerHeros.Account.tutorialOption.currMainTutorial == TutorialManager.MainTutorialCompleteID
+				&& LoginScene.Instance == null)
 				return;
-			UnityHost.SceneLoader = Program.MakeScene;
 			if (LoginScene.Instance == null)
-				UnityHost.LoadScene("Splash");
+				Start();
 			Until(() => LoginScene.Instance != null && !string.IsNullOrEmpty(ClientNet.webServer.BaseURL), "the Login scene");
-
 			PlayerHeros.Account.usn = null;
-			LoginScene.CharacterLoginRcode = -1;
-			if (string.IsNullOrEmpty(UserAccount.accountID))	// the Login scene's first-login check
-				FirstLoginDialog.GuestLogin();		// what the terms dialog's OK starts
-			else
-				LoginScene.Instance.m_LoginPanel.OnClick_TouchScreen();
-			Until(() => LoginScene.CharacterLoginRcode != -1 || UnityEngine.Object.FindObjectOfType<PopTitleMsgBox>() != null, "sign-in");
-			if (LoginScene.CharacterLoginRcode == -1)
-				UnityEngine.Object.FindObjectOfType<PopTitleMsgBox>().OnOK();	// the first start's download prompt
-			Until(() => LoginScene.CharacterLoginRcode != -1, "the game data, assets and character login");
-			if (LoginScene.CharacterLoginRcode != 0)
+			UntilLobby(() =>
 			{
-				int rcode = -1;
-				if (LoginScene.CharacterLoginRcode == 1100)
+				if (string.IsNullOrEmpty(UserAccount.accountID))
 				{
-					ClientNet.webServer.REQ_AccountCreate("???_" + UI_Utill.RandomString(6), true, (r, d) => rcode = r);
-					Until(() => rcode != -1, "account create");
-					Assert.Equal(0, rcode);
+					LoginScene.Instance.m_LoginPanel.OnBtnFirstGame();
+					Last<LoginTermsDialog>().OnBtnOK();
+					Last<FirstLoginDialog>()?.OnBtnGuestLogin();
 				}
-				rcode = -1;
-				var feature = new CFeature { Gender = "Man", FaceType = "face_01", HairStyle = "hair_01", BodyColorId = "skin_01", HairColorId = "hair_color_01" };
-				ClientNet.webServer.REQ_CharacterCreate(HeroData.InfoList[0].Id, feature, (r, d) => rcode = r);
-				Until(() => rcode != -1, "character create");
-				Assert.Equal(0, rcode);
-				ClientNet.webServer.REQ_CharacterLogin((r, d) => { LoginScene.CharacterLoginRcode = r; if (r == 0) PlayerHeros.InitializePlayer(d); });
-			}
-			Until(() => PlayerHeros.Account.usn == UserAccount.USN, "the account of the character login");
-			Until(() => PlayerHeros.Player != null, "the player");
-			if (PlayerHeros.Account.tutorialOption.currMainTutorial != TutorialManager.MainTutorialCompleteID)
-			{
-				bool saved = false;
-				MonoSingleton<TutorialManager>.instance.SaveTutorial(0, "MainTutorialComplete", () => saved = true);	// as a tutorial skip
-				Until(() => saved, "the tutorial save");
-			}
+				else
+					LoginScene.Instance.m_LoginPanel.OnClick_TouchScreen();
+			}, "the Lobby after the sign-in");
+			Assert.Equal(TutorialManager.MainTutorialCompleteID, PlayerHeros.Account.tutorialOption.currMainTutorial);
 		}
+
+		/// <summary>
+		/// Does what leads to the Lobby, then runs frames until the Lobby has started again, answering
+		/// what the screens ask on the way: the download prompt, the Create pages (a Paladin), the first
+		/// tutorial's lines and nickname, a returning player's attendance and notices.
+		/// </summary>
+		public void UntilLobby(Action act, string what)
+		{
+			int inits = LobbyInits;
+			UnityEngine.Object pressed = null;
+			act();
+			Until(() =>
+			{
+				PopTitleMsgBox box = Last<PopTitleMsgBox>();
+				PopNickNameInput nickname = Last<PopNickNameInput>();
+				PopCreateComplete complete = Last<PopCreateComplete>();
+				if (box != null)
+					box.OnOK();
+				else if (CreateScene.instance != null && CreateScene.CreateActor == null && Last<Create1Page>() != null)
+				{
+					Last<Create1Page>().OnClickPaladin();
+					Last<Create2Page>().OnClickNext();
+					Last<Create3Page>().OnClickNext();
+				}
+				else if (complete != null && pressed != complete)
+					complete.OnClickComplete();
+				else if (nickname != null && pressed != nickname)
+				{
+					nickname.m_Input.value = "hero_" + UI_Utill.RandomString(6);
+					nickname.OnClickOK();
+				}
+				else if (PopTutorialScript.instance != null)
+					PopTutorialScript.instance.OnClickDimmed(null);
+				foreach (A2X_PopupBase pop in new A2X_PopupBase[] { Last<PopAttendanceEvent>(), Last<PopAttendance>(), Last<PopWebView>() })
+					pop?.OnClose();
+				pressed = (UnityEngine.Object)complete ?? nickname ?? pressed;
+				return LobbyInits > inits && InLobby();
+			}, what, 4000);
+		}
+
+		/// <summary>The Lobby is up: its scene and panel, and its real-time login.</summary>
+		public static bool InLobby() { return LobbyScene.Instance != null && LobbyUIPanel.instance != null && ClientNet.webSocket.IsConnectSocket; }
+
+		static T Last<T>() where T : UnityEngine.Object { return UnityEngine.Object.FindObjectsOfType<T>().LastOrDefault(); }
 
 		public void Dispose()
 		{

@@ -101,8 +101,9 @@ namespace GameServer
 			{
 				Account acc = r.Acc;
 				string platform = r.Str("change_platform"), id = r.Str("change_platform_id");
-				if (Accounts.Any(a => a != acc && a.Platform == platform && a.PlatformId == id))
-					throw new ApiError(ApiError.InvalidRequest, "platform id already linked");
+				// The player confirmed linking an id another account holds: that account loses it.
+				foreach (Account other in Accounts.Where(a => a != acc && a.Platform == platform && a.PlatformId == id))
+					other.PlatformId = null;
 				acc.Platform = platform;
 				acc.PlatformId = id;
 				return Obj("platform", platform, "platform_id", id);
