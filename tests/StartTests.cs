@@ -87,7 +87,11 @@ namespace Tests
 			PopTutorialScript.instance.OnClickDimmed(null);
 			m_Host.Until(() => ClientNet.webSocket.IsConnectSocket, "the lobby's real-time login");
 
+			Assert.Equal(m_Host.Web.Tables.Rows("hero_lists").Count, HeroData.InfoList.Count);	// the downloaded game data
 			Assert.Equal(name, PlayerHeros.Player.Status.NAME);
+			Assert.Equal("BlackKnight", PlayerHeros.Player.Status.JOB);
+			Assert.Equal("Man", PlayerHeros.Player.Feature.Gender);
+			Assert.Equal("face_02", PlayerHeros.Player.Feature.FaceType);
 			Assert.Equal(TutorialManager.MainTutorialCompleteID, PlayerHeros.Account.tutorialOption.currMainTutorial);
 			lock (m_Host.Web.StateLock)
 			{

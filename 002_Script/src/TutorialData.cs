@@ -22,9 +22,9 @@ public class TutorialData : GameData_EX<TutorialData, TutorialInfo>
 		string strJson = null ;
 		if ( inAsset )
 		{
-			UnityEngine.Object asset = ResourceDB.GetResource<UnityEngine.Object> ( "tutorial_lists", "character_npc" ) ;
+			TextAsset asset = ResourceDB.GetResource<UnityEngine.Object> ( "tutorial_lists", "character_npc" ) as TextAsset ;
 			if ( asset != null )
-				strJson = asset.ToString () ;
+				strJson = asset.text ;
 		}
 		else
 		{
