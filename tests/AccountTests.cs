@@ -85,8 +85,10 @@ namespace Tests
 				Server().AuthToken = GameServer.WebApiServer.NewToken();
 			ClientNet.webSocket.Disconnect();
 			ClientNet.webSocket.LobbyConnect();
-			UnityHost.RunUntil(() => ClientNet.webSocket.IsConnectSocket, 100);
+			m_Host.Until(() => m_Host.Realtime.Sessions.Any(x => x.USN == usn && !x.IsLoggedIn), "the refused login");
+			UnityHost.RunUntil(() => { System.Threading.Thread.Sleep(5); return ClientNet.webSocket.IsConnectSocket; }, 60);	// its answer
 			Assert.False(ClientNet.webSocket.IsConnectSocket);
+			Assert.Null(m_Host.Realtime.FindSession(usn));
 			lock (m_Host.Web.StateLock)
 				Server().AuthToken = token;
 			ClientNet.webSocket.Disconnect();

@@ -63,7 +63,7 @@ namespace Tests
 			Find<PopCreateComplete>().OnClickComplete();
 			m_Host.Until(() => PopTutorialScript.instance != null, "the first tutorial's script in the Lobby");
 			Assert.Equal("???", PlayerHeros.Player.Status.NAME);
-			Assert.False(ClientNet.webSocket.IsConnectSocket);	// the lobby connection waits for the tutorial
+			Assert.Null(m_Host.Realtime.FindSession(UserAccount.USN));	// the lobby connection waits for the tutorial
 			string line = PopTutorialScript.instance.m_lblScript.text;
 			PopTutorialScript.instance.OnClickDimmed(null);
 			m_Host.Until(() => Find<PopNickNameInput>() != null, "the nickname input");
@@ -86,6 +86,7 @@ namespace Tests
 			m_Host.Until(() => PopTutorialScript.instance.m_lblScript.text != line, "the tutorial's next line");
 			PopTutorialScript.instance.OnClickDimmed(null);
 			m_Host.Until(() => ClientNet.webSocket.IsConnectSocket, "the lobby's real-time login");
+			Assert.NotNull(m_Host.Realtime.FindSession(UserAccount.USN));
 
 			Assert.Equal(m_Host.Web.Tables.Rows("hero_lists").Count, HeroData.InfoList.Count);	// the downloaded game data
 			Assert.Equal(name, PlayerHeros.Player.Status.NAME);
