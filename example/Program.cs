@@ -61,6 +61,7 @@ public static class Program
 			int items = map.Groups.Sum(g => g.FieldItemRewards.Count);	// the map's item dummies
 			for (int i = 0; i < items; i++)
 				((ItemSpawnArea)UnityHost.AddBlank(Child(field.Find("Map"), "Item_" + i), typeof(ItemSpawnArea))).m_Index = i;
+			UnityHost.AddBlank(Child(root.transform, "BattleStart"), typeof(BattleStart));	// the battle's start toast, a panel of the scene's UI
 		}
 		else if (map != null)
 			UnityHost.MakeBlank(new GameObject("Battle"));

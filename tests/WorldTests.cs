@@ -48,25 +48,6 @@ namespace Tests
 		}
 
 		[Fact]
-		public void QuestStartsAndCompletes()
-		{
-			m_Host.SignIn();
-			QuestInfo info = QuestData.GetData("Q1_1");
-			bool started = false;
-			QuestManager.StartQuest(info, (r, d) => started = true);
-			m_Host.Until(() => started, "quest start");
-			Assert.Same(info, QuestManager.m_curQuestInfo);
-			Assert.Equal("Q1_1", QuestManager.m_progressQuestInfo.quest_id);
-			Assert.Equal("Q1_1", ExtendPlayerPrefs.GetString("lastPlayQuestID", ""));
-
-			int wins = QuestManager.m_progressQuestInfo.success_count, wealth = PlayerHeros.Gold + PlayerHeros.Crystal;
-			QuestManager.QuestComplete();
-			m_Host.Until(() => QuestManager.m_progressQuestInfo.success_count == wins + 1, "quest complete");
-			Assert.True(QuestManager.m_progressQuestInfo.is_completed);
-			Assert.True(PlayerHeros.Gold + PlayerHeros.Crystal > wealth, "the quest's rewards reach the account");
-		}
-
-		[Fact]
 		public void FriendFollowAndUnfollow()
 		{
 			m_Host.SignIn();
@@ -172,8 +153,9 @@ namespace Tests
 		void EnterDungeon(string mapId)
 		{
 			UnityHost.SceneLoader = Program.MakeScene;
+			DungeonScene old = DungeonScene.Instance;
 			LobbyScene.GoToDungeon(mapId);
-			m_Host.Until(() => DungeonScene.Instance != null && PlayerHeros.Player.BattleObjectId != 0, "the field spawn");
+			m_Host.Until(() => DungeonScene.Instance != null && DungeonScene.Instance != old && RandomTile.ms_Instance != null && PlayerControlManager.IsControl, "the field spawn", 4000);
 		}
 
 		/// <summary>A material the server grants, as the client learns it from its item list.</summary>
@@ -243,72 +225,96 @@ namespace Tests
 			Assert.Equal(2, duel.GetArray("monsters").Count);	// the monster's battle line-up of its map row
 		}
 
+		static PlayerGroup Group { get { return (PlayerGroup)BattleManager.instance.GetGroup<PlayerGroup>(); } }
+
+		/// <summary>Touches the field monster of the map group into a duel and waits for the player's turn on the battle panel.</summary>
+		RandomTile.FieldMonsterData Duel(int groupId)
+		{
+			m_Host.Until(() => PlayerControlManager.IsControl, "the field control");
+			RandomTile.FieldMonsterData mob = RandomTile.ms_Instance.m_MapInfo.field_monsters.First(m => !m.WasBattled && m.GroupID == groupId);
+			m_TurnsReady = m_TurnsTaken = 0;
+			EventManager.addEventListener(BattleManager.BEvents.PlayerTurnAttackReady, e => m_TurnsReady++);
+			DungeonScene.Instance.Req_BattleRequest(mob.Monster);
+			NextTurn();
+			return mob;
+		}
+
+		int m_TurnsReady, m_TurnsTaken;
+
+		/// <summary>Waits for the player's next turn (its member ready for input) or the battle's end; true while the battle goes on.</summary>
+		bool NextTurn()
+		{
+			m_Host.Until(() => BattleManager.IsBattleEnd || (m_TurnsReady > m_TurnsTaken && BattleManager.IsPlayerTurn), "the player's turn", 4000);
+			m_TurnsTaken = m_TurnsReady;
+			return !BattleManager.IsBattleEnd;
+		}
+
+		/// <summary>Where the player's touch on a cell ends (the touch itself is a raycast on the cell's collider).</summary>
+		static void TouchCell(BattleCell cell)
+		{
+			typeof(PlayerGroup).GetMethod("SelectTargetCell", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(Group, new object[] { cell });
+		}
+
+		static BattleCell LivingEnemyCell()
+		{
+			return BattleManager.instance.GetCellList(BattleCell.TeamTypes.Enemy).Values.First(c => c.Member != null && !c.Member.IsDied);
+		}
+
 		/// <summary>
-		/// A duel's turn at the level the game joins while its battle scene (engine prefabs) is not built: the
-		/// WebSocket's attack and skill requests (targets are enemy cells), their replies as the game decodes them,
-		/// the turn's end with the monsters' hits, and the duel's leave.
+		/// A dungeon duel on the battle panel: the skill's icon with too little mana selects nothing,
+		/// a basic attack on an enemy cell hits its monster and earns mana, the skill then costs its
+		/// gauge, the monsters' turn hits the team, and the won duel pays gold and counts the quest.
 		/// </summary>
 		[Fact]
-		public void DungeonBattleTurnWithAttackAndSkill()
+		public void DungeonDuelOnTheBattlePanel()
 		{
 			LobbyLogin();
-			EnterDungeon("M1");
-			m_Host.Until(() => PlayerControlManager.IsControl, "the field control");
-			RandomTile.FieldMonsterData mob = RandomTile.ms_Instance.m_MapInfo.field_monsters.First(m => !m.WasBattled);
-			DungeonScene.Instance.Req_BattleRequest(mob.Monster);
-			m_Host.Until(() => mob.WasBattled, "the duel start");
-			JsonData duel = BattleManager.instance.GetBattleData(), hero = (JsonData)duel.GetArray("plrs").ListData[0];
-			List<JsonData> monsters = duel.GetArray("monsters").ListData.Cast<JsonData>().ToList();
-			int heroId = hero.GetInt("object_id"), mana = hero.GetInt("mana");
-			var hits = new List<Dalsanex.Net.Protobuf.ZSP_BASIC_ATTACK>();
-			var casts = new List<Dalsanex.Net.Protobuf.ZSP_CAST_SKILL>();
-			Action<A2XClientMessage> onHit = m => hits.Add(WebSocket.CastPacket<Dalsanex.Net.Protobuf.ZSP_BASIC_ATTACK>(m));
-			Action<A2XClientMessage> onCast = m => casts.Add(WebSocket.CastPacket<Dalsanex.Net.Protobuf.ZSP_CAST_SKILL>(m));
-			WebSocket.SubscribeHandler(PacketIds.ZSP_BASIC_ATTACK, onHit);
-			WebSocket.SubscribeHandler(PacketIds.ZSP_CAST_SKILL, onCast);
-			try
-			{
-				int[] hp = monsters.Select(m => m.GetInt("hp")).ToArray();
-				Func<Dalsanex.Net.Protobuf.PB_TARGET_RESULT, int> land = t =>	// the hit's target loses the damage the game reads from it
-				{
-					int cell = monsters.FindIndex(m => m.GetInt("object_id") == t.ObjectId), left = JSON.Parse(t.ExtJson).GetInt("hp");
-					Assert.Equal(Math.Max(0, hp[cell] - CActor.MakeHitDamage(t, 1, 1).Damage), left);
-					return hp[cell] = left;
-				};
-				string skill = PlayerHeros.Player.Skill.ActiveSkills.Values.First().ID;
-				Func<int> cast = () =>
-				{
-					ClientNet.webSocket.REQ_UseSkill(skill, heroId, Array.FindIndex(hp, h => h > 0));
-					m_Host.Until(() => !WebSocket.IsSendedPacket(PacketIds.ZP_CAST_SKILL), "the skill");
-					return casts.Last().ReturnCode;
-				};
-				Assert.Equal(mana < 50 ? (int)ErrorCodes.ERR_CAST_SKILL_MANA_ENOUGH : 0, cast());	// a skill costs 50 mana
-				for (; mana < 50; mana += 10)	// each attack on the first living monster's cell earns 10
-				{
-					int cell = Array.FindIndex(hp, h => h > 0), n = hits.Count;
-					ClientNet.webSocket.REQ_Attack(heroId, cell);
-					m_Host.Until(() => hits.Count > n && !WebSocket.IsSendedPacket(PacketIds.ZP_BASIC_ATTACK), "the attack");
-					Assert.Equal(monsters[cell].GetInt("object_id"), hits[n].Targets.Single().ObjectId);
-					land(hits[n].Targets[0]);
-				}
-				Assert.Equal(0, cast());
-				Assert.True(land(casts.Last().Targets.Single()) < monsters.Max(m => m.GetInt("hp")));
+			DungeonScene old = DungeonScene.Instance;
+			PopQuestDetail.StartQuest(QuestData.GetData("Q1_1"));
+			m_Host.Until(() => DungeonScene.Instance != null && DungeonScene.Instance != old && RandomTile.ms_Instance != null, "the quest's dungeon", 4000);
+			Duel(1);
+			CActor hero = PlayerHeros.Player;
+			CSkill skill = hero.Skill.GetActiveSkill(1);
+			BattleSkillIcon icon = BattlePanel.Instance.m_SkillBtns[0].SkillIcon;
+			Assert.Equal(skill.ID, icon.ID);	// the hero's first skill on the first button
+			icon.OnClickIcon();	// refused for mana: the touch below stays a basic attack
 
-				// The turn's end: each living monster hits a member on its turn.
-				int living = hp.Count(h => h > 0), had = hits.Count;
-				ClientNet.webSocket.Req_AttackEnd(Dalsanex.Net.Constants.BattleTurnTypes.PLAYER_TURN);
-				m_Host.Until(() => hits.Count == had + living, "the monsters' turn");
-				Assert.All(hits.Skip(had), h => Assert.Equal((byte)Dalsanex.Net.Constants.BattleTurnTypes.MONSTER_TURN, h.TurnType));
-				var team = hero.GetArray("ally_mobs").ListData.Cast<JsonData>().Select(a => a.GetInt("object_id")).Append(heroId);
-				Assert.All(hits.Skip(had), h => Assert.Contains(h.Targets.Single().ObjectId, team));
-			}
-			finally
+			int gold = PlayerHeros.Gold, heroHp = hero.Stats.HP;
+			while (hero.Stats.Mana < skill.SkillInfo.NeedGauge)
 			{
-				WebSocket.UnsubscribeHandler(PacketIds.ZSP_BASIC_ATTACK, onHit);
-				WebSocket.UnsubscribeHandler(PacketIds.ZSP_CAST_SKILL, onCast);
-				ClientNet.webSocket.REQ_Duel_Leave(Dalsanex.Net.Constants.BattleLeaveTypes.None);
+				BattleCell cell = LivingEnemyCell();
+				int hp = cell.Member.Actor.Stats.HP, mana = hero.Stats.Mana;
+				TouchCell(cell);
+				m_Host.Until(() => hero.Stats.Mana == mana + 1 && cell.Member.Actor.Stats.HP < hp, "the attack's hit and mana");
+				Assert.True(NextTurn());
 			}
-			m_Host.Until(() => !WebSocket.IsSendedPacket(PacketIds.ZP_DUEL_LEAVE) && BattleManager.IsBattleEnd, "the duel leave");
+			Assert.True(hero.Stats.HP < heroHp, "the monsters hit the hero");
+			icon.OnClickIcon();
+			BattleCell target = LivingEnemyCell();
+			int before = target.Member.Actor.Stats.HP;
+			TouchCell(target);
+			m_Host.Until(() => hero.Stats.Mana == 0, "the skill's cost");
+			m_Host.Until(() => target.Member.Actor.Stats.HP < before || target.Member.IsDied, "the skill's hit");
+			while (NextTurn())
+				TouchCell(LivingEnemyCell());
+			m_Host.Until(() => PlayerHeros.Gold > gold, "the duel's gold");
+			m_Host.Until(() => QuestManager.m_progressQuestInfoFromG.GetObjective(0).count == 2, "the quest's count");	// both slimes of the duel
+
+			// The field's menu offers the quest's completion; its row's click pays the first rewards.
+			m_Host.Until(() => !BattleManager.IsBattleMode && PlayerControlManager.IsControl && !AutoFade.isFading, "the field after the duel", 4000);
+			DungeonPanel.Instance.OnClick_Option();
+			PopMenu menu = UnityEngine.Object.FindObjectOfType<PopMenu>();
+			UILabel row = null;
+			m_Host.Until(() => (row = UnityEngine.Object.FindObjectsOfType<UILabel>().FirstOrDefault(l => l.text == LM.Tr("KEY_QuestComplete"))) != null, "the menu's quest row");
+			UIButton button = row.gameObject.AddComponent<UIButton>();
+			button.onClick.Add(new EventDelegate(menu.OnClickBtn));
+			int crystal = PlayerHeros.Crystal;
+			button.SendMessage("OnClick");
+			m_Host.Until(() => UnityEngine.Object.FindObjectOfType<PopQuestResult>() != null && !AutoFade.isFading, "the quest's result", 4000);
+			Assert.Equal(crystal + 10, PlayerHeros.Crystal);	// the first clear's crystals
+			Assert.True(QuestManager.m_progressQuestInfo.is_completed);
+			UnityEngine.Object.FindObjectOfType<PopQuestResult>().OnClosePopup();	// the result's close leaves for the Lobby
+			m_Host.Until(() => DungeonScene.Instance == null && LobbyScene.Instance != null, "the Lobby", 4000);
 		}
 
 		[Fact]

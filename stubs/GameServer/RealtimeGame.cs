@@ -21,6 +21,7 @@ namespace GameServer
 		{
 			public int ObjectId, Hp, MaxHp, Mana, Attack, Defence, Level = 1, Grade = 1;
 			public string Id, ItemId, SkillId = "s_basic";
+			public Dictionary<string, int> Skills = new Dictionary<string, int>();	// learned active skills and their levels
 			public bool IsDead { get { return Hp <= 0; } }
 		}
 
@@ -62,6 +63,8 @@ namespace GameServer
 			public Party Party;
 			public string Matching;
 			public int Dungeon = -1;
+			public int Fury;
+			public string TeamSkill = "";
 		}
 
 		private static readonly string[] Channels = { "Channel 1", "Channel 2", "Channel 3" };
@@ -83,6 +86,7 @@ namespace GameServer
 		{
 			On(PacketIds.ZP_ENTER_CHAT_SERVICE, (s, p, d) => Reply(s, p, PacketIds.ZSP_ENTER_CHAT_SERVICE, Ok()));
 			On(PacketIds.ZP_GET_CHANNEL_LIST, OnChannelList);
+			m_Server.Register(PacketIds.ZP_CHAT_EVENT, (s, p) => Locked(() => OnChat(s, p)));	// in place of the bare service's relay to all
 			On(PacketIds.ZP_JOIN_CHANNEL, OnJoinChannel);
 			On(PacketIds.ZP_CHANNEL_INFO, (s, p, d) => Reply(s, p, PacketIds.ZSP_CHANNEL_INFO, Ok("ch_id", d.GetString("ch_id"), "user_list", Users(d.GetString("ch_id")))));
 			On(PacketIds.ZP_ENTER_FIELD_SERVICE, OnEnterField);
@@ -234,7 +238,7 @@ namespace GameServer
 		private void OnChannelList(RealtimeSession s, DalsanexPacket p, JsonData d)
 		{
 			JsonData reply = Ok("channels", WebApiServer.Arr(Channels.Select(c => (object)WebApiServer.Obj("ch_id", c, "name", c,
-				"users", m_Players.Count(kv => kv.Value.Channel == c), "max_users", ChannelSize))));
+				"count", m_Players.Count(kv => kv.Value.Channel == c), "max_count", ChannelSize))));
 			if (d.ContainsKey("auto_join"))
 				reply["auto_join"] = true;
 			Reply(s, p, PacketIds.ZSP_GET_CHANNEL_LIST, reply);
@@ -265,6 +269,28 @@ namespace GameServer
 			Reply(s, p, PacketIds.ZSP_JOIN_CHANNEL, Ok("ch_id", ch, "name", ch, "user_list", WebApiServer.Arr(Others(x => x.Channel == ch, s).Select(o => (object)UserJson(o)))));
 		}
 
+		/// <summary>
+		/// A whisper goes to the player named TargetName and back to the sender as WHISPERSENT (an unknown
+		/// name comes back as CHAT_ERROR); party chat to the party; any other chat to the sender's channel.
+		/// </summary>
+		private void OnChat(RealtimeSession session, DalsanexPacket packet)
+		{
+			var chat = m_Server.ReadProto<ZP_CHAT_EVENT>(packet);
+			Func<byte, ZSP_CHAT_EVENT> relay = chatType => new ZSP_CHAT_EVENT
+			{
+				Type = chatType, SourceUSN = chat.SourceUSN, SourceName = chat.SourceName, Message = chat.Message,
+				TargetName = chat.TargetName, CharType = chat.CharType, CharId = chat.CharId, CharGender = chat.CharGender
+			};
+			Player me = Get(session);
+			IEnumerable<RealtimeSession> to = chat.Type == (byte)ChatTypes.CHAT_WHISPER ? m_Server.Sessions.Where(s => s.IsLoggedIn && s.Name == chat.TargetName).ToList()
+				: chat.Type == (byte)ChatTypes.CHAT_TALK_PARTY ? (me.Party == null ? new List<RealtimeSession> { session } : me.Party.Members.ToList())
+				: m_Server.Sessions.Where(s => s.IsLoggedIn && (s == session || (m_Players.ContainsKey(s) && m_Players[s].Channel == me.Channel))).ToList();
+			foreach (RealtimeSession s in to)
+				m_Server.SendProto(s, (DALSANEX_MESSAGE_TYPES)packet.PacketType, PacketIds.ZSP_CHAT_EVENT, relay(chat.Type));
+			if (chat.Type == (byte)ChatTypes.CHAT_WHISPER)
+				m_Server.SendProto(session, (DALSANEX_MESSAGE_TYPES)packet.PacketType, PacketIds.ZSP_CHAT_EVENT, relay((byte)(to.Any() ? ChatTypes.CHAT_WHISPERSENT : ChatTypes.CHAT_ERROR)));
+		}
+
 		/// <summary>A move goes to the players of the same field, or else of the same channel, with the mover's usn.</summary>
 		private void OnMove(RealtimeSession s, DalsanexPacket p, PacketIds replyId)
 		{
@@ -288,22 +314,31 @@ namespace GameServer
 			{
 				var stats = actor.GetArray("stats").ListData.Cast<JsonData>().ToDictionary(x => x.GetString("id"), x => (int)x.GetFloat("value"));
 				int hp = stats.ContainsKey("Health") ? stats["Health"] : 100;
-				return new Fighter { ObjectId = m_NextId++, Id = actor.GetString(actor.ContainsKey("hero_id") ? "hero_id" : "id"), ItemId = actor.GetString(actor.ContainsKey("char_id") ? "char_id" : "item_id"),
+				JsonData row = actor.ContainsKey("hero_id") ? m_Web.Tables.Row("hero_lists", actor.GetString("hero_id")) : m_Web.Tables.Row("monster_ally_lists", actor.GetString("id"));
+				var skills = row == null ? new Dictionary<string, int>() : actor.GetArray("skill_actives").ListData.Cast<JsonData>()
+					.Join(row.GetArray("SkillActives").ListData.Cast<JsonData>(), l => l.GetInt("idx"), r => r.GetInt("Index"), (l, r) => new { Id = r.GetString("SkillId"), Lv = l.GetInt("lv") })
+					.GroupBy(x => x.Id).ToDictionary(g => g.Key, g => g.First().Lv);
+				return new Fighter { Skills = skills, ObjectId = m_NextId++, Id = actor.GetString(actor.ContainsKey("hero_id") ? "hero_id" : "id"), ItemId = actor.GetString(actor.ContainsKey("char_id") ? "char_id" : "item_id"),
 					Hp = hp, MaxHp = hp, Attack = stats.ContainsKey("Attack") ? stats["Attack"] : 10, Defence = stats.ContainsKey("Defence") ? stats["Defence"] : 0, Level = actor.GetInt("level") };
 			};
 			me.Hero = make(acc.Character);
 			me.Allies.Clear();
 			JsonData group;
+			me.TeamSkill = "";
 			if (acc.Groups.TryGetValue(groupNum, out group) || acc.Groups.TryGetValue(acc.GroupNum, out group))
+			{
+				me.TeamSkill = group.GetString("team_skill") ?? "";
 				foreach (JsonData m in group.GetArray("monsters").ListData)
 					if (!m.GetBool("is_hero") && acc.Allies.ContainsKey(m.GetString("id")))
 						me.Allies.Add(make(acc.Allies[m.GetString("id")]));
+			}
 		}
 
 		private JsonData FighterJson(Fighter f, int cell)
 		{
 			return WebApiServer.Obj("object_id", f.ObjectId, "id", f.Id, "item_id", f.ItemId ?? "", "hp", Math.Max(0, f.Hp), "max_hp", f.MaxHp,
-				"mana", f.Mana, "max_mana", 100, "max_fury", 100, "level", f.Level, "grade", f.Grade, "cell_index", cell, "is_died", f.IsDead);
+				"mana", f.Mana, "max_mana", 100, "level", f.Level, "grade", f.Grade, "cell_index", cell, "is_died", f.IsDead, "effects", WebApiServer.Arr(new object[0]),
+				"skills", WebApiServer.Arr(f.Skills.Select(k => (object)WebApiServer.Obj("id", k.Key, "level", k.Value))));
 		}
 
 		private JsonData MeJson(RealtimeSession s)
@@ -313,14 +348,16 @@ namespace GameServer
 			JsonData quest = null;
 			if (acc != null)
 				acc.Quests.TryGetValue(acc.LastQuestId, out quest);
-			JsonData j = FighterJson(me.Hero, 0);
+			JsonData j = FighterJson(me.Hero, 1);
 			j["usn"] = s.USN;
 			j["nick_name"] = s.Name;
 			j["pos"] = Vec(me.Pos);
 			j["dungeon_id"] = me.Dungeon;
 			j["is_wipeout"] = me.Hero.IsDead && me.Allies.All(a => a.IsDead);
 			j["quest"] = WebApiServer.Obj("objectives", quest == null ? JsonData.Empty : quest.GetArray("objectives"));
-			j["ally_mobs"] = WebApiServer.Arr(me.Allies.Select((a, i) => (object)FighterJson(a, i + 1)));
+			j["ally_mobs"] = WebApiServer.Arr(me.Allies.Select((a, i) => (object)FighterJson(a, i + 2)));
+			j["fury"] = me.Fury;
+			j["max_fury"] = me.TeamSkill == "" ? 0 : 100;
 			// What other clients build this player's hero from (the hero shows as itself).
 			j["is_viewer"] = true;
 			j["rank_level"] = acc == null ? 1 : acc.Level;
@@ -444,7 +481,7 @@ namespace GameServer
 			Player me = Get(s);
 			JsonData plr = MeJson(s);
 			return Ok("mob_object_id", duel.Mob.ObjectId, "dueler", s.USN, "type", "Normal", "challenge", 0, "max_challenge", 0, "turn_tick", duel.Tick,
-				"battle_speed", 1.0, "plrs", WebApiServer.Arr(new object[] { plr }), "monsters", WebApiServer.Arr(duel.Monsters.Select((m, i) => (object)FighterJson(m, i))));
+				"battle_speed", 1.0, "plrs", WebApiServer.Arr(new object[] { plr }), "monsters", WebApiServer.Arr(duel.Monsters.Select((m, i) => (object)FighterJson(m, i + 1))));
 		}
 
 		/// <summary>The touched monster's battle line-up (its map row's BattleMonsters) against the player's group.</summary>
@@ -472,7 +509,9 @@ namespace GameServer
 			foreach (JsonData b in mob.Battle)
 			{
 				int lv = Math.Max(1, b.GetInt("Level")), grade = Math.Max(1, b.GetInt("Grade")), hp = 40 + 20 * lv * grade;
-				duel.Monsters.Add(new Fighter { ObjectId = m_NextId++, Id = b.GetString("Id"), Level = lv, Grade = grade, Hp = hp, MaxHp = hp, Attack = 6 + 4 * lv * grade, Defence = 2 * lv });
+				JsonData row = m_Web.Tables.Row("monster_enemy_lists", b.GetString("Id"));
+				duel.Monsters.Add(new Fighter { ObjectId = m_NextId++, Id = b.GetString("Id"), Level = lv, Grade = grade, Hp = hp, MaxHp = hp, Attack = 6 + 4 * lv * grade, Defence = 2 * lv,
+					Skills = row == null ? new Dictionary<string, int>() : row.GetArray("ActiveSkills").ListData.Cast<JsonData>().Where(k => k.GetInt("Grade") <= grade).ToDictionary(k => k.GetString("SkillId"), k => k.GetInt("SkillLevel")) });
 			}
 			me.Duel = duel;
 			Reply(s, p, PacketIds.ZSP_DUEL_REQUEST, Ok("object_id", mob.ObjectId));
@@ -498,10 +537,10 @@ namespace GameServer
 			return new[] { me.Hero }.Concat(me.Allies).Concat(me.Duel == null ? new List<Fighter>() : me.Duel.Monsters).FirstOrDefault(f => f != null && f.ObjectId == objectId);
 		}
 
-		/// <summary>The monster on an enemy cell (the client's attack and skill targets are cell indexes).</summary>
+		/// <summary>The monster on an enemy cell (the client's attack and skill targets are cell indexes, from 1).</summary>
 		private Fighter Target(Player me, int cell)
 		{
-			return me.Duel == null ? null : me.Duel.Monsters.ElementAtOrDefault(cell);
+			return me.Duel == null || cell < 1 ? null : me.Duel.Monsters.ElementAtOrDefault(cell - 1);
 		}
 
 		/// <summary>The skill row's effect value for its level (a percent of the attack; 100 when none).</summary>
@@ -518,9 +557,23 @@ namespace GameServer
 		{
 			int damage = Math.Max(1, attacker.Attack * power / 100 - target.Defence / 2);
 			target.Hp = Math.Max(0, target.Hp - damage);
-			attacker.Mana = Math.Min(100, attacker.Mana + 10);
 			return new PB_TARGET_RESULT { ObjectId = target.ObjectId, EffectIndex = 0, IsTarget = true, IsActualApply = true,
 				ExtJson = WebApiServer.Obj("damage", damage, "hp", target.Hp, "is_died", target.IsDead, "is_resist", false, "is_fury_dirty", false).ToString() };
+		}
+
+		/// <summary>A member's mana, or the team's fury (only with a team skill), changed as the client reads it.</summary>
+		private void SendMana(RealtimeSession s, DalsanexPacket p, Fighter f, int change, ManaModTypes type)
+		{
+			f.Mana = Math.Max(0, Math.Min(100, f.Mana + change));
+			Reply(s, p, PacketIds.ZSP_STAT_UPDATE_MANA, Ok("object_id", f.ObjectId, "mana", f.Mana, "effect_mana", change, "type", type.ToString()));
+		}
+
+		private void SendFury(RealtimeSession s, DalsanexPacket p, Player me, int change, FuryModTypes type)
+		{
+			if (me.TeamSkill == "")
+				return;
+			me.Fury = Math.Max(0, Math.Min(100, me.Fury + change));
+			Reply(s, p, PacketIds.ZSP_STAT_UPDATE_FURY, Ok("fury", me.Fury, "max_fury", 100, "effect_fury", change, "type", type.ToString()));
 		}
 
 		private void OnAttack(RealtimeSession s, DalsanexPacket p)
@@ -536,50 +589,61 @@ namespace GameServer
 			else
 				reply.AddTarget(Hit(actor, target, Power(actor.SkillId, 1)));
 			m_Server.SendProto(s, (DALSANEX_MESSAGE_TYPES)p.PacketType, PacketIds.ZSP_BASIC_ATTACK, reply);
+			if (reply.ReturnCode == 0)
+			{
+				SendMana(s, p, actor, 1, ManaModTypes.NONE);	// a basic attack earns one mana and half the team's fury
+				SendFury(s, p, me, 50, FuryModTypes.NONE);
+			}
 		}
 
-		/// <summary>A learned skill of the hero (its skill_actives level) costs 50 mana and hits with its level's power.</summary>
+		/// <summary>A learned skill of the member (its skill_actives level) costs its row's NeedGauge mana and hits with its level's power.</summary>
 		private void OnSkill(RealtimeSession s, DalsanexPacket p)
 		{
 			var req = m_Server.ReadProto<ZP_CAST_SKILL>(p);
 			Player me = Get(s);
 			Fighter actor = Member(me, req.ActorObjectId), target = Target(me, req.TargetObjectId);
-			var reply = new ZSP_CAST_SKILL { ActorObjectId = req.ActorObjectId, TargetObjectId = req.TargetObjectId, SkillId = req.SkillId, SkillLevel = 1, TurnType = (byte)BattleTurnTypes.PLAYER_TURN };
-			if (me.Duel == null || actor == null || target == null || m_Web.Tables.Row("skill_lists", req.SkillId) == null)
+			JsonData row = m_Web.Tables.Row("skill_lists", req.SkillId);
+			int level = 0;
+			var reply = new ZSP_CAST_SKILL { ActorObjectId = req.ActorObjectId, TargetObjectId = req.TargetObjectId, SkillId = req.SkillId, TurnType = (byte)BattleTurnTypes.PLAYER_TURN };
+			if (me.Duel == null || actor == null || target == null || row == null || !actor.Skills.TryGetValue(req.SkillId, out level))
 				reply.ReturnCode = (int)ErrorCodes.ERR_CAST_SKILL_FAILED;
 			else if (actor.IsDead || target.IsDead)
 				reply.ReturnCode = (int)ErrorCodes.ERR_CAST_SKILL_DEAD;
-			else if (actor.Mana < 50)
+			else if (actor.Mana < row.GetInt("NeedGauge"))
 				reply.ReturnCode = (int)ErrorCodes.ERR_CAST_SKILL_MANA_ENOUGH;
 			else
 			{
-				actor.Mana -= 50;
-				reply.AddTarget(Hit(actor, target, Power(req.SkillId, 1)));
+				reply.SkillLevel = level;
+				reply.AddTarget(Hit(actor, target, Power(req.SkillId, level)));
 			}
 			m_Server.SendProto(s, (DALSANEX_MESSAGE_TYPES)p.PacketType, PacketIds.ZSP_CAST_SKILL, reply);
+			if (reply.ReturnCode == 0)
+				SendMana(s, p, actor, -row.GetInt("NeedGauge"), ManaModTypes.SKILL);
 		}
 
-		/// <summary>The team skill the account opened, at its level, hits every living monster; the hero pays 100 mana.</summary>
+		/// <summary>The group's team skill (the client names none), at the account's level, hits every living monster for a full fury.</summary>
 		private void OnTeamSkill(RealtimeSession s, DalsanexPacket p)
 		{
 			var req = m_Server.ReadProto<ZP_CAST_TEAM_SKILL>(p);
 			Player me = Get(s);
 			Account acc = Account(s);
 			int level = 0;
-			var reply = new ZSP_CAST_TEAM_SKILL { Target = req.Target, TeamSkillId = req.TeamSkillId };
-			if (me.Duel == null || acc == null || string.IsNullOrEmpty(req.TeamSkillId) || !acc.TeamSkills.TryGetValue(req.TeamSkillId, out level))
+			string id = string.IsNullOrEmpty(req.TeamSkillId) ? me.TeamSkill : req.TeamSkillId;
+			var reply = new ZSP_CAST_TEAM_SKILL { Target = req.Target, TeamSkillId = id };
+			if (me.Duel == null || acc == null || string.IsNullOrEmpty(id) || !acc.TeamSkills.TryGetValue(id, out level))
 				reply.ReturnCode = (int)ErrorCodes.ERR_CAST_TEAM_SKILL_NO_ACTIVE;
-			else if (me.Hero.Mana < 100)
+			else if (me.Fury < 100)
 				reply.ReturnCode = (int)ErrorCodes.ERR_CAST_TEAM_SKILL_MANA_ENOUGH;
 			else
 			{
-				me.Hero.Mana -= 100;
 				reply.TeamSkillLevel = level;
 				reply.Casters.Add(me.Hero.ObjectId);
 				foreach (Fighter m in me.Duel.Monsters.Where(m => !m.IsDead))
-					reply.AddTarget(Hit(me.Hero, m, Power(req.TeamSkillId, level, "team_skill_lists")));
+					reply.AddTarget(Hit(me.Hero, m, Power(id, level, "team_skill_lists")));
 			}
 			m_Server.SendProto(s, (DALSANEX_MESSAGE_TYPES)p.PacketType, PacketIds.ZSP_CAST_TEAM_SKILL, reply);
+			if (reply.ReturnCode == 0)
+				SendFury(s, p, me, -100, FuryModTypes.TEAM_SKILL);
 		}
 
 		/// <summary>The player's turn ends: a won duel ends; otherwise each living monster hits a living member, then the player's turn comes back (or the party is wiped out).</summary>
@@ -614,8 +678,7 @@ namespace GameServer
 			Reply(s, p, PacketIds.ZSP_MONSTER_TURN_END, Ok("turn_tick", duel.Tick));
 			if (team.All(f => f.IsDead))
 			{
-				Reply(s, p, PacketIds.ZSP_WIPEOUT, Ok("usn", s.USN));
-				EndDuel(s, p, false);
+				Reply(s, p, PacketIds.ZSP_WIPEOUT, Ok("usn", s.USN, "object_id", me.Hero.ObjectId));	// the duel waits for a revive or a give-up
 				return;
 			}
 			duel.Tick++;
@@ -639,7 +702,13 @@ namespace GameServer
 				acc.Grant("Gold", "", "", 10 * levels, reply);
 				acc.Grant("AccountExp", "", "", 5 * levels, reply);
 				foreach (Fighter f in new[] { me.Hero }.Concat(me.Allies).Where(f => !f.IsDead))
+				{
 					acc.AddActorExp(acc.Actor(f.ItemId), 5 * levels);
+					var fields = new ZSP_UPDATE_FIELDS { ObjectId = f.ObjectId };	// the gold and exp as the client reads them
+					fields.Fields.Add(new PB_UPDATE_FIELD { FieldId = (ushort)CharacterStatus.EXP, ValueInt = acc.Actor(f.ItemId).GetInt("exp") });
+					fields.Fields.Add(new PB_UPDATE_FIELD { FieldId = (ushort)CharacterStatus.GOLD, ValueInt = acc.Balance("Gold") });
+					m_Server.SendProto(s, (DALSANEX_MESSAGE_TYPES)p.PacketType, PacketIds.ZSP_UPDATE_FIELDS, fields);
+				}
 				acc.KillsToday++;
 				JsonData quest;
 				JsonData row = m_Web.Tables.Row("quest_lists", acc.LastQuestId);
@@ -649,6 +718,7 @@ namespace GameServer
 						JsonData prog = quest.GetArray("objectives").ListData.Cast<JsonData>().First(o => o.GetInt("idx") == goal.GetInt("Index"));
 						prog["count"] = Math.Min(goal.GetInt("Count"), prog.GetInt("count") + duel.Monsters.Count(m => m.Id == goal.GetString("Id")));
 						prog["is_clear"] = prog.GetInt("count") >= goal.GetInt("Count");
+						Reply(s, p, PacketIds.ZSP_QUEST_UPDATE, Ok("quest", quest));
 					}
 				end["increment"] = reply["increment"];
 				end["account"] = acc.ToJson();
@@ -684,6 +754,8 @@ namespace GameServer
 			Reply(s, p, replyId, Ok("object_id", dead[0].ObjectId, "hp", dead[0].Hp, "plrs", plrs, "free_crystal", acc.FreeCrystal, "cash_crystal", acc.CashCrystal));
 			Reply(s, p, PacketIds.ZSP_STAT_UPDATE_CRYSTAL, Ok("free_crystal", acc.FreeCrystal, "cash_crystal", acc.CashCrystal));
 			Reply(s, p, all ? PacketIds.ZSP_REVIVE_ALL_EVENT : PacketIds.ZSP_REVIVE_EVENT, Ok("object_id", dead[0].ObjectId, "plrs", plrs));
+			if (all && me.Duel != null)	// a wiped-out duel goes on with the player's turn
+				Reply(s, p, PacketIds.ZSP_PLAYER_TURN, Ok("turn_tick", ++me.Duel.Tick, "turn_type", BattleTurnTypes.PLAYER_TURN.ToString()));
 		}
 
 		#endregion

@@ -310,7 +310,7 @@ namespace GameServer
 			if (withGroup && other.Groups.TryGetValue(other.GroupNum, out group))
 			{
 				j["group"] = group;
-				j["allies"] = Arr(group.GetArray("monsters").ListData.Cast<JsonData>().Where(m => !m.GetBool("is_hero") && other.Allies.ContainsKey(m.GetString("id")))
+				j["allys"] = Arr(group.GetArray("monsters").ListData.Cast<JsonData>().Where(m => !m.GetBool("is_hero") && other.Allies.ContainsKey(m.GetString("id")))
 					.Select(m => (object)other.Allies[m.GetString("id")]));
 			}
 			return j;

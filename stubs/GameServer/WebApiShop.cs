@@ -190,20 +190,19 @@ namespace GameServer
 					throw new ApiError(ApiError.InvalidRequest, "no reward to take");
 				acc.AchievementsRewarded.Add(a.GetString("id"));
 				var reply = new JsonData();
-				JsonData amount = Tables.Row("game_variable_lists", "DAILY_CRYSTAL_AMOUNT");
-				acc.Grant("Crystal", "", "", amount == null ? 0 : int.Parse(amount.GetString("Value")), reply);
+				acc.GrantAll(Costs(Tables.Row("achievement_lists", a.GetString("id")), "Rewards"), reply);
 				reply["account"] = acc.ToJson();
 				return reply;
 			});
 		}
 
-		/// <summary>Daily: three battles won today; Ally: two allies; others are reached by no play the stand-in tracks.</summary>
+		/// <summary>Daily: the row's Count of battles won today; Ally: its Count of allies; others are reached by no play the stand-in tracks.</summary>
 		private List<JsonData> Achievements(Account acc)
 		{
 			return Tables.Rows("achievement_lists").Select(a =>
 			{
 				string type = a.GetString("Type");
-				bool done = type == "Daily" ? acc.KillsToday >= 3 : type == "Ally" ? acc.Allies.Count >= 2 : false;
+				bool done = type == "Daily" ? acc.KillsToday >= a.GetInt("Count") : type == "Ally" ? acc.Allies.Count >= a.GetInt("Count") : false;
 				return Obj("id", a.GetString("Id"), "type", type, "is_completed", done, "is_rewarded", acc.AchievementsRewarded.Contains(a.GetString("Id")));
 			}).ToList();
 		}

@@ -154,6 +154,8 @@ namespace GameServer
 				JsonData q = QuestRecord(acc, row.GetString("Id"));
 				if (q.GetString("status") != "Progress")
 					throw new ApiError(ApiError.InvalidRequest, "quest not started");
+				if (q.GetArray("objectives").ListData.Cast<JsonData>().Any(o => !o.GetBool("is_clear")))
+					throw new ApiError(ApiError.InvalidRequest, "objectives not clear");
 				q["status"] = "Completed";
 				q["is_completed"] = true;
 				q["success_count"] = q.GetInt("success_count") + 1;

@@ -89,12 +89,12 @@ namespace UnityEngine
 				if (!c.m_Destroyed && type.IsInstanceOfType(c)) return c;
 			return null;
 		}
-		// A blank object holds the concrete component asked of it (not nested in one of its own kind).
+		// A blank object holds the concrete component asked of it (a script not nested in one of its own kind).
 		public Component GetComponent(Type type)
 		{
 			Component found = FindComponent(type);
 			if (found != null || !m_Blank || m_Destroyed || !typeof(Component).IsAssignableFrom(type) || type.IsAbstract || type == typeof(Transform)) return found;
-			for (Transform t = m_Transform.parent; t != null; t = t.parent)
+			for (Transform t = m_Transform.parent; t != null && typeof(MonoBehaviour).IsAssignableFrom(type); t = t.parent)	// an engine part (collider, renderer) is each object's own
 				if (t.gameObject.FindComponent(type) != null) return null;
 			bool awake = m_Registered && activeInHierarchy;
 			return typeof(MonoBehaviour).IsAssignableFrom(type) ? UnityHost.AddBlank(this, type, awake) : awake ? AddComponent(type) : AttachComponent(type);

@@ -162,6 +162,23 @@ namespace UnityEngine
 		/// folder, NAME a script or prefab): the count of an array or list field, and "script" for a
 		/// prefab whose name is not the script it carries.</summary>
 		internal static string LayoutScript(string prefab) { return Layout(prefab)?.TryGetProperty("script", out var v) == true ? v.GetString() : null; }
+		/// <summary>The children a layout lists ("children": [{"name", "script", field: value ...}]): objects a script finds by walking children.</summary>
+		internal static void LayoutChildren(GameObject go, string prefab)
+		{
+			if (Layout(prefab)?.TryGetProperty("children", out var list) != true) return;
+			foreach (var c in list.EnumerateArray())
+			{
+				var child = new GameObject(c.GetProperty("name").GetString(), go.m_Registered) { m_Blank = true };
+				child.transform.AttachTo(go.transform);
+				if (!c.TryGetProperty("script", out var name)) continue;
+				Component comp = AddBlank(child, FindType(name.GetString()), false);
+				foreach (var p in c.EnumerateObject())
+				{
+					FieldInfo f = comp.GetType().GetField(p.Name);
+					if (f != null) f.SetValue(comp, f.FieldType.IsEnum ? Enum.Parse(f.FieldType, p.Value.ToString()) : Convert.ChangeType(p.Value.ToString(), f.FieldType));
+				}
+			}
+		}
 		static int LayoutCount(Type script, Type declaring, string field)
 		{
 			foreach (Type t in new[] { script, declaring })

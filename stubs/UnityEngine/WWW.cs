@@ -187,7 +187,8 @@ namespace UnityEngine
 			if (!type.IsAssignableFrom(typeof(GameObject))) return Resources.BlankAsset(name, type);
 			var go = (GameObject)Resources.Load(name, typeof(GameObject));
 			if (go != null && go.FindComponent(typeof(Animation)) == null)
-				foreach (Type part in new[] { typeof(SkinnedMeshRenderer), typeof(Animation), typeof(CharacterController) }) go.AttachComponent(part);
+				foreach (Type part in new[] { typeof(SkinnedMeshRenderer), typeof(Animation), typeof(CharacterController) })
+					if (go.AttachComponent(part) is Animation animation) animation.clip = new AnimationClip { name = "take" };	// a model's default clip
 			return go;
 		}
 		public T LoadAsset<T>(string name) where T : Object { return LoadAsset(name, typeof(T)) as T; }
