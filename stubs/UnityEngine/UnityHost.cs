@@ -115,7 +115,7 @@ namespace UnityEngine
 			if (mb.m_Started && IsLive(mb)) Call(mb, message);
 		}
 
-		/// <summary>Adds the script with its object fields holding blank children, as a scene or prefab
+		/// <summary>Adds the script with its serialized object fields holding blank children, as a scene or prefab
 		/// the project does not ship would hold them; an array or list field holds as many as the
 		/// placeholder layouts give for the script (none given: empty, as Unity serializes it).</summary>
 		public static Component AddBlank(GameObject go, Type script, bool awake = true)
@@ -124,9 +124,9 @@ namespace UnityEngine
 			Component c = go.AttachComponent(script);
 			s_Wiring.Add(script);	// scripts nest (a scene's panel holds its own widgets); a type already on the path stays empty
 			for (Type t = script; t != typeof(MonoBehaviour) && t != null; t = t.BaseType)
-				foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.DeclaredOnly))
+				foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
 				{
-					if (f.GetValue(c) != null || f.IsInitOnly) continue;
+					if (f.GetValue(c) != null || f.IsInitOnly || !(f.IsPublic || f.IsDefined(typeof(SerializeField), true))) continue;
 					Type ft = f.FieldType, et = ft.IsArray ? ft.GetElementType() : ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>) ? ft.GetGenericArguments()[0] : null;
 					if (et != null)
 					{
@@ -147,10 +147,12 @@ namespace UnityEngine
 		}
 		/// <summary>Marks an object a scene or prefab the project does not ship holds: lookups under it answer.</summary>
 		public static GameObject MakeBlank(GameObject go) { go.m_Blank = true; return go; }
-		// A blank child holding the object a field of that type refers to; other values stay unset.
+		// A blank child holding the object a field of that type refers to, or a blank asset; other values stay unset.
 		static object BlankValue(GameObject go, string name, Type type, bool awake)
 		{
 			bool isGo = type == typeof(GameObject);
+			if (typeof(Object).IsAssignableFrom(type) && !isGo && !typeof(Component).IsAssignableFrom(type))
+				return Resources.BlankAsset(name, type);	// a clip, texture, sound ...
 			if (!isGo && (!typeof(Component).IsAssignableFrom(type) || type.IsAbstract || s_Wiring.Contains(type)))
 				return type.IsValueType ? Activator.CreateInstance(type) : null;
 			var child = new GameObject(name, go.m_Registered) { m_Blank = true };

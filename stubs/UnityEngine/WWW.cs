@@ -188,7 +188,7 @@ namespace UnityEngine
 			var go = (GameObject)Resources.Load(name, typeof(GameObject));
 			if (go != null && go.FindComponent(typeof(Animation)) == null)
 				foreach (Type part in new[] { typeof(SkinnedMeshRenderer), typeof(Animation), typeof(CharacterController) })
-					if (go.AttachComponent(part) is Animation animation) animation.clip = new AnimationClip { name = "take" };	// a model's default clip
+					if (go.GetComponent(part) is Animation animation && animation.clip == null) animation.clip = new AnimationClip { name = "take" };	// a model's default clip
 			return go;
 		}
 		public T LoadAsset<T>(string name) where T : Object { return LoadAsset(name, typeof(T)) as T; }
