@@ -129,9 +129,10 @@ namespace Tests
 			public readonly A2XNetClient Client = new A2XNetClient();
 			readonly List<A2XClientMessage> m_Received = new List<A2XClientMessage>();
 
-			public Peer(string usn, int port)
+			public Peer(string usn, string token, int port)
 			{
 				Client.USN = usn;
+				Client.Token = token;
 				Client.Name = "other_" + usn;
 				Client.SetEventSink(this);
 				Client.Connect("127.0.0.1", port);
@@ -369,9 +370,10 @@ namespace Tests
 			Assert.Equal(UserAccount.USN, room.leader_usn);
 			Assert.True(PartyGameManager.MyPartyRoomPlayer.is_leader);
 
-			string other = OtherPlayer()[0];
+			string[] player = OtherPlayer();
+			string other = player[0];
 			GiveRunes(other, 1);
-			var peer = new Peer(other, m_Host.Realtime.Port);
+			var peer = new Peer(other, player[1], m_Host.Realtime.Port);	// the real-time login takes the auth token
 			try
 			{
 				Assert.Equal(0, peer.WaitFor(PacketIds.ZSP_LOGIN).ReturnCode);
