@@ -93,6 +93,8 @@ namespace Tests
 			Assert.Equal("BlackKnight", PlayerHeros.Player.Status.JOB);
 			Assert.Equal("Man", PlayerHeros.Player.Feature.Gender);
 			Assert.Equal("face_02", PlayerHeros.Player.Feature.FaceType);
+			foreach (var equip in GameData_EX<HeroData, HeroInfo>.GetData("H003").BaseEquipment)	// the hero comes wearing its base equipment
+				Assert.Contains(PlayerInventory.InvenItemList, i => i.Id == equip.ItemId);
 			Assert.Equal(TutorialManager.MainTutorialCompleteID, PlayerHeros.Account.tutorialOption.currMainTutorial);
 			lock (m_Host.Web.StateLock)
 			{
