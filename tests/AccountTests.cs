@@ -99,6 +99,7 @@ namespace Tests
 		[Fact]
 		public void LobbyTutorialsPostBoxThenFirstQuestOpenTheFieldMenuOnce()
 		{
+			m_Host.Start(newDevice: true);	// a new account: its welcome mail unread, its lobby tutorials ahead
 			m_Host.SignIn();
 			LobbyUIPanel lobby = LobbyUIPanel.instance;
 			Assert.True(RedDotMgr.isNewMail());	// the welcome mail

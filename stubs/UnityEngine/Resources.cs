@@ -94,6 +94,15 @@ namespace UnityEngine
 				if (Path.GetFileNameWithoutExtension(f) == stem && !f.EndsWith(".meta")) return f;
 			return null;
 		}
+		// The text resource of that file name in any folder but the placeholder layouts (a bundle's data the client ships too).
+		internal static TextAsset ShippedText(string name)
+		{
+			if (!Directory.Exists(UnityHost.ResourcesFolder)) return null;
+			foreach (string f in Directory.GetFiles(UnityHost.ResourcesFolder, name + ".*", SearchOption.AllDirectories))
+				if (Path.GetFileNameWithoutExtension(f) == name && Array.IndexOf(s_TextExt, Path.GetExtension(f).ToLowerInvariant()) >= 0 && Path.GetFileName(Path.GetDirectoryName(f)) != "Placeholders")
+					return Load(Path.ChangeExtension(Path.GetRelativePath(UnityHost.ResourcesFolder, f), null).Replace('\\', '/'), typeof(TextAsset)) as TextAsset;
+			return null;
+		}
 		// An engine asset the project does not ship: a prefab (or its component), or a blank texture,
 		// sound, clip ... (not a text: that is the project's data).
 		internal static Object BlankAsset(string path, Type type)

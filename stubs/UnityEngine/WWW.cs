@@ -174,8 +174,9 @@ namespace UnityEngine
 	}
 
 	// A downloaded bundle. Its assets are engine assets the project does not ship: with blank prefabs on,
-	// a GameObject asset is the blank placeholder of that name, carrying the renderer, animation and
-	// character controller a model holds; sounds and textures are blank; other assets are absent.
+	// a text the project ships as a resource is that text; a GameObject asset is the blank placeholder of
+	// that name, carrying the renderer, animation and character controller a model holds; sounds and
+	// textures are blank; other assets are absent.
 	public class AssetBundle : Object
 	{
 		public string[] GetAllAssetNames() { return new string[0]; }
@@ -184,6 +185,7 @@ namespace UnityEngine
 		public Object LoadAsset(string name, Type type)
 		{
 			if (!UnityHost.BlankPrefabs) return null;
+			if (type.IsAssignableFrom(typeof(TextAsset)) && Resources.ShippedText(name) is TextAsset text) return text;	// the data the client ships too
 			if (!type.IsAssignableFrom(typeof(GameObject))) return Resources.BlankAsset(name, type);
 			var go = (GameObject)Resources.Load(name, typeof(GameObject));
 			if (go != null && go.FindComponent(typeof(Animation)) == null)
