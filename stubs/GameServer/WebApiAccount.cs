@@ -69,7 +69,7 @@ namespace GameServer
 			Route("/account/auth", r =>
 			{
 				Account acc = r.Bool("is_guest_code")
-					? Accounts.FirstOrDefault(a => a.GuestCode != null && a.GuestCode == r.Str("guest_code"))
+					? Accounts.FirstOrDefault(a => a.GuestCode != null && a.GuestCode == r.Str("guest_code") && a.PlatformId == r.Str("platform_id"))
 					: Accounts.FirstOrDefault(a => a.Platform == r.Str("platform") && a.PlatformId == r.Str("platform_id"));
 				if (acc == null && r.Bool("is_guest_code"))
 					throw new ApiError(ApiError.GuestCodeInvalid, "unknown guest code");
@@ -101,8 +101,9 @@ namespace GameServer
 			{
 				Account acc = r.Acc;
 				string platform = r.Str("change_platform"), id = r.Str("change_platform_id");
-				if (Accounts.Any(a => a != acc && a.Platform == platform && a.PlatformId == id))
-					throw new ApiError(ApiError.InvalidRequest, "platform id already linked");
+				// The player confirmed linking an id another account holds: that account loses it.
+				foreach (Account other in Accounts.Where(a => a != acc && a.Platform == platform && a.PlatformId == id))
+					other.PlatformId = null;
 				acc.Platform = platform;
 				acc.PlatformId = id;
 				return Obj("platform", platform, "platform_id", id);
@@ -313,7 +314,7 @@ namespace GameServer
 			if (withGroup && other.Groups.TryGetValue(other.GroupNum, out group))
 			{
 				j["group"] = group;
-				j["allies"] = Arr(group.GetArray("monsters").ListData.Cast<JsonData>().Where(m => !m.GetBool("is_hero") && other.Allies.ContainsKey(m.GetString("id")))
+				j["allys"] = Arr(group.GetArray("monsters").ListData.Cast<JsonData>().Where(m => !m.GetBool("is_hero") && other.Allies.ContainsKey(m.GetString("id")))
 					.Select(m => (object)other.Allies[m.GetString("id")]));
 			}
 			return j;

@@ -174,8 +174,9 @@ namespace UnityEngine
 	}
 
 	// A downloaded bundle. Its assets are engine assets the project does not ship: with blank prefabs on,
-	// a GameObject asset is the blank placeholder of that name, carrying the renderer, animation and
-	// character controller a model holds; sounds and textures are blank; other assets are absent.
+	// a text the project ships as a resource is that text; a GameObject asset is the blank placeholder of
+	// that name, carrying the renderer, animation and character controller a model holds; sounds and
+	// textures are blank; other assets are absent.
 	public class AssetBundle : Object
 	{
 		public string[] GetAllAssetNames() { return new string[0]; }
@@ -184,10 +185,12 @@ namespace UnityEngine
 		public Object LoadAsset(string name, Type type)
 		{
 			if (!UnityHost.BlankPrefabs) return null;
+			if (type.IsAssignableFrom(typeof(TextAsset)) && Resources.ShippedText(name) is TextAsset text) return text;	// the data the client ships too
 			if (!type.IsAssignableFrom(typeof(GameObject))) return Resources.BlankAsset(name, type);
 			var go = (GameObject)Resources.Load(name, typeof(GameObject));
 			if (go != null && go.FindComponent(typeof(Animation)) == null)
-				foreach (Type part in new[] { typeof(SkinnedMeshRenderer), typeof(Animation), typeof(CharacterController) }) go.GetComponent(part);
+				foreach (Type part in new[] { typeof(SkinnedMeshRenderer), typeof(Animation), typeof(CharacterController) })
+					if (go.GetComponent(part) is Animation animation && animation.clip == null) animation.clip = new AnimationClip { name = "take" };	// a model's default clip
 			return go;
 		}
 		public T LoadAsset<T>(string name) where T : Object { return LoadAsset(name, typeof(T)) as T; }
