@@ -413,6 +413,36 @@ namespace Tests
 		}
 
 		[Fact]
+		public void MonthAndNewbiePackagesThroughBillingAnswerUnpaid()
+		{
+			LobbyUIPanel lobby = Lobby();
+			SetWallet(0, 0);
+			Assert.True(lobby.m_btnNewbiePackage.activeSelf);	// within the newbie window
+			foreach (Action button in new Action[] { lobby.OnBtnPackage, lobby.OnBtnNewbiePackage })
+			{
+				m_Host.Until(() => UnityEngine.Object.FindObjectOfType<PopShop>() == null && !AutoFade.isFading, "the shop closed");
+				Frames(25);	// the cards' double-tap guard
+				button();	// the shop opens on the package, whose card opens its confirm
+				PopShop shop = Opened<PopShop>("the packages");
+				Tab(shop.m_togPackage, "KEY_Package", shop.OnClickToggle);
+				if (button == lobby.OnBtnPackage)
+					Opened<PopPriceConfirmMonthly>("the month package").OnOK();
+				else
+					Opened<PopPriceConfirmNewbie>("the newbie package").OnOK();
+				m_Host.Until(() => { lock (m_Host.Web.StateLock) return Server.PaymentCode != null; }, "the payment request");
+				Frames();
+				Assert.Equal(0, PlayerHeros.Crystal);
+				Assert.False(PlayerHeros.Account.month_card.is_apply || PlayerHeros.Account.newbie_card.is_apply);
+				lock (m_Host.Web.StateLock)
+				{
+					Assert.Equal(0, Server.FreeCrystal + Server.CashCrystal);
+					Server.PaymentCode = null;
+				}
+				shop.OnClosePopup();
+			}
+		}
+
+		[Fact]
 		public void GachaFreeDrawThenPaidUntilCrystalsRunShort()
 		{
 			Lobby().OnBtnGacha();
