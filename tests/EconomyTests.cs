@@ -346,6 +346,14 @@ namespace Tests
 			m_Host.Until(() => Count("skill_book_1") == books + 2, "the trade");
 			Assert.Equal(stones - 6, Count("upgrade_stone_1"));
 			Assert.Equal(gold - 1000, PlayerHeros.Gold);
+
+			// The weapon bag's next step, for crystals (the expand the inventory's bag count offers).
+			ExpandInfo step = InvenExpandData.GetNext("Weapon");
+			int slots = PlayerHeros.Account.inven_weapon.MaxSize;
+			SetWallet(PlayerHeros.Gold, step.Cost);
+			PopSlotExpand.Pop("Weapon", inven).OnClickByCrystal();
+			m_Host.Until(() => PlayerHeros.Account.inven_weapon.MaxSize == slots + step.Add, "the bag expand");
+			Assert.Equal(0, PlayerHeros.Crystal);
 		}
 
 		[Fact]
