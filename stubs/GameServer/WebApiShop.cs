@@ -229,9 +229,10 @@ namespace GameServer
 			else if (kind == "Ticket")
 			{
 				int tickets;
-				if (!acc.Tickets.TryGetValue(gacha, out tickets) || tickets <= 0)
+				string ticket = (type == "FourGrade" ? "FourGradeTicket" : "FreeTicket") + gacha;	// the account's ticket kinds, as the client names them
+				if (!acc.Tickets.TryGetValue(ticket, out tickets) || tickets <= 0)
 					throw new ApiError(ApiError.InvalidRequest, "no ticket");
-				acc.Tickets[gacha] = tickets - 1;
+				acc.Tickets[ticket] = tickets - 1;
 			}
 			else
 			{
