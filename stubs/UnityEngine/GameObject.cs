@@ -13,6 +13,7 @@ namespace UnityEngine
 		internal bool m_Kept;
 		internal bool m_Registered;
 		internal bool m_Blank;	// part of an asset the project does not ship: lookups answer as it would hold them
+		internal bool m_Wired;	// a blank child a script's field refers to
 		internal string m_Scene;
 		Transform m_Transform;
 
@@ -89,12 +90,12 @@ namespace UnityEngine
 				if (!c.m_Destroyed && type.IsInstanceOfType(c)) return c;
 			return null;
 		}
-		// A blank object holds the concrete component asked of it (a script not nested in one of its own kind).
+		// A blank object holds the concrete component asked of it (a script's own wired part not one of its kind).
 		public Component GetComponent(Type type)
 		{
 			Component found = FindComponent(type);
 			if (found != null || !m_Blank || m_Destroyed || !typeof(Component).IsAssignableFrom(type) || type.IsAbstract || type == typeof(Transform)) return found;
-			for (Transform t = m_Transform.parent; t != null && typeof(MonoBehaviour).IsAssignableFrom(type); t = t.parent)	// an engine part (collider, renderer) is each object's own
+			for (Transform t = m_Transform.parent; t != null && m_Wired && typeof(MonoBehaviour).IsAssignableFrom(type); t = t.parent)	// an engine part (collider, renderer) is each object's own
 				if (t.gameObject.FindComponent(type) != null) return null;
 			bool awake = m_Registered && activeInHierarchy;
 			if (typeof(MonoBehaviour).IsAssignableFrom(type)) return UnityHost.AddBlank(this, type, awake);

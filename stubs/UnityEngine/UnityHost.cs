@@ -163,7 +163,7 @@ namespace UnityEngine
 				return Resources.BlankAsset(name, type);	// a clip, texture, sound ...
 			if (!isGo && (!typeof(Component).IsAssignableFrom(type) || type.IsAbstract || s_Wiring.Contains(type)))
 				return type.IsValueType ? Activator.CreateInstance(type) : null;
-			var child = new GameObject(name, go.m_Registered) { m_Blank = true };
+			var child = new GameObject(name, go.m_Registered) { m_Blank = true, m_Wired = true };
 			child.transform.AttachTo(go.transform);
 			return isGo ? (object)child : typeof(MonoBehaviour).IsAssignableFrom(type) ? AddBlank(child, type, awake) : awake ? child.AddComponent(type) : child.AttachComponent(type);
 		}
