@@ -16,10 +16,8 @@ public class EventDelegate
 	[NonSerialized] Callback mCallback;
 	public bool oneShot;
 
-	public EventDelegate() { }
 	public EventDelegate(Callback call) { Set(call); }
 
-	public bool isValid { get { return mCallback != null || (mTarget != null && !string.IsNullOrEmpty(mMethodName)); } }
 
 	public void Set(Callback call)
 	{
@@ -82,10 +80,4 @@ public class EventDelegate
 		return del;
 	}
 
-	public static void Add(List<EventDelegate> list, EventDelegate del, bool oneShot = false)
-	{
-		if (list == null || del == null) return;
-		del.oneShot = oneShot;
-		list.Add(del);
-	}
 }

@@ -3,7 +3,6 @@ using UnityEngine;
 
 public static class NGUIMath
 {
-	public static Bounds CalculateRelativeWidgetBounds(Transform trans) { return CalculateRelativeWidgetBounds(trans, trans, false); }
 
 	public static Bounds CalculateRelativeWidgetBounds(Transform trans, bool considerInactive)
 	{

@@ -4,12 +4,6 @@ using UnityEngine;
 public static class NGUITools
 {
 	// A new empty child of the parent, on the parent's layer.
-	public static GameObject AddChild(GameObject parent)
-	{
-		GameObject go = new GameObject();
-		Attach(parent, go);
-		return go;
-	}
 
 	// A copy of the prefab made a child of the parent, its local transform reset.
 	public static GameObject AddChild(this GameObject parent, GameObject prefab)

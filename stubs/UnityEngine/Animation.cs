@@ -25,9 +25,7 @@ namespace UnityEngine
 		public float weight { get; set; }
 		public bool enabled { get; set; }
 		public WrapMode wrapMode { get; set; }
-		public int layer { get; set; }
 		public float length { get { return clip != null ? clip.length : 0f; } }
-		public float normalizedTime { get { return length > 0 ? time / length : 0f; } set { time = value * length; } }
 		internal bool Playing
 		{
 			get
@@ -44,7 +42,6 @@ namespace UnityEngine
 	{
 		readonly List<AnimationState> m_States = new List<AnimationState>();
 		public AnimationClip clip;
-		public WrapMode wrapMode;
 		public AnimationCullingType cullingType;
 
 		public AnimationState this[string name]
@@ -66,11 +63,9 @@ namespace UnityEngine
 			m_States.Add(new AnimationState { clip = clip, name = newName, wrapMode = clip != null ? clip.wrapMode : WrapMode.Default });
 		}
 		public void RemoveClip(string clipName) { m_States.RemoveAll(s => s.name == clipName); }
-		public void RemoveClip(AnimationClip clip) { m_States.RemoveAll(s => s.clip == clip); }
 		public AnimationClip GetClip(string name) { return this[name]?.clip; }
 
 		public bool Play() { return clip != null && Play(clip.name); }
-		public bool Play(PlayMode mode) { return Play(); }
 		public bool Play(string animation) { return Play(animation, PlayMode.StopSameLayer); }
 		public bool Play(string animation, PlayMode mode)
 		{
@@ -82,7 +77,6 @@ namespace UnityEngine
 			if (s.speed >= 0 && s.time >= s.length) s.time = 0f;
 			return true;
 		}
-		public void CrossFade(string animation) { Play(animation); }
 		public void CrossFade(string animation, float fadeLength) { Play(animation); }
 		public void CrossFade(string animation, float fadeLength, PlayMode mode) { Play(animation, mode); }
 		public AnimationState CrossFadeQueued(string animation, float fadeLength)
@@ -91,51 +85,30 @@ namespace UnityEngine
 			return this[animation];
 		}
 		public void Stop() { foreach (AnimationState s in m_States) { s.enabled = false; s.time = 0f; } }
-		public void Stop(string name) { AnimationState s = this[name]; if (s != null) { s.enabled = false; s.time = 0f; } }
-		public void Sample() { }
 	}
 
 	public struct AnimatorStateInfo
 	{
 		public float normalizedTime { get; internal set; }
-		public float length { get; internal set; }
-		public float speed { get { return 1f; } }
 		internal string m_Name;
 	}
 	public struct AnimatorClipInfo
 	{
-		public AnimationClip clip { get; internal set; }
-		public float weight { get; internal set; }
 	}
 
 	public class Animator : Behaviour
 	{
 		string m_State;
 		readonly Dictionary<string, object> m_Params = new Dictionary<string, object>();
-		public float speed { get; set; } = 1f;
-		public void Play(string stateName) { m_State = stateName; }
-		public void Play(string stateName, int layer) { m_State = stateName; }
 		public void CrossFade(string stateName, float transitionDuration) { m_State = stateName; }
-		public void CrossFade(string stateName, float transitionDuration, int layer) { m_State = stateName; }
 		public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) { return new AnimatorStateInfo { m_Name = m_State, normalizedTime = 1f }; }
 		public AnimatorStateInfo GetNextAnimatorStateInfo(int layerIndex) { return new AnimatorStateInfo(); }
 		public AnimatorClipInfo[] GetCurrentAnimatorClipInfo(int layerIndex) { return new AnimatorClipInfo[0]; }
 		public AnimatorClipInfo[] GetNextAnimatorClipInfo(int layerIndex) { return new AnimatorClipInfo[0]; }
-		public void SetBool(string name, bool value) { m_Params[name] = value; }
-		public bool GetBool(string name) { return m_Params.TryGetValue(name, out object v) && (bool)v; }
-		public void SetFloat(string name, float value) { m_Params[name] = value; }
 	}
 
 	public class ParticleSystem : Component
 	{
 		public float startSize { get; set; } = 1f;
-		public bool loop { get; set; } = true;
-		public float duration { get; set; } = 5f;
-		public bool isPlaying { get; private set; }
-		public void Play() { isPlaying = true; }
-		public void Play(bool withChildren) { isPlaying = true; }
-		public void Stop() { isPlaying = false; }
-		public void Stop(bool withChildren) { isPlaying = false; }
-		public void Clear() { }
 	}
 }

@@ -5,11 +5,6 @@ namespace UnityEngine
 {
 	public class Font : Object
 	{
-		public Material material { get; set; }
-		public bool dynamic { get { return true; } }
-		public int fontSize { get; set; } = 16;
-		public Font() { }
-		public Font(string name) { this.name = name; }
 	}
 
 	public sealed class GUILayoutOption { internal GUILayoutOption() { } }
@@ -17,24 +12,15 @@ namespace UnityEngine
 	{
 		public static Color color { get; set; } = Color.white;
 		public static Color contentColor { get; set; } = Color.white;
-		public static Color backgroundColor { get; set; } = Color.white;
-		public static bool enabled { get; set; } = true;
-		public static int depth { get; set; }
-		public static void Label(Rect position, string text) { }
-		public static bool Button(Rect position, string text) { return false; }
-		public static string TextField(Rect position, string text) { return text; }
 	}
 	public static class GUILayout
 	{
 		public static GUILayoutOption Width(float width) { return new GUILayoutOption(); }
-		public static GUILayoutOption Height(float height) { return new GUILayoutOption(); }
 		public static void BeginHorizontal(params GUILayoutOption[] options) { }
 		public static void EndHorizontal() { }
 		public static void Label(string text, params GUILayoutOption[] options) { }
-		public static bool Button(string text, params GUILayoutOption[] options) { return false; }
 		public static string TextField(string text, params GUILayoutOption[] options) { return text; }
 		public static string TextArea(string text, params GUILayoutOption[] options) { return text; }
-		public static void Space(float pixels) { }
 	}
 	public static class Gizmos
 	{
@@ -53,7 +39,6 @@ namespace UnityEngine
 		public static void LoadOrtho() { }
 		public static void Begin(int mode) { }
 		public static void End() { }
-		public static void Color(Color c) { }
 		public static void Vertex3(float x, float y, float z) { }
 	}
 }

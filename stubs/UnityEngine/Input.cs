@@ -18,8 +18,6 @@ namespace UnityEngine
 	public struct Touch
 	{
 		public Vector2 position { get; set; }
-		public Vector2 deltaPosition { get; set; }
-		public float deltaTime { get; set; }
 		public TouchPhase phase { get; set; }
 	}
 
@@ -30,16 +28,12 @@ namespace UnityEngine
 		public static readonly List<Touch> Touches = new List<Touch>();
 		public static Vector3 mousePosition { get; set; }
 		public static int touchCount { get { return Touches.Count; } }
-		public static Touch[] touches { get { return Touches.ToArray(); } }
 		public static Touch GetTouch(int index) { return Touches[index]; }
 		public static bool GetKey(KeyCode key) { return HeldKeys.Contains(key); }
-		public static bool GetKey(string name) { return false; }
 		public static bool GetKeyDown(KeyCode key) { return false; }
-		public static bool GetKeyDown(string name) { return false; }
 		public static bool GetMouseButton(int button) { return HeldKeys.Contains(KeyCode.Mouse0 + button); }
 		public static bool GetMouseButtonDown(int button) { return false; }
 		public static bool GetMouseButtonUp(int button) { return false; }
-		public static bool GetButton(string buttonName) { return false; }
 	}
 
 	public enum TouchScreenKeyboardType { Default = 0, ASCIICapable = 1, NumbersAndPunctuation = 2, URL = 3, NumberPad = 4, PhonePad = 5, NamePhonePad = 6, EmailAddress = 7 }
@@ -47,12 +41,10 @@ namespace UnityEngine
 	public class TouchScreenKeyboard
 	{
 		public static bool hideInput { get; set; }
-		public static bool visible { get { return false; } }
 		public string text { get; set; }
 		public bool active { get; set; }
 		public bool done { get; set; }
 		public bool wasCanceled { get; set; }
-		public static TouchScreenKeyboard Open(string text) { return Open(text, TouchScreenKeyboardType.Default); }
 		public static TouchScreenKeyboard Open(string text, TouchScreenKeyboardType keyboardType, bool autocorrection = true, bool multiline = false, bool secure = false, bool alert = false, string textPlaceholder = "")
 		{
 			// No keyboard here: it closes at once, cancelled.

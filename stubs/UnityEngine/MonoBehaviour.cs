@@ -13,10 +13,7 @@ namespace UnityEngine
 
 		// ---- Invoke ----
 		public void Invoke(string methodName, float time) { UnityHost.AddInvoke(this, methodName, time, -1f); }
-		public void InvokeRepeating(string methodName, float time, float repeatRate) { UnityHost.AddInvoke(this, methodName, time, repeatRate); }
-		public void CancelInvoke() { UnityHost.CancelInvoke(this, null); }
 		public void CancelInvoke(string methodName) { UnityHost.CancelInvoke(this, methodName); }
-		public bool IsInvoking() { return UnityHost.IsInvoking(this, null); }
 		public bool IsInvoking(string methodName) { return UnityHost.IsInvoking(this, methodName); }
 
 		// ---- coroutines ----
@@ -42,7 +39,6 @@ namespace UnityEngine
 			var routine = (IEnumerator)m.Invoke(this, m.GetParameters().Length == 0 ? null : new[] { value });
 			return StartCoroutine(routine, methodName);
 		}
-		public void StopCoroutine(IEnumerator routine) { UnityHost.StopCoroutines(this, c => c.m_Root == routine); }
 		public void StopCoroutine(Coroutine routine) { UnityHost.StopCoroutines(this, c => c == routine); }
 		public void StopCoroutine(string methodName) { UnityHost.StopCoroutines(this, c => c.m_MethodName == methodName); }
 		public void StopAllCoroutines() { UnityHost.StopCoroutines(this, c => true); }
@@ -90,8 +86,6 @@ namespace UnityEngine
 	{
 		public bool isDone { get; internal set; }
 		public float progress { get; internal set; }
-		public int priority { get; set; }
-		public bool allowSceneActivation { get; set; } = true;
 		public event Action<AsyncOperation> completed;
 		internal void Finish() { isDone = true; progress = 1f; completed?.Invoke(this); }
 	}

@@ -11,13 +11,9 @@ namespace UnityEngine
 	}
 	public class BoxCollider : Collider
 	{
-		public Vector3 center;
-		public Vector3 size = Vector3.one;
 	}
 	public class SphereCollider : Collider
 	{
-		public Vector3 center;
-		public float radius = 0.5f;
 	}
 	public class CapsuleCollider : Collider
 	{
@@ -52,21 +48,15 @@ namespace UnityEngine
 		public RigidbodyConstraints constraints;
 		public bool isKinematic;
 		public bool useGravity = true;
-		public Vector3 velocity;
 	}
 	public class ControllerColliderHit
 	{
 		public Collider collider { get; internal set; }
-		public GameObject gameObject { get { return collider?.gameObject; } }
-		public Vector3 point { get; internal set; }
 	}
 	public struct RaycastHit
 	{
 		public Collider collider { get; set; }
 		public Vector3 point { get; set; }
-		public Vector3 normal { get; set; }
-		public float distance { get; set; }
-		public Transform transform { get { return collider?.transform; } }
 	}
 	public struct LayerMask
 	{
@@ -88,18 +78,8 @@ namespace UnityEngine
 	}
 	public static class Physics
 	{
-		public static Vector3 gravity { get; set; } = new Vector3(0, -9.81f, 0);
-		public static bool Raycast(Ray ray, out RaycastHit hitInfo) { hitInfo = default(RaycastHit); return false; }
-		public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance) { hitInfo = default(RaycastHit); return false; }
 		public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance, int layerMask) { hitInfo = default(RaycastHit); return false; }
-		public static bool Raycast(Ray ray, float maxDistance) { return false; }
-		public static bool Raycast(Ray ray, float maxDistance, int layerMask) { return false; }
-		public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance) { hitInfo = default(RaycastHit); return false; }
 		public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance, int layerMask) { hitInfo = default(RaycastHit); return false; }
-		public static bool Raycast(Vector3 origin, Vector3 direction, float maxDistance, int layerMask) { return false; }
-		public static RaycastHit[] RaycastAll(Ray ray) { return new RaycastHit[0]; }
 		public static RaycastHit[] RaycastAll(Ray ray, float maxDistance) { return new RaycastHit[0]; }
-		public static RaycastHit[] RaycastAll(Ray ray, float maxDistance, int layerMask) { return new RaycastHit[0]; }
-		public static RaycastHit[] RaycastAll(Vector3 origin, Vector3 direction, float maxDistance, int layerMask) { return new RaycastHit[0]; }
 	}
 }

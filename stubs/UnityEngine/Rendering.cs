@@ -18,7 +18,6 @@ namespace UnityEngine
 				return null;
 			}
 		}
-		public static Camera current { get { return main; } }
 
 		public Color backgroundColor = new Color(0.19f, 0.3f, 0.47f, 0f);
 		public CameraClearFlags clearFlags = CameraClearFlags.Skybox;
@@ -57,19 +56,14 @@ namespace UnityEngine
 			Vector3 near = ViewportToWorldPoint(new Vector3(p.x, p.y, nearClipPlane));
 			return new Ray(near, orthographic ? transform.forward : near - transform.position);
 		}
-		public void Render() { }
 	}
 
 	public class Renderer : Component
 	{
 		Material[] m_Materials = new Material[0];
-		public bool enabled { get; set; } = true;
-		public bool isVisible { get { return enabled && gameObject.activeInHierarchy; } }
 		public bool receiveShadows { get; set; } = true;
 		public ShadowCastingMode shadowCastingMode { get; set; } = ShadowCastingMode.On;
 		public bool useLightProbes { get; set; }
-		public int sortingOrder { get; set; }
-		public Bounds bounds { get { return new Bounds(transform.position, Vector3.zero); } }
 		public Material sharedMaterial { get { return m_Materials.Length > 0 ? m_Materials[0] : null; } set { m_Materials = new[] { value }; } }
 		public Material[] sharedMaterials { get { return m_Materials; } set { m_Materials = value ?? new Material[0]; } }
 		public Material material
@@ -77,7 +71,6 @@ namespace UnityEngine
 			get { if (m_Materials.Length == 0) m_Materials = new[] { new Material((Shader)null) }; return m_Materials[0]; }
 			set { sharedMaterial = value; }
 		}
-		public Material[] materials { get { return m_Materials; } set { m_Materials = value ?? new Material[0]; } }
 	}
 	public class MeshRenderer : Renderer { }
 	public class SkinnedMeshRenderer : Renderer
@@ -90,14 +83,11 @@ namespace UnityEngine
 	public class ParticleRenderer : Renderer { }
 	public class MeshFilter : Component
 	{
-		public Mesh mesh;
 	}
-	public class Mesh : Object { }
 
 	public class Shader : Object
 	{
 		public static Shader Find(string name) { return new Shader { name = name }; }
-		public int renderQueue { get; set; } = 2000;
 	}
 
 	public class Material : Object
@@ -112,8 +102,6 @@ namespace UnityEngine
 		public bool HasProperty(string propertyName) { return m_Props.ContainsKey(propertyName) || propertyName == "_Color" || propertyName == "_MainTex"; }
 		public Color GetColor(string propertyName) { return m_Props.TryGetValue(propertyName, out object v) ? (Color)v : Color.white; }
 		public void SetColor(string propertyName, Color color) { m_Props[propertyName] = color; }
-		public float GetFloat(string propertyName) { return m_Props.TryGetValue(propertyName, out object v) ? (float)v : 0f; }
-		public void SetFloat(string propertyName, float value) { m_Props[propertyName] = value; }
 		public Texture GetTexture(string propertyName) { return m_Props.TryGetValue(propertyName, out object v) ? (Texture)v : null; }
 		public void SetTexture(string propertyName, Texture value) { m_Props[propertyName] = value; }
 		public bool SetPass(int pass) { return true; }
@@ -133,14 +121,6 @@ namespace UnityEngine
 	public class RenderTexture : Texture
 	{
 		public RenderTexture(int width, int height, int depth) { this.width = width; this.height = height; }
-		public static RenderTexture active { get; set; }
-		public bool Create() { return true; }
-		public void Release() { }
-	}
-	public class Sprite : Object
-	{
-		public Texture2D texture { get; set; }
-		public Rect rect { get; set; }
 	}
 }
 

@@ -9,10 +9,7 @@ namespace UnityEngine
 	public class TextAsset : Object
 	{
 		readonly byte[] m_Bytes;
-		public TextAsset() : this(string.Empty) { }
-		public TextAsset(string text) { m_Bytes = Encoding.UTF8.GetBytes(text ?? string.Empty); }
 		internal TextAsset(byte[] bytes, string name) { m_Bytes = bytes; this.name = name; }
-		public byte[] bytes { get { return m_Bytes; } }
 		public string text
 		{
 			get
@@ -24,10 +21,6 @@ namespace UnityEngine
 		public override string ToString() { return text; }
 	}
 
-	public class ResourceRequest : AsyncOperation
-	{
-		public Object asset { get; internal set; }
-	}
 
 	public static class Resources
 	{
@@ -50,33 +43,7 @@ namespace UnityEngine
 			}
 			return systemTypeInstance.IsInstanceOfType(asset) ? asset : null;
 		}
-		public static ResourceRequest LoadAsync(string path) { return LoadAsync(path, typeof(Object)); }
-		public static ResourceRequest LoadAsync<T>(string path) where T : Object { return LoadAsync(path, typeof(T)); }
-		public static ResourceRequest LoadAsync(string path, Type type)
-		{
-			var r = new ResourceRequest { asset = Load(path, type) };
-			r.Finish();
-			return r;
-		}
-		public static Object[] LoadAll(string path) { return LoadAll(path, typeof(Object)); }
-		public static T[] LoadAll<T>(string path) where T : Object { return Array.ConvertAll(LoadAll(path, typeof(T)), o => (T)o); }
-		public static Object[] LoadAll(string path, Type systemTypeInstance)
-		{
-			var list = new List<Object>();
-			string dir = Path.Combine(UnityHost.ResourcesFolder, path);
-			if (Directory.Exists(dir))
-				foreach (string f in Directory.GetFiles(dir, "*", SearchOption.AllDirectories))
-				{
-					if (f.EndsWith(".meta")) continue;
-					string rel = Path.GetRelativePath(UnityHost.ResourcesFolder, f);
-					Object o = Load(Path.ChangeExtension(rel, null).Replace('\\', '/'), systemTypeInstance);
-					if (o != null) list.Add(o);
-				}
-			else { Object o = Load(path, systemTypeInstance); if (o != null) list.Add(o); }
-			return list.ToArray();
-		}
 		public static Object[] FindObjectsOfTypeAll(Type type) { return new List<Object>(UnityHost.AllOfType(type, true)).ToArray(); }
-		public static T[] FindObjectsOfTypeAll<T>() where T : Object { return Array.ConvertAll(FindObjectsOfTypeAll(typeof(T)), o => (T)o); }
 		public static void UnloadAsset(Object assetToUnload)
 		{
 			foreach (var p in new List<KeyValuePair<string, Object>>(s_Cache))

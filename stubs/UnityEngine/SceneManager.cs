@@ -11,8 +11,6 @@ namespace UnityEngine.SceneManagement
 		readonly string m_Name;
 		internal Scene(string name) { m_Name = name; }
 		public string name { get { return m_Name ?? string.Empty; } }
-		public bool isLoaded { get { return m_Name != null && SceneManager.s_Loaded.Contains(m_Name); } }
-		public bool IsValid() { return m_Name != null; }
 		public static bool operator ==(Scene a, Scene b) { return a.m_Name == b.m_Name; }
 		public static bool operator !=(Scene a, Scene b) { return a.m_Name != b.m_Name; }
 		public override bool Equals(object o) { return o is Scene s && s == this; }
@@ -31,7 +29,6 @@ namespace UnityEngine.SceneManagement
 		// Unity finishes a load at the end of the frame; so does the stand-in.
 		public static void LoadScene(string sceneName) { LoadScene(sceneName, LoadSceneMode.Single); }
 		public static void LoadScene(string sceneName, LoadSceneMode mode) { UnityHost.QueueScene(sceneName, mode, null); }
-		public static AsyncOperation LoadSceneAsync(string sceneName) { return LoadSceneAsync(sceneName, LoadSceneMode.Single); }
 		public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode)
 		{
 			var op = new AsyncOperation();

@@ -17,11 +17,6 @@ namespace UnityEngine
 
 		public void AddField(string fieldName, string value) { m_Fields.Add(new KeyValuePair<string, byte[]>(fieldName, Encoding.UTF8.GetBytes(value ?? string.Empty))); }
 		public void AddField(string fieldName, int i) { AddField(fieldName, i.ToString()); }
-		public void AddBinaryData(string fieldName, byte[] contents, string fileName = null, string mimeType = null)
-		{
-			m_Files.Add(new[] { fieldName, fileName ?? fieldName + ".dat", mimeType ?? "application/octet-stream" });
-			m_FileData.Add(contents);
-		}
 
 		const string Boundary = "----UnityStandInFormBoundary";
 		public Dictionary<string, string> headers
@@ -75,7 +70,6 @@ namespace UnityEngine
 
 		public WWW(string url) : this(url, null, (Dictionary<string, string>)null) { }
 		public WWW(string url, WWWForm form) : this(url, form.data, form.headers) { }
-		public WWW(string url, byte[] postData) : this(url, postData, (Dictionary<string, string>)null) { }
 		public WWW(string url, byte[] postData, Dictionary<string, string> headers)
 		{
 			this.url = url;
@@ -104,7 +98,6 @@ namespace UnityEngine
 		public void Dispose() { }
 
 		public static WWW LoadFromCacheOrDownload(string url, int version) { return new WWW(url, null, (Dictionary<string, string>)null) { m_CacheVersion = version }; }
-		public static WWW LoadFromCacheOrDownload(string url, int version, uint crc) { return LoadFromCacheOrDownload(url, version); }
 		int m_CacheVersion = -1;	// a download kept in the cache under this version once it succeeds
 
 		async Task Fetch(string url, byte[] postData, Dictionary<string, string> headers)
@@ -181,7 +174,6 @@ namespace UnityEngine
 	{
 		public string[] GetAllAssetNames() { return new string[0]; }
 		public bool Contains(string name) { return UnityHost.BlankPrefabs; }
-		public Object LoadAsset(string name) { return LoadAsset(name, typeof(Object)); }
 		public Object LoadAsset(string name, Type type)
 		{
 			if (!UnityHost.BlankPrefabs) return null;
@@ -194,7 +186,6 @@ namespace UnityEngine
 			return go;
 		}
 		public T LoadAsset<T>(string name) where T : Object { return LoadAsset(name, typeof(T)) as T; }
-		public AssetBundleRequest LoadAssetAsync(string name) { return LoadAssetAsync(name, typeof(Object)); }
 		public AssetBundleRequest LoadAssetAsync<T>(string name) { return LoadAssetAsync(name, typeof(T)); }
 		public AssetBundleRequest LoadAssetAsync(string name, Type type) { var r = new AssetBundleRequest { asset = LoadAsset(name, type) }; r.Finish(); return r; }
 		public void Unload(bool unloadAllLoadedObjects) { }
