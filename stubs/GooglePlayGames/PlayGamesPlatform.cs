@@ -18,7 +18,6 @@ namespace GooglePlayGames
 			}
 		}
 
-		public PlayGamesLocalUser localUser { get { return m_localUser; } }
 
 		// Social's calls (Social.localUser) go to this platform from now on.
 		public static PlayGamesPlatform Activate()

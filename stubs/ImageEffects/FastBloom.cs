@@ -5,6 +5,5 @@ public class FastBloom : MonoBehaviour
 {
 	public float threshhold = 0.25f;
 	public float intensity = 0.75f;
-	public float blurSize = 1f;
 	public int blurIterations = 1;
 }

@@ -5,5 +5,4 @@ public class TwirlEffect : ImageEffectBase
 {
 	public Vector2 radius = new Vector2(0.3f, 0.3f);
 	public float angle = 50f;
-	public Vector2 center = new Vector2(0.5f, 0.5f);
 }

@@ -8,11 +8,6 @@ namespace OnePF
 		public static event Action<Purchase> purchaseSucceededEvent;
 		public static event Action<int, string> purchaseFailedEvent;
 
-		internal static void PurchaseSucceeded(Purchase purchase)
-		{
-			if (purchaseSucceededEvent != null) purchaseSucceededEvent(purchase);
-		}
-
 		internal static void PurchaseFailed(int errorCode, string error)
 		{
 			if (purchaseFailedEvent != null) purchaseFailedEvent(errorCode, error);

@@ -7,13 +7,5 @@ namespace OnePF
 		public string DeveloperPayload { get; private set; }
 		public string OriginalJson { get; private set; }
 		public string Signature { get; private set; }
-
-		public Purchase(string sku, string developerPayload, string originalJson, string signature)
-		{
-			Sku = sku;
-			DeveloperPayload = developerPayload;
-			OriginalJson = originalJson;
-			Signature = signature;
-		}
 	}
 }

@@ -40,8 +40,4 @@ public class UniWebView : MonoBehaviour
 	public void GoForward() { }
 
 	// Delivers a message as the page's script would (a uniwebview:// url).
-	public void ReceiveMessage(string rawMessage)
-	{
-		if (OnReceivedMessage != null) OnReceivedMessage(this, new UniWebViewMessage(rawMessage));
-	}
 }
