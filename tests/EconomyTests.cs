@@ -518,5 +518,20 @@ namespace Tests
 			lock (m_Host.Web.StateLock)
 				Assert.Empty(Server.Mails);
 		}
+
+		[Fact]
+		public void ItemProduceReceiptFromTheLobbyButton()
+		{
+			m_Host.SignIn();
+			lock (m_Host.Web.StateLock)
+				Server.ProducedAt["CreateRyeBread"] = DateTime.UtcNow.AddHours(-2);	// two loaves baked since the last receipt
+			LobbyUIPanel lobby = Lobby();
+			int bread = Count("rye_bread");
+			Transform button = null;
+			m_Host.Until(() => (button = lobby.m_npcProduceBtnGrid.transform.Find("CreateRyeBread")) != null && button.gameObject.activeSelf, "the baker's button");
+			Press(button.gameObject, lobby.OnBtnProduceItem);
+			Opened<PopItemGetList>("the received goods");
+			Assert.Equal(bread + 2, Count("rye_bread"));
+		}
 	}
 }
