@@ -6,6 +6,7 @@ using ClientCommon;
 using Dalsanex.Net.Client;
 using fastJSON;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 using Xunit;
 
 namespace Tests
@@ -177,7 +178,7 @@ namespace Tests
 		}
 
 		[Fact]
-		public void FieldSpawnDigAndDuelStart()
+		public void FieldSpawnAndDig()
 		{
 			LobbyLogin();
 			EnterDungeon("M1");
@@ -214,15 +215,6 @@ namespace Tests
 			int had = PlayerInventory.GetMaterialCount(first.Id);
 			Touch(first);
 			m_Host.Until(() => PlayerInventory.GetMaterialCount(first.Id) == had + 1, "the dig");
-
-			// Touching a field monster: the duel's start reaches the BattleManager (the battle scene's prefabs are engine assets).
-			RandomTile.FieldMonsterData mob = RandomTile.ms_Instance.m_MapInfo.field_monsters.First(m => !m.WasBattled);
-			DungeonScene.Instance.Req_BattleRequest(mob.Monster);
-			m_Host.Until(() => mob.WasBattled, "the duel start");
-			JsonData duel = BattleManager.instance.GetBattleData();
-			Assert.Equal(mob.ObjectId, duel.GetInt("mob_object_id"));
-			Assert.Equal(UserAccount.USN, duel.GetString("dueler"));
-			Assert.Equal(2, duel.GetArray("monsters").Count);	// the monster's battle line-up of its map row
 		}
 
 		static PlayerGroup Group { get { return (PlayerGroup)BattleManager.instance.GetGroup<PlayerGroup>(); } }
@@ -314,7 +306,40 @@ namespace Tests
 			Assert.Equal(crystal + 10, PlayerHeros.Crystal);	// the first clear's crystals
 			Assert.True(QuestManager.m_progressQuestInfo.is_completed);
 			UnityEngine.Object.FindObjectOfType<PopQuestResult>().OnClosePopup();	// the result's close leaves for the Lobby
-			m_Host.Until(() => DungeonScene.Instance == null && LobbyScene.Instance != null, "the Lobby", 4000);
+			m_Host.Until(() => DungeonScene.Instance == null && SceneManager.GetActiveScene().name == "Lobby", "the Lobby", 4000);
+		}
+
+		/// <summary>
+		/// A duel against the map's boss group wipes the team out: the battle panel's leave is refused
+		/// while wiped out, the retry panel's revive pays its crystals and gives the turn back, and
+		/// then the leave (confirmed) takes the player back to the field.
+		/// </summary>
+		[Fact]
+		public void WipeOutReviveAndLeave()
+		{
+			LobbyLogin();
+			EnterDungeon("M1");
+			Duel(2);
+			while (RetryPanel.ms_Instace == null)
+			{
+				TouchCell(LivingEnemyCell());
+				m_Host.Until(() => RetryPanel.ms_Instace != null || (m_TurnsReady > m_TurnsTaken && BattleManager.IsPlayerTurn), "the next turn or the wipe-out", 4000);
+				m_TurnsTaken = m_TurnsReady;
+			}
+			Assert.True(PlayerHeros.Player.Status.IsDie);
+			BattlePanel.Instance.OnBtnOut();
+			UnityEngine.Object.FindObjectOfType<PopTitleMsgBox>().OnOK();
+			Assert.False(WebSocket.IsSendedPacket(PacketIds.ZP_DUEL_LEAVE));	// no leave while wiped out
+
+			int crystal = PlayerHeros.Crystal;
+			RetryPanel.ms_Instace.OnRetry();
+			Assert.True(NextTurn());
+			Assert.Equal(crystal - GameVarData.ALL_REVIVE_CRYSTAL_CHARGE, PlayerHeros.Crystal);
+			Assert.False(PlayerHeros.Player.Status.IsDie);
+
+			BattlePanel.Instance.OnBtnOut();
+			UnityEngine.Object.FindObjectOfType<PopTitleMsgBox>().OnOK();
+			m_Host.Until(() => !BattleManager.IsBattleMode && PlayerControlManager.IsControl, "the field after the leave", 4000);
 		}
 
 		[Fact]

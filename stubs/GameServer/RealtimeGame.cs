@@ -88,7 +88,8 @@ namespace GameServer
 			On(PacketIds.ZP_GET_CHANNEL_LIST, OnChannelList);
 			m_Server.Register(PacketIds.ZP_CHAT_EVENT, (s, p) => Locked(() => OnChat(s, p)));	// in place of the bare service's relay to all
 			On(PacketIds.ZP_JOIN_CHANNEL, OnJoinChannel);
-			On(PacketIds.ZP_CHANNEL_INFO, (s, p, d) => Reply(s, p, PacketIds.ZSP_CHANNEL_INFO, Ok("ch_id", d.GetString("ch_id"), "user_list", Users(d.GetString("ch_id")))));
+			On(PacketIds.ZP_CHANNEL_INFO, (s, p, d) => Reply(s, p, PacketIds.ZSP_CHANNEL_INFO, Ok("channel", WebApiServer.Obj("ch_id", d.GetString("ch_id"),
+				"user_list", WebApiServer.Arr(Others(x => x.Channel == d.GetString("ch_id"), s).Select(o => (object)UserJson(o)))))));
 			On(PacketIds.ZP_ENTER_FIELD_SERVICE, OnEnterField);
 			On(PacketIds.ZP_LEAVE_FIELD_SERVICE, (s, p, d) => { Leave(s); Reply(s, p, PacketIds.ZSP_LEAVE_FIELD_SERVICE, Ok()); });
 			On(PacketIds.ZP_FIELD_PLAYER_SPAWN, OnSpawn);
@@ -217,11 +218,6 @@ namespace GameServer
 		#endregion
 
 		#region Channels
-
-		private JsonData Users(string channel)
-		{
-			return WebApiServer.Arr(m_Players.Where(kv => kv.Value.Channel == channel && kv.Key.IsLoggedIn).Select(kv => (object)UserJson(kv.Key)));
-		}
 
 		private JsonData UserJson(RealtimeSession s)
 		{
