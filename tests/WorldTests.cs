@@ -177,6 +177,11 @@ namespace Tests
 			DungeonScene.Instance.SendMessage("OnCollision", hit);
 		}
 
+		/// <summary>
+		/// The field's gatherables of its map row: a box touched without its key is not dug (the notice of
+		/// the missing tool), with its key into a full bag it is refused (2201, the box stays), a herb with
+		/// the hoe is dug into the inventory.
+		/// </summary>
 		[Fact]
 		public void FieldSpawnAndDig()
 		{
@@ -184,15 +189,17 @@ namespace Tests
 			EnterDungeon("M1");
 			List<RandomTile.FieldItemDropData> items = RandomTile.ms_Instance.m_MapInfo.field_objects;
 			m_Host.Until(() => items.Count == 2 && PlayerControlManager.IsControl, "the field items' spawn");
-			Give("hoe", 1);
+			RandomTile.FieldItemDropData box = items.Single(i => i.type == Dalsanex.Net.Constants.FieldObjectTypes.Box), herb = items.Single(i => i.type == Dalsanex.Net.Constants.FieldObjectTypes.Herb);
+			Touch(box);
+			Assert.False(WebSocket.IsSendedPacket(PacketIds.ZP_DIG));	// no box key
+			Assert.Contains(box, items);
+
+			Give("box_key", 1);
 			var full = new List<string>();	// a full material bag: the server answers 2201, the item stays to dig
-			RandomTile.FieldItemDropData first, second;
 			lock (m_Host.Web.StateLock)
 			{
 				var acc = m_Host.Web.FindByUsn(UserAccount.USN);
-				second = items.First(i => acc.FindMaterial(i.Id) == null);	// a material not held takes a slot
-				first = items.First(i => i != second);
-				for (int i = 0; acc.HasRoom("Material", second.Id); i++)
+				for (int i = 0; acc.HasRoom("Material", box.Id); i++)
 				{
 					full.Add("filler" + i);
 					acc.Items[full[i]] = GameServer.WebApiServer.Obj("type", "Material", "id", full[i]);
@@ -200,21 +207,22 @@ namespace Tests
 			}
 			try
 			{
-				Touch(second);
+				Touch(box);
 				m_Host.Until(() => UnityEngine.Object.FindObjectOfType<PopTitleMsgBox>() != null, "the refused dig");
 				UnityEngine.Object.FindObjectOfType<PopTitleMsgBox>().OnOK();
-				Assert.True(second.go.GetComponent<Collider>().enabled);
-				Assert.Contains(second, items);
+				Assert.True(box.go.GetComponent<Collider>().enabled);
+				Assert.Contains(box, items);
 			}
 			finally
 			{
 				lock (m_Host.Web.StateLock)
 					full.ForEach(f => m_Host.Web.FindByUsn(UserAccount.USN).Items.Remove(f));
 			}
-			Give(first.Id, 1);
-			int had = PlayerInventory.GetMaterialCount(first.Id);
-			Touch(first);
-			m_Host.Until(() => PlayerInventory.GetMaterialCount(first.Id) == had + 1, "the dig");
+			Give("hoe", 1);
+			Give(herb.Id, 1);
+			int had = PlayerInventory.GetMaterialCount(herb.Id);
+			Touch(herb);
+			m_Host.Until(() => PlayerInventory.GetMaterialCount(herb.Id) == had + 1, "the dig");
 		}
 
 		static PlayerGroup Group { get { return (PlayerGroup)BattleManager.instance.GetGroup<PlayerGroup>(); } }
@@ -306,6 +314,9 @@ namespace Tests
 			Assert.Equal(crystal + 10, PlayerHeros.Crystal);	// the first clear's crystals
 			Assert.True(QuestManager.m_progressQuestInfo.is_completed);
 			UnityEngine.Object.FindObjectOfType<PopQuestResult>().OnClosePopup();	// the result's close leaves for the Lobby
+			m_Host.Until(() => UnityEngine.Object.FindObjectOfType<PopRecommendShop>() != null || SceneManager.GetActiveScene().name == "Lobby", "the Lobby", 4000);
+			if (UnityEngine.Object.FindObjectOfType<PopRecommendShop>() != null)	// the shop the game recommends at random on the way
+				UnityEngine.Object.FindObjectOfType<PopRecommendShop>().OnBtnClose();
 			m_Host.Until(() => DungeonScene.Instance == null && SceneManager.GetActiveScene().name == "Lobby", "the Lobby", 4000);
 		}
 

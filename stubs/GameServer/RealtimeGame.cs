@@ -26,7 +26,7 @@ namespace GameServer
 		}
 
 		private class FieldMob { public int ObjectId, Level, Grade, GroupId; public string Id; public double[] Pos; public bool Battled; public List<JsonData> Battle; }
-		private class FieldItem { public int ObjectId, Index, Count; public string Id; public bool Dug; }
+		private class FieldItem { public int ObjectId, Index, Count; public string Id; public bool Dug; public FieldObjectTypes Type; }
 
 		private class Field
 		{
@@ -397,7 +397,8 @@ namespace GameServer
 					field.Mobs.Add(new FieldMob { ObjectId = m_NextId++, Id = mob.GetString("Id"), GroupId = g.GetInt("Id"), Level = g.GetInt("MonsterMaxLv"), Grade = g.GetInt("Grade"), Pos = pos,
 						Battle = mob.GetArray("BattleMonsters").ListData.Cast<JsonData>().ToList() });
 				foreach (JsonData r in g.GetArray("FieldItemRewards").ListData)
-					field.Items.Add(new FieldItem { ObjectId = m_NextId++, Index = index++, Id = r.GetString("Id"), Count = Math.Max(1, r.GetInt("Count")) });
+					field.Items.Add(new FieldItem { ObjectId = m_NextId++, Index = index++, Id = r.GetString("Id"), Count = Math.Max(1, r.GetInt("Count")),
+						Type = (FieldObjectTypes)Enum.Parse(typeof(FieldObjectTypes), r.GetString("ObjectType") ?? "Herb") });
 			}
 			me.Field = field;
 			me.Dungeon = -1;
@@ -423,7 +424,7 @@ namespace GameServer
 				"monsters", WebApiServer.Arr(me.Field.Mobs.Select(m => (object)MobJson(m)))));
 			// The field's gatherables spawn on the player's dummies (the map data's items are dungeon tiles).
 			foreach (FieldItem i in me.Field.Items.Where(i => !i.Dug))
-				Reply(s, p, PacketIds.ZP_FIELD_ITEM_RESPAWN, Ok("index", i.Index, "id", i.Id, "type", (int)FieldObjectTypes.Herb));
+				Reply(s, p, PacketIds.ZP_FIELD_ITEM_RESPAWN, Ok("index", i.Index, "id", i.Id, "type", (int)i.Type));
 			foreach (RealtimeSession o in Others(x => x.Field == me.Field, s))
 				Reply(o, p, PacketIds.ZSP_FIELD_EVENT_JOIN, Ok("plr", MeJson(s)));
 		}
