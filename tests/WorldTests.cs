@@ -6,6 +6,7 @@ using ClientCommon;
 using Dalsanex.Net.Client;
 using fastJSON;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 using Xunit;
 
 namespace Tests
@@ -177,22 +178,29 @@ namespace Tests
 			DungeonScene.Instance.SendMessage("OnCollision", hit);
 		}
 
+		/// <summary>
+		/// The field's gatherables of its map row: a box touched without its key is not dug (the notice of
+		/// the missing tool), with its key into a full bag it is refused (2201, the box stays), a herb with
+		/// the hoe is dug into the inventory.
+		/// </summary>
 		[Fact]
-		public void FieldSpawnDigAndDuelStart()
+		public void FieldSpawnAndDig()
 		{
 			LobbyLogin();
 			EnterDungeon("M1");
 			List<RandomTile.FieldItemDropData> items = RandomTile.ms_Instance.m_MapInfo.field_objects;
 			m_Host.Until(() => items.Count == 2 && PlayerControlManager.IsControl, "the field items' spawn");
-			Give("hoe", 1);
+			RandomTile.FieldItemDropData box = items.Single(i => i.type == Dalsanex.Net.Constants.FieldObjectTypes.Box), herb = items.Single(i => i.type == Dalsanex.Net.Constants.FieldObjectTypes.Herb);
+			Touch(box);
+			Assert.False(WebSocket.IsSendedPacket(PacketIds.ZP_DIG));	// no box key
+			Assert.Contains(box, items);
+
+			Give("box_key", 1);
 			var full = new List<string>();	// a full material bag: the server answers 2201, the item stays to dig
-			RandomTile.FieldItemDropData first, second;
 			lock (m_Host.Web.StateLock)
 			{
 				var acc = m_Host.Web.FindByUsn(UserAccount.USN);
-				second = items.First(i => acc.FindMaterial(i.Id) == null);	// a material not held takes a slot
-				first = items.First(i => i != second);
-				for (int i = 0; acc.HasRoom("Material", second.Id); i++)
+				for (int i = 0; acc.HasRoom("Material", box.Id); i++)
 				{
 					full.Add("filler" + i);
 					acc.Items[full[i]] = GameServer.WebApiServer.Obj("type", "Material", "id", full[i]);
@@ -200,30 +208,22 @@ namespace Tests
 			}
 			try
 			{
-				Touch(second);
+				Touch(box);
 				m_Host.Until(() => UnityEngine.Object.FindObjectOfType<PopTitleMsgBox>() != null, "the refused dig");
 				UnityEngine.Object.FindObjectOfType<PopTitleMsgBox>().OnOK();
-				Assert.True(second.go.GetComponent<Collider>().enabled);
-				Assert.Contains(second, items);
+				Assert.True(box.go.GetComponent<Collider>().enabled);
+				Assert.Contains(box, items);
 			}
 			finally
 			{
 				lock (m_Host.Web.StateLock)
 					full.ForEach(f => m_Host.Web.FindByUsn(UserAccount.USN).Items.Remove(f));
 			}
-			Give(first.Id, 1);
-			int had = PlayerInventory.GetMaterialCount(first.Id);
-			Touch(first);
-			m_Host.Until(() => PlayerInventory.GetMaterialCount(first.Id) == had + 1, "the dig");
-
-			// Touching a field monster: the duel's start reaches the BattleManager (the battle scene's prefabs are engine assets).
-			RandomTile.FieldMonsterData mob = RandomTile.ms_Instance.m_MapInfo.field_monsters.First(m => !m.WasBattled);
-			DungeonScene.Instance.Req_BattleRequest(mob.Monster);
-			m_Host.Until(() => mob.WasBattled, "the duel start");
-			JsonData duel = BattleManager.instance.GetBattleData();
-			Assert.Equal(mob.ObjectId, duel.GetInt("mob_object_id"));
-			Assert.Equal(UserAccount.USN, duel.GetString("dueler"));
-			Assert.Equal(2, duel.GetArray("monsters").Count);	// the monster's battle line-up of its map row
+			Give("hoe", 1);
+			Give(herb.Id, 1);
+			int had = PlayerInventory.GetMaterialCount(herb.Id);
+			Touch(herb);
+			m_Host.Until(() => PlayerInventory.GetMaterialCount(herb.Id) == had + 1, "the dig");
 		}
 
 		static PlayerGroup Group { get { return (PlayerGroup)BattleManager.instance.GetGroup<PlayerGroup>(); } }
@@ -315,7 +315,43 @@ namespace Tests
 			Assert.Equal(crystal + 10, PlayerHeros.Crystal);	// the first clear's crystals
 			Assert.True(QuestManager.m_progressQuestInfo.is_completed);
 			UnityEngine.Object.FindObjectOfType<PopQuestResult>().OnClosePopup();	// the result's close leaves for the Lobby
-			m_Host.Until(() => DungeonScene.Instance == null && LobbyScene.Instance != null, "the Lobby", 4000);
+			m_Host.Until(() => UnityEngine.Object.FindObjectOfType<PopRecommendShop>() != null || SceneManager.GetActiveScene().name == "Lobby", "the Lobby", 4000);
+			if (UnityEngine.Object.FindObjectOfType<PopRecommendShop>() != null)	// the shop the game recommends at random on the way
+				UnityEngine.Object.FindObjectOfType<PopRecommendShop>().OnBtnClose();
+			m_Host.Until(() => DungeonScene.Instance == null && SceneManager.GetActiveScene().name == "Lobby", "the Lobby", 4000);
+		}
+
+		/// <summary>
+		/// A duel against the map's boss group wipes the team out: the battle panel's leave is refused
+		/// while wiped out, the retry panel's revive pays its crystals and gives the turn back, and
+		/// then the leave (confirmed) takes the player back to the field.
+		/// </summary>
+		[Fact]
+		public void WipeOutReviveAndLeave()
+		{
+			LobbyLogin();
+			EnterDungeon("M1");
+			Duel(2);
+			while (RetryPanel.ms_Instace == null)
+			{
+				TouchCell(LivingEnemyCell());
+				m_Host.Until(() => RetryPanel.ms_Instace != null || (m_TurnsReady > m_TurnsTaken && BattleManager.IsPlayerTurn), "the next turn or the wipe-out", 4000);
+				m_TurnsTaken = m_TurnsReady;
+			}
+			Assert.True(PlayerHeros.Player.Status.IsDie);
+			BattlePanel.Instance.OnBtnOut();
+			UnityEngine.Object.FindObjectOfType<PopTitleMsgBox>().OnOK();
+			Assert.False(WebSocket.IsSendedPacket(PacketIds.ZP_DUEL_LEAVE));	// no leave while wiped out
+
+			int crystal = PlayerHeros.Crystal;
+			RetryPanel.ms_Instace.OnRetry();
+			Assert.True(NextTurn());
+			Assert.Equal(crystal - GameVarData.ALL_REVIVE_CRYSTAL_CHARGE, PlayerHeros.Crystal);
+			Assert.False(PlayerHeros.Player.Status.IsDie);
+
+			BattlePanel.Instance.OnBtnOut();
+			UnityEngine.Object.FindObjectOfType<PopTitleMsgBox>().OnOK();
+			m_Host.Until(() => !BattleManager.IsBattleMode && PlayerControlManager.IsControl, "the field after the leave", 4000);
 		}
 
 		[Fact]
