@@ -200,6 +200,8 @@ namespace Tests
 			lock (m_Host.Web.StateLock)
 			{
 				var acc = m_Host.Web.FindByUsn(UserAccount.USN);
+				foreach (string held in acc.Items.Where(p => p.Value.GetString("id") == box.Id).Select(p => p.Key).ToList())
+					acc.Items.Remove(held);	// no stack of the box's goods to add to
 				for (int i = 0; acc.HasRoom("Material", box.Id); i++)
 				{
 					full.Add("filler" + i);

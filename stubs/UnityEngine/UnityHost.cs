@@ -161,6 +161,8 @@ namespace UnityEngine
 			bool isGo = type == typeof(GameObject);
 			if (typeof(Object).IsAssignableFrom(type) && !isGo && !typeof(Component).IsAssignableFrom(type))
 				return Resources.BlankAsset(name, type);	// a clip, texture, sound ...
+			if (type == typeof(string))
+				return "";	// as Unity serializes a text
 			if (!isGo && (!typeof(Component).IsAssignableFrom(type) || type.IsAbstract || s_Wiring.Contains(type)))
 				return type.IsValueType ? Activator.CreateInstance(type) : null;
 			var child = new GameObject(name, go.m_Registered) { m_Blank = true, m_Wired = true };
