@@ -260,5 +260,38 @@ namespace Tests
 			Assert.Equal(id, UserAccount.accountID);
 			m_Host.UntilLobby(Last<PopTitleMsgBox>().OnOK, "the Lobby of the restored account");
 		}
+
+		[Fact]
+		public void EquipItemTutorialLeadsToTheHerosDetailAndIsSaved()
+		{
+			m_Host.Start(newDevice: true);	// a new account: its lobby tutorials ahead
+			m_Host.SignIn();
+			lock (m_Host.Web.StateLock)
+				Server().AddItem("Armor", "a_helmet_1", 1, null);	// a helmet the hero does not wear
+			Restart();
+			int inits = m_Host.LobbyInits;
+			LoginScene.Instance.m_LoginPanel.OnClick_TouchScreen();
+			m_Host.Until(() =>
+			{
+				foreach (A2X_PopupBase pop in new A2X_PopupBase[] { Last<PopAttendanceEvent>(), Last<PopAttendance>(), Last<PopWebView>() })
+					pop?.OnClose();
+				return TutorialManager.curID == "equipItem" && TutorialFocus.Get().GetComponentsInChildren<UILabel>().Any(l => l.text.Contains("Open your info"));
+			}, "the my-info focus", 4000);
+			Assert.Equal(inits, m_Host.LobbyInits);	// the Lobby's start waits for the tutorial
+
+			UI_Utill.findGameObjectRecursively(LobbyUIPanel.instance.gameObject, "MyPage").SendMessage("OnClick");	// the focused button
+			LobbyUIPanel.instance.OnBtnMyInfo();
+			m_Host.Until(() => Last<MyInfo>() != null && !AutoFade.isFading, "MyInfo");
+			PopMyDetailInfo.Pop(PlayerHeros.Player, Last<MyInfo>().gameObject);	// the long press on the hero there
+			m_Host.Until(() => PopTutorialScript.instance != null, "the equipment line");
+			PopTutorialScript.instance.OnClickDimmed(null);
+			m_Host.Until(() => TutorialManager.curType == 0 && m_Host.LobbyInits > inits, "the Lobby's start");
+
+			Assert.Equal(PlayerHeros.Player, Last<PopMyDetailInfo>().Actor);
+			Assert.True(TutorialManager.isCompleteEventTutorial("equipItem"));
+			Assert.Contains(GameData_EX<TutorialData, TutorialInfo>.GetData("equipItem").PK.ToString(), Server().Option.GetString("tutorial"));
+			Last<PopMyDetailInfo>().OnClickHome();
+			m_Host.Until(() => Last<MyInfo>() == null && GameHost.InLobby(), "the Lobby");
+		}
 	}
 }

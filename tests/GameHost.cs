@@ -96,7 +96,8 @@ namespace Tests
 		/// <summary>
 		/// Does what leads to the Lobby, then runs frames until the Lobby has started again, answering
 		/// what the screens ask on the way: the download prompt, the Create pages (a Paladin), the first
-		/// tutorial's lines and nickname, a returning player's attendance and notices.
+		/// tutorial's lines and nickname, a returning player's attendance and notices, the Lobby's equipment
+		/// tutorial (its focused button, the hero's detail, its line, then home).
 		/// </summary>
 		public void UntilLobby(Action act, string what)
 		{
@@ -125,10 +126,19 @@ namespace Tests
 				}
 				else if (PopTutorialScript.instance != null)
 					PopTutorialScript.instance.OnClickDimmed(null);
+				else if (TutorialManager.curID == "equipItem" && Last<MyInfo>() == null && Last<TutorialFocus>() != null)
+				{
+					UI_Utill.findGameObjectRecursively(LobbyUIPanel.instance.gameObject, "MyPage").SendMessage("OnClick");	// the focused button
+					LobbyUIPanel.instance.OnBtnMyInfo();
+				}
+				else if (TutorialManager.curID == "equipItem" && Last<MyInfo>() != null && Last<PopMyDetailInfo>() == null && !AutoFade.isFading)
+					PopMyDetailInfo.Pop(PlayerHeros.Player, Last<MyInfo>().gameObject);	// the long press on the hero there
+				else if (TutorialManager.curType == 0 && Last<PopMyDetailInfo>() != null && !AutoFade.isFading)
+					Last<PopMyDetailInfo>().OnClickHome();
 				foreach (A2X_PopupBase pop in new A2X_PopupBase[] { Last<PopAttendanceEvent>(), Last<PopAttendance>(), Last<PopWebView>() })
 					pop?.OnClose();
 				pressed = (UnityEngine.Object)complete ?? nickname ?? pressed;
-				return LobbyInits > inits && InLobby();
+				return LobbyInits > inits && InLobby() && MyInfo.m_Instance == null;
 			}, what, 4000);
 		}
 
