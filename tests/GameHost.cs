@@ -59,6 +59,8 @@ namespace Tests
 			if (newDevice)
 				UserAccount.ClearSavingAccount();
 			UnityHost.SceneLoader = Program.MakeScene;
+			Until(() => !AutoFade.isFading, "the fade under way");	// the Splash's own fade to Login is refused mid-fade
+			ClientNet.webSocket?.Disconnect();	// a start has no real-time connection yet
 			UnityHost.LoadScene("Splash");
 		}
 

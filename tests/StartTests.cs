@@ -41,9 +41,11 @@ namespace Tests
 			Find<LoginTermsDialog>().OnBtnOK();
 			Assert.True(LoginTermsDialog.IsTermsAccept);
 			Find<FirstLoginDialog>().OnBtnGuestLogin();
-			m_Host.Until(() => Find<PopTitleMsgBox>() != null, "the download prompt");
-			Find<PopTitleMsgBox>().OnOK();
-			m_Host.Until(() => CreateScene.instance != null && Find<Create1Page>() != null, "the Create scene");
+			m_Host.Until(() =>
+			{
+				Find<PopTitleMsgBox>()?.OnOK();	// the download prompt, unless an earlier start in this process downloaded the bundles
+				return CreateScene.instance != null && Find<Create1Page>() != null;
+			}, "the Create scene");
 
 			// The Create pages: a class, the next class by the arrow, a man, a look, the confirmation.
 			Find<Create1Page>().OnClickGunner();
@@ -85,7 +87,7 @@ namespace Tests
 			nickname.OnClickOK();
 			m_Host.Until(() => PopTutorialScript.instance.m_lblScript.text != line, "the tutorial's next line");
 			PopTutorialScript.instance.OnClickDimmed(null);
-			m_Host.Until(() => ClientNet.webSocket.IsConnectSocket, "the lobby's real-time login");
+			m_Host.Until(() => ClientNet.webSocket.IsConnectSocket && m_Host.Realtime.FindSession(UserAccount.USN) != null, "the lobby's real-time login");
 			Assert.NotNull(m_Host.Realtime.FindSession(UserAccount.USN));
 
 			Assert.Equal(m_Host.Web.Tables.Rows("hero_lists").Count, HeroData.InfoList.Count);	// the downloaded game data
