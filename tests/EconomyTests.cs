@@ -3,6 +3,7 @@ using System.Linq;
 using ClientCommon;
 using fastJSON;
 using GameServer;
+using OnePF;
 using UnityEngine;
 using Xunit;
 
@@ -25,6 +26,7 @@ namespace Tests
 		{
 			bool init = false;
 			EventManager.addEventListener("LobbyScene init", e => { init = true; EventManager.removeEventListener(e); });
+			m_Host.Until(() => !AutoFade.isFading, "the last screen's fade");
 			AutoFade.LoadLevelWithLoadingScene("Lobby", 0, 1f, 0, Color.black, null);
 			m_Host.Until(() =>
 			{
@@ -63,10 +65,10 @@ namespace Tests
 			m_Host.Until(() => UnityEngine.Object.FindObjectOfType<TResult>() == null && !AutoFade.isFading, "the result closed");
 		}
 
-		// A tab's toggle checked, its handler run as NGUI runs onChange.
-		static void Check(UIToggle toggle, Action handler)
+		// A toggle checked (or cleared), its handler run as NGUI runs onChange.
+		static void Check(UIToggle toggle, Action handler, bool value = true)
 		{
-			toggle.value = true;
+			toggle.value = value;
 			UIToggle previous = UIToggle.current;
 			UIToggle.current = toggle;
 			try { handler(); }
@@ -216,6 +218,145 @@ namespace Tests
 		}
 
 		[Fact]
+		public void EquipUpgradeAndUnequipFromTheEquipTab()
+		{
+			CPlayer hero = PlayerHeros.Player;
+			EquipInvenItem worn = hero.GetEquipedItem(EquipSlot.Weapon);
+			PopMyDetailInfo detail = Detail(hero);
+			var weapon = (EquipInvenItem)Give("Weapon", worn.Id);
+			Check(detail.m_EquipToggle, detail.OnToggleEquip);
+			Func<PopEquipItemInfo> item = () => PopEquipItemInfo.Pop(weapon, "MyInfo", detail);	// an item of the tab's list pressed
+			item().OnClickEquip();
+			m_Host.Until(() => hero.GetEquipedItem(EquipSlot.Weapon) == weapon, "the equip");
+			Assert.True(weapon.is_equip);
+			Assert.False(worn.is_equip);	// the replaced one is taken off
+			Assert.Null(worn.GetEquipedActor());
+
+			// The upgrade, refused for gold once.
+			int price = PopItemReinforce.calcReinforcePrice(weapon);
+			int stones = Give("Material", "upgrade_stone_1", 5).Count;
+			SetWallet(price - 1, 0);
+			item().OnClickReinforce();
+			PopItemReinforce reinforce = Opened<PopItemReinforce>("the upgrade");
+			reinforce.OnClickUpgrade();
+			Opened<PopTitleMsgBox>("the gold shortage").OnOK();
+			Assert.Equal(1, weapon.ItemLv);
+			reinforce.OnClosePopup();
+			m_Host.Until(() => reinforce == null && !AutoFade.isFading, "the upgrade closed");
+			SetWallet(price, 0);
+			item().OnClickReinforce();
+			Opened<PopItemReinforce>("the upgrade").OnClickUpgrade();
+			m_Host.Until(() => weapon.ItemLv == 2, "the upgrade");
+			ResultAfterClip<PopItemReinforceResult>(() => ForgeScene.Instance?.m_Animator);
+			Assert.Equal(0, PlayerHeros.Gold);
+			Assert.Equal(stones - ItemUpgradeData.GetData(2, weapon.Grade).Materials[0].Count, Count("upgrade_stone_1"));
+			UI_Utill.Destroy<PopItemReinforce>(false);
+
+			item().OnClickEquip();	// worn by the shown hero: taken off
+			m_Host.Until(() => hero.GetEquipedItem(EquipSlot.Weapon) == null, "the unequip");
+			Assert.False(weapon.is_equip);
+			PopEquipItemInfo.Pop(worn, "MyInfo", detail).OnClickEquip();	// the hero's own weapon back
+			m_Host.Until(() => hero.GetEquipedItem(EquipSlot.Weapon) == worn, "the weapon back");
+		}
+
+		[Fact]
+		public void TeamAutoSetUpPutsTheAlliesInTheTeam()
+		{
+			CAlly ally = GiveAlly("A002");
+			PopMyDetailInfo detail = Detail(PlayerHeros.Player);
+			detail.OnOpenTeamSetting();
+			PopMyInfoTeamSetting setting = Opened<PopMyInfoTeamSetting>("the team setting");
+			setting.OnClickAutoSetUpTeam();
+			setting.OnClosePopup();	// the team is sent as it leaves
+			m_Host.Until(() => PlayerHeros.partyGroup.Members.Contains(ally), "the team change");
+			Assert.Same(PlayerHeros.Player, PlayerHeros.partyGroup.Members[0]);
+			lock (m_Host.Web.StateLock)
+				Assert.Contains(Server.Groups[PlayerHeros.Account.group_num].GetArray("monsters").ListData.Cast<JsonData>(), m => m.GetString("id") == ally.Status.CHARID);
+		}
+
+		[Fact]
+		public void CostumeTabListsTheCostumesTheHeroCanWear()
+		{
+			PopMyDetailInfo detail = Detail(PlayerHeros.Player);
+			Check(detail.m_CostumeToggle, detail.OnToggleCostume);
+			Assert.True(detail.m_CostumeList.gameObject.activeSelf);
+			Assert.Equal(CostumeData.GetList(PlayerHeros.Player, false).Single().Id, detail.m_CostumeList.m_ListView.GetItem(0).GetComponent<CostumeCard>().m_info.Id);
+		}
+
+		// The inventory's slot showing the item (its icon is the slot's button).
+		static GameObject Slot(InvenItemList list, InvenItem item)
+		{
+			for (int i = 0; i < list.GetItemCount(); i++)
+			{
+				GameObject slot = list.GetItem(i);
+				if (slot == null)
+					continue;
+				GameObject icon = slot.transform.Find(item is EquipInvenItem ? "EquipInvenIcon" : "MaterialIcon").gameObject;
+				if (item is EquipInvenItem ? icon.GetComponent<EquipInvenIcon>().Item == item : icon.GetComponent<MaterialIcon>().m_item == item)
+					return icon;
+			}
+			return null;
+		}
+
+		[Fact]
+		public void InventoryLockSaleAndTrade()
+		{
+			LobbyUIPanel lobby = Lobby();
+			SetWallet(1000, 0);
+			var weapon = (EquipInvenItem)Give("Weapon", "w_archer_1");
+			EquipInvenItem worn = PlayerHeros.Player.GetEquipedItem(EquipSlot.Armor_Body);
+			int stones = Give("Material", "upgrade_stone_1", 6).Count, books = Count("skill_book_1");
+			lobby.OnBtnInven();
+			PopInvenItemList inven = Opened<PopInvenItemList>("the inventory");
+			Tab(inven.transform.Find("EquipmentTab").GetComponent<UIToggle>(), "KEY_Equipment", inven.OnClickToggle);
+			Assert.Equal(PlayerInventory.InvenItemList.OfType<EquipInvenItem>().Count(), inven.m_itemList.GetItemCount());
+
+			// A worn or a locked item is not sold (its sale button greyed; pressed anyway, the sale is refused and the item kept).
+			Action refused = () =>
+			{
+				Opened<PopTitleMsgBox>("the refusal").OnOK();
+				Assert.Equal(1000, PlayerHeros.Gold);
+			};
+			Press(Slot(inven.m_itemList, worn), inven.m_itemList.OnClickItem);
+			Opened<PopEquipItemInfo>("the worn armor").OnClickSell();
+			refused();
+			Assert.Same(worn, PlayerInventory.GetItemByUID(worn.UID));
+			UI_Utill.Destroy<PopEquipItemInfo>(false);
+			Press(Slot(inven.m_itemList, weapon), inven.m_itemList.OnClickItem);
+			PopEquipItemInfo info = Opened<PopEquipItemInfo>("the weapon");
+			Check(info.m_togLock, info.OnToggleLock);
+			m_Host.Until(() => weapon.is_lock, "the lock");
+			info.OnClickSell();
+			refused();
+			Assert.Same(weapon, PlayerInventory.GetItemByUID(weapon.UID));
+			Check(info.m_togLock, info.OnToggleLock, false);
+			m_Host.Until(() => !weapon.is_lock, "the unlock");
+			info.OnClickSell();
+			m_Host.Until(() => PlayerInventory.GetItemByUID(weapon.UID) == null, "the sale");
+			Assert.Equal(1000 + weapon.GetPrice(), PlayerHeros.Gold);
+
+			// Two skill books at the exchange, each for three stones and 500 gold.
+			inven.OnClickExchange();
+			PopExchangeShop exchange = Opened<PopExchangeShop>("the exchange");
+			Press(exchange.m_exchangeList.m_ListView.GetItem(0), exchange.OnClickSlot);
+			exchange.OnClickPlus();
+			Frames();
+			int gold = PlayerHeros.Gold;
+			exchange.OnClickExchange();
+			m_Host.Until(() => Count("skill_book_1") == books + 2, "the trade");
+			Assert.Equal(stones - 6, Count("upgrade_stone_1"));
+			Assert.Equal(gold - 1000, PlayerHeros.Gold);
+
+			// The weapon bag's next step, for crystals (the expand the inventory's bag count offers).
+			ExpandInfo step = InvenExpandData.GetNext("Weapon");
+			int slots = PlayerHeros.Account.inven_weapon.MaxSize;
+			SetWallet(PlayerHeros.Gold, step.Cost);
+			PopSlotExpand.Pop("Weapon", inven).OnClickByCrystal();
+			m_Host.Until(() => PlayerHeros.Account.inven_weapon.MaxSize == slots + step.Add, "the bag expand");
+			Assert.Equal(0, PlayerHeros.Crystal);
+		}
+
+		[Fact]
 		public void ShopSellsForGoldAndCrystalsUntilSoldOut()
 		{
 			Lobby().OnBtnShop();
@@ -249,6 +390,64 @@ namespace Tests
 			m_Host.Until(() => PlayerHeros.Gold != gold, "the gold");
 			Assert.Equal(gold + bag.Items[0].Amount, PlayerHeros.Gold);
 			Assert.Equal(20 - bag.Prices[0].Price, PlayerHeros.Crystal);
+		}
+
+		[Fact]
+		public void CashProductThroughBillingAnswersUnpaid()
+		{
+			LobbyUIPanel lobby = Lobby();
+			SetWallet(0, 0);
+			Func<bool> asked = () => { lock (m_Host.Web.StateLock) return Server.PaymentCode != null; };
+			Action unpaid = () =>
+			{
+				m_Host.Until(asked, "the payment request");
+				Frames();
+				Assert.Equal(0, PlayerHeros.Crystal);
+				Assert.Empty(OpenIAB.Consumed);
+				lock (m_Host.Web.StateLock)
+				{
+					Assert.Equal(0, Server.FreeCrystal + Server.CashCrystal);
+					Server.PaymentCode = null;
+				}
+			};
+			lobby.OnBtnShop();
+			PopShop shop = Opened<PopShop>("the shop");
+			Tab(shop.m_togCrystal, "KEY_Crystal", shop.OnClickToggle);
+			m_Host.Until(() => shop.m_crystalList.m_ListView.GetItem(0)?.GetComponent<ShopProductCardCrystal>().m_Info != null, "the crystal products");
+			shop.m_crystalList.m_ListView.GetItem(0).GetComponent<ShopProductCardCrystal>().OnClickBuy();
+			unpaid();
+			shop.OnClosePopup();
+
+		}
+
+		[Fact]
+		public void MonthAndNewbiePackagesThroughBillingAnswerUnpaid()
+		{
+			LobbyUIPanel lobby = Lobby();
+			SetWallet(0, 0);
+			Assert.True(lobby.m_btnNewbiePackage.activeSelf);	// within the newbie window
+			foreach (Action button in new Action[] { lobby.OnBtnPackage, lobby.OnBtnNewbiePackage })
+			{
+				m_Host.Until(() => UnityEngine.Object.FindObjectOfType<PopShop>() == null && !AutoFade.isFading, "the shop closed");
+				Frames(25);	// the cards' double-tap guard
+				button();	// the shop opens on the package, whose card opens its confirm
+				PopShop shop = Opened<PopShop>("the packages");
+				Tab(shop.m_togPackage, "KEY_Package", shop.OnClickToggle);
+				if (button == lobby.OnBtnPackage)
+					Opened<PopPriceConfirmMonthly>("the month package").OnOK();
+				else
+					Opened<PopPriceConfirmNewbie>("the newbie package").OnOK();
+				m_Host.Until(() => { lock (m_Host.Web.StateLock) return Server.PaymentCode != null; }, "the payment request");
+				Frames();
+				Assert.Equal(0, PlayerHeros.Crystal);
+				Assert.False(PlayerHeros.Account.month_card.is_apply || PlayerHeros.Account.newbie_card.is_apply);
+				lock (m_Host.Web.StateLock)
+				{
+					Assert.Equal(0, Server.FreeCrystal + Server.CashCrystal);
+					Server.PaymentCode = null;
+				}
+				shop.OnClosePopup();
+			}
 		}
 
 		[Fact]
@@ -318,6 +517,21 @@ namespace Tests
 			m_Host.Until(() => PlayerInventory.MakeWeaponList().Count == weapons + 1, "the sword");
 			lock (m_Host.Web.StateLock)
 				Assert.Empty(Server.Mails);
+		}
+
+		[Fact]
+		public void ItemProduceReceiptFromTheLobbyButton()
+		{
+			m_Host.SignIn();
+			lock (m_Host.Web.StateLock)
+				Server.ProducedAt["CreateRyeBread"] = DateTime.UtcNow.AddHours(-2);	// two loaves baked since the last receipt
+			LobbyUIPanel lobby = Lobby();
+			int bread = Count("rye_bread");
+			Transform button = null;
+			m_Host.Until(() => (button = lobby.m_npcProduceBtnGrid.transform.Find("CreateRyeBread")) != null && button.gameObject.activeSelf, "the baker's button");
+			Press(button.gameObject, lobby.OnBtnProduceItem);
+			Opened<PopItemGetList>("the received goods");
+			Assert.Equal(bread + 2, Count("rye_bread"));
 		}
 	}
 }

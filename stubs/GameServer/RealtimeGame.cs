@@ -26,7 +26,7 @@ namespace GameServer
 		}
 
 		private class FieldMob { public int ObjectId, Level, Grade, GroupId; public string Id; public double[] Pos; public bool Battled; public List<JsonData> Battle; }
-		private class FieldItem { public int ObjectId, Index, Count; public string Id; public bool Dug; }
+		private class FieldItem { public int ObjectId, Index, Count; public string Id; public bool Dug; public FieldObjectTypes Type; }
 
 		private class Field
 		{
@@ -88,7 +88,8 @@ namespace GameServer
 			On(PacketIds.ZP_GET_CHANNEL_LIST, OnChannelList);
 			m_Server.Register(PacketIds.ZP_CHAT_EVENT, (s, p) => Locked(() => OnChat(s, p)));	// in place of the bare service's relay to all
 			On(PacketIds.ZP_JOIN_CHANNEL, OnJoinChannel);
-			On(PacketIds.ZP_CHANNEL_INFO, (s, p, d) => Reply(s, p, PacketIds.ZSP_CHANNEL_INFO, Ok("ch_id", d.GetString("ch_id"), "user_list", Users(d.GetString("ch_id")))));
+			On(PacketIds.ZP_CHANNEL_INFO, (s, p, d) => Reply(s, p, PacketIds.ZSP_CHANNEL_INFO, Ok("channel", WebApiServer.Obj("ch_id", d.GetString("ch_id"),
+				"user_list", WebApiServer.Arr(Others(x => x.Channel == d.GetString("ch_id"), s).Select(o => (object)UserJson(o)))))));
 			On(PacketIds.ZP_ENTER_FIELD_SERVICE, OnEnterField);
 			On(PacketIds.ZP_LEAVE_FIELD_SERVICE, (s, p, d) => { Leave(s); Reply(s, p, PacketIds.ZSP_LEAVE_FIELD_SERVICE, Ok()); });
 			On(PacketIds.ZP_FIELD_PLAYER_SPAWN, OnSpawn);
@@ -217,11 +218,6 @@ namespace GameServer
 		#endregion
 
 		#region Channels
-
-		private JsonData Users(string channel)
-		{
-			return WebApiServer.Arr(m_Players.Where(kv => kv.Value.Channel == channel && kv.Key.IsLoggedIn).Select(kv => (object)UserJson(kv.Key)));
-		}
 
 		private JsonData UserJson(RealtimeSession s)
 		{
@@ -401,7 +397,8 @@ namespace GameServer
 					field.Mobs.Add(new FieldMob { ObjectId = m_NextId++, Id = mob.GetString("Id"), GroupId = g.GetInt("Id"), Level = g.GetInt("MonsterMaxLv"), Grade = g.GetInt("Grade"), Pos = pos,
 						Battle = mob.GetArray("BattleMonsters").ListData.Cast<JsonData>().ToList() });
 				foreach (JsonData r in g.GetArray("FieldItemRewards").ListData)
-					field.Items.Add(new FieldItem { ObjectId = m_NextId++, Index = index++, Id = r.GetString("Id"), Count = Math.Max(1, r.GetInt("Count")) });
+					field.Items.Add(new FieldItem { ObjectId = m_NextId++, Index = index++, Id = r.GetString("Id"), Count = Math.Max(1, r.GetInt("Count")),
+						Type = (FieldObjectTypes)Enum.Parse(typeof(FieldObjectTypes), r.GetString("ObjectType") ?? "Herb") });
 			}
 			me.Field = field;
 			me.Dungeon = -1;
@@ -427,7 +424,7 @@ namespace GameServer
 				"monsters", WebApiServer.Arr(me.Field.Mobs.Select(m => (object)MobJson(m)))));
 			// The field's gatherables spawn on the player's dummies (the map data's items are dungeon tiles).
 			foreach (FieldItem i in me.Field.Items.Where(i => !i.Dug))
-				Reply(s, p, PacketIds.ZP_FIELD_ITEM_RESPAWN, Ok("index", i.Index, "id", i.Id, "type", (int)FieldObjectTypes.Herb));
+				Reply(s, p, PacketIds.ZP_FIELD_ITEM_RESPAWN, Ok("index", i.Index, "id", i.Id, "type", (int)i.Type));
 			foreach (RealtimeSession o in Others(x => x.Field == me.Field, s))
 				Reply(o, p, PacketIds.ZSP_FIELD_EVENT_JOIN, Ok("plr", MeJson(s)));
 		}
