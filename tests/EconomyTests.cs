@@ -141,6 +141,8 @@ namespace Tests
 		[Fact]
 		public void HeroGrowthSpendsAnExpPotionAndGold()
 		{
+			m_Host.Start(newDevice: true);	// a new hero, below the top level whatever the other tests' duels gave
+			m_Host.SignIn();
 			CPlayer hero = PlayerHeros.Player;
 			int exp = hero.Status.EXP;
 			PopMyDetailInfo detail = Detail(hero);

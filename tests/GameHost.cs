@@ -60,7 +60,10 @@ namespace Tests
 				UserAccount.ClearSavingAccount();
 			UnityHost.SceneLoader = Program.MakeScene;
 			Until(() => !AutoFade.isFading, "the fade under way");	// the Splash's own fade to Login is refused mid-fade
-			ClientNet.webSocket?.Disconnect();	// a start has no real-time connection yet
+			ClientNet.webSocket?.Disconnect();	// a start has no real-time connection yet, nor the last player's items
+			PlayerInventory.Clear();
+			PlayerAllyCharacterList.Clear();
+			PlayerPartyManager.Clear();
 			UnityHost.LoadScene("Splash");
 		}
 
