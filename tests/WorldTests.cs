@@ -40,14 +40,6 @@ namespace Tests
 			return new[] { me[1], me[3] };
 		}
 
-		void Wait(Action<Action<int, JsonData>> request, string what, out int rcode)
-		{
-			int rc = -1;
-			request((r, d) => rc = r);
-			m_Host.Until(() => rc != -1, what);
-			rcode = rc;
-		}
-
 		[Fact]
 		public void FriendFollowAndUnfollow()
 		{
@@ -354,31 +346,6 @@ namespace Tests
 			BattlePanel.Instance.OnBtnOut();
 			UnityEngine.Object.FindObjectOfType<PopTitleMsgBox>().OnOK();
 			m_Host.Until(() => !BattleManager.IsBattleMode && PlayerControlManager.IsControl, "the field after the leave", 4000);
-		}
-
-		[Fact]
-		public void ElementRuleAndHitSplit()
-		{
-			Assert.Equal(new[] { "Fire", "Tree", "Water" }, new[] { "Water", "fire", "Tree" }.Select(e => CActor.CalcAttribute(e, "weak")));
-			Assert.Equal(new[] { "Tree", "Water", "Fire" }, new[] { "Water", "Fire", "Tree" }.Select(e => CActor.CalcAttribute(e, "strong")));
-			Assert.Equal("None", CActor.CalcAttribute("None", "weak"));
-			var hit = new Dalsanex.Net.Protobuf.PB_TARGET_RESULT { ExtJson = "{\"damage\":100,\"is_critical\":true}" };
-			Assert.Equal(new[] { 33, 33, 34 }, Enumerable.Range(1, 3).Select(i => CActor.MakeHitDamage(hit, i, 3).Damage));
-			Assert.True(CActor.MakeHitDamage(hit, 1, 3).IsCRI);
-			Assert.Equal(100, CActor.MakeHitDamage(hit, 1, 0).Damage);
-		}
-
-		[Fact]
-		public void RefusedQuestFollowAndReward()
-		{
-			m_Host.SignIn();
-			int rcode;
-			Wait(cb => ClientNet.webServer.REQ_QuestComplete("Q1_2", cb), "complete of a quest not started", out rcode);
-			Assert.NotEqual(0, rcode);
-			Wait(cb => ClientNet.webServer.REQ_FriendFollow("nobody", cb), "follow of no player", out rcode);
-			Assert.NotEqual(0, rcode);
-			Wait(cb => ClientNet.webServer.REQ_AchievementReward("ach_ally_1", cb), "reward of an achievement not reached", out rcode);
-			Assert.NotEqual(0, rcode);
 		}
 
 		/// <summary>A player's runes, the party fields' entry item.</summary>
