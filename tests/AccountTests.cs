@@ -83,10 +83,14 @@ namespace Tests
 			string token = Server().AuthToken;
 			lock (m_Host.Web.StateLock)
 				Server().AuthToken = GameServer.WebApiServer.NewToken();
+			int refused = 0;
+			Func<string, string, bool> check = m_Host.Realtime.CheckToken;
+			m_Host.Realtime.CheckToken = (u, t) => { bool ok = check(u, t); if (!ok) refused++; return ok; };
 			ClientNet.webSocket.Disconnect();
 			ClientNet.webSocket.LobbyConnect();
-			m_Host.Until(() => m_Host.Realtime.Sessions.Any(x => x.USN == usn && !x.IsLoggedIn), "the refused login");
+			m_Host.Until(() => refused > 0, "the refused login");
 			UnityHost.RunUntil(() => { System.Threading.Thread.Sleep(5); return ClientNet.webSocket.IsConnectSocket; }, 60);	// its answer
+			m_Host.Realtime.CheckToken = check;
 			Assert.False(ClientNet.webSocket.IsConnectSocket);
 			Assert.Null(m_Host.Realtime.FindSession(usn));
 			lock (m_Host.Web.StateLock)

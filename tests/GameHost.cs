@@ -50,7 +50,8 @@ namespace Tests
 		/// <summary>Runs frames until done() holds; fails after maxFrames.</summary>
 		public void Until(Func<bool> done, string what, int maxFrames = 2000)
 		{
-			Assert.True(UnityHost.RunUntil(done, maxFrames), "timed out waiting for " + what);
+			// A frame lasts a millisecond at least, so the real-time service's replies (UDP) have the time to come.
+			Assert.True(UnityHost.RunUntil(() => { if (done()) return true; System.Threading.Thread.Sleep(1); return false; }, maxFrames), "timed out waiting for " + what);
 		}
 
 		/// <summary>The game from its first scene, as the start loads it (a new device keeps no account).</summary>
