@@ -97,6 +97,25 @@ namespace Tests
 			Assert.Equal("Daily Attendance", pop.m_lblTitle.text);
 		}
 
+		[Fact]
+		public void AttendanceRewardComesByMail()
+		{
+			m_Host.Start(newDevice: true);	// a new account, not yet attended today
+			m_Host.SignIn();
+			int gold = PlayerHeros.Gold;
+			LobbyUIPanel.instance.OnBtnAttendance();
+			PopAttendance attendance = null;
+			m_Host.Until(() => (attendance = UnityEngine.Object.FindObjectOfType<PopAttendance>()) != null, "the attendance");
+			attendance.OnClose();
+			LobbyUIPanel.instance.onClickPost();
+			PostSlot slot = null;
+			m_Host.Until(() => (slot = UnityEngine.Object.FindObjectsOfType<PostSlot>().FirstOrDefault(p => p.m_noti != null && p.m_noti.desc == "Daily Attendance")) != null, "the day's reward in the post box");
+			UIButton.current = slot.GetComponent<UIButton>();	// its receive button
+			UnityEngine.Object.FindObjectOfType<PopPost>().OnClickRecv();
+			UIButton.current = null;
+			m_Host.Until(() => PlayerHeros.Gold == gold + 500, "the day's gold");
+		}
+
 		/// <summary>Another player's real-time client (its own connection, logged in by usn).</summary>
 		sealed class Peer : IA2XClientEvent
 		{

@@ -149,7 +149,7 @@ namespace GameServer
 			Route("/event/list", r => Arr(Tables.Rows("event_attend_lists").Select(e => (object)Obj("id", "ev_" + e.GetString("Id"), "type", "DailyAttend",
 				"status", "Active", "start_date", DateTime.Today.ToString("yyyy-MM-dd HH:mm:ss"), "end_date", DateTime.Today.AddDays(30).ToString("yyyy-MM-dd HH:mm:ss"),
 				"ui_banner", Obj("is_display", false), "ribbon_banner", Obj("is_display", false), "metadata", Obj("AttendId", e.GetString("Id"))))));
-			// One step of the attendance cards a day; its rewards are granted on the first visit of the day.
+			// One step of the attendance cards a day; its reward goes to the post box on the first visit of the day.
 			Route("/event/attend", r =>
 			{
 				Account acc = Player(r);
@@ -166,7 +166,10 @@ namespace GameServer
 				if (!today && done < days.Count)
 				{
 					JsonData reward = days[done].Reward;
-					acc.Grant(reward.GetString("Type"), reward.GetString("SubType"), reward.GetString("Id"), reward.GetInt("Amount"), reply);
+					string type = reward.GetString("Type");
+					int amount = reward.GetInt("Amount");
+					acc.AddMail(row.GetString("Title"), type == "Item" ? reward.GetString("SubType") : type, reward.GetString("Id"),
+						type == "Gold" || type == "Crystal" ? 0 : amount, type == "Gold" ? amount : 0, type == "Crystal" ? amount : 0);
 					acc.AttendDays[eventId] = ++done;
 					acc.AttendAt[eventId] = DateTime.UtcNow;
 				}
