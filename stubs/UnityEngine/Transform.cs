@@ -105,7 +105,7 @@ namespace UnityEngine
 				foreach (Transform c in t.m_Children)
 					if (!c.m_Destroyed && c.name == part) { found = c; break; }
 				if (found == null && !t.gameObject.m_Blank) return null;
-				if (found == null) { found = new GameObject(part, t.gameObject.m_Registered) { m_Blank = true }.transform; found.AttachTo(t); }	// a blank asset holds the child looked up
+				if (found == null) found = UnityHost.BlankChild(t, part).transform;	// a blank asset holds the child looked up
 				t = found;
 			}
 			return t;

@@ -146,7 +146,7 @@ namespace UnityEngine
 						f.SetValue(c, v);
 						Transform holder = (v as GameObject)?.transform ?? (v as Component)?.transform;	// a grid the script walks holds the layout's count of children
 						for (int i = 0, n = holder == null ? 0 : LayoutCount(script, t, f.Name); i < n; i++)
-							new GameObject(f.Name + i, go.m_Registered) { m_Blank = true }.transform.AttachTo(holder);
+							BlankChild(holder, f.Name + i);
 					}
 				}
 			s_Wiring.Remove(script);
@@ -155,6 +155,13 @@ namespace UnityEngine
 		}
 		/// <summary>Marks an object a scene or prefab the project does not ship holds: lookups under it answer.</summary>
 		public static GameObject MakeBlank(GameObject go) { go.m_Blank = true; return go; }
+		// A blank child of the parent, registered when the parent is.
+		internal static GameObject BlankChild(Transform parent, string name)
+		{
+			var child = new GameObject(name, parent.gameObject.m_Registered) { m_Blank = true };
+			child.transform.AttachTo(parent);
+			return child;
+		}
 		// A blank child holding the object a field of that type refers to, or a blank asset; other values stay unset.
 		static object BlankValue(GameObject go, string name, Type type, bool awake)
 		{
@@ -165,8 +172,8 @@ namespace UnityEngine
 				return "";	// as Unity serializes a text
 			if (!isGo && (!typeof(Component).IsAssignableFrom(type) || type.IsAbstract || s_Wiring.Contains(type)))
 				return type.IsValueType ? Activator.CreateInstance(type) : null;
-			var child = new GameObject(name, go.m_Registered) { m_Blank = true, m_Wired = true };
-			child.transform.AttachTo(go.transform);
+			GameObject child = BlankChild(go.transform, name);
+			child.m_Wired = true;
 			return isGo ? (object)child : typeof(MonoBehaviour).IsAssignableFrom(type) ? AddBlank(child, type, awake) : awake ? child.AddComponent(type) : child.AttachComponent(type);
 		}
 
@@ -181,8 +188,7 @@ namespace UnityEngine
 			if (Layout(prefab)?.TryGetProperty("children", out var list) != true) return;
 			foreach (var c in list.EnumerateArray())
 			{
-				var child = new GameObject(c.GetProperty("name").GetString(), go.m_Registered) { m_Blank = true };
-				child.transform.AttachTo(go.transform);
+				GameObject child = BlankChild(go.transform, c.GetProperty("name").GetString());
 				if (!c.TryGetProperty("script", out var name)) continue;
 				Component comp = AddBlank(child, FindType(name.GetString()), false);
 				foreach (var p in c.EnumerateObject())

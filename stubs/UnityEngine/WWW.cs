@@ -158,7 +158,7 @@ namespace UnityEngine
 		{
 			lock (typeof(Caching))
 			{
-				if (System.IO.File.Exists(File) && Array.IndexOf(System.IO.File.ReadAllLines(File), url + "#" + version) >= 0) return true;
+				if (IsVersionCached(url, version)) return true;
 				Directory.CreateDirectory(UnityHost.DataFolder);
 				System.IO.File.AppendAllLines(File, new[] { url + "#" + version });
 			}
