@@ -1,8 +1,12 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Net.Http;
 using System.Linq;
 using System.Runtime.CompilerServices;
 using ClientCommon;
+using Dalsanex.Net.Client;
+using fastJSON;
 using GameServer;
 using UnityEngine;
 using Xunit;
@@ -151,6 +155,28 @@ namespace Tests
 		/// <summary>The Lobby is up: its scene and panel, and its real-time login.</summary>
 		public static bool InLobby() { return LobbyScene.Instance != null && LobbyUIPanel.instance != null && ClientNet.webSocket.IsConnectSocket; }
 
+		/// <summary>Another player with a character, made over the web API as its own client would (usn, auth token).</summary>
+		public string[] OtherPlayer()
+		{
+			var http = new HttpClient();
+			Func<string, string[], JsonData> post = (path, form) =>
+			{
+				var fields = new Dictionary<string, string>();
+				for (int i = 0; i < form.Length; i += 2)
+					fields[form[i]] = form[i + 1];
+				string text = http.PostAsync(Web.BaseUrl + path, new FormUrlEncodedContent(fields)).Result.Content.ReadAsStringAsync().Result;
+				JsonData reply = JSON.Parse(text);
+				Assert.Equal(0, reply.GetInt("rcode"));
+				return reply.GetObject("data");
+			};
+			string id = post("/account/deviceCreate", new[] { "platform", "Guest", "platform_id", "" }).GetString("platform_id");
+			JsonData auth = post("/account/auth", new[] { "platform", "Guest", "platform_id", id });
+			string[] me = { "usn", auth.GetString("usn"), "auth_token", auth.GetString("auth_token") };
+			post("/account/create", me.Concat(new[] { "nick_name", "other_" + auth.GetString("usn") }).ToArray());
+			post("/character/create", me.Concat(new[] { "hero_id", HeroData.InfoList[1].Id }).ToArray());
+			return new[] { me[1], me[3] };
+		}
+
 		static T Last<T>() where T : UnityEngine.Object { return UnityEngine.Object.FindObjectsOfType<T>().LastOrDefault(); }
 
 		public void Dispose()
@@ -160,6 +186,43 @@ namespace Tests
 			Realtime.Stop();
 			try { Directory.Delete(UnityHost.DataFolder, true); } catch (IOException) { }
 		}
+	}
+
+	/// <summary>Another player's real-time client (its own connection, logged in by usn).</summary>
+	public sealed class Peer : IA2XClientEvent
+	{
+		public readonly A2XNetClient Client = new A2XNetClient();
+		readonly List<A2XClientMessage> m_Received = new List<A2XClientMessage>();
+
+		public Peer(string usn, string token, int port)
+		{
+			Client.USN = usn;
+			Client.Token = token;
+			Client.Name = "other_" + usn;
+			Client.SetEventSink(this);
+			Client.Connect("127.0.0.1", port);
+		}
+
+		public A2XClientMessage WaitFor(PacketIds id)
+		{
+			var clock = System.Diagnostics.Stopwatch.StartNew();
+			A2XClientMessage found;
+			while ((found = m_Received.FirstOrDefault(m => m.PacketId == id)) == null)
+			{
+				Assert.True(clock.Elapsed.TotalSeconds < 10, "timed out waiting for " + id);
+				Client.Update();
+				System.Threading.Thread.Sleep(5);
+			}
+			m_Received.Remove(found);
+			return found;
+		}
+
+		public void OnReceiveUserMessage(A2XNetClient conn, DalsanexPacket pkt) { m_Received.Add(A2XClientMessage.FromPacket(pkt)); }
+		public void OnConnected(A2XNetClient conn, string strReason) { }
+		public void OnConnectFailed(A2XNetClient conn, string strReason) { }
+		public void OnDisconnect(A2XNetClient conn, string strReason) { }
+		public void OnReceiveProxyMessage(A2XNetClient conn, Lidgren.Network.NetIncomingMessage msg) { }
+		public void OnReceiveSystemMessage(A2XNetClient conn, Lidgren.Network.NetIncomingMessage msg) { }
 	}
 
 	[CollectionDefinition("game")]

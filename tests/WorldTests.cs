@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Net.Http;
 using ClientCommon;
 using Dalsanex.Net.Client;
 using fastJSON;
@@ -18,33 +17,11 @@ namespace Tests
 		readonly GameHost m_Host;
 		public WorldTests(GameHost host) { m_Host = host; }
 
-		/// <summary>Another player with a character, made over the web API as its own client would (usn, auth token).</summary>
-		string[] OtherPlayer()
-		{
-			var http = new HttpClient();
-			Func<string, string[], JsonData> post = (path, form) =>
-			{
-				var fields = new Dictionary<string, string>();
-				for (int i = 0; i < form.Length; i += 2)
-					fields[form[i]] = form[i + 1];
-				string text = http.PostAsync(m_Host.Web.BaseUrl + path, new FormUrlEncodedContent(fields)).Result.Content.ReadAsStringAsync().Result;
-				JsonData reply = JSON.Parse(text);
-				Assert.Equal(0, reply.GetInt("rcode"));
-				return reply.GetObject("data");
-			};
-			string id = post("/account/deviceCreate", new[] { "platform", "Guest", "platform_id", "" }).GetString("platform_id");
-			JsonData auth = post("/account/auth", new[] { "platform", "Guest", "platform_id", id });
-			string[] me = { "usn", auth.GetString("usn"), "auth_token", auth.GetString("auth_token") };
-			post("/account/create", me.Concat(new[] { "nick_name", "other_" + auth.GetString("usn") }).ToArray());
-			post("/character/create", me.Concat(new[] { "hero_id", HeroData.InfoList[1].Id }).ToArray());
-			return new[] { me[1], me[3] };
-		}
-
 		[Fact]
 		public void FriendFollowAndUnfollow()
 		{
 			m_Host.SignIn();
-			string usn = OtherPlayer()[0];
+			string usn = m_Host.OtherPlayer()[0];
 			bool done = false;
 			FriendManager.Follow(usn, () => FriendManager.RequestFollowList(0, false, () => done = true));
 			m_Host.Until(() => done, "follow");
@@ -114,43 +91,6 @@ namespace Tests
 			UnityEngine.Object.FindObjectOfType<PopPost>().OnClickRecv();
 			UIButton.current = null;
 			m_Host.Until(() => PlayerHeros.Gold == gold + 500, "the day's gold");
-		}
-
-		/// <summary>Another player's real-time client (its own connection, logged in by usn).</summary>
-		sealed class Peer : IA2XClientEvent
-		{
-			public readonly A2XNetClient Client = new A2XNetClient();
-			readonly List<A2XClientMessage> m_Received = new List<A2XClientMessage>();
-
-			public Peer(string usn, string token, int port)
-			{
-				Client.USN = usn;
-				Client.Token = token;
-				Client.Name = "other_" + usn;
-				Client.SetEventSink(this);
-				Client.Connect("127.0.0.1", port);
-			}
-
-			public A2XClientMessage WaitFor(PacketIds id)
-			{
-				var clock = System.Diagnostics.Stopwatch.StartNew();
-				A2XClientMessage found;
-				while ((found = m_Received.FirstOrDefault(m => m.PacketId == id)) == null)
-				{
-					Assert.True(clock.Elapsed.TotalSeconds < 10, "timed out waiting for " + id);
-					Client.Update();
-					System.Threading.Thread.Sleep(5);
-				}
-				m_Received.Remove(found);
-				return found;
-			}
-
-			public void OnReceiveUserMessage(A2XNetClient conn, DalsanexPacket pkt) { m_Received.Add(A2XClientMessage.FromPacket(pkt)); }
-			public void OnConnected(A2XNetClient conn, string strReason) { }
-			public void OnConnectFailed(A2XNetClient conn, string strReason) { }
-			public void OnDisconnect(A2XNetClient conn, string strReason) { }
-			public void OnReceiveProxyMessage(A2XNetClient conn, Lidgren.Network.NetIncomingMessage msg) { }
-			public void OnReceiveSystemMessage(A2XNetClient conn, Lidgren.Network.NetIncomingMessage msg) { }
 		}
 
 		/// <summary>The real-time lobby login the lobby starts (LobbyConnect, then the chat service).</summary>
@@ -400,7 +340,7 @@ namespace Tests
 			Assert.Equal(UserAccount.USN, room.leader_usn);
 			Assert.True(PartyGameManager.MyPartyRoomPlayer.is_leader);
 
-			string[] player = OtherPlayer();
+			string[] player = m_Host.OtherPlayer();
 			string other = player[0];
 			GiveRunes(other, 1);
 			var peer = new Peer(other, player[1], m_Host.Realtime.Port);	// the real-time login takes the auth token
