@@ -152,6 +152,24 @@ namespace Tests
 			}, what, 4000);
 		}
 
+		/// <summary>
+		/// The Lobby's quest button, through the lobby tutorials it starts the first times (the focused
+		/// post button, the first quest's lines), up to the field menu it opens.
+		/// </summary>
+		public PopFieldMenu FieldMenu()
+		{
+			LobbyUIPanel.instance.OnBtnQuest();
+			PopFieldMenu menu = null;
+			Until(() =>
+			{
+				if (TutorialManager.curID == "PostBox" && Last<TutorialFocus>() != null && Last<PopPost>() == null)
+					UI_Utill.findGameObjectRecursively(LobbyUIPanel.instance.gameObject, "ButtonPost").SendMessage("OnClick");
+				PopTutorialScript.instance?.OnClickDimmed(null);
+				return (menu = Last<PopFieldMenu>()) != null && TutorialManager.curType == 0;
+			}, "the field menu");
+			return menu;
+		}
+
 		/// <summary>The Lobby is up: its scene and panel, and its real-time login.</summary>
 		public static bool InLobby() { return LobbyScene.Instance != null && LobbyUIPanel.instance != null && ClientNet.webSocket.IsConnectSocket; }
 

@@ -222,9 +222,24 @@ namespace Tests
 		[Fact]
 		public void DungeonDuelOnTheBattlePanel()
 		{
-			LobbyLogin();
+			m_Host.Start(newDevice: true);	// a new player's first quest
+			m_Host.SignIn();
 			DungeonScene old = DungeonScene.Instance;
-			PopQuestDetail.StartQuest(QuestData.GetData("Q1_1"));
+			m_Host.FieldMenu().OnClickScenario();	// the quest popup: its scenario tab, the chapter's tab, the scene, the quest's row, its start
+			PopQuest quests = null;
+			m_Host.Until(() => (quests = UnityEngine.Object.FindObjectOfType<PopQuest>()) != null && !AutoFade.isFading, "the quest popup");
+			Action<UIToggle, Action> tap = (tab, handler) => { tab.value = true; UIToggle.current = tab; handler(); UIToggle.current = null; };
+			tap(quests.m_ScenarioTab, quests.OnClickTabScenario);
+			tap(quests.m_GridTab.GetComponentsInChildren<UIToggle>().First(t => t.value), quests.OnClickChapter);
+			m_Host.Until(() => quests.m_sceneList.m_ListView.GetItem(0) != null, "the chapter's scenes");
+			quests.m_sceneList.m_ListView.GetItem(0).SendMessage("OnClick");
+			m_Host.Until(() => quests.m_questList.GetItem(0) != null, "the scene's quests");
+			quests.m_questList.GetItem(0).SendMessage("OnClick");
+			PopQuestDetail detail = UnityEngine.Object.FindObjectOfType<PopQuestDetail>();
+			Assert.Equal("Slime Hunt", detail.m_lblTitle.text);
+			m_Host.Until(() => TutorialManager.curID == "FirstQuestStart" && UnityEngine.Object.FindObjectOfType<TutorialFocus>() != null, "the start's guide");
+			TutorialFocus.Get().RaiseClickEvent();	// the tap on the focused start button, then its handler
+			detail.OnClickStart();
 			m_Host.Until(() => DungeonScene.Instance != null && DungeonScene.Instance != old && RandomTile.ms_Instance != null, "the quest's dungeon", 4000);
 			Duel(1);
 			CActor hero = PlayerHeros.Player;

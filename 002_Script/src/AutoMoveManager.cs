@@ -116,30 +116,25 @@ public class AutoMoveManager : MonoSingleton<AutoMoveManager>
     }
 
     /// <summary>
-    /// The NPC nearest to the player while a quest is on.
+    /// The NPC who speaks the current quest's NPC lines, when it stands in the scene.
     /// </summary>
     public static CNPC GetQuestNPC()
     {
-        if (QuestManager.m_progressQuestInfo == null || PlayerHeros.Player == null)
+        if (QuestManager.m_progressQuestInfo == null || QuestManager.m_curQuestInfo == null)
             return null;
 
-        CNPC nearest = null;
-        float minDist = float.MaxValue;
+        QuestDialogueInfo dialogue = QuestManager.m_curQuestInfo.GetDialogue("NPC");
+        if (dialogue == null)
+            return null;
+
         foreach (CActor actor in CActor.AllActorList)
         {
             CNPC npc = actor as CNPC;
-            if (npc == null || !npc.gameObject.activeInHierarchy)
-                continue;
-
-            float dist = (npc.Position - PlayerHeros.Player.Position).sqrMagnitude;
-            if (dist < minDist)
-            {
-                minDist = dist;
-                nearest = npc;
-            }
+            if (npc != null && npc.gameObject.activeInHierarchy && npc.Status.ID == dialogue.NpcId)
+                return npc;
         }
 
-        return nearest;
+        return null;
     }
 
     static CMonster Nearest(Predicate<RandomTile.FieldMonsterData> match)
