@@ -173,7 +173,7 @@ namespace Tests
 			JsonData auth = post("/account/auth", new[] { "platform", "Guest", "platform_id", id });
 			string[] me = { "usn", auth.GetString("usn"), "auth_token", auth.GetString("auth_token") };
 			post("/account/create", me.Concat(new[] { "nick_name", "other_" + auth.GetString("usn") }).ToArray());
-			post("/character/create", me.Concat(new[] { "hero_id", HeroData.InfoList[1].Id }).ToArray());
+			post("/character/create", me.Concat(new[] { "hero_id", HeroData.InfoList[1].Id, "gender", "Man" }).ToArray());
 			return new[] { me[1], me[3] };
 		}
 

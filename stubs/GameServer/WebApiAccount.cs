@@ -170,11 +170,8 @@ namespace GameServer
 			});
 			Route("/character/search", r =>
 			{
-				Account me = Player(r);
-				Account other = Accounts.FirstOrDefault(a => a.HasAccount && a.Character != null && a.NickName == r.Str("nick_name"));
-				if (other == null)
-					throw new ApiError(ApiError.NotFound, "no such player");
-				return FriendJson(me, other);
+				Account me = Player(r);	// the players of that nickname; none is an empty list, the client's "no result"
+				return Arr(Players(me).Where(a => a.NickName == r.Str("nick_name")).Select(a => (object)FriendJson(me, a)));
 			});
 
 			Route("/lobby/enter", r =>

@@ -122,13 +122,13 @@ namespace UnityEngine
 		{
 			go.m_Blank = true;
 			Component c = go.AttachComponent(script);
-			s_Wiring.Add(script);	// scripts nest (a scene's panel holds its own widgets); a type already on the path stays empty
+			s_Wiring[script] = c;	// scripts nest (a scene's panel holds its own widgets); a field of a type already on the path refers to that one
 			for (Type t = script; t != typeof(MonoBehaviour) && t != null; t = t.BaseType)
 				foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
 				{
 					Type ft = f.FieldType, et = ft.IsArray ? ft.GetElementType() : ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>) ? ft.GetGenericArguments()[0] : null;
 					object set = f.GetValue(c);	// a list the script starts empty holds what the asset serialized
-					if ((set != null && !(et != null && set is IList held && held.Count == 0)) || f.IsInitOnly || !(f.IsPublic || f.IsDefined(typeof(SerializeField), true))) continue;
+					if ((set != null && !(et != null && set is IList held && held.Count == 0)) || f.IsInitOnly || !(f.IsPublic || f.IsDefined(typeof(SerializeField), true)) || f.IsDefined(typeof(HideInInspector), true)) continue;	// a hidden field is the script's to set
 					if (et != null)
 					{
 						int n = LayoutCount(script, t, f.Name);
@@ -140,7 +140,9 @@ namespace UnityEngine
 						}
 						f.SetValue(c, list);
 					}
-					else if (!s_Wiring.Contains(ft))
+					else if (s_Wiring.ContainsKey(ft))
+						f.SetValue(c, s_Wiring[ft]);	// a child's reference back to the script that holds it
+					else
 					{
 						object v = BlankValue(go, f.Name, ft, awake);
 						f.SetValue(c, v);
@@ -170,7 +172,7 @@ namespace UnityEngine
 				return Resources.BlankAsset(name, type);	// a clip, texture, sound ...
 			if (type == typeof(string))
 				return "";	// as Unity serializes a text
-			if (!isGo && (!typeof(Component).IsAssignableFrom(type) || type.IsAbstract || s_Wiring.Contains(type)))
+			if (!isGo && (!typeof(Component).IsAssignableFrom(type) || type.IsAbstract || s_Wiring.ContainsKey(type)))
 				return type.IsValueType ? Activator.CreateInstance(type) : null;
 			GameObject child = BlankChild(go.transform, name);
 			child.m_Wired = true;
@@ -212,7 +214,7 @@ namespace UnityEngine
 			return layout;
 		}
 		static readonly Dictionary<string, System.Text.Json.JsonElement?> s_Layouts = new Dictionary<string, System.Text.Json.JsonElement?>();
-		static readonly HashSet<Type> s_Wiring = new HashSet<Type>();
+		static readonly Dictionary<Type, Component> s_Wiring = new Dictionary<Type, Component>();
 
 		// ---- registry ----
 		internal static void Register(GameObject go) { s_Objects.Add(go); }

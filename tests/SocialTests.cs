@@ -1,0 +1,175 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Dalsanex.Net.Client;
+using Dalsanex.Net.Constants;
+using Dalsanex.Net.Protobuf;
+using fastJSON;
+using UnityEngine;
+using Xunit;
+
+namespace Tests
+{
+	/// <summary>The social jobs through the Lobby's screens: friends, chat, achievements, the illustrated book and events.</summary>
+	[Collection("game")]
+	public class SocialTests
+	{
+		readonly GameHost m_Host;
+		public SocialTests(GameHost host) { m_Host = host; }
+
+		static T Find<T>() where T : UnityEngine.Object { return UnityEngine.Object.FindObjectOfType<T>(); }
+
+		/// <summary>A toggle of the screen turned on, as NGUI calls its handler.</summary>
+		static void Toggle(Action handler)
+		{
+			UIToggle.current = new GameObject("toggle").AddComponent<UIToggle>();
+			UIToggle.current.value = true;
+			handler();
+			UnityEngine.Object.Destroy(UIToggle.current.gameObject);
+			UIToggle.current = null;
+		}
+
+		/// <summary>The message box the screen shows, closed.</summary>
+		void Refused(string what, string key)
+		{
+			PopTitleMsgBox box = null;
+			m_Host.Until(() => (box = Find<PopTitleMsgBox>()) != null, what);
+			Assert.Equal(key, box._msg.text);
+			box.OnOK();
+			m_Host.Until(() => Find<PopTitleMsgBox>() == null, what + " closed");
+		}
+
+		/// <summary>The profile the list's row of the player opens.</summary>
+		PopOtherInfo Profile(string usn)
+		{
+			FriendSimpleInfo row = null;
+			m_Host.Until(() => (row = UnityEngine.Object.FindObjectsOfType<FriendSimpleInfo>().FirstOrDefault(s => s.GetFriendInfo != null && s.GetFriendInfo.account.usn == usn)) != null, "the player's row");
+			Assert.Equal("other_" + usn, row.m_NickNameLabel.text);
+			row.OnClick();
+			PopOtherInfo profile = null;
+			m_Host.Until(() => (profile = Find<PopOtherInfo>()) != null, "the player's profile");
+			return profile;
+		}
+
+		/// <summary>
+		/// The friends screen: a search by nickname finds the other player, its profile's follow puts it
+		/// in the follow list, its unfollow takes it out; the recent helpers list holds it; a search
+		/// without a name, too short a name or an unknown name is refused.
+		/// </summary>
+		[Fact]
+		public void FriendsSearchFollowAndHelpers()
+		{
+			m_Host.SignIn();
+			string usn = m_Host.OtherPlayer()[0], nick = "other_" + usn;
+			LobbyUIPanel.instance.OnBtnFriends();
+			PopFriends friends = null;
+			m_Host.Until(() => (friends = Find<PopFriends>()) != null, "the friends screen");
+
+			Toggle(friends.OnToggleSearchFriend);
+			friends.m_SearchFriendLabel.text = "";
+			friends.OnClickSearchFriend();
+			Refused("no name", LM.Tr("KEY_InputNickName"));
+			friends.m_SearchFriendLabel.text = "x";
+			friends.OnClickSearchFriend();
+			Refused("too short a name", LM.Tr("KEY_NickNameSearchLengthError", 2));
+			friends.m_SearchFriendLabel.text = "nobody_" + usn;
+			friends.OnClickSearchFriend();
+			Refused("no search result", LM.Tr("KEY_SearchResultMessage"));
+
+			friends.m_SearchFriendLabel.text = nick;
+			friends.OnClickSearchFriend();
+			Profile(usn).OnFollow();
+			m_Host.Until(() => Find<PopOtherInfo>() == null && FriendManager.isFollow(usn), "the follow");
+
+			Toggle(friends.OnToggleRecentHelper);
+			m_Host.Until(() => friends.m_FriendList.friendList.Any(f => f.account.usn == usn), "the helpers list");
+
+			Toggle(friends.OnToggleMyFriend);
+			m_Host.Until(() => friends.m_FriendList.friendList.Any(f => f.account.usn == usn), "the follow list");
+			Assert.Contains("(" + FriendManager.GetList(FriendListType.Follow).Count + "/", friends.m_lblFollow.text);
+			Profile(usn).OnUnfollow();
+			m_Host.Until(() => Find<PopOtherInfo>() == null && !FriendManager.isFollow(usn), "the unfollow");
+			Assert.DoesNotContain(friends.m_FriendList.friendList, f => f.account.usn == usn);
+			friends.OnClosePopup();
+			m_Host.Until(() => Find<PopFriends>() == null, "the friends screen closed");
+		}
+
+		/// <summary>What the chat's input sends, as the player types it and presses enter.</summary>
+		static void Say(ChatDialog chat, string text)
+		{
+			chat.m_Input.value = text;
+			chat.OnSubmit_ChatInput();
+		}
+
+		/// <summary>A line of the chat dialog's list.</summary>
+		static bool Shown(ChatDialog chat, string text) { return chat.m_ChatLists.GetComponentsInChildren<UILabel>().Any(l => l.text == text); }
+
+		static ZSP_CHAT_EVENT Heard(Peer peer) { return WebSocket.CastPacket<ZSP_CHAT_EVENT>(peer.WaitFor(PacketIds.ZSP_CHAT_EVENT)); }
+
+		/// <summary>
+		/// The Lobby's chat with another player of the channel: the line typed reaches it and its line shows
+		/// on the one-line chat; the channel list moves the player to another channel (the current one is
+		/// refused with a notice); a whisper reaches the other player there, one to an unknown name comes
+		/// back as the server's error line.
+		/// </summary>
+		[Fact]
+		public void ChatChannelAndWhisper()
+		{
+			m_Host.SignIn();
+			string[] other = m_Host.OtherPlayer();
+			string nick = "other_" + other[0];
+			var peer = new Peer(other[0], other[1], m_Host.Realtime.Port);
+			ChatDialog chat = LobbyUIPanel.instance.m_chatDlg;
+			try
+			{
+				Assert.Equal(0, peer.WaitFor(PacketIds.ZSP_LOGIN).ReturnCode);
+				m_Host.Until(() => !string.IsNullOrEmpty(WebSocket.channelId), "the lobby's channel");
+				string channel = WebSocket.channelId;
+				var join = new JsonData();
+				join["ch_id"] = channel;
+				peer.Client.SendChannelMsg(PacketIds.ZP_JOIN_CHANNEL, join);
+				Assert.Equal(0, peer.WaitFor(PacketIds.ZSP_JOIN_CHANNEL).ReturnCode);
+
+				chat.m_SimpleChat.OnBtnOpenChat();
+
+				Assert.True(ChatDialog.IsOpened());
+				chat.m_ToggleAll.value = true;	// the tab of every line
+				chat.OnToggleAll();
+				Say(chat, "hello all");
+				Assert.Equal("hello all", Heard(peer).Message);
+				peer.Client.SendObject(DALSANEX_MESSAGE_TYPES.CHANNEL_PACKET, PacketIds.ZP_CHAT_EVENT,
+					new ZP_CHAT_EVENT { Type = (byte)ChatTypes.CHAT_TALK, SourceUSN = other[0], SourceName = nick, Message = "hi there" });
+				m_Host.Until(() => Shown(chat, "hi there"), "the other's line");
+				Assert.Equal("hi there", Heard(peer).Message);	// its own line, as the channel's
+
+				chat.OnBtnChannel();
+				PopChannelList list = null;
+				m_Host.Until(() => (list = Find<PopChannelList>()) != null, "the channel list");
+				list.ChangeChannel();	// the current channel, selected as the list opens
+				Assert.Null(Find<PopTitleMsgBox>());
+				ChannelSlot slot = list.GetComponentsInChildren<ChannelSlot>().First(c => c._info.ch_id != channel);
+				slot.OnClick();
+				list.ChangeChannel();
+				Find<PopTitleMsgBox>().OnOK();
+				m_Host.Until(() => Find<PopChannelList>() == null && WebSocket.channelId == slot._info.ch_id, "the channel change");
+				Assert.Equal("CH : " + slot._info.ch_id, chat.m_ChannelLabel.text);
+				Assert.Equal(0, peer.WaitFor(PacketIds.ZSP_CHANNEL_EVENT_LEAVE).ReturnCode);
+
+				Say(chat, "/d " + nick + " psst");
+				ZSP_CHAT_EVENT whisper = Heard(peer);
+				Assert.Equal((byte)ChatTypes.CHAT_WHISPER, whisper.Type);
+				Assert.Equal("psst", whisper.Message);
+				List<ChatData> lines = ChatManager.ms_ChatDataList[ChatListType.All];
+				m_Host.Until(() => lines.Last().chatType == ChatTypes.CHAT_WHISPERSENT && lines.Last().target_name == nick, "the whisper sent");
+
+				Say(chat, "/d nobody_" + other[0] + " psst");
+				m_Host.Until(() => lines.Last().chatType == ChatTypes.CHAT_ERROR, "the unknown name's error");
+			}
+			finally
+			{
+				peer.Client.Client.Shutdown("");
+				chat.OnBtnClose();
+			}
+		}
+	}
+}
