@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using ClientCommon;
 using Dalsanex.Net.Client;
 using Dalsanex.Net.Constants;
 using Dalsanex.Net.Protobuf;
@@ -170,6 +171,56 @@ namespace Tests
 				peer.Client.Client.Shutdown("");
 				chat.OnBtnClose();
 			}
+		}
+
+		static AchievementSlot Slot(AchievementInfo info) { return UnityEngine.Object.FindObjectsOfType<AchievementSlot>().FirstOrDefault(s => s.m_info == info); }
+
+		/// <summary>The book's icon of an item, and whether it is shown as owned (not greyed).</summary>
+		static bool Owned(string id)
+		{
+			EquipBookIcon icon = UnityEngine.Object.FindObjectsOfType<EquipBookIcon>().First(i => i.ItemInfo != null && i.ItemInfo.Id == id);
+			return icon.GetComponentsInChildren<UIWidget>(true).All(w => w.color == Color.white);
+		}
+
+		/// <summary>
+		/// A new player's achievements: the daily one completed (three wins today) gives its crystals on its
+		/// row's button and then shows no button; the unfinished one shows none. The illustrated book's
+		/// weapon tab shows another job's weapon greyed (not owned), its armor tab the hero's own armor as owned,
+		/// its ally tab the allies.
+		/// </summary>
+		[Fact]
+		public void AchievementRewardAndIllustratedBook()
+		{
+			m_Host.Start(newDevice: true);
+			m_Host.SignIn();
+			AchievementInfo daily = AchievementData.InfoList.First(a => a.Type == "Daily"), ally = AchievementData.InfoList.First(a => a.Type == "Ally");
+			lock (m_Host.Web.StateLock)
+				m_Host.Web.FindByUsn(UserAccount.USN).KillsToday = 3;	// the day's wins its row counts
+			LobbyUIPanel.instance.OnBtnAchievement();
+			m_Host.Until(() => Slot(daily) != null && Slot(daily).m_btnReward.activeSelf, "the daily achievement's reward");
+			Assert.False(Slot(ally).m_btnReward.activeSelf);	// unfinished: no reward to take
+			int crystal = PlayerHeros.Crystal;
+			UIButton.current = Slot(daily).m_btnReward.GetComponent<UIButton>();
+			Find<PopAchievement>().OnClickReward();
+			UIButton.current = null;
+			m_Host.Until(() => PlayerHeros.Crystal == crystal + 10 && !Slot(daily).m_btnReward.activeSelf, "the reward taken");
+			Find<PopAchievement>().OnClosePopup();
+			m_Host.Until(() => Find<PopAchievement>() == null, "the achievements closed");
+
+			PopIllustBook.Pop(LobbyUIPanel.instance);
+			PopIllustBook book = null;
+			m_Host.Until(() => (book = Find<PopIllustBook>()) != null && !AutoFade.isFading, "the illustrated book");
+			List<HeroBaseEquip> gear = HeroData.GetDataByJob(PlayerHeros.Player.Status.JOB).BaseEquipment;
+			Toggle(book.OnToggleWeapon);
+			m_Host.Until(() => UnityEngine.Object.FindObjectsOfType<EquipBookIcon>().Any(i => i.ItemInfo is WeaponInfo), "the weapons");
+			Assert.False(Owned(UnityEngine.Object.FindObjectsOfType<EquipBookIcon>().First(i => i.ItemInfo is WeaponInfo && gear.All(e => e.ItemId != i.ItemInfo.Id)).ItemInfo.Id));
+			Toggle(book.OnToggleArmor);
+			m_Host.Until(() => UnityEngine.Object.FindObjectsOfType<EquipBookIcon>().Any(i => i.ItemInfo is ArmorInfo), "the armors");
+			Assert.True(Owned(gear.First(e => e.Type == "Armor").ItemId));
+			Toggle(book.OnToggleAlly);
+			m_Host.Until(() => UnityEngine.Object.FindObjectsOfType<CharBookIcon>().Any(i => i.gameObject.activeInHierarchy), "the allies");
+			book.OnClosePopup();
+			m_Host.Until(() => Find<PopIllustBook>() == null && !AutoFade.isFading, "the book closed");
 		}
 	}
 }
