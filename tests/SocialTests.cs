@@ -222,5 +222,38 @@ namespace Tests
 			book.OnClosePopup();
 			m_Host.Until(() => Find<PopIllustBook>() == null && !AutoFade.isFading, "the book closed");
 		}
+
+		/// <summary>
+		/// The Lobby's attendance button with an attendance event running: the event's popup (its table row)
+		/// comes before the daily one, stamps the day and shows its result; its reward waits in the post box
+		/// once, a second visit the same day gives none.
+		/// </summary>
+		[Fact]
+		public void EventAttendanceFromTheLobby()
+		{
+			m_Host.Start(newDevice: true);
+			m_Host.SignIn();
+			EventAttendInfo row = EventAttendData.InfoList.First(e => e.Cards.Count == 1);
+			for (int visit = 0; visit < 2; visit++)
+			{
+				LobbyUIPanel.instance.OnBtnAttendance();
+				PopAttendanceEvent attend = null;
+				PopAttendanceResult stamp = null;
+				m_Host.Until(() => (attend = Find<PopAttendanceEvent>()) != null, "the event's attendance");
+				Assert.Equal(row.Desc, attend.m_lblTopDesc.text);
+				m_Host.Until(() => (stamp = Find<PopAttendanceResult>()) != null, "the day's stamp");
+				stamp.OnClose();
+				attend.OnClose();
+				PopAttendance daily = null;
+				m_Host.Until(() => (daily = Find<PopAttendance>()) != null, "the daily attendance after it");
+				daily.OnClose();
+				m_Host.Until(() => Find<PopAttendance>() == null && Find<PopAttendanceEvent>() == null, "the attendance closed");
+			}
+			LobbyUIPanel.instance.onClickPost();
+			m_Host.Until(() => UnityEngine.Object.FindObjectsOfType<PostSlot>().Any(p => p.m_noti != null), "the post box");
+			Assert.Single(UnityEngine.Object.FindObjectsOfType<PostSlot>(), p => p.m_noti != null && p.m_noti.desc == row.Title);
+			Find<PopPost>().OnClose();
+			m_Host.Until(() => Find<PopPost>() == null, "the post box closed");
+		}
 	}
 }

@@ -10,69 +10,12 @@ using Xunit;
 
 namespace Tests
 {
-	/// <summary>The world's jobs: quests, friends, achievements, book, attendance, dungeon battle, open field and parties.</summary>
+	/// <summary>The world's jobs: quests, attendance, dungeon battle, open field and parties.</summary>
 	[Collection("game")]
 	public class WorldTests
 	{
 		readonly GameHost m_Host;
 		public WorldTests(GameHost host) { m_Host = host; }
-
-		[Fact]
-		public void FriendFollowAndUnfollow()
-		{
-			m_Host.SignIn();
-			string usn = m_Host.OtherPlayer()[0];
-			bool done = false;
-			FriendManager.Follow(usn, () => FriendManager.RequestFollowList(0, false, () => done = true));
-			m_Host.Until(() => done, "follow");
-			Assert.True(FriendManager.isFollow(usn));
-			Assert.Equal("other_" + usn, FriendManager.GetList(FriendListType.Follow).First(f => f.account.usn == usn).account.nick_name);
-
-			done = false;
-			FriendManager.Unfollow(usn, () => FriendManager.RequestFollowList(0, false, () => done = true));
-			m_Host.Until(() => done, "unfollow");
-			Assert.False(FriendManager.isFollow(usn));
-		}
-
-		[Fact]
-		public void AchievementRewardBookAndAttendance()
-		{
-			m_Host.SignIn();
-			lock (m_Host.Web.StateLock)
-				m_Host.Web.FindByUsn(UserAccount.USN).KillsToday = 3;	// three wins today complete the daily one
-			AchievementInfo daily = AchievementData.InfoList.First(a => a.Type == "Daily");
-			bool got = false;
-			AchievementManager.ReqData(false, () => got = true);
-			m_Host.Until(() => got, "achievement list");
-			Assert.True(AchievementManager.isHaveReward("Daily"));
-			var slot = (AchievementSlot)UnityHost.AddBlank(new GameObject("slot"), typeof(AchievementSlot));
-			slot.SetData(daily);
-			Assert.True(slot.m_btnReward.activeSelf);
-			UIButton button = slot.m_btnReward.AddComponent<UIButton>();	// the slot's reward button, clicked
-			button.onClick.Add(new EventDelegate(PopAchievement.Pop().OnClickReward));
-			int crystal = PlayerHeros.Crystal;
-			button.SendMessage("OnClick");
-			m_Host.Until(() => AchievementManager.CurState(daily) == AC_CurType.PROGRESS, "achievement reward");
-			Assert.True(PlayerHeros.Crystal > crystal);
-			Assert.False(AchievementManager.isHaveReward("Daily"));
-
-			List<string> weapons = null;
-			PlayerInventory.GetOwnedWeaponList(l => weapons = l);
-			m_Host.Until(() => weapons != null, "book list");
-			Assert.Contains(HeroData.InfoList[0].BaseEquipment.First(e => e.Type == "Weapon").ItemId, weapons);
-
-			got = false;
-			MonoSingleton<GameEventManager>.instance.ReqData(() => got = true);
-			m_Host.Until(() => got, "event list");
-			GameEventManager.DailyAttendMeta attend = GameEventManager.GetDailyAttendInfo();
-			Assert.Equal("attend_1", attend.AttendId);
-			PopAttendance pop = null;
-			bool answered = false;
-			MonoSingleton<PlayerHeros>.instance.StartCoroutine(PopAttendance.Pop(p => { pop = p; answered = true; }));
-			m_Host.Until(() => answered, "attendance");
-			Assert.NotNull(pop);
-			Assert.Equal("Daily Attendance", pop.m_lblTitle.text);
-		}
 
 		[Fact]
 		public void AttendanceRewardComesByMail()
@@ -81,6 +24,10 @@ namespace Tests
 			m_Host.SignIn();
 			int gold = PlayerHeros.Gold;
 			LobbyUIPanel.instance.OnBtnAttendance();
+			PopAttendanceEvent attendEvent = null;	// the attendance event's popup and its stamp come first
+			m_Host.Until(() => (attendEvent = UnityEngine.Object.FindObjectOfType<PopAttendanceEvent>()) != null && UnityEngine.Object.FindObjectOfType<PopAttendanceResult>() != null, "the event's attendance");
+			UnityEngine.Object.FindObjectOfType<PopAttendanceResult>().OnClose();
+			attendEvent.OnClose();
 			PopAttendance attendance = null;
 			m_Host.Until(() => (attendance = UnityEngine.Object.FindObjectOfType<PopAttendance>()) != null, "the attendance");
 			attendance.OnClose();

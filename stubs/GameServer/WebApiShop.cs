@@ -146,7 +146,8 @@ namespace GameServer
 			});
 			Route("/test/billing", r => { Player(r); throw new ApiError(ApiError.Unpaid, "no purchase was made"); });
 
-			Route("/event/list", r => Arr(Tables.Rows("event_attend_lists").Select(e => (object)Obj("id", "ev_" + e.GetString("Id"), "type", "DailyAttend",
+			// An attendance row of step cards is the daily attendance (its popup pages the steps), one of a single card an event's (its popup reads that card).
+			Route("/event/list", r => Arr(Tables.Rows("event_attend_lists").Select(e => (object)Obj("id", "ev_" + e.GetString("Id"), "type", Costs(e, "Cards").Count() > 1 ? "DailyAttend" : "EventAttend",
 				"status", "Active", "start_date", DateTime.Today.ToString("yyyy-MM-dd HH:mm:ss"), "end_date", DateTime.Today.AddDays(30).ToString("yyyy-MM-dd HH:mm:ss"),
 				"ui_banner", Obj("is_display", false), "ribbon_banner", Obj("is_display", false), "metadata", Obj("AttendId", e.GetString("Id"))))));
 			// One step of the attendance cards a day; its reward goes to the post box on the first visit of the day.
