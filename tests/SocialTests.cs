@@ -53,15 +53,19 @@ namespace Tests
 		}
 
 		/// <summary>
-		/// The friends screen: a search by nickname finds the other player, its profile's follow puts it
-		/// in the follow list, its unfollow takes it out; the recent helpers list holds it; a search
-		/// without a name, too short a name or an unknown name is refused.
+		/// The friends screen with another player who follows: a search by nickname finds it, its profile's
+		/// follow puts it in the follow list, its unfollow takes it out; the recent helpers, followers and
+		/// recommended lists hold it; a search without a name, too short a name or an unknown name is refused.
 		/// </summary>
 		[Fact]
 		public void FriendsSearchFollowAndHelpers()
 		{
 			m_Host.SignIn();
-			string usn = m_Host.OtherPlayer()[0], nick = "other_" + usn;
+			string[] other = m_Host.OtherPlayer();
+			string usn = other[0], nick = "other_" + usn;
+			var follow = new Dictionary<string, string> { { "usn", usn }, { "auth_token", other[1] }, { "following", UserAccount.USN } };
+			using (var http = new System.Net.Http.HttpClient())	// the other player follows, from its own client
+				Assert.Contains("\"rcode\":0", http.PostAsync(m_Host.Web.BaseUrl + "/friend/follow", new System.Net.Http.FormUrlEncodedContent(follow)).Result.Content.ReadAsStringAsync().Result);
 			LobbyUIPanel.instance.OnBtnFriends();
 			PopFriends friends = null;
 			m_Host.Until(() => (friends = Find<PopFriends>()) != null, "the friends screen");
@@ -84,6 +88,8 @@ namespace Tests
 
 			Toggle(friends.OnToggleRecentHelper);
 			m_Host.Until(() => friends.m_FriendList.friendList.Any(f => f.account.usn == usn), "the helpers list");
+			Toggle(friends.OnClickFollowerCheck);
+			m_Host.Until(() => friends.m_FriendList.friendList.Any(f => f.account.usn == usn && f.friend.is_follow), "the followers list");
 
 			Toggle(friends.OnToggleMyFriend);
 			m_Host.Until(() => friends.m_FriendList.friendList.Any(f => f.account.usn == usn), "the follow list");
@@ -91,6 +97,8 @@ namespace Tests
 			Profile(usn).OnUnfollow();
 			m_Host.Until(() => Find<PopOtherInfo>() == null && !FriendManager.isFollow(usn), "the unfollow");
 			Assert.DoesNotContain(friends.m_FriendList.friendList, f => f.account.usn == usn);
+			Toggle(friends.OnToggleRecommandFriend);
+			m_Host.Until(() => friends.m_FriendList.friendList.Any(f => f.account.usn == usn), "the recommended players");
 			friends.OnClosePopup();
 			m_Host.Until(() => Find<PopFriends>() == null, "the friends screen closed");
 		}
@@ -109,7 +117,7 @@ namespace Tests
 
 		/// <summary>
 		/// The Lobby's chat with another player of the channel: the line typed reaches it and its line shows
-		/// on the one-line chat; the channel list moves the player to another channel (the current one is
+		/// in the chat's list; the channel list moves the player to another channel (the current one is
 		/// refused with a notice); a whisper reaches the other player there, one to an unknown name comes
 		/// back as the server's error line.
 		/// </summary>
@@ -131,8 +139,7 @@ namespace Tests
 				peer.Client.SendChannelMsg(PacketIds.ZP_JOIN_CHANNEL, join);
 				Assert.Equal(0, peer.WaitFor(PacketIds.ZSP_JOIN_CHANNEL).ReturnCode);
 
-				chat.m_SimpleChat.OnBtnOpenChat();
-
+				chat.m_SimpleChat.OnBtnOpenChat();	// the Lobby's one-line chat, touched
 				Assert.True(ChatDialog.IsOpened());
 				chat.m_ToggleAll.value = true;	// the tab of every line
 				chat.OnToggleAll();
@@ -163,8 +170,8 @@ namespace Tests
 				List<ChatData> lines = ChatManager.ms_ChatDataList[ChatListType.All];
 				m_Host.Until(() => lines.Last().chatType == ChatTypes.CHAT_WHISPERSENT && lines.Last().target_name == nick, "the whisper sent");
 
-				Say(chat, "/d nobody_" + other[0] + " psst");
-				m_Host.Until(() => lines.Last().chatType == ChatTypes.CHAT_ERROR, "the unknown name's error");
+				Say(chat, "/d nobody_" + other[0] + " anyone there");
+				m_Host.Until(() => lines.Last().chatType == ChatTypes.CHAT_ERROR && Shown(chat, "anyone there"), "the unknown name's error");
 			}
 			finally
 			{
