@@ -216,8 +216,9 @@ namespace Tests
 
 		/// <summary>
 		/// A dungeon duel on the battle panel: the skill's icon with too little mana selects nothing,
-		/// a basic attack on an enemy cell hits its monster and earns mana, the skill then costs its
-		/// gauge, the monsters' turn hits the team, and the won duel pays gold and counts the quest.
+		/// a basic attack on an enemy cell hits its monster and earns mana and fury, the skill then costs its
+		/// gauge, the full fury's team skill button casts on a cell and hits every monster, the monsters'
+		/// turn hits the team, and the won duel pays gold and counts the quest.
 		/// </summary>
 		[Fact]
 		public void DungeonDuelOnTheBattlePanel()
@@ -249,8 +250,15 @@ namespace Tests
 			TouchCell(target);
 			m_Host.Until(() => hero.Stats.Mana == 0, "the skill's cost");
 			m_Host.Until(() => target.Member.Actor.Stats.HP < before || target.Member.IsDied, "the skill's hit");
-			while (NextTurn())
-				TouchCell(LivingEnemyCell());
+			Assert.True(NextTurn());
+			Assert.True(Group.MaxFury > 0 && Group.Fury == Group.MaxFury, "the attacks filled the fury");
+			BattlePanel.Instance.OnBtnTeamSKill();
+			var living = BattleManager.instance.GetCellList(BattleCell.TeamTypes.Enemy).Values.Where(c => c.Member != null && !c.Member.IsDied).ToDictionary(c => c.Member, c => c.Member.Actor.Stats.HP);
+			TouchCell(LivingEnemyCell());
+			m_Host.Until(() => Group.Fury == 0 && living.All(m => m.Key.IsDied || m.Key.Actor.Stats.HP < m.Value), "the team skill's cost and its hit on every living monster");
+			do
+				TouchCell(LivingEnemyCell());	// the team skill left the hero its own action
+			while (NextTurn());
 			m_Host.Until(() => PlayerHeros.Gold > gold, "the duel's gold");
 			m_Host.Until(() => QuestManager.m_progressQuestInfoFromG.GetObjective(0).count == 2, "the quest's count");	// both slimes of the duel
 

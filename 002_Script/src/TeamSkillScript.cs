@@ -33,6 +33,7 @@ public class TeamSkillScript : MonoBehaviour
     protected ZSP_CAST_TEAM_SKILL m_Packet;
 
     protected int m_SkillLevel;
+    protected int m_LastHitIndex;
 
     protected bool m_IsLocalTeamSkill = false;
 
@@ -300,6 +301,10 @@ public class TeamSkillScript : MonoBehaviour
             }
         }
 
+        // Hits whose animation key never came are played when the clip ends, as an actor's attack settles.
+        for (int hit = m_LastHitIndex + 1; hit <= m_TSkillVisualInfo.HitCount; hit++)
+            On_EventKey_HIT(string.Format("hit_{0:00}", hit));
+
         // Runs before the casters are reset and the object is destroyed, so the callback still
         // sees the skill in place.
         if (On_EndTeamSkill != null)
@@ -421,6 +426,7 @@ public class TeamSkillScript : MonoBehaviour
 
             return;
         }
+        m_LastHitIndex = hitIndex;
         bool isEndKey_forTimelime = CActor.IsEndKey(key, m_TSkillVisualInfo.HitCount);
 
         List<CActor> targets = MakeMainTargetList(m_Targets);

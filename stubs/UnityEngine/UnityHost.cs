@@ -147,6 +147,8 @@ namespace UnityEngine
 						Transform holder = (v as GameObject)?.transform ?? (v as Component)?.transform;	// a grid the script walks holds the layout's count of children
 						for (int i = 0, n = holder == null ? 0 : LayoutCount(script, t, f.Name); i < n; i++)
 							BlankChild(holder, f.Name + i);
+						if (holder != null && LayoutField(script, t, f.Name)?.ValueKind == System.Text.Json.JsonValueKind.False)
+							holder.gameObject.SetActive(false);	// the asset saves its object inactive
 					}
 				}
 			s_Wiring.Remove(script);
@@ -179,7 +181,7 @@ namespace UnityEngine
 
 		/// <summary>What the project writes down of a placeholder (Placeholders/NAME.json in the resources
 		/// folder, NAME a script or prefab): the count of an array or list field (of an object field: the
-		/// children its object holds), and "script" for a
+		/// children its object holds; false: its object saved inactive), and "script" for a
 		/// prefab whose name is not the script it carries.</summary>
 		internal static string LayoutScript(string prefab) { return Layout(prefab)?.TryGetProperty("script", out var v) == true ? v.GetString() : null; }
 		/// <summary>The children a layout lists ("children": [{"name", "script", field: value ...}]): objects a script finds by walking children.</summary>
@@ -200,9 +202,14 @@ namespace UnityEngine
 		}
 		static int LayoutCount(Type script, Type declaring, string field)
 		{
+			var v = LayoutField(script, declaring, field);
+			return v?.ValueKind == System.Text.Json.JsonValueKind.Number ? v.Value.GetInt32() : 0;
+		}
+		static System.Text.Json.JsonElement? LayoutField(Type script, Type declaring, string field)
+		{
 			foreach (Type t in new[] { script, declaring })
-				if (Layout(t.Name)?.TryGetProperty(field, out var v) == true) return v.GetInt32();
-			return 0;
+				if (Layout(t.Name)?.TryGetProperty(field, out var v) == true) return v;
+			return null;
 		}
 		static System.Text.Json.JsonElement? Layout(string name)
 		{
