@@ -1176,17 +1176,17 @@ public class CActor : MonoBehaviour
     }
 
     /// <summary>
-    /// The visible mark of a state effect, kept on the body dummy until the effect ends.
+    /// The state effect's visual (its SkillEffectVisualData effect) on the body dummy, kept until the
+    /// effect ends; an effect without a visual row shows none.
     /// </summary>
     public void AddStateEffectObject(string effectId, JsonData data)
     {
-        if (m_StateEffectObjects.ContainsKey(effectId))
+        SkillEffectVisualInfo visual = SkillEffectVisualData.GetData(effectId);
+        if (m_StateEffectObjects.ContainsKey(effectId) || visual == null)
             return;
 
-        GameObject mark = new GameObject(effectId);
-        mark.transform.parent = GetDummy("body");
-        mark.transform.localPosition = Vector3.zero;
-        m_StateEffectObjects.Add(effectId, mark);
+        Transform body = GetDummy("body");
+        m_StateEffectObjects.Add(effectId, ResourceDB.CreateInstance(visual.Effect, body.position, body.rotation, body.gameObject));
     }
 
     public void RemoveStateEffectObject(string effectId, JsonData data)
