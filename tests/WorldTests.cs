@@ -179,6 +179,87 @@ namespace Tests
 			m_Host.Until(() => PlayerInventory.GetMaterialCount(herb.Id) == had + 1, "the dig");
 		}
 
+		/// <summary>
+		/// The open field from the Lobby's quest button: the field menu's open field, the world map's
+		/// field, its detail's start, then the bag: the large one the runes do not pay for is marked
+		/// and refused, the small one is bought with the field's runes and the field entered. The
+		/// field menu's exit takes the bag's finds home to the Lobby.
+		/// </summary>
+		[Fact]
+		public void OpenFieldWithABag()
+		{
+			LobbyLogin();
+			UnityHost.SceneLoader = Program.MakeScene;
+			FreeFieldInfo field = FreeFieldData.InfoList[0];
+			int runes = InvenBagData.InfoList[1].RuneValue * field.EntryItem.Amount - 1;	// one short of the large bag
+			if (PlayerInventory.GetMaterialCount(field.EntryItem.Id) < runes)
+				Give(field.EntryItem.Id, runes - PlayerInventory.GetMaterialCount(field.EntryItem.Id));
+			// The quest button leads first through the tutorials it starts: the post box's focused
+			// button, the first quest's lines, whose end opens the field menu.
+			m_Host.Until(() =>
+			{
+				if (PopTutorialScript.instance != null)
+					PopTutorialScript.instance.OnClickDimmed(null);
+				else if (UnityEngine.Object.FindObjectOfType<PopPost>() != null)
+					UnityEngine.Object.FindObjectOfType<PopPost>().OnClose();
+				else if (TutorialManager.curID == "PostBox" && UnityEngine.Object.FindObjectOfType<TutorialFocus>() != null)
+				{
+					UI_Utill.findGameObjectRecursively(LobbyUIPanel.instance.gameObject, "ButtonPost").SendMessage("OnClick");
+					LobbyUIPanel.instance.onClickPost();
+				}
+				else if (TutorialManager.curType == 0 && UnityEngine.Object.FindObjectOfType<PopFieldMenu>() == null && !AutoFade.isFading)
+					LobbyUIPanel.instance.OnBtnQuest();
+				return TutorialManager.curType == 0 && UnityEngine.Object.FindObjectOfType<PopFieldMenu>() != null;
+			}, "the field menu");
+			UnityEngine.Object.FindObjectOfType<PopFieldMenu>().OnClickFreeField();
+			PopOpenField map = null;
+			m_Host.Until(() => (map = UnityEngine.Object.FindObjectOfType<PopOpenField>()) != null && !AutoFade.isFading, "the world map");
+			map.m_WorldButtons.Single(b => b.FieldId == field.Id).OnBtnClick();
+			UnityEngine.Object.FindObjectOfType<PopOpenFieldDetail>().OnClickStart();
+			PopOpenFieldCharge charge = UnityEngine.Object.FindObjectOfType<PopOpenFieldCharge>();
+			Action<int> pick = i =>
+			{
+				charge.m_btnBags[i].SendMessage("OnClick");
+				UIToggle.current = charge.m_btnBags[i];
+				charge.OnClickToggle();
+				UIToggle.current = null;
+			};
+			pick(1);
+			Assert.Equal(Color.red, charge.m_lblCurMaterial.color);	// too few runes
+			var shown = UnityEngine.Object.FindObjectsOfType<PopTitleMsgBox>();
+			charge.OnClickStart();	// pressed all the same: the server refuses it
+			PopTitleMsgBox refusal = null;
+			m_Host.Until(() => (refusal = UnityEngine.Object.FindObjectsOfType<PopTitleMsgBox>().Except(shown).FirstOrDefault()) != null, "the refused start");
+			refusal.OnOK();
+			Assert.Equal(runes, PlayerInventory.GetMaterialCount(field.EntryItem.Id));
+
+			pick(0);
+			Assert.Equal(Color.white, charge.m_lblCurMaterial.color);
+			charge.OnClickStart();
+			m_Host.Until(() => DungeonScene.Instance != null && DungeonScene.IsOpenField && RandomTile.ms_Instance != null && PlayerControlManager.IsControl, "the open field", 4000);
+			Assert.Equal(runes - field.EntryItem.Amount, PlayerInventory.GetMaterialCount(field.EntryItem.Id));
+
+			// The field menu's exit: the bag's finds go home, and the Lobby reopens the world map.
+			DungeonPanel.Instance.OnClick_Option();
+			PopMenu menu = UnityEngine.Object.FindObjectOfType<PopMenu>();
+			UILabel row = null;
+			m_Host.Until(() => (row = UnityEngine.Object.FindObjectsOfType<UILabel>().FirstOrDefault(l => l.text == LM.Tr("KEY_ExitDungeon"))) != null, "the menu's exit row");
+			UIButton button = row.gameObject.AddComponent<UIButton>();
+			button.onClick.Add(new EventDelegate(menu.OnClickBtn));
+			button.SendMessage("OnClick");
+			UnityEngine.Object.FindObjectOfType<PopTitleMsgBox>().OnOK();
+			PopOpenFieldExit exit = null;
+			m_Host.Until(() => (exit = UnityEngine.Object.FindObjectOfType<PopOpenFieldExit>()) != null && !AutoFade.isFading, "the field's result", 4000);
+			exit.OnClosePopup();
+			m_Host.Until(() => UnityEngine.Object.FindObjectOfType<PopRecommendShop>() != null || (SceneManager.GetActiveScene().name == "Lobby" && (map = UnityEngine.Object.FindObjectOfType<PopOpenField>()) != null), "the Lobby's world map", 4000);
+			if (UnityEngine.Object.FindObjectOfType<PopRecommendShop>() != null)	// the shop the game recommends at random on the way
+				UnityEngine.Object.FindObjectOfType<PopRecommendShop>().OnBtnClose();
+			m_Host.Until(() => SceneManager.GetActiveScene().name == "Lobby" && (map = UnityEngine.Object.FindObjectOfType<PopOpenField>()) != null && !AutoFade.isFading, "the Lobby's world map", 4000);
+			Assert.False(DungeonScene.IsOpenField);
+			map.OnClickTown();
+			m_Host.Until(() => UnityEngine.Object.FindObjectOfType<PopOpenField>() == null && !AutoFade.isFading, "the Lobby");
+		}
+
 		static PlayerGroup Group { get { return (PlayerGroup)BattleManager.instance.GetGroup<PlayerGroup>(); } }
 
 		/// <summary>Touches the field monster of the map group into a duel and waits for the player's turn on the battle panel.</summary>

@@ -132,10 +132,12 @@ namespace UnityEngine
 					if (et != null)
 					{
 						int n = LayoutCount(script, t, f.Name);
+						var items = LayoutField(script, t, f.Name);	// as many as given, or the elements' field values
 						IList list = ft.IsArray ? Array.CreateInstance(et, n) : (IList)Activator.CreateInstance(ft);
 						for (int i = 0; i < n; i++)
 						{
 							object e = BlankValue(go, f.Name + i, et, awake);
+							if (items?.ValueKind == System.Text.Json.JsonValueKind.Array && e is Component ec) SetFields(ec, items.Value[i]);
 							if (ft.IsArray) list[i] = e; else list.Add(e);
 						}
 						f.SetValue(c, list);
@@ -180,8 +182,8 @@ namespace UnityEngine
 		}
 
 		/// <summary>What the project writes down of a placeholder (Placeholders/NAME.json in the resources
-		/// folder, NAME a script or prefab): the count of an array or list field (of an object field: the
-		/// children its object holds; false: its object saved inactive), and "script" for a
+		/// folder, NAME a script or prefab): the count of an array or list field, or its elements' values
+		/// (of an object field: the children its object holds; false: its object saved inactive), and "script" for a
 		/// prefab whose name is not the script it carries.</summary>
 		internal static string LayoutScript(string prefab) { return Layout(prefab)?.TryGetProperty("script", out var v) == true ? v.GetString() : null; }
 		/// <summary>The children a layout lists ("children": [{"name", "script", field: value ...}]): objects a script finds by walking children.</summary>
@@ -192,18 +194,22 @@ namespace UnityEngine
 			{
 				GameObject child = BlankChild(go.transform, c.GetProperty("name").GetString());
 				if (!c.TryGetProperty("script", out var name)) continue;
-				Component comp = AddBlank(child, FindType(name.GetString()), false);
-				foreach (var p in c.EnumerateObject())
-				{
-					FieldInfo f = comp.GetType().GetField(p.Name);
-					if (f != null) f.SetValue(comp, f.FieldType.IsEnum ? Enum.Parse(f.FieldType, p.Value.ToString()) : Convert.ChangeType(p.Value.ToString(), f.FieldType));
-				}
+				SetFields(AddBlank(child, FindType(name.GetString()), false), c);
+			}
+		}
+		// A script's serialized values as the layout gives them.
+		static void SetFields(Component comp, System.Text.Json.JsonElement values)
+		{
+			foreach (var p in values.EnumerateObject())
+			{
+				FieldInfo f = comp.GetType().GetField(p.Name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+				if (f != null) f.SetValue(comp, f.FieldType.IsEnum ? Enum.Parse(f.FieldType, p.Value.ToString()) : Convert.ChangeType(p.Value.ToString(), f.FieldType));
 			}
 		}
 		static int LayoutCount(Type script, Type declaring, string field)
 		{
 			var v = LayoutField(script, declaring, field);
-			return v?.ValueKind == System.Text.Json.JsonValueKind.Number ? v.Value.GetInt32() : 0;
+			return v?.ValueKind == System.Text.Json.JsonValueKind.Number ? v.Value.GetInt32() : v?.ValueKind == System.Text.Json.JsonValueKind.Array ? v.Value.GetArrayLength() : 0;
 		}
 		static System.Text.Json.JsonElement? LayoutField(Type script, Type declaring, string field)
 		{
