@@ -158,14 +158,21 @@ namespace Tests
 		/// </summary>
 		public PopFieldMenu FieldMenu()
 		{
-			LobbyUIPanel.instance.OnBtnQuest();
 			PopFieldMenu menu = null;
 			Until(() =>
 			{
-				if (TutorialManager.curID == "PostBox" && Last<TutorialFocus>() != null && Last<PopPost>() == null)
+				if (PopTutorialScript.instance != null)
+					PopTutorialScript.instance.OnClickDimmed(null);
+				else if (Last<PopPost>() != null)
+					Last<PopPost>().OnClose();
+				else if (TutorialManager.curID == "PostBox" && Last<TutorialFocus>() != null)
+				{
 					UI_Utill.findGameObjectRecursively(LobbyUIPanel.instance.gameObject, "ButtonPost").SendMessage("OnClick");
-				PopTutorialScript.instance?.OnClickDimmed(null);
-				return (menu = Last<PopFieldMenu>()) != null && TutorialManager.curType == 0;
+					LobbyUIPanel.instance.onClickPost();
+				}
+				else if (TutorialManager.curType == 0 && Last<PopFieldMenu>() == null && !AutoFade.isFading)
+					LobbyUIPanel.instance.OnBtnQuest();
+				return TutorialManager.curType == 0 && (menu = Last<PopFieldMenu>()) != null;
 			}, "the field menu");
 			return menu;
 		}

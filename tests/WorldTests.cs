@@ -141,24 +141,7 @@ namespace Tests
 			int runes = InvenBagData.InfoList[1].RuneValue * field.EntryItem.Amount - 1;	// one short of the large bag
 			if (PlayerInventory.GetMaterialCount(field.EntryItem.Id) < runes)
 				Give(field.EntryItem.Id, runes - PlayerInventory.GetMaterialCount(field.EntryItem.Id));
-			// The quest button leads first through the tutorials it starts: the post box's focused
-			// button, the first quest's lines, whose end opens the field menu.
-			m_Host.Until(() =>
-			{
-				if (PopTutorialScript.instance != null)
-					PopTutorialScript.instance.OnClickDimmed(null);
-				else if (UnityEngine.Object.FindObjectOfType<PopPost>() != null)
-					UnityEngine.Object.FindObjectOfType<PopPost>().OnClose();
-				else if (TutorialManager.curID == "PostBox" && UnityEngine.Object.FindObjectOfType<TutorialFocus>() != null)
-				{
-					UI_Utill.findGameObjectRecursively(LobbyUIPanel.instance.gameObject, "ButtonPost").SendMessage("OnClick");
-					LobbyUIPanel.instance.onClickPost();
-				}
-				else if (TutorialManager.curType == 0 && UnityEngine.Object.FindObjectOfType<PopFieldMenu>() == null && !AutoFade.isFading)
-					LobbyUIPanel.instance.OnBtnQuest();
-				return TutorialManager.curType == 0 && UnityEngine.Object.FindObjectOfType<PopFieldMenu>() != null;
-			}, "the field menu");
-			UnityEngine.Object.FindObjectOfType<PopFieldMenu>().OnClickFreeField();
+			m_Host.FieldMenu().OnClickFreeField();
 			PopOpenField map = null;
 			m_Host.Until(() => (map = UnityEngine.Object.FindObjectOfType<PopOpenField>()) != null && !AutoFade.isFading, "the world map");
 			map.m_WorldButtons.Single(b => b.FieldId == field.Id).OnBtnClick();
