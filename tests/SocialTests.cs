@@ -191,8 +191,8 @@ namespace Tests
 
 		/// <summary>
 		/// A new player's achievements: the daily one completed (three wins today) gives its crystals on its
-		/// row's button and then shows no button; the unfinished one shows none. The illustrated book's
-		/// weapon tab shows another job's weapon greyed (not owned), its armor tab the hero's own armor as owned,
+		/// row's button and then shows no button; the unfinished one shows none. The illustrated book (the El guide's
+		/// summon row, with soul stones enough): its weapon tab shows another job's weapon greyed (not owned), its armor tab the hero's own armor as owned,
 		/// its ally tab the allies.
 		/// </summary>
 		[Fact]
@@ -214,7 +214,20 @@ namespace Tests
 			Find<PopAchievement>().OnClosePopup();
 			m_Host.Until(() => Find<PopAchievement>() == null, "the achievements closed");
 
-			PopIllustBook.Pop(LobbyUIPanel.instance);
+			// Soul stones enough to summon an ally: the El guide's list offers the summon, whose row opens the book.
+			AllyCharacterInfo summoned = AllyCharacterData.InfoList.First(a => PlayerAllyCharacterList.FindByID(a.Id) == null);
+			lock (m_Host.Web.StateLock)
+				PlayerInventory.AddItem(PlayerHeros.JsonToItem(fastJSON.JSON.Parse(m_Host.Web.FindByUsn(UserAccount.USN).AddItem("Material", SoulStoneData.GetMaterialInfo(summoned).Id, SoulStoneData.GetData(summoned.Grade).SummonSoulstone, null).ToString())), true);
+			LobbyUIPanel.instance.OnClickEl();
+			PopGuideList guides = Find<PopGuideList>();
+			int index = PopGuideList.CurrList.FindIndex(f => f.title == "summon");
+			guides.m_ListView.SetFocus(index, true);	// scrolled to its row
+			m_Host.Until(() => guides.m_ListView.GetItem(index) != null, "the summon's row");
+			GameObject row = guides.m_ListView.GetItem(index);
+			Assert.Equal("summon", UI_Utill.findGameObjectRecursively(row, "LabelTitle").GetComponent<UILabel>().text);
+			UIButton.current = row.transform.Find("Button").GetComponent<UIButton>();
+			guides.OnClickBtn();
+			UIButton.current = null;
 			PopIllustBook book = null;
 			m_Host.Until(() => (book = Find<PopIllustBook>()) != null && !AutoFade.isFading, "the illustrated book");
 			List<HeroBaseEquip> gear = HeroData.GetDataByJob(PlayerHeros.Player.Status.JOB).BaseEquipment;
