@@ -170,13 +170,7 @@ namespace Tests
 			Assert.Equal(runes - field.EntryItem.Amount, PlayerInventory.GetMaterialCount(field.EntryItem.Id));
 
 			// The field menu's exit: the bag's finds go home, and the Lobby reopens the world map.
-			DungeonPanel.Instance.OnClick_Option();
-			PopMenu menu = UnityEngine.Object.FindObjectOfType<PopMenu>();
-			UILabel row = null;
-			m_Host.Until(() => (row = UnityEngine.Object.FindObjectsOfType<UILabel>().FirstOrDefault(l => l.text == LM.Tr("KEY_ExitDungeon"))) != null, "the menu's exit row");
-			UIButton button = row.gameObject.AddComponent<UIButton>();
-			button.onClick.Add(new EventDelegate(menu.OnClickBtn));
-			button.SendMessage("OnClick");
+			FieldMenuRow("KEY_ExitDungeon");
 			UnityEngine.Object.FindObjectOfType<PopTitleMsgBox>().OnOK();
 			PopOpenFieldExit exit = null;
 			m_Host.Until(() => (exit = UnityEngine.Object.FindObjectOfType<PopOpenFieldExit>()) != null && !AutoFade.isFading, "the field's result", 4000);
@@ -188,6 +182,18 @@ namespace Tests
 			Assert.False(DungeonScene.IsOpenField);
 			map.OnClickTown();
 			m_Host.Until(() => UnityEngine.Object.FindObjectOfType<PopOpenField>() == null && !AutoFade.isFading, "the Lobby");
+		}
+
+		/// <summary>The field's menu (the panel's option button), then its row of that label.</summary>
+		void FieldMenuRow(string key)
+		{
+			DungeonPanel.Instance.OnClick_Option();
+			PopMenu menu = UnityEngine.Object.FindObjectOfType<PopMenu>();
+			UILabel row = null;
+			m_Host.Until(() => (row = UnityEngine.Object.FindObjectsOfType<UILabel>().FirstOrDefault(l => l.text == LM.Tr(key))) != null, "the menu's row " + key);
+			UIButton button = row.gameObject.AddComponent<UIButton>();
+			button.onClick.Add(new EventDelegate(menu.OnClickBtn));
+			button.SendMessage("OnClick");
 		}
 
 		static PlayerGroup Group { get { return (PlayerGroup)BattleManager.instance.GetGroup<PlayerGroup>(); } }
@@ -290,14 +296,8 @@ namespace Tests
 
 			// The field's menu offers the quest's completion; its row's click pays the first rewards.
 			m_Host.Until(() => !BattleManager.IsBattleMode && PlayerControlManager.IsControl && !AutoFade.isFading, "the field after the duel", 4000);
-			DungeonPanel.Instance.OnClick_Option();
-			PopMenu menu = UnityEngine.Object.FindObjectOfType<PopMenu>();
-			UILabel row = null;
-			m_Host.Until(() => (row = UnityEngine.Object.FindObjectsOfType<UILabel>().FirstOrDefault(l => l.text == LM.Tr("KEY_QuestComplete"))) != null, "the menu's quest row");
-			UIButton button = row.gameObject.AddComponent<UIButton>();
-			button.onClick.Add(new EventDelegate(menu.OnClickBtn));
 			int crystal = PlayerHeros.Crystal;
-			button.SendMessage("OnClick");
+			FieldMenuRow("KEY_QuestComplete");
 			m_Host.Until(() => UnityEngine.Object.FindObjectOfType<PopQuestResult>() != null && !AutoFade.isFading, "the quest's result", 4000);
 			Assert.Equal(crystal + 10, PlayerHeros.Crystal);	// the first clear's crystals
 			Assert.True(QuestManager.m_progressQuestInfo.is_completed);
