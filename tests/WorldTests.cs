@@ -10,7 +10,7 @@ using Xunit;
 
 namespace Tests
 {
-	/// <summary>The world's jobs: quests, friends, achievements, book, attendance, dungeon battle, open field and parties.</summary>
+	/// <summary>The world's jobs: quests, friends, achievements, book, attendance, dungeon battle and open field.</summary>
 	[Collection("game")]
 	public class WorldTests
 	{
@@ -305,62 +305,6 @@ namespace Tests
 			BattlePanel.Instance.OnBtnOut();
 			UnityEngine.Object.FindObjectOfType<PopTitleMsgBox>().OnOK();
 			m_Host.Until(() => !BattleManager.IsBattleMode && PlayerControlManager.IsControl, "the field after the leave", 4000);
-		}
-
-		/// <summary>A player's runes, the party fields' entry item.</summary>
-		void GiveRunes(string usn, int count)
-		{
-			lock (m_Host.Web.StateLock)
-				m_Host.Web.FindByUsn(usn).AddItem("Material", "event_rune", count, null);
-		}
-
-		[Fact]
-		public void PartyCreateAndJoin()
-		{
-			LobbyLogin();
-			GiveRunes(UserAccount.USN, 1);
-			if (PlayerAllyCharacterList.Find(a => a.Status.ID == "A001") == null)
-			{
-				lock (m_Host.Web.StateLock)	// the ally the party game takes along, summoned from the book
-					m_Host.Web.FindByUsn(UserAccount.USN).AddItem("Material", "soul_a001", 10, null);
-				bool summoned = false;
-				ClientNet.webServer.REQ_BookSummon("A001", (r, d) => { PlayerAllyCharacterList.Add(PlayerHeros.JsonToAllyCharacter(d.GetObject("ally"))); summoned = true; });
-				m_Host.Until(() => summoned, "the ally summon");
-			}
-			int rcode = -1;
-			PartyGameManager.EnterPartyService(ok => ClientNet.webSocket.REQ_CreateParty(true, "PF1", 1, 0, 0, PlayerHeros.Level, (r, d) =>
-			{
-				rcode = r;
-				if (r == 0)
-					MonoSingleton<PartyGameManager>.instance.CreatePartyRoom(d);	// as the create dialog's answer
-			}));
-			m_Host.Until(() => rcode != -1, "party create");
-			Assert.Equal(0, rcode);
-			PartyRoomData room = PartyGameManager.PartyRoomData;
-			Assert.Equal(UserAccount.USN, room.leader_usn);
-			Assert.True(PartyGameManager.MyPartyRoomPlayer.is_leader);
-
-			string[] player = m_Host.OtherPlayer();
-			string other = player[0];
-			GiveRunes(other, 1);
-			var peer = new Peer(other, player[1], m_Host.Realtime.Port);	// the real-time login takes the auth token
-			try
-			{
-				Assert.Equal(0, peer.WaitFor(PacketIds.ZSP_LOGIN).ReturnCode);
-				var join = new JsonData();
-				join["party_id"] = room.party_id;
-				join["level"] = 1;
-				peer.Client.SendPartyMsg(PacketIds.ZP_JOIN_PARTY, join);
-				Assert.Equal(0, peer.WaitFor(PacketIds.ZSP_JOIN_PARTY).ReturnCode);
-				m_Host.Until(() => room.GetPlayer(other) != null, "the join event");
-				Assert.Equal(2, room.players.Count);
-			}
-			finally
-			{
-				peer.Client.Client.Shutdown("");
-				ClientNet.webSocket.REQ_LeaveParty();
-				MonoSingleton<PartyGameManager>.instance.ClearPartyInfo();
-			}
 		}
 	}
 }

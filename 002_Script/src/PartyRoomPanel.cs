@@ -314,7 +314,7 @@ public class PartyRoomPanel : A2X_PopupBase
                     // camera and clears the tags.
                     UnityEngine.Object.Destroy(gameObject);
 
-                    PopPartyField.Pop();
+                    PopPartyField.Pop(null, false);	// no fade of its own: one started inside this fade is refused
                     PlayerControlManager.SetMainCameraEnable(true);
                 });
             }

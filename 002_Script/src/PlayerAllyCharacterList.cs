@@ -60,9 +60,9 @@ public class PlayerAllyCharacterList : MonoSingleton<PlayerAllyCharacterList>
 	}
 
 	/// <summary>
-	/// Passing true deactivates the parent and so hides every ally. Passing false shows them.
+	/// Passing true deactivates the parent and so hides every ally. Passing false (the battle's call) shows them.
 	/// </summary>
-	public static void HideAll(bool isShow = true, bool withDestory = false)
+	public static void HideAll(bool isShow = false, bool withDestory = false)
 	{
 		instance.gameObject.SetActive(!isShow);
 	}

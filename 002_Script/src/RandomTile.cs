@@ -461,6 +461,12 @@ public class RandomTile : MonoBehaviour
 		}
 		monData.BattleEnterState = aMob.GetInt("status");
 		monData.GroupID = aMob.GetInt("group_id");
+		// Its kind (a boss ...), as its map group's line-up names it.
+		M_GroupInfo group = DungeonScene.ms_MapInfo == null ? null : DungeonScene.ms_MapInfo.Groups.Find(g => g.Id == monData.GroupID);
+		M_GroupInfo.Monster line = group == null ? null : group.Monsters.Find(m => m.Id == id);
+		M_BattleMonsterInfo self = line == null ? null : line.BattleMonsters.Find(b => b.Id == id);
+		if (self != null)
+			monster.Type = (MonsterTypes)System.Enum.Parse(typeof(MonsterTypes), self.Type);
 		monster.IsPreemptiveAttack = aMob.GetBool("is_first_attack");
 		monster.BattleObjectId = objectID;
 		monster.Status.LV = aMob.GetInt("level");

@@ -114,6 +114,7 @@ namespace GameServer
 				var hello = m_Server.ReadProto<ZP_QUEST_NPC_HELLO>(p);
 				m_Server.SendProto(s, (DALSANEX_MESSAGE_TYPES)p.PacketType, PacketIds.ZSP_QUEST_NPC_HELLO, new ZSP_QUEST_NPC_HELLO { NPCId = hello.NPCId, NPCStatus = Account(s) == null ? 0 : 1 });
 			}));
+			m_Web.IsOnline = usn => m_Server.FindSession(usn) != null;	// a friend invited to a party is online
 			On(PacketIds.ZP_CREATE_PARTY, OnCreateParty);
 			On(PacketIds.ZP_JOIN_PARTY, (s, p, d) => JoinParty(s, p, m_Parties.FirstOrDefault(x => x.Id == d.GetInt("party_id")), d, PacketIds.ZSP_JOIN_PARTY));
 			On(PacketIds.ZP_LEAVE_PARTY, (s, p, d) => { LeaveParty(s, p); Reply(s, p, PacketIds.ZSP_LEAVE_PARTY, Ok("service_type", (int)ServiceTypes.SERVICE_TYPE_PARTY)); });
@@ -772,8 +773,12 @@ namespace GameServer
 		{
 			JsonData meta;
 			party.Meta.TryGetValue(m, out meta);
+			// The revives left: as many revives of all as the member's crystals pay.
+			JsonData charge = m_Web.Tables.Row("game_variable_lists", "ALL_REVIVE_CRYSTAL_CHARGE");
+			Account acc = Account(m);
+			int revives = acc == null || charge == null ? 0 : acc.Balance("Crystal") / Math.Max(1, int.Parse(charge.GetString("Value")));
 			return WebApiServer.Obj("usn", m.USN, "nick_name", m.Name, "is_leader", party.Members[0] == m, "status", 0, "move_type", 0,
-				"pos", Vec(Get(m).Pos), "tpos", Vec(Get(m).Pos), "meta", meta ?? new JsonData());
+				"pos", Vec(Get(m).Pos), "tpos", Vec(Get(m).Pos), "meta", meta ?? new JsonData(), "battle_meta", WebApiServer.Obj("revival_count", revives));
 		}
 
 		private void Tell(Party party, RealtimeSession except, DalsanexPacket p, PacketIds id, JsonData data)
@@ -944,7 +949,12 @@ namespace GameServer
 			}
 			JsonData entry = Step(party.FieldId, party.Difficulty).GetObject("EntryItem");
 			foreach (RealtimeSession m in party.Members)
-				Account(m).UseMaterial(entry.GetString("Id"), entry.GetInt("Amount"), null);
+			{
+				var paid = new JsonData();
+				Account(m).UseMaterial(entry.GetString("Id"), entry.GetInt("Amount"), paid);
+				Reply(m, p, PacketIds.ZSP_UPDATE_ITEM, Ok("type", "Material", "items", WebApiServer.Arr(paid.GetArray("materials").ListData.Cast<JsonData>()
+					.Select(x => (object)WebApiServer.Obj("item_id", x.GetString("uid"), "count", x.GetInt("count"))))));	// the runes left, as the client keeps them
+			}
 			party.Status = 1;
 			Reply(s, p, PacketIds.ZSP_DUNGEON_ENTER_PARTY, Ok("party", PartyJson(party)));
 			Tell(party, null, p, PacketIds.ZSP_PARTY_EVENT_DUNGEON_ENTER, Ok("party", PartyJson(party)));

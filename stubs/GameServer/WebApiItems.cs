@@ -268,11 +268,12 @@ namespace GameServer
 				group["team_skill"] = id;
 				return Obj("group", group);
 			});
+			const int PartyGroup = 100;	// the party game's own group, beside the five
 			Route("/group/change", r =>
 			{
 				Account acc = Player(r);
 				int num = r.Int("group_num");
-				if (num < 1 || num > 5)
+				if ((num < 1 || num > 5) && num != PartyGroup)
 					throw new ApiError(ApiError.InvalidRequest, "no group " + num);
 				var monsters = JsonData.Empty;
 				foreach (JsonData m in r.Json("monsters").ListData)
@@ -286,7 +287,8 @@ namespace GameServer
 				JsonData old;
 				acc.Groups.TryGetValue(num, out old);
 				acc.Groups[num] = Obj("group_num", num, "monsters", monsters, "team_skill", old == null ? "" : old.GetString("team_skill"));
-				acc.GroupNum = num;
+				if (num != PartyGroup)	// the party game's group is not the one the player picks
+					acc.GroupNum = num;
 				return Obj("groups", Arr(acc.Groups.OrderBy(g => g.Key).Select(g => (object)g.Value)), "account", acc.ToJson());
 			});
 

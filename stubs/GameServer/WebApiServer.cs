@@ -80,6 +80,8 @@ namespace GameServer
 		public const int ServerBlock = 900;
 		/// <summary>The real-time service's port, handed out as lobby_port.</summary>
 		public int RealtimePort;
+		/// <summary>Whether the player is logged in to the real-time service (its game sets it).</summary>
+		public Func<string, bool> IsOnline = usn => false;
 		public Action<string> Log = Console.WriteLine;
 
 		public WebApiServer(ServerSettings settings, GameTables tables)

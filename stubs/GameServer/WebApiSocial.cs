@@ -12,7 +12,9 @@ namespace GameServer
 		{
 			bool isNew;
 			me.NewFollowers.TryGetValue(other.Usn, out isNew);
-			return Obj("account", other.ToJson(), "character", CharacterJson(other), "last_login", (float)(DateTime.UtcNow - other.LastLogin).TotalSeconds,
+			JsonData account = other.ToJson();
+			account["is_online"] = IsOnline(other.Usn);
+			return Obj("account", account, "character", CharacterJson(other), "last_login", (float)(DateTime.UtcNow - other.LastLogin).TotalSeconds,
 				"friend", Obj("is_follow", me.Followings.Contains(other.Usn), "is_follower", other.Followings.Contains(me.Usn), "is_new", isNew));
 		}
 
@@ -255,9 +257,11 @@ namespace GameServer
 			Route("/party/fieldList", r =>
 			{
 				Account acc = Player(r);
+				// Open from two levels under the first step's; the last step is the highest cleared one (the first before any); the table names no days, so every day.
 				return Arr(Tables.Rows("party_field_lists").Select(f => (object)Obj("party_field_id", f.GetString("Id"),
-					"steps", Arr(Costs(f, "Steps").Select((s, i) => (object)Obj("step_id", i, "is_open", acc.Level >= s.GetInt("RecommendLevel") - 2,
-						"rune", acc.MaterialCount(s.GetObject("EntryItem").GetString("Id"))))))));
+					"is_open", acc.Level >= Costs(f, "Steps").First().GetInt("RecommendLevel") - 2,
+					"last_step", Costs(f, "Steps").Select(s => s.GetInt("Step")).Where(n => acc.PartyClears.ContainsKey(f.GetString("Id") + "/" + n)).DefaultIfEmpty(1).Max(),
+					"weekly", Arr(Enumerable.Range(0, 7).Select(d => (object)d)))));
 			});
 			// Ranks of the players by how often they cleared the party field's step.
 			Route("/party/ranks", r =>

@@ -132,17 +132,29 @@ namespace UnityEngine
 					if (et != null)
 					{
 						int n = LayoutCount(script, t, f.Name);
+						var values = LayoutValue(script, t, f.Name);
 						IList list = ft.IsArray ? Array.CreateInstance(et, n) : (IList)Activator.CreateInstance(ft);
 						for (int i = 0; i < n; i++)
 						{
 							object e = BlankValue(go, f.Name + i, et, awake);
+							if (values?.ValueKind == System.Text.Json.JsonValueKind.Array && e is Component ec)
+								SetFields(ec, values.Value[i]);	// an element's own serialized values
 							if (ft.IsArray) list[i] = e; else list.Add(e);
 						}
 						f.SetValue(c, list);
 					}
 					else if (!s_Wiring.Contains(ft))
 					{
-						object v = BlankValue(go, f.Name, ft, awake);
+						// The script the field's object carries (of a type derived from the field's), or what the objects its script's fields hold carry.
+						var named = LayoutValue(script, t, f.Name);
+						string carried = named?.ValueKind == System.Text.Json.JsonValueKind.String ? named.Value.GetString() : null;
+						object v = BlankValue(go, f.Name, carried != null && ft != typeof(GameObject) ? FindType(carried) : ft, awake);
+						if (carried != null && v is GameObject carrier)
+							AddBlank(carrier, FindType(carried), awake);
+						if (named?.ValueKind == System.Text.Json.JsonValueKind.Object && v is Component inner)
+							foreach (var p in named.Value.EnumerateObject())
+								if (inner.GetType().GetField(p.Name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)?.GetValue(inner) is GameObject heldGo)
+									AddBlank(heldGo, FindType(p.Value.GetString()), awake);
 						f.SetValue(c, v);
 						Transform holder = (v as GameObject)?.transform ?? (v as Component)?.transform;	// a grid the script walks holds the layout's count of children
 						for (int i = 0, n = holder == null ? 0 : LayoutCount(script, t, f.Name); i < n; i++)
@@ -178,7 +190,7 @@ namespace UnityEngine
 		}
 
 		/// <summary>What the project writes down of a placeholder (Placeholders/NAME.json in the resources
-		/// folder, NAME a script or prefab): the count of an array or list field (of an object field: the
+		/// folder, NAME a script or prefab): the count of an array or list field, or its elements' values (of an object field: the script it holds or its fields' objects carry, or the
 		/// children its object holds), and "script" for a
 		/// prefab whose name is not the script it carries.</summary>
 		internal static string LayoutScript(string prefab) { return Layout(prefab)?.TryGetProperty("script", out var v) == true ? v.GetString() : null; }
@@ -190,19 +202,28 @@ namespace UnityEngine
 			{
 				GameObject child = BlankChild(go.transform, c.GetProperty("name").GetString());
 				if (!c.TryGetProperty("script", out var name)) continue;
-				Component comp = AddBlank(child, FindType(name.GetString()), false);
-				foreach (var p in c.EnumerateObject())
-				{
-					FieldInfo f = comp.GetType().GetField(p.Name);
-					if (f != null) f.SetValue(comp, f.FieldType.IsEnum ? Enum.Parse(f.FieldType, p.Value.ToString()) : Convert.ChangeType(p.Value.ToString(), f.FieldType));
-				}
+				SetFields(AddBlank(child, FindType(name.GetString()), false), c);
 			}
+		}
+		static void SetFields(Component comp, System.Text.Json.JsonElement values)
+		{
+			foreach (var p in values.EnumerateObject())
+			{
+				FieldInfo f = comp.GetType().GetField(p.Name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+				if (f != null) f.SetValue(comp, f.FieldType.IsEnum ? Enum.Parse(f.FieldType, p.Value.ToString()) : Convert.ChangeType(p.Value.ToString(), f.FieldType));
+			}
+		}
+		/// <summary>A field's layout: a count, or a list of its elements' values (count: the list's).</summary>
+		static System.Text.Json.JsonElement? LayoutValue(Type script, Type declaring, string field)
+		{
+			foreach (Type t in new[] { script, declaring })
+				if (Layout(t.Name)?.TryGetProperty(field, out var v) == true) return v;
+			return null;
 		}
 		static int LayoutCount(Type script, Type declaring, string field)
 		{
-			foreach (Type t in new[] { script, declaring })
-				if (Layout(t.Name)?.TryGetProperty(field, out var v) == true) return v.GetInt32();
-			return 0;
+			var v = LayoutValue(script, declaring, field);
+			return v == null ? 0 : v.Value.ValueKind == System.Text.Json.JsonValueKind.Array ? v.Value.GetArrayLength() : v.Value.ValueKind == System.Text.Json.JsonValueKind.Number ? v.Value.GetInt32() : 0;
 		}
 		static System.Text.Json.JsonElement? Layout(string name)
 		{

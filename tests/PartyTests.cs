@@ -1,0 +1,149 @@
+using System;
+using System.Linq;
+using ClientCommon;
+using Dalsanex.Net.Client;
+using Dalsanex.Net.Constants;
+using fastJSON;
+using UnityEngine;
+using Xunit;
+
+namespace Tests
+{
+	/// <summary>A party, through its screens, from the field menu to the cleared dungeon and back.</summary>
+	[Collection("game")]
+	public class PartyTests
+	{
+		readonly GameHost m_Host;
+		public PartyTests(GameHost host) { m_Host = host; }
+
+		static T Find<T>() where T : UnityEngine.Object { return UnityEngine.Object.FindObjectOfType<T>(); }
+
+		T Wait<T>(string what) where T : UnityEngine.Object
+		{
+			T found = null;
+			m_Host.Until(() => (found = Find<T>()) != null && !AutoFade.isFading, what, 4000);
+			return found;
+		}
+
+		/// <summary>A player's runes (the party field's entry item), on the server and as the client learns it.</summary>
+		void GiveRunes(string usn, int count)
+		{
+			JsonData json;
+			lock (m_Host.Web.StateLock)
+				json = JSON.Parse(m_Host.Web.FindByUsn(usn).AddItem("Material", "event_rune", count, null).ToString());
+			if (usn == UserAccount.USN)
+				PlayerInventory.AddItem(PlayerHeros.JsonToItem(json), true);
+		}
+
+		[Fact]
+		public void PartyCreateJoinEnterClearAndLeave()
+		{
+			m_Host.SignIn();
+			if (PlayerAllyCharacterList.Find(a => true) == null)	// the ally the party takes along, as the client learns a new one
+				lock (m_Host.Web.StateLock)
+					PlayerAllyCharacterList.Add(PlayerHeros.JsonToAllyCharacter(JSON.Parse(m_Host.Web.FindByUsn(UserAccount.USN).AddAlly("A001").ToString())));
+			PopFieldMenu.Pop();	// the Lobby's quest button, once its first tutorials are done
+			Wait<PopFieldMenu>("the field menu").OnClickParty();
+			PopPartyField map = Wait<PopPartyField>("the party map");
+			m_Host.Until(() => map.m_WorldButtons.Any(b => b.FieldId == "PF1"), "the party fields");
+			map.OnClickWorldBtn(map.m_WorldButtons.First(b => b.FieldId == "PF1"));
+			PartyDungeonInfoDialog info = Find<PartyDungeonInfoDialog>();
+			info.OnBtnCreateParty();
+			PartyDungeonCreateDialog create = Find<PartyDungeonCreateDialog>();
+			create.OnBtnCreate();	// no rune: refused before any request
+			Find<PopTitleMsgBox>().OnOK();
+			Assert.False(PartyGameManager.IsPartyGame);
+			create.OnBtnCancel();
+			GiveRunes(UserAccount.USN, 1);
+			info.OnBtnCreateParty();
+			m_Host.Until(() => Find<PartyDungeonCreateDialog>() != create, "the create dialog again");
+			Find<PartyDungeonCreateDialog>().OnBtnCreate();
+			PartyRoomPanel room = Wait<PartyRoomPanel>("the party room");
+			PartyRoomData party = PartyGameManager.PartyRoomData;
+			Assert.Equal(UserAccount.USN, party.leader_usn);
+
+			string[] other = m_Host.OtherPlayer();
+			lock (m_Host.Web.StateLock)	// a friend, each following the other, at the party's level
+			{
+				GameServer.Account friend = m_Host.Web.FindByUsn(other[0]);
+				friend.Level = GameVarData.PARTY_OPEN_RANK_LEVEL;
+				friend.Character.GetObject("appearance")["gender"] = "Man";	// its look, as its own client's Create pages send it
+				friend.Followings.Add(UserAccount.USN);
+				m_Host.Web.FindByUsn(UserAccount.USN).Followings.Add(other[0]);
+			}
+			GiveRunes(other[0], 1);
+			var peer = new Peer(other[0], other[1], m_Host.Realtime.Port);
+			int level;
+			lock (m_Host.Web.StateLock)
+				level = m_Host.Web.FindByUsn(UserAccount.USN).Character.GetInt("level");
+			try
+			{
+				Assert.Equal(0, peer.WaitFor(PacketIds.ZSP_LOGIN).ReturnCode);
+				UnityEngine.Object.FindObjectsOfType<PartyMemberSlot>().First(slot => slot.Player == null).OnBtnAdd();
+				PartyInviteFriendDialog invite = Wait<PartyInviteFriendDialog>("the invite dialog");
+				m_Host.Until(() => ((PartyInviteFriendList)invite.m_FriendList).SelectList.ContainsKey(other[0]), "the friend in the list");
+				invite.OnBtnAllInvite();
+				invite.OnBtnOK();
+				Assert.Equal(party.party_id, peer.WaitFor(PacketIds.ZSP_PARTY_EVENT_INVITED).Data.GetInt("party_id"));
+				var matching = new JsonData();	// the friend's matching finds the open party
+				matching["party_field_id"] = "PF1";
+				matching["difficulty"] = 1;
+				matching["level"] = GameVarData.PARTY_OPEN_RANK_LEVEL;
+				peer.Client.SendPartyMsg(PacketIds.ZP_PARTY_REG_MATCHING, matching);
+				Assert.Equal(party.party_id, peer.WaitFor(PacketIds.ZSP_PARTY_MATCHING).Data.GetObject("party").GetInt("party_id"));
+				m_Host.Until(() => party.GetPlayer(other[0])?.PlayerActor != null, "the member in the room");
+
+				room.OnBtnEnter();	// the member is not ready: asked, and cancelled
+				Find<PopTitleMsgBox>().OnCancel();
+				var ready = new JsonData();
+				ready["status"] = (int)PartyPlayerStatus.READY;
+				peer.Client.SendPartyMsg(PacketIds.ZP_MEMBER_UPDATE_PARTY, ready);
+				m_Host.Until(() => party.GetPlayer(other[0]).status == (int)PartyPlayerStatus.READY, "the member's ready");
+				Assert.Null(Find<PartyFieldEnterTimer>());
+
+				lock (m_Host.Web.StateLock)	// a hero strong enough for the boss, for the field's making
+					SetLevel(m_Host.Web.FindByUsn(UserAccount.USN), 30);
+				UnityHost.SceneLoader = Program.MakeScene;
+				room.OnBtnEnter();
+				m_Host.Until(() => DungeonScene.Instance != null && RandomTile.ms_Instance != null && PlayerControlManager.IsControl, "the party dungeon", 4000);
+			}
+			finally
+			{
+				peer.Client.Client.Shutdown("");
+				lock (m_Host.Web.StateLock)
+					SetLevel(m_Host.Web.FindByUsn(UserAccount.USN), level);
+			}
+
+			int turns = 0, taken = 0;
+			EventManager.addEventListener(BattleManager.BEvents.NextHeroSelected, e => turns++);	// a member awaits its touch
+			DungeonScene.Instance.Req_BattleRequest(RandomTile.ms_Instance.m_MapInfo.field_monsters.First().Monster);
+			while (true)
+			{
+				m_Host.Until(() => BattleManager.IsBattleEnd || (turns > taken && BattleManager.IsPlayerTurn), "a member's turn", 4000);
+				taken = turns;
+				if (BattleManager.IsBattleEnd)
+					break;
+				BattleCell cell = BattleManager.instance.GetCellList(BattleCell.TeamTypes.Enemy).Values.First(c => c.Member != null && !c.Member.IsDied);
+				typeof(PlayerGroup).GetMethod("SelectTargetCell", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+					.Invoke(BattleManager.instance.GetGroup<PlayerGroup>(), new object[] { cell });	// the touch on the cell
+			}
+			Wait<PartyGameResult>("the party's result").OnClosePopup();
+			room = Wait<PartyRoomPanel>("the party room again");
+			Assert.Equal(0, PlayerInventory.GetRuneCount());	// paid at the entry
+			lock (m_Host.Web.StateLock)	// the party's end, counted for the field's ranks
+				Assert.Equal(1, m_Host.Web.FindByUsn(UserAccount.USN).PartyClears["PF1/1"]);
+			room.OnBtnClose();
+			Find<PopTitleMsgBox>().OnOK();
+			Wait<PopPartyField>("the party map again").OnClickTown();
+			m_Host.Until(() => Find<PopPartyField>() == null && !AutoFade.isFading, "the Lobby");
+			Assert.False(PartyGameManager.IsPartyGame);
+			Assert.True(GameHost.InLobby() && LobbyUIPanel.instance.IsVisibleUI);
+		}
+
+		static void SetLevel(GameServer.Account acc, int level)
+		{
+			acc.Character["level"] = level;
+			acc.Character["stats"] = acc.Stats(acc.Character);
+		}
+	}
+}
