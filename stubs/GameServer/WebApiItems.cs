@@ -41,6 +41,8 @@ namespace GameServer
 			return reply;
 		}
 
+		private const int PartyGroup = 100;	// the party game's own group, beside the five
+
 		private void RegisterItems()
 		{
 			// Equipment, Material or Ally, a page at a time.
@@ -268,7 +270,6 @@ namespace GameServer
 				group["team_skill"] = id;
 				return Obj("group", group);
 			});
-			const int PartyGroup = 100;	// the party game's own group, beside the five
 			Route("/group/change", r =>
 			{
 				Account acc = Player(r);

@@ -263,13 +263,15 @@ namespace GameServer
 					"last_step", Costs(f, "Steps").Select(s => s.GetInt("Step")).Where(n => acc.PartyClears.ContainsKey(f.GetString("Id") + "/" + n)).DefaultIfEmpty(1).Max(),
 					"weekly", Arr(Enumerable.Range(0, 7).Select(d => (object)d)))));
 			});
-			// Ranks of the players by how often they cleared the party field's step.
+			// The allies the players who cleared the field's step took along (their party group's), the most taken first.
 			Route("/party/ranks", r =>
 			{
 				string key = r.Str("party_field_id") + "/" + r.Str("step_id");
-				int rank = 0;
-				return Arr(Accounts.Where(a => a.PartyClears.ContainsKey(key)).OrderByDescending(a => a.PartyClears[key])
-					.Select(a => (object)Obj("rank", ++rank, "usn", a.Usn, "nick_name", a.NickName, "clear_count", a.PartyClears[key], "leader", a.ToJson().GetString("leader"))));
+				var clearers = Accounts.Where(a => a.PartyClears.ContainsKey(key)).ToList();
+				var taken = clearers.Where(a => a.Groups.ContainsKey(PartyGroup)).SelectMany(a => a.Groups[PartyGroup].GetArray("monsters").ListData.Cast<JsonData>()
+						.Where(m => !m.GetBool("is_hero") && a.Allies.ContainsKey(m.GetString("id"))).Select(m => new { Id = a.Allies[m.GetString("id")].GetString("id"), Count = a.PartyClears[key] }).ToList())
+					.GroupBy(x => x.Id).Select(g => new { Id = g.Key, Count = g.Sum(x => x.Count) }).OrderByDescending(x => x.Count);
+				return Obj("total_count", clearers.Sum(a => a.PartyClears[key]), "ranks", Arr(taken.Select(x => (object)Obj("ally_id", x.Id, "count", x.Count))));
 			});
 		}
 	}

@@ -132,13 +132,15 @@ namespace UnityEngine
 					if (et != null)
 					{
 						int n = LayoutCount(script, t, f.Name);
-						var values = LayoutValue(script, t, f.Name);
+						var values = LayoutValue(script, t, f.Name);	// a count, or the elements (values, or an object's field values)
 						IList list = ft.IsArray ? Array.CreateInstance(et, n) : (IList)Activator.CreateInstance(ft);
 						for (int i = 0; i < n; i++)
 						{
-							object e = BlankValue(go, f.Name + i, et, awake);
-							if (values?.ValueKind == System.Text.Json.JsonValueKind.Array && e is Component ec)
-								SetFields(ec, values.Value[i]);	// an element's own serialized values
+							var given = values?.ValueKind == System.Text.Json.JsonValueKind.Array ? values.Value[i] : (System.Text.Json.JsonElement?)null;
+							object e = given?.ValueKind == System.Text.Json.JsonValueKind.Object || given == null ? BlankValue(go, f.Name + i, et, awake)
+								: et.IsEnum ? Enum.Parse(et, given.Value.ToString()) : Convert.ChangeType(given.Value.ToString(), et);	// a value element as serialized
+							if (given?.ValueKind == System.Text.Json.JsonValueKind.Object && e is Component ec)
+								SetFields(ec, given.Value);	// an element's own serialized values
 							if (ft.IsArray) list[i] = e; else list.Add(e);
 						}
 						f.SetValue(c, list);
