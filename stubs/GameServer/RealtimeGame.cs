@@ -49,6 +49,7 @@ namespace GameServer
 			public string FieldId;
 			public List<RealtimeSession> Members = new List<RealtimeSession>();
 			public Dictionary<RealtimeSession, JsonData> Meta = new Dictionary<RealtimeSession, JsonData>();
+			public Dictionary<RealtimeSession, int> States = new Dictionary<RealtimeSession, int>();	// a member's ready state, until the party goes in
 		}
 
 		/// <summary>What the service keeps of one connected player.</summary>
@@ -777,7 +778,9 @@ namespace GameServer
 			JsonData charge = m_Web.Tables.Row("game_variable_lists", "ALL_REVIVE_CRYSTAL_CHARGE");
 			Account acc = Account(m);
 			int revives = acc == null || charge == null ? 0 : acc.Balance("Crystal") / Math.Max(1, int.Parse(charge.GetString("Value")));
-			return WebApiServer.Obj("usn", m.USN, "nick_name", m.Name, "is_leader", party.Members[0] == m, "status", 0, "move_type", 0,
+			int state;
+			party.States.TryGetValue(m, out state);
+			return WebApiServer.Obj("usn", m.USN, "nick_name", m.Name, "is_leader", party.Members[0] == m, "status", state, "move_type", 0,
 				"pos", Vec(Get(m).Pos), "tpos", Vec(Get(m).Pos), "meta", meta ?? new JsonData(), "battle_meta", WebApiServer.Obj("revival_count", revives));
 		}
 
@@ -860,6 +863,7 @@ namespace GameServer
 			bool wasLeader = party.Members[0] == s;
 			party.Members.Remove(s);
 			party.Meta.Remove(s);
+			party.States.Remove(s);
 			me.Party = null;
 			if (party.Members.Count == 0)
 			{
@@ -896,8 +900,8 @@ namespace GameServer
 				return;
 			}
 			party.Meta[s] = d.GetObject("meta");
+			party.States[s] = d.GetInt("status");
 			JsonData plr = PlayerJson(party, s);
-			plr["status"] = d.GetInt("status");
 			Reply(s, p, PacketIds.ZSP_MEMBER_UPDATE_PARTY, Ok("plr", plr));
 			Tell(party, s, p, PacketIds.ZSP_PARTY_EVENT_MEMBER_UPDATE, Ok("plr", plr));
 		}
@@ -956,6 +960,7 @@ namespace GameServer
 					.Select(x => (object)WebApiServer.Obj("item_id", x.GetString("uid"), "count", x.GetInt("count"))))));	// the runes left, as the client keeps them
 			}
 			party.Status = 1;
+			party.States.Clear();
 			Reply(s, p, PacketIds.ZSP_DUNGEON_ENTER_PARTY, Ok("party", PartyJson(party)));
 			Tell(party, null, p, PacketIds.ZSP_PARTY_EVENT_DUNGEON_ENTER, Ok("party", PartyJson(party)));
 		}

@@ -192,9 +192,10 @@ namespace UnityEngine
 		}
 
 		/// <summary>What the project writes down of a placeholder (Placeholders/NAME.json in the resources
-		/// folder, NAME a script or prefab): the count of an array or list field, or its elements' values (of an object field: the script it holds or its fields' objects carry, or the
-		/// children its object holds), and "script" for a
-		/// prefab whose name is not the script it carries.</summary>
+		/// folder, NAME a script or prefab): the count of an array or list field, or its elements (values,
+		/// or an object's field values); of an object field: the children its object holds, or the script
+		/// it holds (or its fields' objects carry); and "script" for a prefab whose name is not the script
+		/// it carries.</summary>
 		internal static string LayoutScript(string prefab) { return Layout(prefab)?.TryGetProperty("script", out var v) == true ? v.GetString() : null; }
 		/// <summary>The children a layout lists ("children": [{"name", "script", field: value ...}]): objects a script finds by walking children.</summary>
 		internal static void LayoutChildren(GameObject go, string prefab)
@@ -211,7 +212,7 @@ namespace UnityEngine
 		{
 			foreach (var p in values.EnumerateObject())
 			{
-				FieldInfo f = comp.GetType().GetField(p.Name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+				FieldInfo f = p.Name == "name" || p.Name == "script" ? null : comp.GetType().GetField(p.Name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
 				if (f != null) f.SetValue(comp, f.FieldType.IsEnum ? Enum.Parse(f.FieldType, p.Value.ToString()) : Convert.ChangeType(p.Value.ToString(), f.FieldType));
 			}
 		}
