@@ -132,12 +132,15 @@ namespace UnityEngine
 					if (et != null)
 					{
 						int n = LayoutCount(script, t, f.Name);
-						var items = LayoutField(script, t, f.Name);	// as many as given, or the elements' field values
+						var values = LayoutValue(script, t, f.Name);	// a count, or the elements (values, or an object's field values)
 						IList list = ft.IsArray ? Array.CreateInstance(et, n) : (IList)Activator.CreateInstance(ft);
 						for (int i = 0; i < n; i++)
 						{
-							object e = BlankValue(go, f.Name + i, et, awake);
-							if (items?.ValueKind == System.Text.Json.JsonValueKind.Array && e is Component ec) SetFields(ec, items.Value[i]);
+							var given = values?.ValueKind == System.Text.Json.JsonValueKind.Array ? values.Value[i] : (System.Text.Json.JsonElement?)null;
+							object e = given?.ValueKind == System.Text.Json.JsonValueKind.Object || given == null ? BlankValue(go, f.Name + i, et, awake)
+								: et.IsEnum ? Enum.Parse(et, given.Value.ToString()) : Convert.ChangeType(given.Value.ToString(), et);	// a value element as serialized
+							if (given?.ValueKind == System.Text.Json.JsonValueKind.Object && e is Component ec)
+								SetFields(ec, given.Value);	// an element's own serialized values
 							if (ft.IsArray) list[i] = e; else list.Add(e);
 						}
 						f.SetValue(c, list);
@@ -146,12 +149,21 @@ namespace UnityEngine
 						f.SetValue(c, s_Wiring[ft]);	// a child's reference back to the script that holds it
 					else
 					{
-						object v = BlankValue(go, f.Name, ft, awake);
+						// The script the field's object carries (of a type derived from the field's), or what the objects its script's fields hold carry.
+						var named = LayoutValue(script, t, f.Name);
+						string carried = named?.ValueKind == System.Text.Json.JsonValueKind.String ? named.Value.GetString() : null;
+						object v = BlankValue(go, f.Name, carried != null && ft != typeof(GameObject) ? FindType(carried) : ft, awake);
+						if (carried != null && v is GameObject carrier)
+							AddBlank(carrier, FindType(carried), awake);
+						if (named?.ValueKind == System.Text.Json.JsonValueKind.Object && v is Component inner)
+							foreach (var p in named.Value.EnumerateObject())
+								if (inner.GetType().GetField(p.Name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)?.GetValue(inner) is GameObject heldGo)
+									AddBlank(heldGo, FindType(p.Value.GetString()), awake);
 						f.SetValue(c, v);
 						Transform holder = (v as GameObject)?.transform ?? (v as Component)?.transform;	// a grid the script walks holds the layout's count of children
 						for (int i = 0, n = holder == null ? 0 : LayoutCount(script, t, f.Name); i < n; i++)
 							BlankChild(holder, f.Name + i);
-						if (holder != null && LayoutField(script, t, f.Name)?.ValueKind == System.Text.Json.JsonValueKind.False)
+						if (holder != null && LayoutValue(script, t, f.Name)?.ValueKind == System.Text.Json.JsonValueKind.False)
 							holder.gameObject.SetActive(false);	// the asset saves its object inactive
 					}
 				}
@@ -184,9 +196,10 @@ namespace UnityEngine
 		}
 
 		/// <summary>What the project writes down of a placeholder (Placeholders/NAME.json in the resources
-		/// folder, NAME a script or prefab): the count of an array or list field, or its elements' values
-		/// (of an object field: the children its object holds; false: its object saved inactive), and "script" for a
-		/// prefab whose name is not the script it carries.</summary>
+		/// folder, NAME a script or prefab): the count of an array or list field, or its elements (values,
+		/// or an object's field values); of an object field: the children its object holds, the script
+		/// it holds (or its fields' objects carry), or false: its object saved inactive; and "script" for a prefab whose name is not the script
+		/// it carries.</summary>
 		internal static string LayoutScript(string prefab) { return Layout(prefab)?.TryGetProperty("script", out var v) == true ? v.GetString() : null; }
 		/// <summary>The children a layout lists ("children": [{"name", "script", field: value ...}]): objects a script finds by walking children.</summary>
 		internal static void LayoutChildren(GameObject go, string prefab)
@@ -199,25 +212,25 @@ namespace UnityEngine
 				SetFields(AddBlank(child, FindType(name.GetString()), false), c);
 			}
 		}
-		// A script's serialized values as the layout gives them.
 		static void SetFields(Component comp, System.Text.Json.JsonElement values)
 		{
 			foreach (var p in values.EnumerateObject())
 			{
-				FieldInfo f = comp.GetType().GetField(p.Name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+				FieldInfo f = p.Name == "name" || p.Name == "script" ? null : comp.GetType().GetField(p.Name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
 				if (f != null) f.SetValue(comp, f.FieldType.IsEnum ? Enum.Parse(f.FieldType, p.Value.ToString()) : Convert.ChangeType(p.Value.ToString(), f.FieldType));
 			}
 		}
-		static int LayoutCount(Type script, Type declaring, string field)
-		{
-			var v = LayoutField(script, declaring, field);
-			return v?.ValueKind == System.Text.Json.JsonValueKind.Number ? v.Value.GetInt32() : v?.ValueKind == System.Text.Json.JsonValueKind.Array ? v.Value.GetArrayLength() : 0;
-		}
-		static System.Text.Json.JsonElement? LayoutField(Type script, Type declaring, string field)
+		/// <summary>A field's layout: a count, or a list of its elements' values (count: the list's).</summary>
+		static System.Text.Json.JsonElement? LayoutValue(Type script, Type declaring, string field)
 		{
 			foreach (Type t in new[] { script, declaring })
 				if (Layout(t.Name)?.TryGetProperty(field, out var v) == true) return v;
 			return null;
+		}
+		static int LayoutCount(Type script, Type declaring, string field)
+		{
+			var v = LayoutValue(script, declaring, field);
+			return v == null ? 0 : v.Value.ValueKind == System.Text.Json.JsonValueKind.Array ? v.Value.GetArrayLength() : v.Value.ValueKind == System.Text.Json.JsonValueKind.Number ? v.Value.GetInt32() : 0;
 		}
 		static System.Text.Json.JsonElement? Layout(string name)
 		{
