@@ -64,7 +64,11 @@ public static class Program
 			UnityHost.AddBlank(Child(root.transform, "BattleStart"), typeof(BattleStart));	// the battle's start toast, a panel of the scene's UI
 		}
 		else if (map != null)
+		{
 			UnityHost.MakeBlank(new GameObject("Battle"));
+			if (map.SceneName == name)	// a battle-only scene (ContinuousBattle): the battle's start toast too
+				UnityHost.AddBlank(Child(root.transform, "BattleStart"), typeof(BattleStart));
+		}
 		if (scene != null)
 			UnityHost.AddBlank(new GameObject(name), scene);
 		else if (map == null)

@@ -340,5 +340,56 @@ namespace Tests
 			UnityEngine.Object.FindObjectOfType<PopTitleMsgBox>().OnOK();
 			m_Host.Until(() => !BattleManager.IsBattleMode && PlayerControlManager.IsControl, "the field after the leave", 4000);
 		}
+
+		/// <summary>
+		/// A continuous battle (a Challenge map's groups are its waves): the help button shows on the
+		/// last wave only; its press asks the player's online friend, a second press while pending is
+		/// ignored; the friend gets the request to join.
+		/// </summary>
+		[Fact]
+		public void ContinuousBattleHelpRequest()
+		{
+			LobbyLogin();
+			string[] other = m_Host.OtherPlayer();
+			lock (m_Host.Web.StateLock)
+				m_Host.Web.FindByUsn(UserAccount.USN).Followings.Add(other[0]);
+			var peer = new Peer(other[0], other[1], m_Host.Realtime.Port);
+			try
+			{
+				Assert.Equal(0, peer.WaitFor(PacketIds.ZSP_LOGIN).ReturnCode);
+				UnityHost.SceneLoader = Program.MakeScene;
+				m_TurnsReady = m_TurnsTaken = 0;
+				EventManager.addEventListener(BattleManager.BEvents.PlayerTurnAttackReady, e => m_TurnsReady++);
+				LobbyScene.GoToDungeon("C1");
+				m_Host.Until(() => ContinuousBattleScene.Instance != null && BattleManager.instance != null && BattleManager.instance.ContinuousBattleCount == 1, "the first wave", 4000);
+				NextTurn();
+				Assert.Equal(2, BattleManager.instance.ContinuousBattleCountMax);
+				Assert.False(BattlePanel.Instance.m_HelpButton.activeSelf);
+				do
+					TouchCell(LivingEnemyCell());
+				while (NextTurn());
+				m_Host.Until(() => BattleManager.instance.ContinuousBattleCount == 2, "the last wave", 4000);
+				m_Host.Until(() =>
+				{
+					TutorialImage guide = UnityEngine.Object.FindObjectOfType<TutorialImage>();	// the help button's guide, its pages tapped through
+					if (guide != null)
+						guide.OnClick();
+					return guide == null && m_TurnsReady > m_TurnsTaken && BattleManager.IsPlayerTurn;
+				}, "the last wave's turn", 4000);
+				m_TurnsTaken = m_TurnsReady;
+				Assert.True(BattlePanel.Instance.m_HelpButton.activeSelf);
+
+				BattlePanel.Instance.OnBtnHelp();
+				BattlePanel.Instance.OnBtnHelp();	// pending: not sent again
+				JsonData request = peer.WaitFor(PacketIds.ZSP_PLAYER_BATTLE_HELP_ME).Data;
+				Assert.Equal(UserAccount.USN, request.GetString("help_usn"));
+				Assert.Equal("C1", request.GetString("map_id"));
+				m_Host.Until(() => !BattlePanel.Instance.m_HelpButton.activeSelf, "the request's answer");
+			}
+			finally
+			{
+				peer.Client.Client.Shutdown("");
+			}
+		}
 	}
 }

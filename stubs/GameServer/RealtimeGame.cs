@@ -34,13 +34,15 @@ namespace GameServer
 			public string MapId;
 			public List<FieldMob> Mobs = new List<FieldMob>();
 			public List<FieldItem> Items = new List<FieldItem>();
+			public bool Continuous;	// a Challenge map: its groups are the waves of one battle
 		}
 
 		private class Duel
 		{
 			public FieldMob Mob;
 			public List<Fighter> Players = new List<Fighter>(), Monsters = new List<Fighter>();
-			public int Tick = 1;
+			public int Tick = 1, Challenge, MaxChallenge;
+			public bool HelpAsked;
 		}
 
 		private class Party
@@ -64,6 +66,7 @@ namespace GameServer
 			public Party Party;
 			public string Matching;
 			public int Dungeon = -1;
+			public int NextWave;	// a won wave's next one, started when the player is ready
 			public int Fury;
 			public string TeamSkill = "";
 		}
@@ -100,6 +103,8 @@ namespace GameServer
 			On(PacketIds.ZP_EXIT_DUNGEON, (s, p, d) => { Get(s).Dungeon = -1; Reply(s, p, PacketIds.ZSP_EXIT_DUNGEON, Ok()); });
 			On(PacketIds.ZP_DUEL_REQUEST, OnDuelRequest);
 			On(PacketIds.ZP_DUEL_READY, OnDuelReady);
+			On(PacketIds.ZP_FIELD_PLAYER_READY, (s, p, d) => { Player me = Get(s); if (me.NextWave > 0 && me.Field != null) StartWave(s, p, me.NextWave); });
+			On(PacketIds.ZP_PLAYER_HELP_ME, OnHelpMe);
 			On(PacketIds.ZP_ATTACK_END, OnAttackEnd);
 			On(PacketIds.ZP_DUEL_LEAVE, (s, p, d) => { EndDuel(s, p, false); Reply(s, p, PacketIds.ZSP_DUEL_LEAVE, Ok("leave_type", d.GetInt("leave_type"))); });
 			On(PacketIds.ZP_REVIVE, OnRevive);
@@ -388,7 +393,7 @@ namespace GameServer
 				return;
 			}
 			Player me = Get(s);
-			var field = new Field { Id = m_NextId++, MapId = map.GetString("Id") };
+			var field = new Field { Id = m_NextId++, MapId = map.GetString("Id"), Continuous = map.GetString("BattleType") == "Challenge" };
 			var points = map.GetArray("CustomData").ListData.Cast<JsonData>().ToList();
 			int index = 0;
 			foreach (JsonData g in map.GetArray("Groups").ListData)
@@ -429,6 +434,8 @@ namespace GameServer
 				Reply(s, p, PacketIds.ZP_FIELD_ITEM_RESPAWN, Ok("index", i.Index, "id", i.Id, "type", (int)i.Type));
 			foreach (RealtimeSession o in Others(x => x.Field == me.Field, s))
 				Reply(o, p, PacketIds.ZSP_FIELD_EVENT_JOIN, Ok("plr", MeJson(s)));
+			if (me.Field.Continuous && me.Duel == null)
+				StartWave(s, p, 1);
 		}
 
 		/// <summary>A field item once: its material goes into the inventory (a full inventory refuses with 2201, the item left to dig).</summary>
@@ -479,7 +486,7 @@ namespace GameServer
 		{
 			Player me = Get(s);
 			JsonData plr = MeJson(s);
-			return Ok("mob_object_id", duel.Mob.ObjectId, "dueler", s.USN, "type", "Normal", "challenge", 0, "max_challenge", 0, "turn_tick", duel.Tick,
+			return Ok("mob_object_id", duel.Mob.ObjectId, "dueler", s.USN, "type", duel.MaxChallenge > 0 ? "Continuous" : "Normal", "challenge", duel.Challenge, "max_challenge", duel.MaxChallenge, "turn_tick", duel.Tick,
 				"battle_speed", 1.0, "plrs", WebApiServer.Arr(new object[] { plr }), "monsters", WebApiServer.Arr(duel.Monsters.Select((m, i) => (object)FighterJson(m, i + 1))));
 		}
 
@@ -503,6 +510,27 @@ namespace GameServer
 				Reply(s, p, PacketIds.ZSP_DUEL_REQUEST, Fail(ErrorCodes.ERR_BATTLE_REQUEST_DEAD));
 				return;
 			}
+			me.Duel = NewDuel(mob);
+			Reply(s, p, PacketIds.ZSP_DUEL_REQUEST, Ok("object_id", mob.ObjectId));
+			Reply(s, p, PacketIds.ZSP_DUEL_START, DuelJson(s, me.Duel));
+			foreach (RealtimeSession o in Others(x => x.Field == me.Field, s))
+				Reply(o, p, PacketIds.ZSP_DUEL_EVENT_START, Ok("plr_object_id", me.Hero.ObjectId, "monster_object_id", mob.ObjectId, "pos", Vec(mob.Pos)));
+		}
+
+		/// <summary>A wave of a continuous battle: its map group's monster, started without a touch.</summary>
+		private void StartWave(RealtimeSession s, DalsanexPacket p, int wave)
+		{
+			Player me = Get(s);
+			me.NextWave = 0;
+			me.Duel = NewDuel(me.Field.Mobs[wave - 1]);
+			me.Duel.Challenge = wave;
+			me.Duel.MaxChallenge = me.Field.Mobs.Count;
+			Reply(s, p, PacketIds.ZSP_DUEL_START, DuelJson(s, me.Duel));
+		}
+
+		/// <summary>The monster's battle line-up (its map row's BattleMonsters).</summary>
+		private Duel NewDuel(FieldMob mob)
+		{
 			mob.Battled = true;
 			var duel = new Duel { Mob = mob };
 			foreach (JsonData b in mob.Battle)
@@ -512,11 +540,39 @@ namespace GameServer
 				duel.Monsters.Add(new Fighter { ObjectId = m_NextId++, Id = b.GetString("Id"), Level = lv, Grade = grade, Hp = hp, MaxHp = hp, Attack = 6 + 4 * lv * grade, Defence = 2 * lv,
 					Skills = row == null ? new Dictionary<string, int>() : row.GetArray("ActiveSkills").ListData.Cast<JsonData>().Where(k => k.GetInt("Grade") <= grade).ToDictionary(k => k.GetString("SkillId"), k => k.GetInt("SkillLevel")) });
 			}
-			me.Duel = duel;
-			Reply(s, p, PacketIds.ZSP_DUEL_REQUEST, Ok("object_id", mob.ObjectId));
-			Reply(s, p, PacketIds.ZSP_DUEL_START, DuelJson(s, duel));
-			foreach (RealtimeSession o in Others(x => x.Field == me.Field, s))
-				Reply(o, p, PacketIds.ZSP_DUEL_EVENT_START, Ok("plr_object_id", me.Hero.ObjectId, "monster_object_id", mob.ObjectId, "pos", Vec(mob.Pos)));
+			return duel;
+		}
+
+		/// <summary>
+		/// The last wave's call for help goes to the player's online friends and followers (once a
+		/// battle: 13501 again, 13502 with none online); each is told where to join.
+		/// </summary>
+		private void OnHelpMe(RealtimeSession s, DalsanexPacket p, JsonData d)
+		{
+			Player me = Get(s);
+			Account acc = Account(s);
+			Duel duel = me.Duel;
+			if (acc == null || duel == null || duel.MaxChallenge == 0 || duel.Challenge < duel.MaxChallenge)
+			{
+				Reply(s, p, PacketIds.ZSP_BATTLE_HELP_ME, Fail(ErrorCodes.ERR_PLAYER_HELP_ME_FAILED));
+				return;
+			}
+			if (duel.HelpAsked)
+			{
+				Reply(s, p, PacketIds.ZSP_BATTLE_HELP_ME, Fail(ErrorCodes.ERR_PLAYER_HELP_ME_REQUESTED));
+				return;
+			}
+			var friends = m_Server.Sessions.Where(x => x != s && x.IsLoggedIn && (acc.Followings.Contains(x.USN) || (Account(x) != null && Account(x).Followings.Contains(s.USN)))).ToList();
+			if (friends.Count == 0)
+			{
+				Reply(s, p, PacketIds.ZSP_BATTLE_HELP_ME, Fail(ErrorCodes.ERR_PLAYER_HELP_LACK_FRIEND));
+				return;
+			}
+			duel.HelpAsked = true;
+			foreach (RealtimeSession f in friends)
+				Reply(f, p, PacketIds.ZSP_PLAYER_BATTLE_HELP_ME, Ok("server_key", "field" + me.Field.Id, "field_id", me.Field.Id, "map_id", me.Field.MapId, "help_usn", s.USN,
+					"help_name", s.Name, "help_gender", acc.Character.GetObject("appearance").GetString("gender"), "help_jobid", acc.Character.GetString("job_id")));
+			Reply(s, p, PacketIds.ZSP_BATTLE_HELP_ME, Ok("object_id", duel.Mob.ObjectId));
 		}
 
 		private void OnDuelReady(RealtimeSession s, DalsanexPacket p, JsonData d)
@@ -692,6 +748,8 @@ namespace GameServer
 			if (duel == null)
 				return;
 			me.Duel = null;
+			if (win && duel.Challenge < duel.MaxChallenge)
+				me.NextWave = duel.Challenge + 1;
 			JsonData end = Ok("mob_object_id", duel.Mob.ObjectId, "is_player_win", win, "plrs", WebApiServer.Arr(new object[] { WebApiServer.Obj("usn", s.USN, "is_helper", false) }));
 			Account acc = Account(s);
 			if (win && acc != null)
