@@ -342,14 +342,16 @@ namespace Tests
 		}
 
 		/// <summary>
-		/// A continuous battle (a Challenge map's groups are its waves): the help button shows on the
-		/// last wave only; its press asks the player's online friend, a second press while pending is
-		/// ignored; the friend gets the request to join.
+		/// An event quest's continuous battle (its Challenge map's groups are the waves): the help
+		/// button shows on the last wave only; its press calls the player's online friend (a second
+		/// press while pending sends nothing); the friend joins and acts in the turns, and the won
+		/// battle offers the helper its cards and completes the quest.
 		/// </summary>
 		[Fact]
 		public void ContinuousBattleHelpRequest()
 		{
-			LobbyLogin();
+			m_Host.Start(newDevice: true);	// a new player, its first quest an event's trial
+			m_Host.SignIn();
 			string[] other = m_Host.OtherPlayer();
 			lock (m_Host.Web.StateLock)
 				m_Host.Web.FindByUsn(UserAccount.USN).Followings.Add(other[0]);
@@ -358,9 +360,24 @@ namespace Tests
 			{
 				Assert.Equal(0, peer.WaitFor(PacketIds.ZSP_LOGIN).ReturnCode);
 				UnityHost.SceneLoader = Program.MakeScene;
+				m_Host.FieldMenu().OnClickScenario();	// the quest popup: its event tab, the trial scene, its quest, the start
+				PopQuest quests = null;
+				m_Host.Until(() => (quests = UnityEngine.Object.FindObjectOfType<PopQuest>()) != null && !AutoFade.isFading, "the quest popup");
+				quests.m_EventTab.value = true;
+				UIToggle.current = quests.m_EventTab;
+				quests.OnClickTabEvent();
+				UIToggle.current = null;
+				m_Host.Until(() => quests.m_sceneList.m_ListView.GetItem(0) != null, "the event's scenes");
+				quests.m_sceneList.m_ListView.GetItem(0).SendMessage("OnClick");
+				m_Host.Until(() => quests.m_questList.GetItem(0) != null, "the scene's quests");
+				quests.m_questList.GetItem(0).SendMessage("OnClick");
+				PopQuestDetail detail = UnityEngine.Object.FindObjectOfType<PopQuestDetail>();
+				Assert.Equal("Slime Trial", detail.m_lblTitle.text);
+				m_Host.Until(() => TutorialManager.curID == "FirstQuestStart" && UnityEngine.Object.FindObjectOfType<TutorialFocus>() != null, "the start's guide");
+				TutorialFocus.Get().RaiseClickEvent();
 				m_TurnsReady = m_TurnsTaken = 0;
 				EventManager.addEventListener(BattleManager.BEvents.PlayerTurnAttackReady, e => m_TurnsReady++);
-				LobbyScene.GoToDungeon("C1");
+				detail.OnClickStart();
 				m_Host.Until(() => ContinuousBattleScene.Instance != null && BattleManager.instance != null && BattleManager.instance.ContinuousBattleCount == 1, "the first wave", 4000);
 				NextTurn();
 				Assert.Equal(2, BattleManager.instance.ContinuousBattleCountMax);
@@ -385,6 +402,43 @@ namespace Tests
 				Assert.Equal(UserAccount.USN, request.GetString("help_usn"));
 				Assert.Equal("C1", request.GetString("map_id"));
 				m_Host.Until(() => !BattlePanel.Instance.m_HelpButton.activeSelf, "the request's answer");
+
+				// The friend takes it: its members come into the battle, and each turn waits for its end too.
+				var join = new JsonData();
+				foreach (string key in new[] { "server_key", "field_id", "help_usn", "map_id" })
+					join[key] = request[key];
+				join["group_id"] = 1;
+				peer.Client.SendBattleMsg(PacketIds.ZP_ENTER_FIELD_SERVICE, join);
+				Assert.Equal(0, peer.WaitFor(PacketIds.ZSP_ENTER_FIELD_SERVICE).ReturnCode);
+				var spawn = new JsonData();
+				spawn["loc"] = new JsonData();
+				peer.Client.SendBattleMsg(PacketIds.ZP_FIELD_PLAYER_SPAWN, spawn);
+				JsonData duel = peer.WaitFor(PacketIds.ZSP_DUEL_START).Data;
+				Assert.Equal(UserAccount.USN, duel.GetString("dueler"));
+				var attack = new Dalsanex.Net.Protobuf.ZP_BASIC_ATTACK { ActorObjectId = duel.GetArray("plrs").ListData.Cast<JsonData>().Single(x => x.GetString("usn") == other[0]).GetInt("object_id"), TargetObjectId = 1 };
+				var bytes = new System.IO.MemoryStream();
+				new DalsanexMsgSerializer().Serialize(bytes, attack);
+				peer.Client.SendBattleMsg(PacketIds.ZP_DUEL_READY, new JsonData());
+				m_Host.Until(() => Group.m_BattleMembers.Count == 2, "the helper in the battle");
+				Assert.Null(UnityEngine.Object.FindObjectOfType<PopTitleMsgBox>());	// the second press sent nothing (the server refuses a second call, 13501)
+				var end = new JsonData();
+				end["turn_type"] = (int)Dalsanex.Net.Constants.BattleTurnTypes.PLAYER_TURN;
+				do
+				{
+					TouchCell(LivingEnemyCell());
+					peer.Client.RawSendBattleMsg(PacketIds.ZP_BASIC_ATTACK, bytes.ToArray());	// the friend's hero on the monster's cell
+					peer.Client.SendBattleMsg(PacketIds.ZP_ATTACK_END, end);
+				}
+				while (NextTurn());
+				JsonData helper = peer.WaitFor(PacketIds.ZSP_DUEL_END).Data.GetArray("plrs").ListData.Cast<JsonData>().Single(x => x.GetBool("is_helper"));
+				Assert.Equal(new object[] { "p_help_1" }, helper.GetObject("helper_gacha").GetArray("product_ids").ListData);
+				m_Host.Until(() => UnityEngine.Object.FindObjectOfType<PopQuestResult>() != null && !AutoFade.isFading, "the quest's result", 4000);
+				Assert.True(QuestManager.m_progressQuestInfo.is_completed);
+				UnityEngine.Object.FindObjectOfType<PopQuestResult>().OnClosePopup();	// the result's close leaves for the Lobby
+				m_Host.Until(() => UnityEngine.Object.FindObjectOfType<PopRecommendShop>() != null || SceneManager.GetActiveScene().name == "Lobby", "the Lobby", 4000);
+				if (UnityEngine.Object.FindObjectOfType<PopRecommendShop>() != null)	// the shop the game recommends at random on the way
+					UnityEngine.Object.FindObjectOfType<PopRecommendShop>().OnBtnClose();
+				m_Host.Until(() => ContinuousBattleScene.Instance == null && SceneManager.GetActiveScene().name == "Lobby", "the Lobby", 4000);
 			}
 			finally
 			{

@@ -43,6 +43,8 @@ namespace GameServer
 			public List<Fighter> Players = new List<Fighter>(), Monsters = new List<Fighter>();
 			public int Tick = 1, Challenge, MaxChallenge;
 			public bool HelpAsked;
+			public RealtimeSession Dueler, Helper;	// the helper a friend who took the call for help
+			public HashSet<RealtimeSession> Ended = new HashSet<RealtimeSession>();	// the players who ended this turn
 		}
 
 		private class Party
@@ -344,21 +346,21 @@ namespace GameServer
 				"skills", WebApiServer.Arr(f.Skills.Select(k => (object)WebApiServer.Obj("id", k.Key, "level", k.Value))));
 		}
 
-		private JsonData MeJson(RealtimeSession s)
+		private JsonData MeJson(RealtimeSession s, int cell = 1)
 		{
 			Player me = Get(s);
 			Account acc = Account(s);
 			JsonData quest = null;
 			if (acc != null)
 				acc.Quests.TryGetValue(acc.LastQuestId, out quest);
-			JsonData j = FighterJson(me.Hero, 1);
+			JsonData j = FighterJson(me.Hero, cell);
 			j["usn"] = s.USN;
 			j["nick_name"] = s.Name;
 			j["pos"] = Vec(me.Pos);
 			j["dungeon_id"] = me.Dungeon;
 			j["is_wipeout"] = me.Hero.IsDead && me.Allies.All(a => a.IsDead);
 			j["quest"] = WebApiServer.Obj("objectives", quest == null ? JsonData.Empty : quest.GetArray("objectives"));
-			j["ally_mobs"] = WebApiServer.Arr(me.Allies.Select((a, i) => (object)FighterJson(a, i + 2)));
+			j["ally_mobs"] = WebApiServer.Arr(me.Allies.Select((a, i) => (object)FighterJson(a, cell + i + 1)));
 			j["fury"] = me.Fury;
 			j["max_fury"] = me.TeamSkill == "" ? 0 : 100;
 			// What other clients build this player's hero from (the hero shows as itself).
@@ -385,6 +387,11 @@ namespace GameServer
 		/// <summary>A field of the map row: each group's first monster at its CustomData point, its item rewards to dig.</summary>
 		private void OnEnterField(RealtimeSession s, DalsanexPacket p, JsonData d)
 		{
+			if (!string.IsNullOrEmpty(d.GetString("help_usn")))
+			{
+				JoinHelp(s, p, d);
+				return;
+			}
 			Account acc = Account(s);
 			JsonData map = m_Web.Tables.Row("map_lists", d.GetString("map_id"));
 			if (acc == null || acc.Character == null || map == null)
@@ -411,10 +418,47 @@ namespace GameServer
 			me.Dungeon = -1;
 			MakeMembers(acc, me, d.GetInt("group_id"));
 			s.Services.Add(ServiceTypes.SERVICE_TYPE_BATTLE);
-			Reply(s, p, PacketIds.ZSP_ENTER_FIELD_SERVICE, Ok("server_key", "field" + field.Id, "field_id", field.Id, "map_id", field.MapId,
+			Reply(s, p, PacketIds.ZSP_ENTER_FIELD_SERVICE, FieldJson(field, s));
+		}
+
+		/// <summary>
+		/// A friend's call for help taken: the helper enters the caller's field and its asked duel
+		/// (one helper a duel), within the account level's daily helps, which it counts.
+		/// </summary>
+		private void JoinHelp(RealtimeSession s, DalsanexPacket p, JsonData d)
+		{
+			Account acc = Account(s);
+			RealtimeSession caller = m_Server.FindSession(d.GetString("help_usn"));
+			Player them = caller == null ? null : Get(caller);
+			Duel duel = them == null || them.Field == null || them.Field.Id != d.GetInt("field_id") ? null : them.Duel;
+			JsonData level = acc == null ? null : m_Web.Tables.Row("account_level_exp_lists", acc.Level.ToString());
+			if (acc == null || acc.Character == null || duel == null || !duel.HelpAsked || duel.Helper != null)
+			{
+				Reply(s, p, PacketIds.ZSP_ENTER_FIELD_SERVICE, Fail(ErrorCodes.ERR_ENTER_SERVICE_NO_FIELD));
+				return;
+			}
+			if (level == null || acc.HelpsToday >= level.GetInt("DailyHelpCount"))
+			{
+				Reply(s, p, PacketIds.ZSP_ENTER_FIELD_SERVICE, Fail(ErrorCodes.ERR_ENTER_SERVICE_NOT_HELP_COUNT));
+				return;
+			}
+			acc.HelpsToday++;
+			Player me = Get(s);
+			me.Field = them.Field;
+			me.Dungeon = -1;
+			MakeMembers(acc, me, d.GetInt("group_id"));
+			me.Duel = duel;
+			duel.Helper = s;
+			s.Services.Add(ServiceTypes.SERVICE_TYPE_BATTLE);
+			Reply(s, p, PacketIds.ZSP_ENTER_FIELD_SERVICE, FieldJson(me.Field, s));
+		}
+
+		private JsonData FieldJson(Field field, RealtimeSession s)
+		{
+			return Ok("server_key", "field" + field.Id, "field_id", field.Id, "map_id", field.MapId,
 				"state", (int)FieldState.ENTERING, "monsters", WebApiServer.Arr(field.Mobs.Select(m => (object)MobJson(m))),
 				"items", JsonData.Empty,
-				"portals", JsonData.Empty, "plrs", FieldPlayers(field, s), "events", JsonData.Empty));
+				"portals", JsonData.Empty, "plrs", FieldPlayers(field, s), "events", JsonData.Empty);
 		}
 
 		private void OnSpawn(RealtimeSession s, DalsanexPacket p, JsonData d)
@@ -436,6 +480,11 @@ namespace GameServer
 				Reply(o, p, PacketIds.ZSP_FIELD_EVENT_JOIN, Ok("plr", MeJson(s)));
 			if (me.Field.Continuous && me.Duel == null)
 				StartWave(s, p, 1);
+			else if (me.Duel != null && me.Duel.Helper == s)	// the helper comes into the caller's duel
+			{
+				Reply(s, p, PacketIds.ZSP_DUEL_START, DuelJson(me.Duel));
+				Reply(me.Duel.Dueler, p, PacketIds.ZSP_BATTLE_PLAYER_ENTER, MeJson(s, HelperCell(me.Duel)));
+			}
 		}
 
 		/// <summary>A field item once: its material goes into the inventory (a full inventory refuses with 2201, the item left to dig).</summary>
@@ -471,6 +520,8 @@ namespace GameServer
 		private void Leave(RealtimeSession s)
 		{
 			Player me = Get(s);
+			if (me.Duel != null && me.Duel.Helper == s)
+				me.Duel.Helper = null;
 			foreach (RealtimeSession o in Others(x => x.Field == me.Field && me.Field != null, s))
 				m_Server.SendJson(o, DALSANEX_MESSAGE_TYPES.BATTLE_PACKET, PacketIds.ZSP_FIELD_EVENT_LEAVE, Ok("usn", s.USN));
 			me.Field = null;
@@ -482,12 +533,13 @@ namespace GameServer
 
 		#region Duels
 
-		private JsonData DuelJson(RealtimeSession s, Duel duel)
+		private JsonData DuelJson(Duel duel)
 		{
-			Player me = Get(s);
-			JsonData plr = MeJson(s);
-			return Ok("mob_object_id", duel.Mob.ObjectId, "dueler", s.USN, "type", duel.MaxChallenge > 0 ? "Continuous" : "Normal", "challenge", duel.Challenge, "max_challenge", duel.MaxChallenge, "turn_tick", duel.Tick,
-				"battle_speed", 1.0, "plrs", WebApiServer.Arr(new object[] { plr }), "monsters", WebApiServer.Arr(duel.Monsters.Select((m, i) => (object)FighterJson(m, i + 1))));
+			var plrs = new List<object> { MeJson(duel.Dueler) };
+			if (duel.Helper != null)
+				plrs.Add(MeJson(duel.Helper, HelperCell(duel)));
+			return Ok("mob_object_id", duel.Mob.ObjectId, "dueler", duel.Dueler.USN, "type", "Normal", "challenge", duel.Challenge, "max_challenge", duel.MaxChallenge, "turn_tick", duel.Tick,
+				"battle_speed", 1.0, "plrs", WebApiServer.Arr(plrs), "monsters", WebApiServer.Arr(duel.Monsters.Select((m, i) => (object)FighterJson(m, i + 1))));
 		}
 
 		/// <summary>The touched monster's battle line-up (its map row's BattleMonsters) against the player's group.</summary>
@@ -510,9 +562,9 @@ namespace GameServer
 				Reply(s, p, PacketIds.ZSP_DUEL_REQUEST, Fail(ErrorCodes.ERR_BATTLE_REQUEST_DEAD));
 				return;
 			}
-			me.Duel = NewDuel(mob);
+			me.Duel = NewDuel(mob, s);
 			Reply(s, p, PacketIds.ZSP_DUEL_REQUEST, Ok("object_id", mob.ObjectId));
-			Reply(s, p, PacketIds.ZSP_DUEL_START, DuelJson(s, me.Duel));
+			Reply(s, p, PacketIds.ZSP_DUEL_START, DuelJson(me.Duel));
 			foreach (RealtimeSession o in Others(x => x.Field == me.Field, s))
 				Reply(o, p, PacketIds.ZSP_DUEL_EVENT_START, Ok("plr_object_id", me.Hero.ObjectId, "monster_object_id", mob.ObjectId, "pos", Vec(mob.Pos)));
 		}
@@ -522,17 +574,17 @@ namespace GameServer
 		{
 			Player me = Get(s);
 			me.NextWave = 0;
-			me.Duel = NewDuel(me.Field.Mobs[wave - 1]);
+			me.Duel = NewDuel(me.Field.Mobs[wave - 1], s);
 			me.Duel.Challenge = wave;
 			me.Duel.MaxChallenge = me.Field.Mobs.Count;
-			Reply(s, p, PacketIds.ZSP_DUEL_START, DuelJson(s, me.Duel));
+			Reply(s, p, PacketIds.ZSP_DUEL_START, DuelJson(me.Duel));
 		}
 
 		/// <summary>The monster's battle line-up (its map row's BattleMonsters).</summary>
-		private Duel NewDuel(FieldMob mob)
+		private Duel NewDuel(FieldMob mob, RealtimeSession dueler)
 		{
 			mob.Battled = true;
-			var duel = new Duel { Mob = mob };
+			var duel = new Duel { Mob = mob, Dueler = dueler };
 			foreach (JsonData b in mob.Battle)
 			{
 				int lv = Math.Max(1, b.GetInt("Level")), grade = Math.Max(1, b.GetInt("Grade")), hp = 40 + 20 * lv * grade;
@@ -583,8 +635,27 @@ namespace GameServer
 				Reply(s, p, PacketIds.ZSP_DUEL_READY, Fail(ErrorCodes.ERR_DUEL_READY_FAILED));
 				return;
 			}
-			Reply(s, p, PacketIds.ZSP_DUEL_READY, DuelJson(s, duel));
+			Reply(s, p, PacketIds.ZSP_DUEL_READY, DuelJson(duel));
 			Reply(s, p, PacketIds.ZSP_PLAYER_TURN, Ok("turn_tick", duel.Tick, "turn_type", BattleTurnTypes.PLAYER_TURN.ToString()));
+			if (duel.Helper == s)	// the caller places the helper's members
+			{
+				Player me = Get(s);
+				int cell = HelperCell(duel);
+				Reply(duel.Dueler, p, PacketIds.ZSP_DUEL_EVENT_READY, Ok("object_id", me.Hero.ObjectId, "cell_index", cell,
+					"ally_mobs", WebApiServer.Arr(me.Allies.Select((a, i) => (object)WebApiServer.Obj("object_id", a.ObjectId, "cell_index", cell + i + 1)))));
+			}
+		}
+
+		/// <summary>The helper's first cell: after the caller's hero and allies.</summary>
+		private int HelperCell(Duel duel)
+		{
+			return 2 + Get(duel.Dueler).Allies.Count;
+		}
+
+		/// <summary>The duel's players still connected: its dueler and its helper.</summary>
+		private List<RealtimeSession> InDuel(Duel duel)
+		{
+			return new[] { duel.Dueler, duel.Helper }.Where(x => x != null && m_Players.ContainsKey(x)).ToList();
 		}
 
 		private Fighter Member(Player me, int objectId)
@@ -643,7 +714,8 @@ namespace GameServer
 				reply.ReturnCode = (int)ErrorCodes.ERR_BATTLE_AREADY_DEAD_MONSTER;
 			else
 				reply.AddTarget(Hit(actor, target, Power(actor.SkillId, 1)));
-			m_Server.SendProto(s, (DALSANEX_MESSAGE_TYPES)p.PacketType, PacketIds.ZSP_BASIC_ATTACK, reply);
+			foreach (RealtimeSession x in reply.ReturnCode == 0 ? InDuel(me.Duel) : new List<RealtimeSession> { s })	// a hit is seen by the duel's players
+				m_Server.SendProto(x, (DALSANEX_MESSAGE_TYPES)p.PacketType, PacketIds.ZSP_BASIC_ATTACK, reply);
 			if (reply.ReturnCode == 0)
 			{
 				SendMana(s, p, actor, 1, ManaModTypes.NONE);	// a basic attack earns one mana and half the team's fury
@@ -701,7 +773,11 @@ namespace GameServer
 				SendFury(s, p, me, -100, FuryModTypes.TEAM_SKILL);
 		}
 
-		/// <summary>The player's turn ends: a won duel ends; otherwise each living monster hits a living member, then the player's turn comes back (or the party is wiped out).</summary>
+		/// <summary>
+		/// A player's turn ends; once every player of the duel ended it, a won duel ends, otherwise each
+		/// living monster hits a living member of either player, then the players' turn comes back (or
+		/// the team is wiped out).
+		/// </summary>
 		private void OnAttackEnd(RealtimeSession s, DalsanexPacket p, JsonData d)
 		{
 			Player me = Get(s);
@@ -711,15 +787,22 @@ namespace GameServer
 				Reply(s, p, PacketIds.ZSP_ATTACK_END, Fail(ErrorCodes.ERR_ATTACK_END_FAILED));
 				return;
 			}
-			Reply(s, p, PacketIds.ZSP_ATTACK_END, Ok("object_id", me.Hero.ObjectId, "turn_type", d.GetInt("turn_type")));
+			List<RealtimeSession> players = InDuel(duel);
+			foreach (RealtimeSession x in players)
+				Reply(x, p, PacketIds.ZSP_ATTACK_END, Ok("object_id", me.Hero.ObjectId, "turn_type", d.GetInt("turn_type")));
+			duel.Ended.Add(s);
+			if (players.Any(x => !duel.Ended.Contains(x)))
+				return;
+			duel.Ended.Clear();
 			if (duel.Monsters.All(m => m.IsDead))
 			{
-				EndDuel(s, p, true);
+				EndDuel(duel.Dueler, p, true);
 				return;
 			}
-			Reply(s, p, PacketIds.ZSP_PLAYER_TURN_END, Ok("turn_tick", duel.Tick));
-			Reply(s, p, PacketIds.ZSP_MONSTER_TURN, Ok("turn_tick", duel.Tick, "turn_type", BattleTurnTypes.MONSTER_TURN.ToString()));
-			var team = new[] { me.Hero }.Concat(me.Allies).ToList();
+			Action<PacketIds, JsonData> all = (id, data) => players.ForEach(x => Reply(x, p, id, data));
+			all(PacketIds.ZSP_PLAYER_TURN_END, Ok("turn_tick", duel.Tick));
+			all(PacketIds.ZSP_MONSTER_TURN, Ok("turn_tick", duel.Tick, "turn_type", BattleTurnTypes.MONSTER_TURN.ToString()));
+			var team = players.SelectMany(x => new[] { Get(x).Hero }.Concat(Get(x).Allies)).ToList();
 			foreach (Fighter m in duel.Monsters.Where(m => !m.IsDead))
 			{
 				var alive = team.Where(f => !f.IsDead).ToList();
@@ -728,16 +811,16 @@ namespace GameServer
 				Fighter target = alive[m_Random.Next(alive.Count)];
 				var hit = new ZSP_BASIC_ATTACK { ActorObjectId = m.ObjectId, TargetObjectId = target.ObjectId, SkillId = "s_basic", SkillLevel = 1, TurnType = (byte)BattleTurnTypes.MONSTER_TURN };
 				hit.AddTarget(Hit(m, target, 100));
-				m_Server.SendProto(s, (DALSANEX_MESSAGE_TYPES)p.PacketType, PacketIds.ZSP_BASIC_ATTACK, hit);
+				players.ForEach(x => m_Server.SendProto(x, (DALSANEX_MESSAGE_TYPES)p.PacketType, PacketIds.ZSP_BASIC_ATTACK, hit));
 			}
-			Reply(s, p, PacketIds.ZSP_MONSTER_TURN_END, Ok("turn_tick", duel.Tick));
+			all(PacketIds.ZSP_MONSTER_TURN_END, Ok("turn_tick", duel.Tick));
 			if (team.All(f => f.IsDead))
 			{
-				Reply(s, p, PacketIds.ZSP_WIPEOUT, Ok("usn", s.USN, "object_id", me.Hero.ObjectId));	// the duel waits for a revive or a give-up
+				all(PacketIds.ZSP_WIPEOUT, Ok("usn", duel.Dueler.USN, "object_id", Get(duel.Dueler).Hero.ObjectId));	// the duel waits for a revive or a give-up
 				return;
 			}
 			duel.Tick++;
-			Reply(s, p, PacketIds.ZSP_PLAYER_TURN, Ok("turn_tick", duel.Tick, "turn_type", BattleTurnTypes.PLAYER_TURN.ToString()));
+			all(PacketIds.ZSP_PLAYER_TURN, Ok("turn_tick", duel.Tick, "turn_type", BattleTurnTypes.PLAYER_TURN.ToString()));
 		}
 
 		/// <summary>A win pays gold and exp by the monsters' levels, counts the day's wins and the quest's kill objectives.</summary>
@@ -748,9 +831,27 @@ namespace GameServer
 			if (duel == null)
 				return;
 			me.Duel = null;
+			if (duel.Helper == s)	// a helper's leave leaves the caller's duel going
+			{
+				duel.Helper = null;
+				return;
+			}
 			if (win && duel.Challenge < duel.MaxChallenge)
 				me.NextWave = duel.Challenge + 1;
 			JsonData end = Ok("mob_object_id", duel.Mob.ObjectId, "is_player_win", win, "plrs", WebApiServer.Arr(new object[] { WebApiServer.Obj("usn", s.USN, "is_helper", false) }));
+			if (duel.Helper != null)	// a won help offers the helper its cards: the Help products, paid with the code
+			{
+				Get(duel.Helper).Duel = null;
+				Account helper = Account(duel.Helper);
+				JsonData plr = WebApiServer.Obj("usn", duel.Helper.USN, "is_helper", true);
+				if (win && helper != null)
+				{
+					helper.HelperGachaCode = WebApiServer.NewToken();
+					plr["helper_gacha"] = WebApiServer.Obj("code", helper.HelperGachaCode, "product_ids", WebApiServer.Arr(m_Web.Tables.Rows("product_lists")
+						.Where(r => r.GetString("CategoryId") == "Help").Select(r => (object)r.GetString("Id"))));
+				}
+				end.GetArray("plrs").Add(plr);
+			}
 			Account acc = Account(s);
 			if (win && acc != null)
 			{
