@@ -118,9 +118,14 @@ namespace GameServer
 				Account acc = Player(r);
 				if (string.IsNullOrEmpty(acc.HelperGachaCode) || acc.HelperGachaCode != r.Str("helper_gacha_code"))
 					throw new ApiError(ApiError.InvalidRequest, "no helper card offered");
+				JsonData product = Tables.Row("product_lists", r.Str("product_id"));	// the card picked of the Help products offered
+				if (product == null || product.GetString("CategoryId") != "Help")
+					throw new ApiError(ApiError.NotFound, "no help card " + r.Str("product_id"));
 				acc.HelperGachaCode = null;
-				r.Form["gacha_id"] = (Tables.Row("gacha_product_lists", r.Str("product_id")) ?? new JsonData()).GetString("GachaId");
-				return Gacha(r, "Paid");
+				var reply = new JsonData();
+				acc.GrantAll(Costs(product, "Items"), reply, "Amount", "list");
+				reply["account"] = acc.ToJson();
+				return reply;
 			});
 
 			// The stand-in has no store to verify a receipt with: nothing is ever paid.
