@@ -184,6 +184,33 @@ namespace Tests
 			m_Host.Until(() => UnityEngine.Object.FindObjectOfType<PopOpenField>() == null && !AutoFade.isFading, "the Lobby");
 		}
 
+		/// <summary>
+		/// A new player's way to its first quest: the quest popup from the field menu, its scenario tab and
+		/// chapter tab (or its event tab), the first scene, its quest's row; the detail, its start button's
+		/// guide tapped (the handler is the caller's).
+		/// </summary>
+		PopQuestDetail FirstQuestDetail(bool isEvent)
+		{
+			m_Host.FieldMenu().OnClickScenario();
+			PopQuest quests = null;
+			m_Host.Until(() => (quests = UnityEngine.Object.FindObjectOfType<PopQuest>()) != null && !AutoFade.isFading, "the quest popup");
+			Action<UIToggle, Action> tap = (tab, handler) => { tab.value = true; UIToggle.current = tab; handler(); UIToggle.current = null; };
+			if (isEvent)
+				tap(quests.m_EventTab, quests.OnClickTabEvent);
+			else
+			{
+				tap(quests.m_ScenarioTab, quests.OnClickTabScenario);
+				tap(quests.m_GridTab.GetComponentsInChildren<UIToggle>().First(t => t.value), quests.OnClickChapter);
+			}
+			m_Host.Until(() => quests.m_sceneList.m_ListView.GetItem(0) != null, "the scenes");
+			quests.m_sceneList.m_ListView.GetItem(0).SendMessage("OnClick");
+			m_Host.Until(() => quests.m_questList.GetItem(0) != null, "the scene's quests");
+			quests.m_questList.GetItem(0).SendMessage("OnClick");
+			m_Host.Until(() => TutorialManager.curID == "FirstQuestStart" && UnityEngine.Object.FindObjectOfType<TutorialFocus>() != null, "the start's guide");
+			TutorialFocus.Get().RaiseClickEvent();	// the tap on the focused start button
+			return UnityEngine.Object.FindObjectOfType<PopQuestDetail>();
+		}
+
 		/// <summary>The field's menu (the panel's option button), then its row of that label.</summary>
 		void FieldMenuRow(string key)
 		{
@@ -243,20 +270,8 @@ namespace Tests
 			m_Host.Start(newDevice: true);	// a new player's first quest
 			m_Host.SignIn();
 			DungeonScene old = DungeonScene.Instance;
-			m_Host.FieldMenu().OnClickScenario();	// the quest popup: its scenario tab, the chapter's tab, the scene, the quest's row, its start
-			PopQuest quests = null;
-			m_Host.Until(() => (quests = UnityEngine.Object.FindObjectOfType<PopQuest>()) != null && !AutoFade.isFading, "the quest popup");
-			Action<UIToggle, Action> tap = (tab, handler) => { tab.value = true; UIToggle.current = tab; handler(); UIToggle.current = null; };
-			tap(quests.m_ScenarioTab, quests.OnClickTabScenario);
-			tap(quests.m_GridTab.GetComponentsInChildren<UIToggle>().First(t => t.value), quests.OnClickChapter);
-			m_Host.Until(() => quests.m_sceneList.m_ListView.GetItem(0) != null, "the chapter's scenes");
-			quests.m_sceneList.m_ListView.GetItem(0).SendMessage("OnClick");
-			m_Host.Until(() => quests.m_questList.GetItem(0) != null, "the scene's quests");
-			quests.m_questList.GetItem(0).SendMessage("OnClick");
-			PopQuestDetail detail = UnityEngine.Object.FindObjectOfType<PopQuestDetail>();
+			PopQuestDetail detail = FirstQuestDetail(false);
 			Assert.Equal("Slime Hunt", detail.m_lblTitle.text);
-			m_Host.Until(() => TutorialManager.curID == "FirstQuestStart" && UnityEngine.Object.FindObjectOfType<TutorialFocus>() != null, "the start's guide");
-			TutorialFocus.Get().RaiseClickEvent();	// the tap on the focused start button, then its handler
 			detail.OnClickStart();
 			m_Host.Until(() => DungeonScene.Instance != null && DungeonScene.Instance != old && RandomTile.ms_Instance != null, "the quest's dungeon", 4000);
 			Duel(1);
@@ -360,21 +375,8 @@ namespace Tests
 			{
 				Assert.Equal(0, peer.WaitFor(PacketIds.ZSP_LOGIN).ReturnCode);
 				UnityHost.SceneLoader = Program.MakeScene;
-				m_Host.FieldMenu().OnClickScenario();	// the quest popup: its event tab, the trial scene, its quest, the start
-				PopQuest quests = null;
-				m_Host.Until(() => (quests = UnityEngine.Object.FindObjectOfType<PopQuest>()) != null && !AutoFade.isFading, "the quest popup");
-				quests.m_EventTab.value = true;
-				UIToggle.current = quests.m_EventTab;
-				quests.OnClickTabEvent();
-				UIToggle.current = null;
-				m_Host.Until(() => quests.m_sceneList.m_ListView.GetItem(0) != null, "the event's scenes");
-				quests.m_sceneList.m_ListView.GetItem(0).SendMessage("OnClick");
-				m_Host.Until(() => quests.m_questList.GetItem(0) != null, "the scene's quests");
-				quests.m_questList.GetItem(0).SendMessage("OnClick");
-				PopQuestDetail detail = UnityEngine.Object.FindObjectOfType<PopQuestDetail>();
+				PopQuestDetail detail = FirstQuestDetail(true);
 				Assert.Equal("Slime Trial", detail.m_lblTitle.text);
-				m_Host.Until(() => TutorialManager.curID == "FirstQuestStart" && UnityEngine.Object.FindObjectOfType<TutorialFocus>() != null, "the start's guide");
-				TutorialFocus.Get().RaiseClickEvent();
 				m_TurnsReady = m_TurnsTaken = 0;
 				EventManager.addEventListener(BattleManager.BEvents.PlayerTurnAttackReady, e => m_TurnsReady++);
 				detail.OnClickStart();
