@@ -69,6 +69,8 @@ public static class Program
 			if (map.SceneName == name)	// a battle-only scene (ContinuousBattle): the battle's start toast too
 				UnityHost.AddBlank(Child(root.transform, "BattleStart"), typeof(BattleStart));
 		}
+		else if (scene == typeof(HelpBattleScene))	// the help battle's start toast, a panel of its UI
+			UnityHost.AddBlank(Child(root.transform, "BattleStart"), typeof(BattleStart));
 		if (scene != null)
 			UnityHost.AddBlank(new GameObject(name), scene);
 		else if (map == null)

@@ -105,7 +105,8 @@ namespace GameServer
 			j["inven_armor"] = InvenCount("armor");
 			j["inven_material"] = InvenCount("material");
 			var daily = new JsonData();
-			daily["helps"] = HelpsToday;
+			JsonData level = Tables.Row("account_level_exp_lists", Level.ToString());
+			daily["helps"] = Math.Max(0, (level == null ? 0 : level.GetInt("DailyHelpCount")) - HelpsToday);	// the helps left today, as the client counts them down
 			j["daily_reset"] = daily;
 			var monthly = new JsonData();
 			monthly["accrue_cash"] = 0;
