@@ -61,16 +61,11 @@ public static class Program
 			int items = map.Groups.Sum(g => g.FieldItemRewards.Count);	// the map's item dummies
 			for (int i = 0; i < items; i++)
 				((ItemSpawnArea)UnityHost.AddBlank(Child(field.Find("Map"), "Item_" + i), typeof(ItemSpawnArea))).m_Index = i;
-			UnityHost.AddBlank(Child(root.transform, "BattleStart"), typeof(BattleStart));	// the battle's start toast, a panel of the scene's UI
 		}
 		else if (map != null)
-		{
 			UnityHost.MakeBlank(new GameObject("Battle"));
-			if (map.SceneName == name)	// a battle-only scene (ContinuousBattle): the battle's start toast too
-				UnityHost.AddBlank(Child(root.transform, "BattleStart"), typeof(BattleStart));
-		}
-		else if (scene == typeof(HelpBattleScene))	// the help battle's start toast, a panel of its UI
-			UnityHost.AddBlank(Child(root.transform, "BattleStart"), typeof(BattleStart));
+		if ((map != null && map.SceneName == name) || scene == typeof(HelpBattleScene))	// a map's own scene (its field, or a battle-only one) or the help battle
+			UnityHost.AddBlank(Child(root.transform, "BattleStart"), typeof(BattleStart));	// the battle's start toast, a panel of the scene's UI
 		if (scene != null)
 			UnityHost.AddBlank(new GameObject(name), scene);
 		else if (map == null)

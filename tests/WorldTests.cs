@@ -211,6 +211,16 @@ namespace Tests
 			return UnityEngine.Object.FindObjectOfType<PopQuestDetail>();
 		}
 
+		/// <summary>The quest result's close, which leaves the battle's scene for the Lobby (past the shop the game recommends at random on the way).</summary>
+		void CloseQuestResult()
+		{
+			UnityEngine.Object.FindObjectOfType<PopQuestResult>().OnClosePopup();
+			m_Host.Until(() => UnityEngine.Object.FindObjectOfType<PopRecommendShop>() != null || SceneManager.GetActiveScene().name == "Lobby", "the Lobby", 4000);
+			if (UnityEngine.Object.FindObjectOfType<PopRecommendShop>() != null)
+				UnityEngine.Object.FindObjectOfType<PopRecommendShop>().OnBtnClose();
+			m_Host.Until(() => DungeonScene.Instance == null && ContinuousBattleScene.Instance == null && SceneManager.GetActiveScene().name == "Lobby", "the Lobby", 4000);
+		}
+
 		/// <summary>The field's menu (the panel's option button), then its row of that label.</summary>
 		void FieldMenuRow(string key)
 		{
@@ -316,11 +326,7 @@ namespace Tests
 			m_Host.Until(() => UnityEngine.Object.FindObjectOfType<PopQuestResult>() != null && !AutoFade.isFading, "the quest's result", 4000);
 			Assert.Equal(crystal + 10, PlayerHeros.Crystal);	// the first clear's crystals
 			Assert.True(QuestManager.m_progressQuestInfo.is_completed);
-			UnityEngine.Object.FindObjectOfType<PopQuestResult>().OnClosePopup();	// the result's close leaves for the Lobby
-			m_Host.Until(() => UnityEngine.Object.FindObjectOfType<PopRecommendShop>() != null || SceneManager.GetActiveScene().name == "Lobby", "the Lobby", 4000);
-			if (UnityEngine.Object.FindObjectOfType<PopRecommendShop>() != null)	// the shop the game recommends at random on the way
-				UnityEngine.Object.FindObjectOfType<PopRecommendShop>().OnBtnClose();
-			m_Host.Until(() => DungeonScene.Instance == null && SceneManager.GetActiveScene().name == "Lobby", "the Lobby", 4000);
+			CloseQuestResult();
 		}
 
 		/// <summary>
@@ -436,11 +442,7 @@ namespace Tests
 				Assert.Equal(new object[] { "p_help_1" }, helper.GetObject("helper_gacha").GetArray("product_ids").ListData);
 				m_Host.Until(() => UnityEngine.Object.FindObjectOfType<PopQuestResult>() != null && !AutoFade.isFading, "the quest's result", 4000);
 				Assert.True(QuestManager.m_progressQuestInfo.is_completed);
-				UnityEngine.Object.FindObjectOfType<PopQuestResult>().OnClosePopup();	// the result's close leaves for the Lobby
-				m_Host.Until(() => UnityEngine.Object.FindObjectOfType<PopRecommendShop>() != null || SceneManager.GetActiveScene().name == "Lobby", "the Lobby", 4000);
-				if (UnityEngine.Object.FindObjectOfType<PopRecommendShop>() != null)	// the shop the game recommends at random on the way
-					UnityEngine.Object.FindObjectOfType<PopRecommendShop>().OnBtnClose();
-				m_Host.Until(() => ContinuousBattleScene.Instance == null && SceneManager.GetActiveScene().name == "Lobby", "the Lobby", 4000);
+				CloseQuestResult();
 			}
 			finally
 			{

@@ -163,7 +163,7 @@ namespace UnityEngine
 						Transform holder = (v as GameObject)?.transform ?? (v as Component)?.transform;	// a grid the script walks holds the layout's count of children
 						for (int i = 0, n = holder == null ? 0 : LayoutCount(script, t, f.Name); i < n; i++)
 							BlankChild(holder, f.Name + i);
-						if (holder != null && LayoutValue(script, t, f.Name)?.ValueKind == System.Text.Json.JsonValueKind.False)
+						if (holder != null && named?.ValueKind == System.Text.Json.JsonValueKind.False)
 							holder.gameObject.SetActive(false);	// the asset saves its object inactive
 					}
 				}
