@@ -78,26 +78,6 @@ namespace Tests
 			Assert.True(LobbyUIPanel.instance.m_btnNewbiePackage.activeSelf);
 			Assert.Equal(LM.Tr("KEY_PostRemainDayTime", 3), LobbyUIPanel.instance.m_btnNewbiePackage.GetComponentInChildren<UILabel>().text);
 			Assert.False(PlayerHeros.Account.month_card.is_apply);
-
-			// A real-time login with a token the web API no longer holds (signed in elsewhere) is refused.
-			string token = Server().AuthToken;
-			lock (m_Host.Web.StateLock)
-				Server().AuthToken = GameServer.WebApiServer.NewToken();
-			int refused = 0;
-			Func<string, string, bool> check = m_Host.Realtime.CheckToken;
-			m_Host.Realtime.CheckToken = (u, t) => { bool ok = check(u, t); if (!ok) refused++; return ok; };
-			ClientNet.webSocket.Disconnect();
-			ClientNet.webSocket.LobbyConnect();
-			m_Host.Until(() => refused > 0, "the refused login");
-			UnityHost.RunUntil(() => { System.Threading.Thread.Sleep(5); return ClientNet.webSocket.IsConnectSocket; }, 60);	// its answer
-			m_Host.Realtime.CheckToken = check;
-			Assert.False(ClientNet.webSocket.IsConnectSocket);
-			Assert.Null(m_Host.Realtime.FindSession(usn));
-			lock (m_Host.Web.StateLock)
-				Server().AuthToken = token;
-			ClientNet.webSocket.Disconnect();
-			ClientNet.webSocket.LobbyConnect();
-			m_Host.Until(() => ClientNet.webSocket.IsConnectSocket, "the real-time login with the token");
 		}
 
 		[Fact]

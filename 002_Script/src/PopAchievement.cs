@@ -14,13 +14,6 @@ public class PopAchievement : A2X_PopupBase
 	public static PopAchievement Pop(MonoBehaviour under = null)
 	{
 		PopAchievement pop = AddUI<PopAchievement>("Prefabs/In_Asset/NGUI/Lobby/PopAchievement");
-		if (pop == null)
-		{
-			// Without the screen it closes at the end of this frame, so waiting callers go on.
-			pop = new GameObject("PopAchievement").AddComponent<PopAchievement>();
-			Destroy(pop.gameObject);
-			return pop;
-		}
 		UI_Utill.SetPanelDepthUp(under != null ? under.gameObject : NGUIScene.guiRoot, pop.gameObject, 1);
 		return pop;
 	}
