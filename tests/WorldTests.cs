@@ -202,9 +202,9 @@ namespace Tests
 				tap(quests.m_ScenarioTab, quests.OnClickTabScenario);
 				tap(quests.m_GridTab.GetComponentsInChildren<UIToggle>().First(t => t.value), quests.OnClickChapter);
 			}
-			m_Host.Until(() => quests.m_sceneList.m_ListView.GetItem(0) != null, "the scenes");
+			m_Host.Until(() => quests.m_sceneList.m_ListView.GetItem(0)?.activeSelf == true, "the scenes");
 			quests.m_sceneList.m_ListView.GetItem(0).SendMessage("OnClick");
-			m_Host.Until(() => quests.m_questList.GetItem(0) != null, "the scene's quests");
+			m_Host.Until(() => quests.m_questList.GetItem(0)?.activeSelf == true, "the scene's quests");
 			quests.m_questList.GetItem(0).SendMessage("OnClick");
 			m_Host.Until(() => TutorialManager.curID == "FirstQuestStart" && UnityEngine.Object.FindObjectOfType<TutorialFocus>() != null, "the start's guide");
 			TutorialFocus.Get().RaiseClickEvent();	// the tap on the focused start button

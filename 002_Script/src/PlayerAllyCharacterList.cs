@@ -119,10 +119,9 @@ public class PlayerAllyCharacterList : MonoSingleton<PlayerAllyCharacterList>
 
     public static CAlly FindBestOne(System.Comparison<CAlly> comparision)
     {
-        // Sorts a copy, so the stored order never changes. An empty list makes tList[0] throw
-        // ArgumentOutOfRangeException.
+        // Sorts a copy, so the stored order never changes. An empty list gives null.
         List<CAlly> tList = AllyCharacterList.ToList();
         tList.Sort(comparision);
-        return tList[0];
+        return tList.Count > 0 ? tList[0] : null;
     }
 }

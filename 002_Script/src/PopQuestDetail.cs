@@ -240,6 +240,8 @@ public class PopQuestDetail : A2X_PopupBase
 			{
 				PopScenarioScript ps = PopScenarioScript.Pop(m_info, "List");
 				UI_Utill.SetPanelDepthUp(this.gameObject , ps.gameObject,1);
+				// The quest starts once its lines are closed.
+				EventManager.addEventListener("PopScenarioScript destroy", (e) => { EventManager.removeEventListener(e); StartQuest(m_info); });
 			}
 			else
 			{

@@ -12,6 +12,16 @@ public class QuestList : MonoBehaviour
 	private SceneInfo m_Scene;
 
 	/// <summary>
+	/// The slots are made as the list comes up, before any scene: its Update needs them.
+	/// </summary>
+	void Awake()
+	{
+		m_ListView.OnGetItemCount = () => m_List.Count;
+		m_ListView.OnUpdateItem = UpdateItem;
+		m_ListView.Init();
+	}
+
+	/// <summary>
 	/// Lists the scene's quests the server has opened (event quests with isEvent).
 	/// </summary>
 	public void ShowData(bool reset, SceneInfo scene, bool isEvent)
@@ -30,12 +40,6 @@ public class QuestList : MonoBehaviour
 			}
 		}
 
-		if (m_ListView == null)
-			return;
-		m_ListView.OnGetItemCount = () => m_List.Count;
-		m_ListView.OnUpdateItem = UpdateItem;
-		if (!m_ListView.IsInit)
-			m_ListView.Init();
 		if (reset)
 		{
 			m_ListView.Reset();

@@ -9,15 +9,19 @@ public class SceneList : MonoBehaviour
 
 	private QuestChapterInfo m_Chapter;
 
+	/// <summary>
+	/// The slots are made as the list comes up, before any chapter: its Update needs them.
+	/// </summary>
+	void Awake()
+	{
+		m_ListView.OnGetItemCount = () => m_Chapter != null ? m_Chapter.Scenes.Count : 0;
+		m_ListView.OnUpdateItem = (index, go) => go.GetComponent<SceneSlot>().setData(m_Chapter, m_Chapter.Scenes[index]);
+		m_ListView.Init();
+	}
+
 	public void setData(QuestChapterInfo chapter)
 	{
 		m_Chapter = chapter;
-		if (m_ListView == null)
-			return;
-		m_ListView.OnGetItemCount = () => m_Chapter != null ? m_Chapter.Scenes.Count : 0;
-		m_ListView.OnUpdateItem = (index, go) => go.GetComponent<SceneSlot>().setData(m_Chapter, m_Chapter.Scenes[index]);
-		if (!m_ListView.IsInit)
-			m_ListView.Init();
 		m_ListView.Reset();
 		m_ListView.RefreshInitPanelPos();
 	}
