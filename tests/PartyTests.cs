@@ -25,38 +25,37 @@ namespace Tests
 			return found;
 		}
 
-		/// <summary>A player's runes (the party field's entry item), on the server and as the client learns it.</summary>
-		void GiveRunes(string usn, int count)
+		/// <summary>The party map from the field menu, its first field's create dialog.</summary>
+		PartyDungeonCreateDialog CreateDialog()
 		{
-			JsonData json;
-			lock (m_Host.Web.StateLock)
-				json = JSON.Parse(m_Host.Web.FindByUsn(usn).AddItem("Material", "event_rune", count, null).ToString());
-			if (usn == UserAccount.USN)
-				PlayerInventory.AddItem(PlayerHeros.JsonToItem(json), true);
-		}
-
-		[Fact]
-		public void PartyCreateJoinEnterClearAndLeave()
-		{
-			m_Host.SignIn();
-			if (PlayerAllyCharacterList.Find(a => true) == null)	// the ally the party takes along, as the client learns a new one
-				lock (m_Host.Web.StateLock)
-					PlayerAllyCharacterList.Add(PlayerHeros.JsonToAllyCharacter(JSON.Parse(m_Host.Web.FindByUsn(UserAccount.USN).AddAlly("A001").ToString())));
 			m_Host.FieldMenu().OnClickParty();
 			PopPartyField map = Wait<PopPartyField>("the party map");
 			m_Host.Until(() => map.m_WorldButtons.Any(b => b.FieldId == "PF1"), "the party fields");
 			map.OnClickWorldBtn(map.m_WorldButtons.First(b => b.FieldId == "PF1"));
-			PartyDungeonInfoDialog info = Find<PartyDungeonInfoDialog>();
-			info.OnBtnCreateParty();
-			PartyDungeonCreateDialog create = Find<PartyDungeonCreateDialog>();
-			create.OnBtnCreate();	// no rune: refused before any request
+			Find<PartyDungeonInfoDialog>().OnBtnCreateParty();
+			return Find<PartyDungeonCreateDialog>();
+		}
+
+		/// <summary>
+		/// A new player (no ally to take along): its create is refused without the field's rune; with the
+		/// rune given, its party room opens; a friend invited and matched joins, both ready enter the party
+		/// dungeon, whose boss touched and beaten gives the party's result, back to the room and the Lobby.
+		/// </summary>
+		[Fact]
+		public void PartyCreateJoinEnterClearAndLeave()
+		{
+			m_Host.Start(newDevice: true);
+			m_Host.SignIn();
+			CreateDialog().OnBtnCreate();	// no rune: refused before any request
 			Find<PopTitleMsgBox>().OnOK();
 			Assert.False(PartyGameManager.IsPartyGame);
-			create.OnBtnCancel();
-			GiveRunes(UserAccount.USN, 1);
-			info.OnBtnCreateParty();
-			m_Host.Until(() => Find<PartyDungeonCreateDialog>() != create, "the create dialog again");
-			Find<PartyDungeonCreateDialog>().OnBtnCreate();
+			lock (m_Host.Web.StateLock)
+				m_Host.Web.FindByUsn(UserAccount.USN).AddItem("Material", "event_rune", 1, null);
+			m_Host.Start();	// the next sign-in reads the account again
+			m_Host.Until(() => LoginScene.Instance != null, "the Login scene");
+			m_Host.SignIn();
+			Assert.Null(PlayerAllyCharacterList.Find(a => true));
+			CreateDialog().OnBtnCreate();
 			PartyRoomPanel room = Wait<PartyRoomPanel>("the party room");
 			PartyRoomData party = PartyGameManager.PartyRoomData;
 			Assert.Equal(UserAccount.USN, party.leader_usn);
@@ -69,7 +68,8 @@ namespace Tests
 				friend.Followings.Add(UserAccount.USN);
 				m_Host.Web.FindByUsn(UserAccount.USN).Followings.Add(other[0]);
 			}
-			GiveRunes(other[0], 1);
+			lock (m_Host.Web.StateLock)
+				m_Host.Web.FindByUsn(other[0]).AddItem("Material", "event_rune", 1, null);
 			var peer = new Peer(other[0], other[1], m_Host.Realtime.Port);
 			int level;
 			lock (m_Host.Web.StateLock)
@@ -114,7 +114,7 @@ namespace Tests
 
 			int turns = 0, taken = 0;
 			EventManager.addEventListener(BattleManager.BEvents.NextHeroSelected, e => turns++);	// a member awaits its touch
-			DungeonScene.Instance.Req_BattleRequest(RandomTile.ms_Instance.m_MapInfo.field_monsters.First().Monster);
+			PlayerHeros.Player.On_ColliderHit(RandomTile.ms_Instance.m_MapInfo.field_monsters.First().Monster.gameObject);	// the boss touched
 			while (true)
 			{
 				m_Host.Until(() => BattleManager.IsBattleEnd || (turns > taken && BattleManager.IsPlayerTurn), "a member's turn", 4000);

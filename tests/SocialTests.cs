@@ -20,14 +20,12 @@ namespace Tests
 
 		static T Find<T>() where T : UnityEngine.Object { return UnityEngine.Object.FindObjectOfType<T>(); }
 
-		/// <summary>A toggle of the screen turned on, as NGUI calls its handler.</summary>
-		static void Toggle(Action handler)
+		/// <summary>The screen's tab of that name turned on, as NGUI calls its handler.</summary>
+		static void Tab(Component screen, string name, Action handler)
 		{
-			UIToggle.current = new GameObject("toggle").AddComponent<UIToggle>();
+			UIToggle.current = screen.transform.Find(name).GetComponent<UIToggle>();
 			UIToggle.current.value = true;
-			handler();
-			UnityEngine.Object.Destroy(UIToggle.current.gameObject);
-			UIToggle.current = null;
+			try { handler(); } finally { UIToggle.current = null; }
 		}
 
 		/// <summary>The message box the screen shows, closed.</summary>
@@ -70,7 +68,7 @@ namespace Tests
 			PopFriends friends = null;
 			m_Host.Until(() => (friends = Find<PopFriends>()) != null, "the friends screen");
 
-			Toggle(friends.OnToggleSearchFriend);
+			Tab(friends, "SearchTab", friends.OnToggleSearchFriend);
 			friends.m_SearchFriendLabel.text = "";
 			friends.OnClickSearchFriend();
 			Refused("no name", LM.Tr("KEY_InputNickName"));
@@ -86,18 +84,18 @@ namespace Tests
 			Profile(usn).OnFollow();
 			m_Host.Until(() => Find<PopOtherInfo>() == null && FriendManager.isFollow(usn), "the follow");
 
-			Toggle(friends.OnToggleRecentHelper);
+			Tab(friends, "HelperTab", friends.OnToggleRecentHelper);
 			m_Host.Until(() => friends.m_FriendList.friendList.Any(f => f.account.usn == usn), "the helpers list");
-			Toggle(friends.OnClickFollowerCheck);
+			Tab(friends, "FollowerTab", friends.OnClickFollowerCheck);
 			m_Host.Until(() => friends.m_FriendList.friendList.Any(f => f.account.usn == usn && f.friend.is_follow), "the followers list");
 
-			Toggle(friends.OnToggleMyFriend);
+			Tab(friends, "FollowTab", friends.OnToggleMyFriend);
 			m_Host.Until(() => friends.m_FriendList.friendList.Any(f => f.account.usn == usn), "the follow list");
 			Assert.Contains("(" + FriendManager.GetList(FriendListType.Follow).Count + "/", friends.m_lblFollow.text);
 			Profile(usn).OnUnfollow();
 			m_Host.Until(() => Find<PopOtherInfo>() == null && !FriendManager.isFollow(usn), "the unfollow");
 			Assert.DoesNotContain(friends.m_FriendList.friendList, f => f.account.usn == usn);
-			Toggle(friends.OnToggleRecommandFriend);
+			Tab(friends, "RecommendTab", friends.OnToggleRecommandFriend);
 			m_Host.Until(() => friends.m_FriendList.friendList.Any(f => f.account.usn == usn), "the recommended players");
 			friends.OnClosePopup();
 			m_Host.Until(() => Find<PopFriends>() == null, "the friends screen closed");
@@ -200,9 +198,17 @@ namespace Tests
 		{
 			m_Host.Start(newDevice: true);
 			m_Host.SignIn();
-			AchievementInfo daily = AchievementData.InfoList.First(a => a.Type == "Daily"), ally = AchievementData.InfoList.First(a => a.Type == "Ally");
+			AllyCharacterInfo summoned = AllyCharacterData.InfoList.First(a => PlayerAllyCharacterList.FindByID(a.Id) == null);
 			lock (m_Host.Web.StateLock)
-				m_Host.Web.FindByUsn(UserAccount.USN).KillsToday = 3;	// the day's wins its row counts
+			{
+				GameServer.Account acc = m_Host.Web.FindByUsn(UserAccount.USN);
+				acc.KillsToday = 3;	// the day's wins its row counts
+				acc.AddItem("Material", SoulStoneData.GetMaterialInfo(summoned).Id, SoulStoneData.GetData(summoned.Grade).SummonSoulstone, null);	// soul stones enough to summon an ally
+			}
+			m_Host.Start();	// the next sign-in reads the account again
+			m_Host.Until(() => LoginScene.Instance != null, "the Login scene");
+			m_Host.SignIn();
+			AchievementInfo daily = AchievementData.InfoList.First(a => a.Type == "Daily"), ally = AchievementData.InfoList.First(a => a.Type == "Ally");
 			LobbyUIPanel.instance.OnBtnAchievement();
 			m_Host.Until(() => Slot(daily) != null && Slot(daily).m_btnReward.activeSelf, "the daily achievement's reward");
 			Assert.False(Slot(ally).m_btnReward.activeSelf);	// unfinished: no reward to take
@@ -214,10 +220,7 @@ namespace Tests
 			Find<PopAchievement>().OnClosePopup();
 			m_Host.Until(() => Find<PopAchievement>() == null, "the achievements closed");
 
-			// Soul stones enough to summon an ally: the El guide's list offers the summon, whose row opens the book.
-			AllyCharacterInfo summoned = AllyCharacterData.InfoList.First(a => PlayerAllyCharacterList.FindByID(a.Id) == null);
-			lock (m_Host.Web.StateLock)
-				PlayerInventory.AddItem(PlayerHeros.JsonToItem(fastJSON.JSON.Parse(m_Host.Web.FindByUsn(UserAccount.USN).AddItem("Material", SoulStoneData.GetMaterialInfo(summoned).Id, SoulStoneData.GetData(summoned.Grade).SummonSoulstone, null).ToString())), true);
+			// The soul stones: the El guide's list offers the summon, whose row opens the book.
 			LobbyUIPanel.instance.OnClickEl();
 			PopGuideList guides = Find<PopGuideList>();
 			int index = PopGuideList.CurrList.FindIndex(f => f.title == "summon");
@@ -231,49 +234,16 @@ namespace Tests
 			PopIllustBook book = null;
 			m_Host.Until(() => (book = Find<PopIllustBook>()) != null && !AutoFade.isFading, "the illustrated book");
 			List<HeroBaseEquip> gear = HeroData.GetDataByJob(PlayerHeros.Player.Status.JOB).BaseEquipment;
-			Toggle(book.OnToggleWeapon);
+			Tab(book, "WeaponTab", book.OnToggleWeapon);
 			m_Host.Until(() => UnityEngine.Object.FindObjectsOfType<EquipBookIcon>().Any(i => i.ItemInfo is WeaponInfo), "the weapons");
 			Assert.False(Owned(UnityEngine.Object.FindObjectsOfType<EquipBookIcon>().First(i => i.ItemInfo is WeaponInfo && gear.All(e => e.ItemId != i.ItemInfo.Id)).ItemInfo.Id));
-			Toggle(book.OnToggleArmor);
+			Tab(book, "ArmorTab", book.OnToggleArmor);
 			m_Host.Until(() => UnityEngine.Object.FindObjectsOfType<EquipBookIcon>().Any(i => i.ItemInfo is ArmorInfo), "the armors");
 			Assert.True(Owned(gear.First(e => e.Type == "Armor").ItemId));
-			Toggle(book.OnToggleAlly);
+			Tab(book, "AllyTab", book.OnToggleAlly);
 			m_Host.Until(() => UnityEngine.Object.FindObjectsOfType<CharBookIcon>().Any(i => i.gameObject.activeInHierarchy), "the allies");
 			book.OnClosePopup();
 			m_Host.Until(() => Find<PopIllustBook>() == null && !AutoFade.isFading, "the book closed");
-		}
-
-		/// <summary>
-		/// The Lobby's attendance button with an attendance event running: the event's popup (its table row)
-		/// comes before the daily one, stamps the day and shows its result; its reward waits in the post box
-		/// once, a second visit the same day gives none.
-		/// </summary>
-		[Fact]
-		public void EventAttendanceFromTheLobby()
-		{
-			m_Host.Start(newDevice: true);
-			m_Host.SignIn();
-			EventAttendInfo row = EventAttendData.InfoList.First(e => e.Cards.Count == 1);
-			for (int visit = 0; visit < 2; visit++)
-			{
-				LobbyUIPanel.instance.OnBtnAttendance();
-				PopAttendanceEvent attend = null;
-				PopAttendanceResult stamp = null;
-				m_Host.Until(() => (attend = Find<PopAttendanceEvent>()) != null, "the event's attendance");
-				Assert.Equal(row.Desc, attend.m_lblTopDesc.text);
-				m_Host.Until(() => (stamp = Find<PopAttendanceResult>()) != null, "the day's stamp");
-				stamp.OnClose();
-				attend.OnClose();
-				PopAttendance daily = null;
-				m_Host.Until(() => (daily = Find<PopAttendance>()) != null, "the daily attendance after it");
-				daily.OnClose();
-				m_Host.Until(() => Find<PopAttendance>() == null && Find<PopAttendanceEvent>() == null, "the attendance closed");
-			}
-			LobbyUIPanel.instance.onClickPost();
-			m_Host.Until(() => UnityEngine.Object.FindObjectsOfType<PostSlot>().Any(p => p.m_noti != null), "the post box");
-			Assert.Single(UnityEngine.Object.FindObjectsOfType<PostSlot>(), p => p.m_noti != null && p.m_noti.desc == row.Title);
-			Find<PopPost>().OnClose();
-			m_Host.Until(() => Find<PopPost>() == null, "the post box closed");
 		}
 	}
 }

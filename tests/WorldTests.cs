@@ -17,130 +17,137 @@ namespace Tests
 		readonly GameHost m_Host;
 		public WorldTests(GameHost host) { m_Host = host; }
 
+		static T Find<T>() where T : UnityEngine.Object { return UnityEngine.Object.FindObjectOfType<T>(); }
+
+		/// <summary>
+		/// The Lobby's attendance button, twice the same day: the attendance event's popup and its stamp
+		/// come first, then the daily one; the event's and the day's rewards wait in the post box once each,
+		/// and the day's gives its gold.
+		/// </summary>
 		[Fact]
-		public void AttendanceRewardComesByMail()
+		public void AttendanceByMailOnceADay()
 		{
 			m_Host.Start(newDevice: true);	// a new account, not yet attended today
 			m_Host.SignIn();
+			EventAttendInfo row = EventAttendData.InfoList.First(e => e.Cards.Count == 1);
+			for (int visit = 0; visit < 2; visit++)
+			{
+				LobbyUIPanel.instance.OnBtnAttendance();
+				PopAttendanceEvent attend = null;
+				PopAttendanceResult stamp = null;
+				m_Host.Until(() => (attend = Find<PopAttendanceEvent>()) != null && (stamp = Find<PopAttendanceResult>()) != null, "the event's attendance and its stamp");
+				Assert.Equal(row.Desc, attend.m_lblTopDesc.text);
+				stamp.OnClose();
+				attend.OnClose();
+				PopAttendance daily = null;
+				m_Host.Until(() => (daily = Find<PopAttendance>()) != null, "the daily attendance after it");
+				daily.OnClose();
+				m_Host.Until(() => Find<PopAttendance>() == null && Find<PopAttendanceEvent>() == null, "the attendance closed");
+			}
 			int gold = PlayerHeros.Gold;
-			LobbyUIPanel.instance.OnBtnAttendance();
-			PopAttendanceEvent attendEvent = null;	// the attendance event's popup and its stamp come first
-			m_Host.Until(() => (attendEvent = UnityEngine.Object.FindObjectOfType<PopAttendanceEvent>()) != null && UnityEngine.Object.FindObjectOfType<PopAttendanceResult>() != null, "the event's attendance");
-			UnityEngine.Object.FindObjectOfType<PopAttendanceResult>().OnClose();
-			attendEvent.OnClose();
-			PopAttendance attendance = null;
-			m_Host.Until(() => (attendance = UnityEngine.Object.FindObjectOfType<PopAttendance>()) != null, "the attendance");
-			attendance.OnClose();
 			LobbyUIPanel.instance.onClickPost();
-			PostSlot slot = null;
-			m_Host.Until(() => (slot = UnityEngine.Object.FindObjectsOfType<PostSlot>().FirstOrDefault(p => p.m_noti != null && p.m_noti.desc == "Daily Attendance")) != null, "the day's reward in the post box");
+			m_Host.Until(() => UnityEngine.Object.FindObjectsOfType<PostSlot>().Any(p => p.m_noti != null), "the post box");
+			Assert.Single(UnityEngine.Object.FindObjectsOfType<PostSlot>(), p => p.m_noti != null && p.m_noti.desc == row.Title);
+			PostSlot slot = Assert.Single(UnityEngine.Object.FindObjectsOfType<PostSlot>(), p => p.m_noti != null && p.m_noti.desc == "Daily Attendance");
 			UIButton.current = slot.GetComponent<UIButton>();	// its receive button
-			UnityEngine.Object.FindObjectOfType<PopPost>().OnClickRecv();
+			Find<PopPost>().OnClickRecv();
 			UIButton.current = null;
 			m_Host.Until(() => PlayerHeros.Gold == gold + 500, "the day's gold");
 		}
 
-		/// <summary>The real-time lobby login the lobby starts (LobbyConnect, then the chat service).</summary>
-		void LobbyLogin()
+		/// <summary>A new player; goods given on its server account come at its next sign-in, as the game loads them.</summary>
+		void NewPlayer(Action<GameServer.Account> give = null)
 		{
+			m_Host.Start(newDevice: true);
 			m_Host.SignIn();
-			if (!ClientNet.webSocket.IsConnectSocket)
-				ClientNet.webSocket.LobbyConnect();
-			m_Host.Until(() => ClientNet.webSocket.IsConnectSocket, "the lobby login");
-		}
-
-		/// <summary>The map's scenes, as the start makes them.</summary>
-		void EnterDungeon(string mapId)
-		{
-			UnityHost.SceneLoader = Program.MakeScene;
-			DungeonScene old = DungeonScene.Instance;
-			LobbyScene.GoToDungeon(mapId);
-			m_Host.Until(() => DungeonScene.Instance != null && DungeonScene.Instance != old && RandomTile.ms_Instance != null && PlayerControlManager.IsControl, "the field spawn", 4000);
-		}
-
-		/// <summary>A material the server grants, as the client learns it from its item list.</summary>
-		void Give(string id, int count)
-		{
-			JsonData json;
+			if (give == null)
+				return;
 			lock (m_Host.Web.StateLock)
-				json = JSON.Parse(m_Host.Web.FindByUsn(UserAccount.USN).AddItem("Material", id, count, null).ToString());
-			PlayerInventory.AddItem(PlayerHeros.JsonToItem(json), true);
+				give(m_Host.Web.FindByUsn(UserAccount.USN));
+			m_Host.Start();
+			m_Host.Until(() => LoginScene.Instance != null, "the Login scene");
+			m_Host.SignIn();
 		}
 
-		/// <summary>The player touches a field item (its collider child tagged Item, as the prefab holds it).</summary>
-		static void Touch(RandomTile.FieldItemDropData item)
+		/// <summary>The quest detail's start, up to the quest's dungeon under the player's control.</summary>
+		void StartQuest(PopQuestDetail detail)
 		{
-			item.go.AddComponent<BoxCollider>();
-			var hit = new GameObject("hit") { tag = "Item" };
-			hit.transform.parent = item.go.transform;
-			DungeonScene.Instance.SendMessage("OnCollision", hit);
+			DungeonScene old = DungeonScene.Instance;
+			UnityHost.SceneLoader = Program.MakeScene;
+			detail.OnClickStart();
+			m_Host.Until(() => DungeonScene.Instance != null && DungeonScene.Instance != old && RandomTile.ms_Instance != null && PlayerControlManager.IsControl, "the quest's dungeon", 4000);
+		}
+
+		/// <summary>The hero reaches what the player touched (the touch's walk ends in its collision).</summary>
+		static void Touch(GameObject target)
+		{
+			PlayerHeros.Player.On_ColliderHit(target);
+		}
+
+		/// <summary>A field item's own child the hero collides with (tagged Item, as the prefab holds it).</summary>
+		static GameObject Hit(RandomTile.FieldItemDropData item)
+		{
+			return item.go.GetComponentsInChildren<Transform>().First(t => t.CompareTag("Item")).gameObject;
 		}
 
 		/// <summary>
-		/// The field's gatherables of its map row: a box touched without its key is not dug (the notice of
-		/// the missing tool), with its key into a full bag it is refused (2201, the box stays), a herb with
-		/// the hoe is dug into the inventory.
+		/// The quest's dungeon's gatherables (its map row's), with the hoe given: the box touched without its
+		/// key is not dug; the herb touched with the inventory full is refused (2201, the herb stays); then
+		/// dug, it spends the hoe.
 		/// </summary>
 		[Fact]
-		public void FieldSpawnAndDig()
+		public void FieldDigRefusals()
 		{
-			LobbyLogin();
-			EnterDungeon("M1");
+			NewPlayer(acc => acc.AddItem("Material", "hoe", 1, null));
+			StartQuest(QuestDetail(false));
 			List<RandomTile.FieldItemDropData> items = RandomTile.ms_Instance.m_MapInfo.field_objects;
-			m_Host.Until(() => items.Count == 2 && PlayerControlManager.IsControl, "the field items' spawn");
+			m_Host.Until(() => items.Count == 2, "the field items' spawn");
 			RandomTile.FieldItemDropData box = items.Single(i => i.type == Dalsanex.Net.Constants.FieldObjectTypes.Box), herb = items.Single(i => i.type == Dalsanex.Net.Constants.FieldObjectTypes.Herb);
-			Touch(box);
+			Touch(Hit(box));
 			Assert.False(WebSocket.IsSendedPacket(PacketIds.ZP_DIG));	// no box key
 			Assert.Contains(box, items);
 
-			Give("box_key", 1);
-			var full = new List<string>();	// a full material bag: the server answers 2201, the item stays to dig
+			var full = new List<string>();	// a full material inventory: the server answers 2201, the herb stays to dig
 			lock (m_Host.Web.StateLock)
 			{
 				var acc = m_Host.Web.FindByUsn(UserAccount.USN);
-				foreach (string held in acc.Items.Where(p => p.Value.GetString("id") == box.Id).Select(p => p.Key).ToList())
-					acc.Items.Remove(held);	// no stack of the box's goods to add to
-				for (int i = 0; acc.HasRoom("Material", box.Id); i++)
+				for (int i = 0; acc.HasRoom("Material", herb.Id); i++)
 				{
 					full.Add("filler" + i);
 					acc.Items[full[i]] = GameServer.WebApiServer.Obj("type", "Material", "id", full[i]);
 				}
 			}
-			try
-			{
-				Touch(box);
-				m_Host.Until(() => UnityEngine.Object.FindObjectOfType<PopTitleMsgBox>() != null, "the refused dig");
-				UnityEngine.Object.FindObjectOfType<PopTitleMsgBox>().OnOK();
-				Assert.True(box.go.GetComponent<Collider>().enabled);
-				Assert.Contains(box, items);
-			}
-			finally
-			{
-				lock (m_Host.Web.StateLock)
-					full.ForEach(f => m_Host.Web.FindByUsn(UserAccount.USN).Items.Remove(f));
-			}
-			Give("hoe", 1);
-			Give(herb.Id, 1);
-			int had = PlayerInventory.GetMaterialCount(herb.Id);
-			Touch(herb);
-			m_Host.Until(() => PlayerInventory.GetMaterialCount(herb.Id) == had + 1, "the dig");
+			Touch(Hit(herb));
+			m_Host.Until(() => Find<PopTitleMsgBox>() != null, "the refused dig");
+			Find<PopTitleMsgBox>().OnOK();
+			Assert.True(herb.go.GetComponent<Collider>().enabled);
+			Assert.Contains(herb, items);
+			lock (m_Host.Web.StateLock)
+				full.ForEach(f => m_Host.Web.FindByUsn(UserAccount.USN).Items.Remove(f));
+			Touch(Hit(herb));
+			m_Host.Until(() => PlayerInventory.GetItemByID("hoe") == null && !items.Contains(herb), "the dig");
 		}
 
 		/// <summary>
 		/// The open field from the Lobby's quest button: the field menu's open field, the world map's
 		/// field, its detail's start, then the bag: the large one the runes do not pay for is marked
-		/// and refused, the small one is bought with the field's runes and the field entered. The
-		/// field menu's exit takes the bag's finds home to the Lobby.
+		/// and refused, the small one is bought with the field's runes and the field entered. A herb
+		/// dug with the hoe goes into the bag; the field menu's exit shows it in the result and takes
+		/// it home to the inventory, and the Lobby reopens the world map.
 		/// </summary>
 		[Fact]
 		public void OpenFieldWithABag()
 		{
-			LobbyLogin();
+			FreeFieldInfo field = null;
+			int runes = 0;
+			NewPlayer(acc =>
+			{
+				field = FreeFieldData.InfoList[0];
+				runes = InvenBagData.InfoList[1].RuneValue * field.EntryItem.Amount - 1;	// one short of the large bag
+				acc.AddItem("Material", field.EntryItem.Id, runes - acc.MaterialCount(field.EntryItem.Id), null);
+				acc.AddItem("Material", "hoe", 1, null);
+			});
 			UnityHost.SceneLoader = Program.MakeScene;
-			FreeFieldInfo field = FreeFieldData.InfoList[0];
-			int runes = InvenBagData.InfoList[1].RuneValue * field.EntryItem.Amount - 1;	// one short of the large bag
-			if (PlayerInventory.GetMaterialCount(field.EntryItem.Id) < runes)
-				Give(field.EntryItem.Id, runes - PlayerInventory.GetMaterialCount(field.EntryItem.Id));
 			m_Host.FieldMenu().OnClickFreeField();
 			PopOpenField map = null;
 			m_Host.Until(() => (map = UnityEngine.Object.FindObjectOfType<PopOpenField>()) != null && !AutoFade.isFading, "the world map");
@@ -168,12 +175,19 @@ namespace Tests
 			charge.OnClickStart();
 			m_Host.Until(() => DungeonScene.Instance != null && DungeonScene.IsOpenField && RandomTile.ms_Instance != null && PlayerControlManager.IsControl, "the open field", 4000);
 			Assert.Equal(runes - field.EntryItem.Amount, PlayerInventory.GetMaterialCount(field.EntryItem.Id));
+			List<RandomTile.FieldItemDropData> items = RandomTile.ms_Instance.m_MapInfo.field_objects;
+			m_Host.Until(() => items.Count == 2, "the field items' spawn");
+			RandomTile.FieldItemDropData herb = items.Single(i => i.type == Dalsanex.Net.Constants.FieldObjectTypes.Herb);
+			Assert.Equal(0, PlayerInventory.GetMaterialCount(herb.Id));	// a new material
+			Touch(Hit(herb));
+			m_Host.Until(() => PlayerOpenFieldInventory.ItemList.Any(i => i.GetStaticInfo().Id == herb.Id) && PlayerInventory.GetItemByID("hoe") == null && PlayerControlManager.IsControl, "the herb in the bag");
 
 			// The field menu's exit: the bag's finds go home, and the Lobby reopens the world map.
 			FieldMenuRow("KEY_ExitDungeon");
-			UnityEngine.Object.FindObjectOfType<PopTitleMsgBox>().OnOK();
+			Find<PopTitleMsgBox>().OnOK();
 			PopOpenFieldExit exit = null;
-			m_Host.Until(() => (exit = UnityEngine.Object.FindObjectOfType<PopOpenFieldExit>()) != null && !AutoFade.isFading, "the field's result", 4000);
+			m_Host.Until(() => (exit = Find<PopOpenFieldExit>()) != null && !AutoFade.isFading && exit.m_gridReward.GetComponentsInChildren<MaterialIcon>().Any(i => i.m_info.Id == herb.Id), "the field's result with the herb", 4000);
+			Assert.Equal(1, PlayerInventory.GetMaterialCount(herb.Id));
 			exit.OnClosePopup();
 			m_Host.Until(() => UnityEngine.Object.FindObjectOfType<PopRecommendShop>() != null || (SceneManager.GetActiveScene().name == "Lobby" && (map = UnityEngine.Object.FindObjectOfType<PopOpenField>()) != null), "the Lobby's world map", 4000);
 			if (UnityEngine.Object.FindObjectOfType<PopRecommendShop>() != null)	// the shop the game recommends at random on the way
@@ -185,11 +199,11 @@ namespace Tests
 		}
 
 		/// <summary>
-		/// A new player's way to its first quest: the quest popup from the field menu, its scenario tab and
+		/// A new player's way to a quest: the quest popup from the field menu, its scenario tab and
 		/// chapter tab (or its event tab), the first scene, its quest's row; the detail, its start button's
 		/// guide tapped (the handler is the caller's).
 		/// </summary>
-		PopQuestDetail FirstQuestDetail(bool isEvent)
+		PopQuestDetail QuestDetail(bool isEvent, int row = 0)
 		{
 			m_Host.FieldMenu().OnClickScenario();
 			PopQuest quests = null;
@@ -204,17 +218,17 @@ namespace Tests
 			}
 			m_Host.Until(() => quests.m_sceneList.m_ListView.GetItem(0)?.activeSelf == true, "the scenes");
 			quests.m_sceneList.m_ListView.GetItem(0).SendMessage("OnClick");
-			m_Host.Until(() => quests.m_questList.GetItem(0)?.activeSelf == true, "the scene's quests");
-			quests.m_questList.GetItem(0).SendMessage("OnClick");
+			m_Host.Until(() => quests.m_questList.GetItem(row)?.activeSelf == true, "the scene's quest");
+			quests.m_questList.GetItem(row).SendMessage("OnClick");
 			m_Host.Until(() => TutorialManager.curID == "FirstQuestStart" && UnityEngine.Object.FindObjectOfType<TutorialFocus>() != null, "the start's guide");
 			TutorialFocus.Get().RaiseClickEvent();	// the tap on the focused start button
 			return UnityEngine.Object.FindObjectOfType<PopQuestDetail>();
 		}
 
-		/// <summary>The quest result's close, which leaves the battle's scene for the Lobby (past the shop the game recommends at random on the way).</summary>
-		void CloseQuestResult()
+		/// <summary>The quest result's (or retire's) close, which leaves the battle's scene for the Lobby (past the shop the game recommends at random on the way).</summary>
+		void CloseQuestResult(PopResultBase result)
 		{
-			UnityEngine.Object.FindObjectOfType<PopQuestResult>().OnClosePopup();
+			result.OnClosePopup();
 			m_Host.Until(() => UnityEngine.Object.FindObjectOfType<PopRecommendShop>() != null || SceneManager.GetActiveScene().name == "Lobby", "the Lobby", 4000);
 			if (UnityEngine.Object.FindObjectOfType<PopRecommendShop>() != null)
 				UnityEngine.Object.FindObjectOfType<PopRecommendShop>().OnBtnClose();
@@ -225,12 +239,12 @@ namespace Tests
 		void FieldMenuRow(string key)
 		{
 			DungeonPanel.Instance.OnClick_Option();
-			PopMenu menu = UnityEngine.Object.FindObjectOfType<PopMenu>();
-			UILabel row = null;
-			m_Host.Until(() => (row = UnityEngine.Object.FindObjectsOfType<UILabel>().FirstOrDefault(l => l.text == LM.Tr(key))) != null, "the menu's row " + key);
-			UIButton button = row.gameObject.AddComponent<UIButton>();
-			button.onClick.Add(new EventDelegate(menu.OnClickBtn));
-			button.SendMessage("OnClick");
+			PopMenu menu = Find<PopMenu>();
+			GameObject row = null;
+			m_Host.Until(() => (row = menu.m_ListView.CurList.Select(i => i.m_GameObject).FirstOrDefault(g => g.activeSelf && g.GetComponentInChildren<UILabel>().text == LM.Tr(key))) != null, "the menu's row " + key);
+			UIButton.current = row.GetComponent<UIButton>();
+			menu.OnClickBtn();
+			UIButton.current = null;
 		}
 
 		static PlayerGroup Group { get { return (PlayerGroup)BattleManager.instance.GetGroup<PlayerGroup>(); } }
@@ -242,7 +256,7 @@ namespace Tests
 			RandomTile.FieldMonsterData mob = RandomTile.ms_Instance.m_MapInfo.field_monsters.First(m => !m.WasBattled && m.GroupID == groupId);
 			m_TurnsReady = m_TurnsTaken = 0;
 			EventManager.addEventListener(BattleManager.BEvents.PlayerTurnAttackReady, e => m_TurnsReady++);
-			DungeonScene.Instance.Req_BattleRequest(mob.Monster);
+			Touch(mob.Monster.gameObject);
 			NextTurn();
 			return mob;
 		}
@@ -277,13 +291,10 @@ namespace Tests
 		[Fact]
 		public void DungeonDuelOnTheBattlePanel()
 		{
-			m_Host.Start(newDevice: true);	// a new player's first quest
-			m_Host.SignIn();
-			DungeonScene old = DungeonScene.Instance;
-			PopQuestDetail detail = FirstQuestDetail(false);
+			NewPlayer();	// its first quest
+			PopQuestDetail detail = QuestDetail(false);
 			Assert.Equal("Slime Hunt", detail.m_lblTitle.text);
-			detail.OnClickStart();
-			m_Host.Until(() => DungeonScene.Instance != null && DungeonScene.Instance != old && RandomTile.ms_Instance != null, "the quest's dungeon", 4000);
+			StartQuest(detail);
 			Duel(1);
 			CActor hero = PlayerHeros.Player;
 			CSkill skill = hero.Skill.GetActiveSkill(1);
@@ -326,19 +337,38 @@ namespace Tests
 			m_Host.Until(() => UnityEngine.Object.FindObjectOfType<PopQuestResult>() != null && !AutoFade.isFading, "the quest's result", 4000);
 			Assert.Equal(crystal + 10, PlayerHeros.Crystal);	// the first clear's crystals
 			Assert.True(QuestManager.m_progressQuestInfo.is_completed);
-			CloseQuestResult();
+			CloseQuestResult(Find<PopQuestResult>());
+		}
+
+		/// <summary>
+		/// The second quest, its first one cleared: its detail's start shows its lines, and their close
+		/// starts it, into its dungeon.
+		/// </summary>
+		[Fact]
+		public void GoblinKingStartsAfterItsLines()
+		{
+			NewPlayer(acc => acc.Quests["Q1_1"] = GameServer.WebApiServer.Obj("quest_id", "Q1_1", "success_count", 1, "dead_prog_count", 0, "is_completed", true, "is_new", false, "status", "Completed", "objectives", JsonData.Empty));
+			QuestDetail(false, 1).OnClickStart();
+			PopScenarioScript lines = null;
+			m_Host.Until(() => (lines = Find<PopScenarioScript>()) != null, "the quest's lines");
+			Assert.Equal("The king waits deep in the forest.", lines.m_lblScript.text);
+			Assert.Null(DungeonScene.Instance);
+			UnityHost.SceneLoader = Program.MakeScene;
+			lines.OnClickNext();	// its only line read
+			m_Host.Until(() => DungeonScene.Instance != null && RandomTile.ms_Instance != null && PlayerControlManager.IsControl, "the quest's dungeon", 4000);
+			Assert.Equal("Q1_2", QuestManager.m_curQuestInfo.Id);
 		}
 
 		/// <summary>
 		/// A duel against the map's boss group wipes the team out: the battle panel's leave is refused
 		/// while wiped out, the retry panel's revive pays its crystals and gives the turn back, and
-		/// then the leave (confirmed) takes the player back to the field.
+		/// then the leave (confirmed) retires the quest, back to the Lobby.
 		/// </summary>
 		[Fact]
 		public void WipeOutReviveAndLeave()
 		{
-			LobbyLogin();
-			EnterDungeon("M1");
+			NewPlayer();
+			StartQuest(QuestDetail(false));
 			Duel(2);
 			while (RetryPanel.ms_Instace == null)
 			{
@@ -359,7 +389,8 @@ namespace Tests
 
 			BattlePanel.Instance.OnBtnOut();
 			UnityEngine.Object.FindObjectOfType<PopTitleMsgBox>().OnOK();
-			m_Host.Until(() => !BattleManager.IsBattleMode && PlayerControlManager.IsControl, "the field after the leave", 4000);
+			m_Host.Until(() => Find<PopQuestRetire>() != null && !AutoFade.isFading, "the quest's retire", 4000);
+			CloseQuestResult(Find<PopQuestRetire>());
 		}
 
 		/// <summary>
@@ -381,7 +412,7 @@ namespace Tests
 			{
 				Assert.Equal(0, peer.WaitFor(PacketIds.ZSP_LOGIN).ReturnCode);
 				UnityHost.SceneLoader = Program.MakeScene;
-				PopQuestDetail detail = FirstQuestDetail(true);
+				PopQuestDetail detail = QuestDetail(true);
 				Assert.Equal("Slime Trial", detail.m_lblTitle.text);
 				m_TurnsReady = m_TurnsTaken = 0;
 				EventManager.addEventListener(BattleManager.BEvents.PlayerTurnAttackReady, e => m_TurnsReady++);
@@ -442,7 +473,7 @@ namespace Tests
 				Assert.Equal(new object[] { "p_help_1" }, helper.GetObject("helper_gacha").GetArray("product_ids").ListData);
 				m_Host.Until(() => UnityEngine.Object.FindObjectOfType<PopQuestResult>() != null && !AutoFade.isFading, "the quest's result", 4000);
 				Assert.True(QuestManager.m_progressQuestInfo.is_completed);
-				CloseQuestResult();
+				CloseQuestResult(Find<PopQuestResult>());
 			}
 			finally
 			{

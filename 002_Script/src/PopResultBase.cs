@@ -65,7 +65,8 @@ public class PopResultBase : A2X_Full_Popup
 	}
 
 	/// <summary>
-	/// Shows gold and elite points gained and one icon per material reward.
+	/// Shows gold and elite points gained and one icon per material reward, then per material the
+	/// run found (PlayerInventory.CacheDropItems).
 	/// </summary>
 	protected virtual IEnumerator SetReward(List<RewardInfo> lst, string qid = "")
 	{
@@ -74,10 +75,17 @@ public class PopResultBase : A2X_Full_Popup
 		if (m_lblElitePoint != null)
 			m_lblElitePoint.text = GetElitePoint().ToString();
 
-		if (lst == null || m_gridReward == null || m_rewardTemplate == null)
+		if (m_gridReward == null || m_rewardTemplate == null)
 			yield break;
 
-		foreach (RewardInfo reward in lst)
+		List<RewardInfo> shown = lst != null ? new List<RewardInfo>(lst) : new List<RewardInfo>();
+		foreach (KeyValuePair<string, int> drop in PlayerInventory.CacheDropItems)
+		{
+			InvenItem found = PlayerInventory.GetItemByUID(drop.Key);
+			if (found != null)
+				shown.Add(new RewardInfo { Id = found.GetStaticInfo().Id, Count = drop.Value });
+		}
+		foreach (RewardInfo reward in shown)
 		{
 			MaterialInfo info = MaterialData.GetData(reward.Id);
 			if (info == null)

@@ -487,7 +487,11 @@ namespace GameServer
 			}
 		}
 
-		/// <summary>A field item once: its material goes into the inventory (a full inventory refuses with 2201, the item left to dig).</summary>
+		/// <summary>
+		/// A field item once, with one of its dig tool: the tool's stack left comes as "material", the
+		/// dug item into the inventory (ZSP_CREATE_ITEM) or, in the open field, into its bag
+		/// (ZSP_CREATE_BAG_ITEM, taken home at the exit); a full inventory refuses with 2201, the item left to dig.
+		/// </summary>
 		private void OnDig(RealtimeSession s, DalsanexPacket p, JsonData d)
 		{
 			Player me = Get(s);
@@ -498,21 +502,36 @@ namespace GameServer
 				Reply(s, p, PacketIds.ZSP_DIG, Fail(ErrorCodes.ERR_FIELD_DIG_NOT_FOUND));
 				return;
 			}
-			string type = acc.TypeOfId(item.Id);
-			if (type == "")
+			string type = acc.TypeOfId(item.Id), tool = item.Type == FieldObjectTypes.Herb ? "hoe" : item.Type == FieldObjectTypes.Stone ? "pickax" : "box_key";
+			JsonData bag = acc.Bag != null && acc.Bag.GetBool("is_status") ? acc.Bag : null;
+			if (type == "" || acc.MaterialCount(tool) == 0)
 			{
 				Reply(s, p, PacketIds.ZSP_DIG, Fail(ErrorCodes.ERR_FIELD_DIG_FAILED));
 				return;
 			}
-			if (!acc.HasRoom(type, item.Id))
+			if (bag == null && !acc.HasRoom(type, item.Id))
 			{
 				Reply(s, p, PacketIds.ZSP_DIG, WebApiServer.Obj("rcode", 2201));	// the item stays: the client keeps it touchable
 				return;
 			}
 			item.Dug = true;
-			JsonData got = acc.AddItem(type, item.Id, item.Count, null);
-			Reply(s, p, PacketIds.ZSP_DIG, Ok("index", item.Index, "object_id", item.ObjectId, "material", WebApiServer.Obj("item_id", got.GetString("item_id"), "id", item.Id, "count", got.GetInt("count")),
+			var used = new JsonData();
+			acc.UseMaterial(tool, 1, used);
+			JsonData left = (JsonData)used.GetArray("materials")[0];
+			Reply(s, p, PacketIds.ZSP_DIG, Ok("index", item.Index, "object_id", item.ObjectId, "material", WebApiServer.Obj("item_id", left.GetString("uid"), "count", left.GetInt("count")),
 				"item", WebApiServer.Obj("id", item.Id, "num", item.Count)));
+			if (bag == null)
+				Reply(s, p, PacketIds.ZSP_CREATE_ITEM, Ok("item", acc.AddItem(type, item.Id, item.Count, null)));
+			else
+			{
+				List<object> found = bag.GetArray("items").ListData;	// a material stacks by id; a new one takes a slot while the bag has one
+				JsonData held = found.Cast<JsonData>().FirstOrDefault(i => i.GetString("id") == item.Id && type == "Material");
+				if (held == null && found.Count < bag.GetInt("max_count"))
+					found.Add(held = WebApiServer.Obj("type", type, "id", item.Id, "item_id", "bag" + item.ObjectId, "count", 0, "is_added", true));
+				if (held != null)
+					held["count"] = held.GetInt("count") + item.Count;
+				Reply(s, p, PacketIds.ZSP_CREATE_BAG_ITEM, Ok("items", WebApiServer.Arr(new object[] { held ?? WebApiServer.Obj("type", type, "id", item.Id, "count", item.Count, "is_added", false) })));
+			}
 			foreach (RealtimeSession o in Others(x => x.Field == me.Field, s))
 				Reply(o, p, PacketIds.ZSP_EVENT_DIG, Ok("object_id", me.Hero.ObjectId, "index", item.Index));
 		}

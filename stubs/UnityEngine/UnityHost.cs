@@ -201,13 +201,14 @@ namespace UnityEngine
 		/// it holds (or its fields' objects carry), or false: its object saved inactive; and "script" for a prefab whose name is not the script
 		/// it carries.</summary>
 		internal static string LayoutScript(string prefab) { return Layout(prefab)?.TryGetProperty("script", out var v) == true ? v.GetString() : null; }
-		/// <summary>The children a layout lists ("children": [{"name", "script", field: value ...}]): objects a script finds by walking children.</summary>
+		/// <summary>The children a layout lists ("children": [{"name", "tag", "script", field: value ...}]): objects a script finds by walking children.</summary>
 		internal static void LayoutChildren(GameObject go, string prefab)
 		{
 			if (Layout(prefab)?.TryGetProperty("children", out var list) != true) return;
 			foreach (var c in list.EnumerateArray())
 			{
 				GameObject child = BlankChild(go.transform, c.GetProperty("name").GetString());
+				if (c.TryGetProperty("tag", out var tag)) child.tag = tag.GetString();
 				if (!c.TryGetProperty("script", out var name)) continue;
 				SetFields(AddBlank(child, FindType(name.GetString()), false), c);
 			}
@@ -216,7 +217,7 @@ namespace UnityEngine
 		{
 			foreach (var p in values.EnumerateObject())
 			{
-				FieldInfo f = p.Name == "name" || p.Name == "script" ? null : comp.GetType().GetField(p.Name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+				FieldInfo f = p.Name == "name" || p.Name == "tag" || p.Name == "script" ? null : comp.GetType().GetField(p.Name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
 				if (f != null) f.SetValue(comp, f.FieldType.IsEnum ? Enum.Parse(f.FieldType, p.Value.ToString()) : Convert.ChangeType(p.Value.ToString(), f.FieldType));
 			}
 		}
