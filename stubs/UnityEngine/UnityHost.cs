@@ -217,7 +217,7 @@ namespace UnityEngine
 		{
 			foreach (var p in values.EnumerateObject())
 			{
-				FieldInfo f = p.Name == "name" || p.Name == "tag" || p.Name == "script" ? null : comp.GetType().GetField(p.Name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+				FieldInfo f = p.Name == "name" || p.Name == "script" ? null : comp.GetType().GetField(p.Name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
 				if (f != null) f.SetValue(comp, f.FieldType.IsEnum ? Enum.Parse(f.FieldType, p.Value.ToString()) : Convert.ChangeType(p.Value.ToString(), f.FieldType));
 			}
 		}
