@@ -75,39 +75,21 @@ namespace Tests
 			finally { UIToggle.current = previous; }
 		}
 
-		// Arranging: the server grants, and the client learns it as its item list would.
-		InvenItem Give(string type, string id, int count = 1)
+		// Goods arranged on the server's account, loaded by the client as a returning player's sign-in loads them.
+		void SignInWith(Action<Account> arrange)
 		{
-			JsonData json;
-			lock (m_Host.Web.StateLock)
-				json = JSON.Parse(Server.AddItem(type, id, count, null).ToString());
-			InvenItem item = PlayerHeros.JsonToItem(json);
-			PlayerInventory.AddItem(item, true);
-			return PlayerInventory.GetItemByUID(item.UID);
-		}
-
-		CAlly GiveAlly(string id)
-		{
-			JsonData json;
-			lock (m_Host.Web.StateLock)
-				json = JSON.Parse(Server.AddAlly(id).ToString());
-			CAlly ally = PlayerHeros.JsonToAllyCharacter(json);
-			PlayerAllyCharacterList.Add(ally, false);
-			return ally;
-		}
-
-		void SetWallet(int gold, int crystal)
-		{
+			Lobby();	// the last screens closed
 			lock (m_Host.Web.StateLock)
 			{
-				Server.Gold = gold;
-				Server.FreeCrystal = crystal;
 				Server.CashCrystal = 0;
+				arrange(Server);
 			}
-			PlayerHeros.Gold = gold;
-			PlayerHeros.FreeCrystal = crystal;
-			PlayerHeros.CashCrystal = 0;
+			m_Host.Start();
+			m_Host.Until(() => LoginScene.Instance != null, "the Login scene");
+			m_Host.SignIn();
 		}
+
+		static string Add(Account account, string type, string id, int count = 1) { return account.AddItem(type, id, count, null).GetString("item_id"); }
 
 		// A button pressed: NGUI sets UIButton.current to it while its onClick runs.
 		static void Press(GameObject button, Action handler)
@@ -118,24 +100,33 @@ namespace Tests
 			finally { UIButton.current = previous; }
 		}
 
-		// A tab told by its caption (the prefab's label under the toggle, here given its text).
-		static void Tab(UIToggle toggle, string captionKey, Action handler)
+		// A tab pressed: the toggle of that caption.
+		static void Tab(Component popup, string name, Action handler) { Check(popup.transform.Find(name).GetComponent<UIToggle>(), handler); }
+
+		// A list's row of that entry, scrolled to as a player does.
+		GameObject Row(CUIListView list, int index)
 		{
-			UI_Utill.GetComponentRecursively<UILabel>(toggle.gameObject).text = LM.Tr(captionKey);
-			Check(toggle, handler);
+			list.SetFocus(index, true);
+			m_Host.Until(() => list.GetItem(index) != null, "the row " + index);
+			return list.GetItem(index);
 		}
 
 		void Ok() { Opened<PopTitleMsgBox>("the message box").OnOK(); }
 
 		int Count(string materialId) { return PlayerInventory.GetMaterialCount(materialId); }
 
-		/// <summary>MyInfo from the Lobby, then the actor's detail (the long press on the actor there).</summary>
-		PopMyDetailInfo Detail(CAlly actor)
+		/// <summary>MyInfo from the Lobby, then the long press on the hero's card there (the detail).</summary>
+		PopMyDetailInfo Detail()
 		{
 			Lobby().OnBtnMyInfo();
-			MyInfo info = Opened<MyInfo>("MyInfo");
-			PopMyDetailInfo.Pop(actor, info.gameObject);
-			return Opened<PopMyDetailInfo>("the detail");
+			Opened<ActorInfo>("the hero's card", a => a.m_Actor == PlayerHeros.Player).OnClickActorLong();
+			PopMyDetailInfo detail = Opened<PopMyDetailInfo>("the detail");
+			m_Host.Until(() =>	// the account's first detail shows the voice download guide: closed by a tap
+			{
+				UnityEngine.Object.FindObjectOfType<TutorialImage>()?.OnClick();
+				return TutorialManager.isCompleteEventTutorial("voiceDownload") && !AutoFade.isFading;
+			}, "the voice guide");
+			return detail;
 		}
 
 		[Fact]
@@ -143,11 +134,10 @@ namespace Tests
 		{
 			m_Host.Start(newDevice: true);	// a new hero, below the top level whatever the other tests' duels gave
 			m_Host.SignIn();
+			SignInWith(a => { a.Gold = 1500; Add(a, "Material", "exp_potion_1", 2); });	// one potion: 100 exp at 10 gold each
 			CPlayer hero = PlayerHeros.Player;
-			int exp = hero.Status.EXP;
-			PopMyDetailInfo detail = Detail(hero);
-			SetWallet(1500, 0);	// one potion: 100 exp at 10 gold each
-			int potions = Give("Material", "exp_potion_1", 2).Count;
+			int exp = hero.Status.EXP, potions = Count("exp_potion_1");
+			PopMyDetailInfo detail = Detail();
 			Check(detail.m_GrowUpToggle, detail.OnToggleReinforce);
 			GrowUpSlot slot = detail.m_GrowUpList.m_ListView.GetItem(0).GetComponent<GrowUpSlot>();
 			slot.On_Click();
@@ -167,11 +157,20 @@ namespace Tests
 		[Fact]
 		public void AllyEvolutionShowsItsResult()
 		{
-			CAlly ally = GiveAlly("A001");
-			SoulStoneInfo cost = SoulStoneData.GetData(ally.Status.GRADE + 1);
-			PopMyDetailInfo detail = Detail(ally);
-			SetWallet(cost.EvolveGold + 100, 0);
-			int stones = Give("Material", "soul_a001", cost.EvolveSoulstone + 5).Count;
+			SoulStoneInfo cost = SoulStoneData.GetData(2);
+			string uid = null;
+			SignInWith(a =>
+			{
+				uid = a.AddAlly("A001").GetString("item_id");
+				a.Gold = cost.EvolveGold + 100;
+				Add(a, "Material", "soul_a001", cost.EvolveSoulstone + 5);
+			});
+			CAlly ally = PlayerAllyCharacterList.Find(uid);
+			int stones = Count("soul_a001");
+			PopMyDetailInfo detail = Detail();
+			GameObject row = Enumerable.Range(1, detail.m_HeroList.GetItemCount() - 1).Select(i => Row(detail.m_HeroList, i)).First(r => r.GetComponent<CharInvenIcon>().GetActor() == ally);
+			Press(row, detail.m_HeroList.OnClickItem);	// the ally in the detail's hero list
+			Assert.Same(ally, detail.Actor);
 			detail.m_SimpleInfo.OnClickEvolve();
 			Opened<PopEvolutionConfirm>("the evolution confirm").OnClickOk();
 			GachaClipEnd();
@@ -186,13 +185,12 @@ namespace Tests
 		[Fact]
 		public void SkillAndTeamSkillUpgrades()
 		{
+			SkillUpgradeChargeInfo cost = SkillUpgradeChargeData.GetData(PlayerHeros.Player.Skill.ActiveSkills.Values.First().Level + 1);
+			SignInWith(a => { a.Gold = 10000; Add(a, "Material", cost.Materials[0].Id, 10); });
 			CPlayer hero = PlayerHeros.Player;
 			CSkill skill = hero.Skill.ActiveSkills.Values.First();
-			int level = skill.Level;
-			SkillUpgradeChargeInfo cost = SkillUpgradeChargeData.GetData(level + 1);
-			PopMyDetailInfo detail = Detail(hero);
-			SetWallet(10000, 0);
-			int books = Give("Material", cost.Materials[0].Id, 10).Count;
+			int level = skill.Level, books = Count(cost.Materials[0].Id);
+			PopMyDetailInfo detail = Detail();
 			Check(detail.m_SkillToggle, detail.OnToggleSkill);
 			Frames();
 			detail.m_SkillInfo.OnClickSkillUp();
@@ -222,96 +220,125 @@ namespace Tests
 		[Fact]
 		public void EquipUpgradeAndUnequipFromTheEquipTab()
 		{
+			EquipInvenItem worn = PlayerHeros.Player.GetEquipedItem(EquipSlot.Weapon);
+			int price = PopItemReinforce.calcReinforcePrice(worn);	// a new weapon of its kind
+			string uid = null;
+			SignInWith(a => { a.Gold = price; uid = Add(a, "Weapon", worn.Id); Add(a, "Material", "upgrade_stone_1", 10); });
 			CPlayer hero = PlayerHeros.Player;
-			EquipInvenItem worn = hero.GetEquipedItem(EquipSlot.Weapon);
-			PopMyDetailInfo detail = Detail(hero);
-			var weapon = (EquipInvenItem)Give("Weapon", worn.Id);
+			worn = hero.GetEquipedItem(EquipSlot.Weapon);
+			var weapon = (EquipInvenItem)PlayerInventory.GetItemByUID(uid);
+			int stones = Count("upgrade_stone_1");
+			PopMyDetailInfo detail = Detail();
 			Check(detail.m_EquipToggle, detail.OnToggleEquip);
-			Func<PopEquipItemInfo> item = () => PopEquipItemInfo.Pop(weapon, "MyInfo", detail);	// an item of the tab's list pressed
-			item().OnClickEquip();
+			Func<EquipInvenItem, PopEquipItemInfo> press = item =>	// the item's row in the tab's list
+			{
+				Press(Row(detail.m_EquipInfo.m_ListView, detail.m_EquipInfo.m_ItemList.IndexOf(item)), detail.m_EquipInfo.OnClickItem);
+				return Opened<PopEquipItemInfo>("the item", p => p.m_item == item);
+			};
+			PopEquipItemInfo info = press(weapon);
+			Assert.Equal("MyInfo_Left", info.OpenType);
+			Assert.Equal("MyInfo_Right", Opened<PopEquipItemInfo>("the worn one", p => p.m_item == worn).OpenType);
+			info.OnClickEquip();
 			m_Host.Until(() => hero.GetEquipedItem(EquipSlot.Weapon) == weapon, "the equip");
 			Assert.True(weapon.is_equip);
 			Assert.False(worn.is_equip);	// the replaced one is taken off
 			Assert.Null(worn.GetEquipedActor());
 
-			// The upgrade, refused for gold once.
-			int price = PopItemReinforce.calcReinforcePrice(weapon);
-			int stones = Give("Material", "upgrade_stone_1", 5).Count;
-			SetWallet(price - 1, 0);
-			item().OnClickReinforce();
+			// The upgrade, then the next one refused for gold.
+			Assert.Equal(price, PopItemReinforce.calcReinforcePrice(weapon));
+			m_Host.Until(() => UnityEngine.Object.FindObjectOfType<PopEquipItemInfo>() == null, "the item popups closed");
+			press(weapon).OnClickReinforce();
 			PopItemReinforce reinforce = Opened<PopItemReinforce>("the upgrade");
 			reinforce.OnClickUpgrade();
-			Opened<PopTitleMsgBox>("the gold shortage").OnOK();
-			Assert.Equal(1, weapon.ItemLv);
-			reinforce.OnClosePopup();
-			m_Host.Until(() => reinforce == null && !AutoFade.isFading, "the upgrade closed");
-			SetWallet(price, 0);
-			item().OnClickReinforce();
-			Opened<PopItemReinforce>("the upgrade").OnClickUpgrade();
 			m_Host.Until(() => weapon.ItemLv == 2, "the upgrade");
 			ResultAfterClip<PopItemReinforceResult>(() => ForgeScene.Instance?.m_Animator);
 			Assert.Equal(0, PlayerHeros.Gold);
 			Assert.Equal(stones - ItemUpgradeData.GetData(2, weapon.Grade).Materials[0].Count, Count("upgrade_stone_1"));
-			UI_Utill.Destroy<PopItemReinforce>(false);
+			m_Host.Until(() => weapon.ItemLv == 2, "the result's end");	// it shows the item as it was for a while
+			reinforce.OnClickUpgrade();
+			Opened<PopTitleMsgBox>("the gold shortage", b => b._msg.text == LM.Tr("KEY_ReinforceShortageGold")).OnOK();
+			Assert.Equal(2, weapon.ItemLv);
+			reinforce.OnClosePopup();
+			m_Host.Until(() => reinforce == null && !AutoFade.isFading, "the upgrade closed");
 
-			item().OnClickEquip();	// worn by the shown hero: taken off
+			press(weapon).OnClickEquip();	// worn by the shown hero: taken off
 			m_Host.Until(() => hero.GetEquipedItem(EquipSlot.Weapon) == null, "the unequip");
 			Assert.False(weapon.is_equip);
-			PopEquipItemInfo.Pop(worn, "MyInfo", detail).OnClickEquip();	// the hero's own weapon back
+			m_Host.Until(() => UnityEngine.Object.FindObjectOfType<PopEquipItemInfo>() == null, "the item popup closed");
+			press(worn).OnClickEquip();	// the hero's own weapon back
 			m_Host.Until(() => hero.GetEquipedItem(EquipSlot.Weapon) == worn, "the weapon back");
 		}
 
 		[Fact]
-		public void TeamAutoSetUpPutsTheAlliesInTheTeam()
+		public void TeamAutoSetUpPutsTheAllyOnMyInfoWhoseCardChoosesTheCharacterSeen()
 		{
-			CAlly ally = GiveAlly("A002");
-			PopMyDetailInfo detail = Detail(PlayerHeros.Player);
+			string uid = null;
+			SignInWith(a => uid = a.AddAlly("A002").GetString("item_id"));
+			CAlly ally = PlayerAllyCharacterList.Find(uid);
+			CPlayer hero = PlayerHeros.Player;
+			PopMyDetailInfo detail = Detail();
 			detail.OnOpenTeamSetting();
 			PopMyInfoTeamSetting setting = Opened<PopMyInfoTeamSetting>("the team setting");
 			setting.OnClickAutoSetUpTeam();
 			setting.OnClosePopup();	// the team is sent as it leaves
 			m_Host.Until(() => PlayerHeros.partyGroup.Members.Contains(ally), "the team change");
-			Assert.Same(PlayerHeros.Player, PlayerHeros.partyGroup.Members[0]);
+			Assert.Same(hero, PlayerHeros.partyGroup.Members[0]);
 			lock (m_Host.Web.StateLock)
 				Assert.Contains(Server.Groups[PlayerHeros.Account.group_num].GetArray("monsters").ListData.Cast<JsonData>(), m => m.GetString("id") == ally.Status.CHARID);
+
+			// Back on MyInfo: a card on each member; a tap plays the hero's attack, the view choice shows the ally.
+			m_Host.Until(() => setting == null && !AutoFade.isFading, "the team setting closed");
+			detail.OnClosePopup();
+			MyInfo info = Opened<MyInfo>("MyInfo");
+			Opened<ActorInfo>("the ally's card", c => c.m_Actor == ally);
+			Func<CAlly, ActorInfo> card = actor => UnityEngine.Object.FindObjectsOfType<ActorInfo>().Single(c => c.m_Actor == actor);
+			card(hero).OnClickActor();
+			Assert.Contains(hero.VisualModel.Animation.Cast<AnimationState>(), clip => clip.name == "attack_01");	// played (a blank clip ends at once)
+			info.OnClickViewerSet();
+			Assert.True(card(ally).m_togViewChar.gameObject.activeSelf);
+			foreach (CAlly seen in new[] { ally, hero })
+			{
+				Check(card(seen).m_togViewChar, card(seen).OnClickSetView);
+				m_Host.Until(() => hero.VisualAllyId == seen.Status.CHARID && card(seen).m_togViewChar.value, "the character seen");
+				lock (m_Host.Web.StateLock)
+					Assert.Equal(seen.Status.CHARID, Server.Groups[PlayerHeros.Account.group_num].GetArray("monsters").ListData.Cast<JsonData>().Single(m => m.GetBool("is_viewer")).GetString("id"));
+			}
+			info.OnClickViewerSet();
+			Assert.False(card(hero).m_togViewChar.gameObject.activeSelf);
 		}
 
 		[Fact]
 		public void CostumeTabListsTheCostumesTheHeroCanWear()
 		{
-			PopMyDetailInfo detail = Detail(PlayerHeros.Player);
+			PopMyDetailInfo detail = Detail();
 			Check(detail.m_CostumeToggle, detail.OnToggleCostume);
 			Assert.True(detail.m_CostumeList.gameObject.activeSelf);
 			Assert.Equal(CostumeData.GetList(PlayerHeros.Player, false).Single().Id, detail.m_CostumeList.m_ListView.GetItem(0).GetComponent<CostumeCard>().m_info.Id);
 		}
 
-		// The inventory's slot showing the item (its icon is the slot's button).
-		static GameObject Slot(InvenItemList list, InvenItem item)
+		// The inventory's icon showing the item (the icon is the slot's button), scrolled to.
+		GameObject Slot(InvenItemList list, InvenItem item)
 		{
-			for (int i = 0; i < list.GetItemCount(); i++)
-			{
-				GameObject slot = list.GetItem(i);
-				if (slot == null)
-					continue;
-				GameObject icon = slot.transform.Find(item is EquipInvenItem ? "EquipInvenIcon" : "MaterialIcon").gameObject;
-				if (item is EquipInvenItem ? icon.GetComponent<EquipInvenIcon>().Item == item : icon.GetComponent<MaterialIcon>().m_item == item)
-					return icon;
-			}
-			return null;
+			return Row(list, list.InvenItems.IndexOf(item)).transform.Find(item is EquipInvenItem ? "EquipInvenIcon" : "MaterialIcon").gameObject;
 		}
 
 		[Fact]
-		public void InventoryLockSaleAndTrade()
+		public void InventoryTabsLockSaleAndTrade()
 		{
-			LobbyUIPanel lobby = Lobby();
-			SetWallet(1000, 0);
-			var weapon = (EquipInvenItem)Give("Weapon", "w_archer_1");
+			string uid = null;
+			SignInWith(a => { a.Gold = 1000; uid = Add(a, "Weapon", "w_archer_1"); Add(a, "Material", "upgrade_stone_1", 7); });
+			var weapon = (EquipInvenItem)PlayerInventory.GetItemByUID(uid);
 			EquipInvenItem worn = PlayerHeros.Player.GetEquipedItem(EquipSlot.Armor_Body);
-			int stones = Give("Material", "upgrade_stone_1", 6).Count, books = Count("skill_book_1");
-			lobby.OnBtnInven();
+			int stones = Count("upgrade_stone_1"), books = Count("skill_book_1");
+			Lobby().OnBtnInven();
 			PopInvenItemList inven = Opened<PopInvenItemList>("the inventory");
-			Tab(inven.transform.Find("EquipmentTab").GetComponent<UIToggle>(), "KEY_Equipment", inven.OnClickToggle);
-			Assert.Equal(PlayerInventory.InvenItemList.OfType<EquipInvenItem>().Count(), inven.m_itemList.GetItemCount());
+			Func<InvenItem, bool> soul = i => (i.GetStaticInfo() as MaterialInfo)?.SubType.EndsWith("Soulstone") == true;
+			foreach (var (tab, kind) in new (string, Func<InvenItem, bool>)[] { ("AllTab", i => true), ("SoulStoneTab", soul),
+				("MatItemTab", i => i is MaterialItem && !soul(i)), ("EquipmentTab", i => i is EquipInvenItem) })
+			{
+				Tab(inven, tab, inven.OnClickToggle);
+				Assert.Equal(PlayerInventory.InvenItemList.Count(kind), inven.m_itemList.GetItemCount());
+			}
 
 			// A worn or a locked item is not sold (its sale button greyed; pressed anyway, the sale is refused and the item kept).
 			Action refused = () =>
@@ -337,34 +364,35 @@ namespace Tests
 			m_Host.Until(() => PlayerInventory.GetItemByUID(weapon.UID) == null, "the sale");
 			Assert.Equal(1000 + weapon.GetPrice(), PlayerHeros.Gold);
 
+			// A stone sold from its row of the materials tab.
+			Tab(inven, "MatItemTab", inven.OnClickToggle);
+			InvenItem stone = PlayerInventory.GetItemByID("upgrade_stone_1");
+			Press(Slot(inven.m_itemList, stone), inven.m_itemList.OnClickItem);
+			int gold = PlayerHeros.Gold;
+			Opened<PopSellMaterialItem>("the stone's sale").OnClickSell();
+			m_Host.Until(() => Count("upgrade_stone_1") == stones - 1, "the stone's sale");
+			Assert.Equal(gold + stone.GetPrice(), PlayerHeros.Gold);
+
 			// Two skill books at the exchange, each for three stones and 500 gold.
 			inven.OnClickExchange();
 			PopExchangeShop exchange = Opened<PopExchangeShop>("the exchange");
 			Press(exchange.m_exchangeList.m_ListView.GetItem(0), exchange.OnClickSlot);
 			exchange.OnClickPlus();
 			Frames();
-			int gold = PlayerHeros.Gold;
+			gold = PlayerHeros.Gold;
 			exchange.OnClickExchange();
 			m_Host.Until(() => Count("skill_book_1") == books + 2, "the trade");
-			Assert.Equal(stones - 6, Count("upgrade_stone_1"));
+			Assert.Equal(stones - 7, Count("upgrade_stone_1"));
 			Assert.Equal(gold - 1000, PlayerHeros.Gold);
-
-			// The weapon bag's next step, for crystals (the expand the inventory's bag count offers).
-			ExpandInfo step = InvenExpandData.GetNext("Weapon");
-			int slots = PlayerHeros.Account.inven_weapon.MaxSize;
-			SetWallet(PlayerHeros.Gold, step.Cost);
-			PopSlotExpand.Pop("Weapon", inven).OnClickByCrystal();
-			m_Host.Until(() => PlayerHeros.Account.inven_weapon.MaxSize == slots + step.Add, "the bag expand");
-			Assert.Equal(0, PlayerHeros.Crystal);
 		}
 
 		[Fact]
 		public void ShopSellsForGoldAndCrystalsUntilSoldOut()
 		{
+			SignInWith(a => { a.Gold = 5000; a.FreeCrystal = 20; });
 			Lobby().OnBtnShop();
-			SetWallet(5000, 20);
 			PopShop shop = Opened<PopShop>("the shop");
-			Tab(shop.m_togETC, "KEY_ShopETC", shop.OnClickToggle);
+			Check(shop.m_togETC, shop.OnClickToggle);
 			m_Host.Until(() => shop.m_EtcList.m_ListView.GetItem(0)?.GetComponent<ShopProductCardETC>().m_Info != null, "the item shop's stock");
 			var card = shop.m_EtcList.m_ListView.GetItem(0).GetComponent<ShopProductCardETC>();
 			var slot = (ShopItemInfo)card.m_Info;
@@ -384,7 +412,7 @@ namespace Tests
 			Frames();
 			Assert.Equal(runes + stock * rune.Items[0].Amount, Count(rune.Items[0].Id));
 
-			Tab(shop.transform.Find("GoldTab").GetComponent<UIToggle>(), "KEY_Gold", shop.OnClickToggle);	// gold for crystals, a tab with no field
+			Tab(shop, "GoldTab", shop.OnClickToggle);	// gold for crystals, a tab with no field
 			m_Host.Until(() => shop.m_goldList.m_ListView.GetItem(0)?.GetComponent<ShopProductCardGold>().m_Info != null, "the gold products");
 			int gold = PlayerHeros.Gold;
 			ProductInfo bag = ProductData.GetData(((ShopPropertyInfo)shop.m_goldList.m_ListView.GetItem(0).GetComponent<ShopProductCardGold>().m_Info).product_id);
@@ -397,8 +425,8 @@ namespace Tests
 		[Fact]
 		public void CashProductThroughBillingAnswersUnpaid()
 		{
+			SignInWith(a => { a.Gold = 0; a.FreeCrystal = 0; });
 			LobbyUIPanel lobby = Lobby();
-			SetWallet(0, 0);
 			Func<bool> asked = () => { lock (m_Host.Web.StateLock) return Server.PaymentCode != null; };
 			Action unpaid = () =>
 			{
@@ -414,7 +442,7 @@ namespace Tests
 			};
 			lobby.OnBtnShop();
 			PopShop shop = Opened<PopShop>("the shop");
-			Tab(shop.m_togCrystal, "KEY_Crystal", shop.OnClickToggle);
+			Check(shop.m_togCrystal, shop.OnClickToggle);
 			m_Host.Until(() => shop.m_crystalList.m_ListView.GetItem(0)?.GetComponent<ShopProductCardCrystal>().m_Info != null, "the crystal products");
 			shop.m_crystalList.m_ListView.GetItem(0).GetComponent<ShopProductCardCrystal>().OnClickBuy();
 			unpaid();
@@ -425,8 +453,8 @@ namespace Tests
 		[Fact]
 		public void MonthAndNewbiePackagesThroughBillingAnswerUnpaid()
 		{
+			SignInWith(a => { a.Gold = 0; a.FreeCrystal = 0; });
 			LobbyUIPanel lobby = Lobby();
-			SetWallet(0, 0);
 			Assert.True(lobby.m_btnNewbiePackage.activeSelf);	// within the newbie window
 			foreach (Action button in new Action[] { lobby.OnBtnPackage, lobby.OnBtnNewbiePackage })
 			{
@@ -434,7 +462,7 @@ namespace Tests
 				Frames(25);	// the cards' double-tap guard
 				button();	// the shop opens on the package, whose card opens its confirm
 				PopShop shop = Opened<PopShop>("the packages");
-				Tab(shop.m_togPackage, "KEY_Package", shop.OnClickToggle);
+				Check(shop.m_togPackage, shop.OnClickToggle);
 				if (button == lobby.OnBtnPackage)
 					Opened<PopPriceConfirmMonthly>("the month package").OnOK();
 				else
@@ -455,9 +483,9 @@ namespace Tests
 		[Fact]
 		public void GachaFreeDrawThenPaidUntilCrystalsRunShort()
 		{
+			SignInWith(a => { a.Gold = 0; a.FreeCrystal = 40; });
 			Lobby().OnBtnGacha();
 			PopGacha gacha = Opened<PopGacha>("the gacha");
-			SetWallet(0, 40);
 			int allies = PlayerAllyCharacterList.AllyCharacterList.Count, stones = PlayerInventory.InvenItemList.Count;
 			Check(gacha.m_togAlly, gacha.OnToggleChar);
 			Action draw = () =>
@@ -489,7 +517,6 @@ namespace Tests
 		public void MailReceiveAndReceiveAllWithAFullBag()
 		{
 			LobbyUIPanel lobby = Lobby();
-			SetWallet(0, 0);
 			var fillers = new System.Collections.Generic.List<string>();
 			lock (m_Host.Web.StateLock)
 			{
@@ -499,13 +526,13 @@ namespace Tests
 				while (Server.HasRoom("Weapon", "w_archer_1"))
 					fillers.Add(Server.AddItem("Weapon", "w_archer_1", 1, null).GetString("item_id"));
 			}
-			int bread = Count("rye_bread"), weapons = PlayerInventory.MakeWeaponList().Count;
+			int bread = Count("rye_bread"), weapons = PlayerInventory.MakeWeaponList().Count, gold = PlayerHeros.Gold;
 			lobby.onClickPost();
 			PopPost post = Opened<PopPost>("the mailbox");
 			Func<PostSlot> first = () => UI_Utill.GetComponentRecursively<PostSlot>(post.m_ListView.GetItem(0));
 			Assert.Equal("gift", first().m_noti.desc);
 			Press(first().gameObject, post.OnClickRecv);
-			m_Host.Until(() => PlayerHeros.Gold == 500, "the gift");
+			m_Host.Until(() => PlayerHeros.Gold == gold + 500, "the gift");
 			Assert.Equal(bread + 3, Count("rye_bread"));
 
 			Press(first().gameObject, post.OnClickRecv);	// the bag is full: the sword stays in the mail

@@ -142,7 +142,7 @@ namespace Tests
 					LobbyUIPanel.instance.OnBtnMyInfo();
 				}
 				else if (TutorialManager.curID == "equipItem" && Last<MyInfo>() != null && Last<PopMyDetailInfo>() == null && !AutoFade.isFading)
-					PopMyDetailInfo.Pop(PlayerHeros.Player, Last<MyInfo>().gameObject);	// the long press on the hero there
+					UnityEngine.Object.FindObjectsOfType<ActorInfo>().FirstOrDefault(a => a.m_Actor == PlayerHeros.Player)?.OnClickActorLong();	// the long press on the hero's card
 				else if (TutorialManager.curType == 0 && Last<PopMyDetailInfo>() != null && !AutoFade.isFading)
 					Last<PopMyDetailInfo>().OnClickHome();
 				foreach (A2X_PopupBase pop in new A2X_PopupBase[] { Last<PopAttendanceEvent>(), Last<PopAttendance>(), Last<PopWebView>() })

@@ -47,6 +47,21 @@ public class DetailInfo_EquipInfo : MonoBehaviour
 			m_ListView.Refresh(reposition);
 	}
 
+	/// <summary>
+	/// A row pressed: the item's popup on the left, and the one the shown character wears in its
+	/// slot on the right.
+	/// </summary>
+	public void OnClickItem()
+	{
+		EquipInvenItem item = UIButton.current.GetComponent<EquipInvenIcon>().Item;
+		EquipInvenItem worn = m_Actor.GetEquipedItem(CAlly.GetEquipSlot(item));
+		A2X_UI_Base under = UI_Utill.GetComponentToParent<A2X_UI_Base>(gameObject);
+		UI_Utill.Destroy<PopEquipItemInfo>(false);
+		PopEquipItemInfo.Pop(item, "MyInfo_Left", under);
+		if (worn != null && worn != item)
+			PopEquipItemInfo.Pop(worn, "MyInfo_Right", under);
+	}
+
 	public void EquipItem(EquipInvenItem item, Action<int, JsonData> onEnd = null)
 	{
 		ChangeItem(item, true, onEnd);

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
@@ -8,6 +9,10 @@ using UnityEngine;
 public class MyInfo : A2X_Full_Popup
 {
     public static MyInfo m_Instance = null;
+
+    private List<ActorInfo> m_ActorInfos = new List<ActorInfo>();
+    private CAlly[] m_Members;
+    private bool m_IsViewerSet = false;
 
     public static void Pop(Action onLoad = null)
     {
@@ -42,6 +47,46 @@ public class MyInfo : A2X_Full_Popup
             Fade_Close(close);
         else
             close();
+    }
+
+    void Update()
+    {
+        // The team stands shown (a screen closed over this one may have hidden members), its cards
+        // following a team change (new members or another group).
+        if (Array.Exists(PlayerHeros.partyGroup.Members, member => member != null && !member.IsActive))
+            PlayerHeros.ActivateMember();
+        if (m_Members != PlayerHeros.partyGroup.Members)
+            SetActorInfos();
+    }
+
+    /// <summary>
+    /// A card over the head of each member of the team.
+    /// </summary>
+    void SetActorInfos()
+    {
+        m_Members = PlayerHeros.partyGroup.Members;
+        foreach (ActorInfo info in m_ActorInfos)
+            Destroy(info.gameObject);
+        m_ActorInfos.Clear();
+        foreach (CAlly member in m_Members)
+        {
+            if (member == null)
+                continue;
+            ActorInfo info = ActorInfo.Create(transform);
+            info.SetActor(member);
+            info.CheckViewerSet(m_IsViewerSet);
+            m_ActorInfos.Add(info);
+        }
+    }
+
+    /// <summary>
+    /// Goes in or out of choosing the character seen in the lobby (each card's toggle).
+    /// </summary>
+    public void OnClickViewerSet()
+    {
+        m_IsViewerSet = !m_IsViewerSet;
+        foreach (ActorInfo info in m_ActorInfos)
+            info.CheckViewerSet(m_IsViewerSet);
     }
 
     /// <summary>

@@ -209,8 +209,7 @@ public class PopItemReinforce : A2X_Full_Popup
                     // and values 1, 2 and 3 get distinct log lines.
                     int lvGap = (afterLv - beforeLv);
 
-                    if (PopMyDetailInfo.m_Instance != null)
-                        PopMyDetailInfo.m_Instance.m_EquipInfo.Refresh(false);
+                    PopMyDetailInfo.m_Instance.m_EquipInfo.Refresh(false);
 
                     UI_Tweener.TweenAlpha(gameObject, 0.8f, 1, 0);
                     

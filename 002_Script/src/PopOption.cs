@@ -14,13 +14,6 @@ public class PopOption : A2X_PopupBase
 	public static PopOption Pop(string tab)
 	{
 		PopOption pop = AddUI<PopOption>("Prefabs/In_Asset/NGUI/Lobby/PopOption");
-		if (pop == null)
-		{
-			// Without the screen it closes at the end of this frame, so waiting callers go on.
-			pop = new GameObject("PopOption").AddComponent<PopOption>();
-			Destroy(pop.gameObject);
-			return pop;
-		}
 		pop.ShowTab(tab);
 		return pop;
 	}
@@ -30,13 +23,8 @@ public class PopOption : A2X_PopupBase
 	/// </summary>
 	public void ShowTab(string tab)
 	{
-		if (m_Tabs == null)
-			return;
 		foreach (GameObject go in m_Tabs)
-		{
-			if (go != null)
-				go.SetActive(go.name == tab);
-		}
+			go.SetActive(go.name == tab);
 	}
 
 	public static void LoadAllyVoice(GameObject under)

@@ -14,6 +14,7 @@ namespace UnityEngine
 		internal bool m_Registered;
 		internal bool m_Blank;	// part of an asset the project does not ship: lookups answer as it would hold them
 		internal bool m_Wired;	// a blank child a script's field refers to
+		internal Type m_Script;	// the script the placeholder data says it holds
 		internal string m_Scene;
 		Transform m_Transform;
 
@@ -92,6 +93,7 @@ namespace UnityEngine
 		{
 			Component found = FindComponent(type);
 			if (found != null || !m_Blank || m_Destroyed || !typeof(Component).IsAssignableFrom(type) || type.IsAbstract || type == typeof(Transform)) return found;
+			if (m_Script != null && m_Script.Assembly == type.Assembly) return null;	// another script of the project than the one it holds
 			for (Transform t = m_Transform.parent; t != null && m_Wired && typeof(MonoBehaviour).IsAssignableFrom(type); t = t.parent)	// an engine part (collider, renderer) is each object's own
 				if (t.gameObject.FindComponent(type) != null) return null;
 			bool awake = m_Registered && activeInHierarchy;

@@ -69,7 +69,7 @@ namespace UnityEngine
 		{
 			var dst = new GameObject(src.name, true);
 			map[src] = dst;
-			dst.tag = src.tag; dst.layer = src.layer; dst.m_ActiveSelf = src.m_ActiveSelf; dst.m_Blank = src.m_Blank; dst.m_Wired = src.m_Wired;
+			dst.tag = src.tag; dst.layer = src.layer; dst.m_ActiveSelf = src.m_ActiveSelf; dst.m_Blank = src.m_Blank; dst.m_Wired = src.m_Wired; dst.m_Script = src.m_Script;
 			Transform st = src.transform, dt = dst.transform;
 			map[st] = dt;
 			dt.localPosition = st.localPosition; dt.localRotation = st.localRotation; dt.localScale = st.localScale;

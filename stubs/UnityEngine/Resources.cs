@@ -92,7 +92,7 @@ namespace UnityEngine
 			string named = UnityHost.LayoutScript(leaf);
 			Type script = named != null ? UnityHost.FindType(named) : UnityHost.FindType(leaf, true) ?? (leaf.Contains('_') ? UnityHost.FindType(leaf.Substring(0, leaf.LastIndexOf('_')), true) : null);	// a variant (Name_Mon) carries its base's script
 			if (script != null && !script.IsAbstract) UnityHost.AddBlank(go, script, false);
-			UnityHost.LayoutChildren(go, leaf);
+			UnityHost.LayoutChildren(go, UnityHost.Layout(leaf));
 			s_Cache["blank:" + path] = go;
 			return go;
 		}

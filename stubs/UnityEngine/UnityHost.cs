@@ -141,6 +141,8 @@ namespace UnityEngine
 								: et.IsEnum ? Enum.Parse(et, given.Value.ToString()) : Convert.ChangeType(given.Value.ToString(), et);	// a value element as serialized
 							if (given?.ValueKind == System.Text.Json.JsonValueKind.Object && e is Component ec)
 								SetFields(ec, given.Value);	// an element's own serialized values
+							if (given?.ValueKind == System.Text.Json.JsonValueKind.Object && given.Value.TryGetProperty("name", out var named) && e is Object eo)
+								((eo as GameObject) ?? ((Component)eo).gameObject).name = named.GetString();	// its object's name
 							if (ft.IsArray) list[i] = e; else list.Add(e);
 						}
 						f.SetValue(c, list);
@@ -153,14 +155,16 @@ namespace UnityEngine
 						var named = LayoutValue(script, t, f.Name);
 						string carried = named?.ValueKind == System.Text.Json.JsonValueKind.String ? named.Value.GetString() : null;
 						object v = BlankValue(go, f.Name, carried != null && ft != typeof(GameObject) ? FindType(carried) : ft, awake);
-						if (carried != null && v is GameObject carrier)
-							AddBlank(carrier, FindType(carried), awake);
+						if (carried != null && v != null)
+							Hold((v as GameObject) ?? ((Component)v).gameObject, FindType(carried), awake);
 						if (named?.ValueKind == System.Text.Json.JsonValueKind.Object && v is Component inner)
 							foreach (var p in named.Value.EnumerateObject())
 								if (inner.GetType().GetField(p.Name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)?.GetValue(inner) is GameObject heldGo)
-									AddBlank(heldGo, FindType(p.Value.GetString()), awake);
+									Hold(heldGo, FindType(p.Value.GetString()), awake);
 						f.SetValue(c, v);
 						Transform holder = (v as GameObject)?.transform ?? (v as Component)?.transform;	// a grid the script walks holds the layout's count of children
+						if (holder != null)
+							LayoutChildren(holder.gameObject, named, awake);	// the children its object holds
 						for (int i = 0, n = holder == null ? 0 : LayoutCount(script, t, f.Name); i < n; i++)
 							BlankChild(holder, f.Name + i);
 						if (holder != null && named?.ValueKind == System.Text.Json.JsonValueKind.False)
@@ -202,15 +206,22 @@ namespace UnityEngine
 		/// it carries.</summary>
 		internal static string LayoutScript(string prefab) { return Layout(prefab)?.TryGetProperty("script", out var v) == true ? v.GetString() : null; }
 		/// <summary>The children a layout lists ("children": [{"name", "script", field: value ...}]): objects a script finds by walking children.</summary>
-		internal static void LayoutChildren(GameObject go, string prefab)
+		internal static void LayoutChildren(GameObject go, System.Text.Json.JsonElement? layout, bool awake = false)
 		{
-			if (Layout(prefab)?.TryGetProperty("children", out var list) != true) return;
+			if (layout?.ValueKind != System.Text.Json.JsonValueKind.Object || !layout.Value.TryGetProperty("children", out var list)) return;
 			foreach (var c in list.EnumerateArray())
 			{
 				GameObject child = BlankChild(go.transform, c.GetProperty("name").GetString());
-				if (!c.TryGetProperty("script", out var name)) continue;
-				SetFields(AddBlank(child, FindType(name.GetString()), false), c);
+				if (c.TryGetProperty("script", out var name))
+					SetFields(Hold(child, FindType(name.GetString()), awake), c);
+				LayoutChildren(child, c, awake);	// its own children
 			}
+		}
+		// The script the data names on an object: it holds that one, and no other script of the project.
+		static Component Hold(GameObject go, Type script, bool awake)
+		{
+			go.m_Script = script;
+			return go.FindComponent(script) ?? AddBlank(go, script, awake);
 		}
 		static void SetFields(Component comp, System.Text.Json.JsonElement values)
 		{
@@ -232,7 +243,7 @@ namespace UnityEngine
 			var v = LayoutValue(script, declaring, field);
 			return v == null ? 0 : v.Value.ValueKind == System.Text.Json.JsonValueKind.Array ? v.Value.GetArrayLength() : v.Value.ValueKind == System.Text.Json.JsonValueKind.Number ? v.Value.GetInt32() : 0;
 		}
-		static System.Text.Json.JsonElement? Layout(string name)
+		internal static System.Text.Json.JsonElement? Layout(string name)
 		{
 			string file = Path.Combine(ResourcesFolder, "Placeholders", name + ".json");
 			if (!s_Layouts.TryGetValue(file, out var layout))
