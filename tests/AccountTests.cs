@@ -145,6 +145,21 @@ namespace Tests
 		}
 
 		[Fact]
+		public void MenuRowsOpenTheOptionPopupOnTheirTab()
+		{
+			m_Host.SignIn();
+			foreach (var (key, tab) in new[] { ("KEY_Account", "account"), ("KEY_Support", "support"), ("KEY_ETC_Info", "etc_info") })
+			{
+				Menu(key);
+				PopOption option = Last<PopOption>();
+				Assert.Equal(new[] { tab }, option.m_Tabs.Where(t => t.activeSelf).Select(t => t.name));
+				option.OnClosePopup();
+				m_Host.Until(() => Last<PopOption>() == null, "the option popup closed");
+				UI_Utill.Destroy<PopMenu>();
+			}
+		}
+
+		[Fact]
 		public void AccountLinkWithFacebookGoogleAndTwitterHeldByAnother()
 		{
 			m_Host.SignIn();
@@ -285,8 +300,8 @@ namespace Tests
 
 			UI_Utill.findGameObjectRecursively(LobbyUIPanel.instance.gameObject, "MyPage").SendMessage("OnClick");	// the focused button
 			LobbyUIPanel.instance.OnBtnMyInfo();
-			m_Host.Until(() => Last<MyInfo>() != null && !AutoFade.isFading, "MyInfo");
-			PopMyDetailInfo.Pop(PlayerHeros.Player, Last<MyInfo>().gameObject);	// the long press on the hero there
+			m_Host.Until(() => Last<ActorInfo>() != null && !AutoFade.isFading, "MyInfo's cards");
+			UnityEngine.Object.FindObjectsOfType<ActorInfo>().Single(a => a.m_Actor == PlayerHeros.Player).OnClickActorLong();	// the long press on the hero's card
 			m_Host.Until(() => PopTutorialScript.instance != null, "the equipment line");
 			PopTutorialScript.instance.OnClickDimmed(null);
 			m_Host.Until(() => TutorialManager.curType == 0 && m_Host.LobbyInits > inits, "the Lobby's start");

@@ -201,11 +201,11 @@ namespace UnityEngine
 
 		/// <summary>What the project writes down of a placeholder (Placeholders/NAME.json in the resources
 		/// folder, NAME a script or prefab): the count of an array or list field, or its elements (values,
-		/// or an object's field values); of an object field: the children its object holds, the script
-		/// it holds (or its fields' objects carry), or false: its object saved inactive; and "script" for a prefab whose name is not the script
-		/// it carries.</summary>
+		/// or an object's field values and name); of an object field: the children its object holds (a count,
+		/// or "children"), the script it holds (or its fields' objects carry), or false: its object saved
+		/// inactive; and "script" for a prefab whose name is not the script it carries.</summary>
 		internal static string LayoutScript(string prefab) { return Layout(prefab)?.TryGetProperty("script", out var v) == true ? v.GetString() : null; }
-		/// <summary>The children a layout lists ("children": [{"name", "script", field: value ...}]): objects a script finds by walking children.</summary>
+		/// <summary>The children a layout lists ("children": [{"name", "script", field: value ..., "children"}]): objects a script finds by walking children.</summary>
 		internal static void LayoutChildren(GameObject go, System.Text.Json.JsonElement? layout, bool awake = false)
 		{
 			if (layout?.ValueKind != System.Text.Json.JsonValueKind.Object || !layout.Value.TryGetProperty("children", out var list)) return;
