@@ -81,7 +81,7 @@ namespace Tests
 			Lobby();	// the last screens closed
 			lock (m_Host.Web.StateLock)
 			{
-				Server.CashCrystal = 0;
+				Server.CashCrystal = 0;	// only a purchase gives them
 				arrange(Server);
 			}
 			m_Host.Start();
@@ -100,7 +100,7 @@ namespace Tests
 			finally { UIButton.current = previous; }
 		}
 
-		// A tab pressed: the toggle of that caption.
+		// A tab with no field pressed: the popup's toggle of that name (its caption the placeholder's).
 		static void Tab(Component popup, string name, Action handler) { Check(popup.transform.Find(name).GetComponent<UIToggle>(), handler); }
 
 		// A list's row of that entry, scrolled to as a player does.
@@ -347,12 +347,13 @@ namespace Tests
 				Assert.Equal(1000, PlayerHeros.Gold);
 			};
 			Press(Slot(inven.m_itemList, worn), inven.m_itemList.OnClickItem);
-			Opened<PopEquipItemInfo>("the worn armor").OnClickSell();
+			PopEquipItemInfo info = Opened<PopEquipItemInfo>("the worn armor");
+			info.OnClickSell();
 			refused();
 			Assert.Same(worn, PlayerInventory.GetItemByUID(worn.UID));
-			UI_Utill.Destroy<PopEquipItemInfo>(false);
+			info.OnClosePopup();
 			Press(Slot(inven.m_itemList, weapon), inven.m_itemList.OnClickItem);
-			PopEquipItemInfo info = Opened<PopEquipItemInfo>("the weapon");
+			info = Opened<PopEquipItemInfo>("the weapon", p => p.m_item == weapon);
 			Check(info.m_togLock, info.OnToggleLock);
 			m_Host.Until(() => weapon.is_lock, "the lock");
 			info.OnClickSell();
