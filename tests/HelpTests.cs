@@ -48,6 +48,7 @@ namespace Tests
 					TouchCell();
 					Attack(peer, friend, 1);	// the friend's hero on the monster's cell, and its turn's end
 					Send(peer, PacketIds.ZP_ATTACK_END, "turn_type", (int)Dalsanex.Net.Constants.BattleTurnTypes.PLAYER_TURN);
+					Send(peer, PacketIds.ZP_ATTACK_END, "turn_type", (int)Dalsanex.Net.Constants.BattleTurnTypes.MONSTER_TURN);	// it plays no monsters' turn out: its end comes at once
 				}
 				Assert.True(peer.WaitFor(PacketIds.ZSP_DUEL_END).Data.GetBool("is_player_win"));
 				PopHelpResult result = null;

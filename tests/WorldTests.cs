@@ -460,13 +460,15 @@ namespace Tests
 				peer.Client.SendBattleMsg(PacketIds.ZP_DUEL_READY, new JsonData());
 				m_Host.Until(() => Group.m_BattleMembers.Count == 2, "the helper in the battle");
 				Assert.Null(UnityEngine.Object.FindObjectOfType<PopTitleMsgBox>());	// the second press sent nothing (the server refuses a second call, 13501)
-				var end = new JsonData();
+				JsonData end = new JsonData(), played = new JsonData();
 				end["turn_type"] = (int)Dalsanex.Net.Constants.BattleTurnTypes.PLAYER_TURN;
+				played["turn_type"] = (int)Dalsanex.Net.Constants.BattleTurnTypes.MONSTER_TURN;
 				do
 				{
 					TouchCell(LivingEnemyCell());
 					peer.Client.RawSendBattleMsg(PacketIds.ZP_BASIC_ATTACK, bytes.ToArray());	// the friend's hero on the monster's cell
 					peer.Client.SendBattleMsg(PacketIds.ZP_ATTACK_END, end);
+					peer.Client.SendBattleMsg(PacketIds.ZP_ATTACK_END, played);	// it plays no monsters' turn out: its end comes at once
 				}
 				while (NextTurn());
 				JsonData helper = peer.WaitFor(PacketIds.ZSP_DUEL_END).Data.GetArray("plrs").ListData.Cast<JsonData>().Single(x => x.GetBool("is_helper"));

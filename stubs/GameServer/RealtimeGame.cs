@@ -45,6 +45,7 @@ namespace GameServer
 			public bool HelpAsked;
 			public RealtimeSession Dueler, Helper;	// the helper a friend who took the call for help
 			public HashSet<RealtimeSession> Ended = new HashSet<RealtimeSession>();	// the players who ended this turn
+			public HashSet<RealtimeSession> MonstersPlayed = new HashSet<RealtimeSession>();	// the players who played this turn's monsters out
 		}
 
 		private class Party
@@ -794,8 +795,9 @@ namespace GameServer
 
 		/// <summary>
 		/// A player's turn ends; once every player of the duel ended it, a won duel ends, otherwise each
-		/// living monster hits a living member of either player, then the players' turn comes back (or
-		/// the team is wiped out).
+		/// living monster hits a living member of either player (or the team is wiped out), and the
+		/// players' turn comes back once every player played the monsters' turn out (its end of the
+		/// monsters' turn), so no client is sent the next turn while it still plays the last one.
 		/// </summary>
 		private void OnAttackEnd(RealtimeSession s, DalsanexPacket p, JsonData d)
 		{
@@ -807,6 +809,16 @@ namespace GameServer
 				return;
 			}
 			List<RealtimeSession> players = InDuel(duel);
+			if (d.GetInt("turn_type") == (int)BattleTurnTypes.MONSTER_TURN)
+			{
+				duel.MonstersPlayed.Add(s);
+				if (players.Any(x => !duel.MonstersPlayed.Contains(x)))
+					return;
+				duel.MonstersPlayed.Clear();
+				duel.Tick++;
+				players.ForEach(x => Reply(x, p, PacketIds.ZSP_PLAYER_TURN, Ok("turn_tick", duel.Tick, "turn_type", BattleTurnTypes.PLAYER_TURN.ToString())));
+				return;
+			}
 			foreach (RealtimeSession x in players)
 				Reply(x, p, PacketIds.ZSP_ATTACK_END, Ok("object_id", me.Hero.ObjectId, "turn_type", d.GetInt("turn_type")));
 			duel.Ended.Add(s);
@@ -838,8 +850,7 @@ namespace GameServer
 				all(PacketIds.ZSP_WIPEOUT, Ok("usn", duel.Dueler.USN, "object_id", Get(duel.Dueler).Hero.ObjectId));	// the duel waits for a revive or a give-up
 				return;
 			}
-			duel.Tick++;
-			all(PacketIds.ZSP_PLAYER_TURN, Ok("turn_tick", duel.Tick, "turn_type", BattleTurnTypes.PLAYER_TURN.ToString()));
+			all(PacketIds.ZSP_MONSTER_ACTION_END, Ok("turn_tick", duel.Tick));
 		}
 
 		/// <summary>A win pays gold and exp by the monsters' levels, counts the day's wins and the quest's kill objectives.</summary>
