@@ -48,8 +48,6 @@ public class QuestManager : MonoSingleton<QuestManager>
     // 이벤트중 오픈된 퀘스트 강제로 찾기
     public static void EventQuestPreload(System.Action onRecv = null)
     {
-        // Only the quest map is reset here; the open-scene list it is built from keeps its old
-        // entries.
         m_eventQuestInfoList.Clear();
 
         ClientNet.webServer.REQ_QuestChapterList("Event",
@@ -62,6 +60,8 @@ public class QuestManager : MonoSingleton<QuestManager>
                     return;
                 }
 
+                // A new list each time: a preload still walking the last one keeps its own.
+                m_chapterEventOpenList = new List<RecvSceneOpenInfo>();
                 for (int i = 0; i < data.Count; i++)
                 {
                     fastJSON.JsonData fjd = data[i] as fastJSON.JsonData;
@@ -70,8 +70,6 @@ public class QuestManager : MonoSingleton<QuestManager>
 
                     RecvSceneOpenInfo info = new RecvSceneOpenInfo();
                     fjd.FillObject(info);
-                    // Entries are appended to the static m_chapterEventOpenList without clearing
-                    // it first, so each preload also walks the scenes gathered by earlier calls.
                     m_chapterEventOpenList.Add(info);
                 }
 
