@@ -29,7 +29,7 @@ public class UIToggle : UIWidgetContainer
 	{
 		if (mStarted) return;
 		mStarted = true;
-		mIsActive = startsActive;
+		Set(startsActive);	// off until now: the starting state is taken as a change (group, onChange)
 	}
 
 	void OnClick()

@@ -91,8 +91,8 @@ namespace UnityEngine
 			var go = new GameObject(leaf, false) { m_Blank = true };
 			string named = UnityHost.LayoutScript(leaf);
 			Type script = named != null ? UnityHost.FindType(named) : UnityHost.FindType(leaf, true) ?? (leaf.Contains('_') ? UnityHost.FindType(leaf.Substring(0, leaf.LastIndexOf('_')), true) : null);	// a variant (Name_Mon) carries its base's script
-			if (script != null && !script.IsAbstract) UnityHost.AddBlank(go, script, false);
-			UnityHost.LayoutChildren(go, UnityHost.Layout(leaf));
+			Component owner = script != null && !script.IsAbstract ? UnityHost.AddBlank(go, script, false) : null;
+			UnityHost.LayoutChildren(go, UnityHost.Layout(leaf), owner);
 			s_Cache["blank:" + path] = go;
 			return go;
 		}

@@ -140,7 +140,7 @@ namespace UnityEngine
 							object e = given?.ValueKind == System.Text.Json.JsonValueKind.Object || given == null ? BlankValue(go, f.Name + i, et, awake)
 								: et.IsEnum ? Enum.Parse(et, given.Value.ToString()) : Convert.ChangeType(given.Value.ToString(), et);	// a value element as serialized
 							if (given?.ValueKind == System.Text.Json.JsonValueKind.Object && e is Component ec)
-								SetFields(ec, given.Value);	// an element's own serialized values
+								SetFields(ec, given.Value, c);	// an element's own serialized values
 							if (given?.ValueKind == System.Text.Json.JsonValueKind.Object && given.Value.TryGetProperty("name", out var named) && e is Object eo)
 								((eo as GameObject) ?? ((Component)eo).gameObject).name = named.GetString();	// its object's name
 							if (ft.IsArray) list[i] = e; else list.Add(e);
@@ -158,13 +158,16 @@ namespace UnityEngine
 						if (carried != null && v != null)
 							Hold((v as GameObject) ?? ((Component)v).gameObject, FindType(carried), awake);
 						if (named?.ValueKind == System.Text.Json.JsonValueKind.Object && v is Component inner)
+						{
+							SetFields(inner, named.Value, c);	// its own serialized values
 							foreach (var p in named.Value.EnumerateObject())
 								if (inner.GetType().GetField(p.Name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)?.GetValue(inner) is GameObject heldGo)
 									Hold(heldGo, FindType(p.Value.GetString()), awake);
+						}
 						f.SetValue(c, v);
 						Transform holder = (v as GameObject)?.transform ?? (v as Component)?.transform;	// a grid the script walks holds the layout's count of children
 						if (holder != null)
-							LayoutChildren(holder.gameObject, named, awake);	// the children its object holds
+							LayoutChildren(holder.gameObject, named, c, awake);	// the children its object holds
 						for (int i = 0, n = holder == null ? 0 : LayoutCount(script, t, f.Name); i < n; i++)
 							BlankChild(holder, f.Name + i);
 						if (holder != null && named?.ValueKind == System.Text.Json.JsonValueKind.False)
@@ -206,7 +209,7 @@ namespace UnityEngine
 		/// inactive; and "script" for a prefab whose name is not the script it carries.</summary>
 		internal static string LayoutScript(string prefab) { return Layout(prefab)?.TryGetProperty("script", out var v) == true ? v.GetString() : null; }
 		/// <summary>The children a layout lists ("children": [{"name", "tag", "script", field: value ..., "children"}]): objects a script finds by walking children.</summary>
-		internal static void LayoutChildren(GameObject go, System.Text.Json.JsonElement? layout, bool awake = false)
+		internal static void LayoutChildren(GameObject go, System.Text.Json.JsonElement? layout, Component owner, bool awake = false)
 		{
 			if (layout?.ValueKind != System.Text.Json.JsonValueKind.Object || !layout.Value.TryGetProperty("children", out var list)) return;
 			foreach (var c in list.EnumerateArray())
@@ -214,8 +217,8 @@ namespace UnityEngine
 				GameObject child = BlankChild(go.transform, c.GetProperty("name").GetString());
 				if (c.TryGetProperty("tag", out var tag)) child.tag = tag.GetString();
 				if (c.TryGetProperty("script", out var name))
-					SetFields(Hold(child, FindType(name.GetString()), awake), c);
-				LayoutChildren(child, c, awake);	// its own children
+					SetFields(Hold(child, FindType(name.GetString()), awake), c, owner);
+				LayoutChildren(child, c, owner, awake);	// its own children
 			}
 		}
 		// The script the data names on an object: it holds that one, and no other script of the project.
@@ -224,12 +227,25 @@ namespace UnityEngine
 			go.m_Script = script;
 			return go.FindComponent(script) ?? AddBlank(go, script, awake);
 		}
-		static void SetFields(Component comp, System.Text.Json.JsonElement values)
+		// Serialized values the data gives: plain ones, and a list's serialized elements (a widget's handler:
+		// [{"mMethodName": ...}]) whose reference to a script is the owner, the script whose data names it.
+		static void SetFields(object target, System.Text.Json.JsonElement values, Component owner)
 		{
 			foreach (var p in values.EnumerateObject())
 			{
-				FieldInfo f = p.Name == "name" || p.Name == "script" ? null : comp.GetType().GetField(p.Name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
-				if (f != null) f.SetValue(comp, f.FieldType.IsEnum ? Enum.Parse(f.FieldType, p.Value.ToString()) : Convert.ChangeType(p.Value.ToString(), f.FieldType));
+				FieldInfo f = p.Name == "name" || p.Name == "script" ? null : target.GetType().GetField(p.Name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+				Type ft = f?.FieldType;
+				if (ft != null && ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>) && p.Value.ValueKind == System.Text.Json.JsonValueKind.Array)
+					foreach (var e in p.Value.EnumerateArray())
+					{
+						object o = System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(ft.GetGenericArguments()[0]);
+						foreach (FieldInfo r in o.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
+							if (r.FieldType.IsInstanceOfType(owner)) r.SetValue(o, owner);
+						SetFields(o, e, owner);
+						((IList)f.GetValue(target)).Add(o);
+					}
+				else if (ft != null && (ft.IsPrimitive || ft.IsEnum || ft == typeof(string)))
+					f.SetValue(target, ft.IsEnum ? Enum.Parse(ft, p.Value.ToString()) : Convert.ChangeType(p.Value.ToString(), ft));
 			}
 		}
 		/// <summary>A field's layout: a count, or a list of its elements' values (count: the list's).</summary>
