@@ -100,8 +100,8 @@ namespace Tests
 			finally { UIButton.current = previous; }
 		}
 
-		// A tab with no field pressed: the popup's toggle of that name (its caption the placeholder's).
-		static void Tab(Component popup, string name, Action handler) { Check(popup.transform.Find(name).GetComponent<UIToggle>(), handler); }
+		// A tab pressed: its toggle's own click runs the handler the screen's data names on it.
+		static void Tab(Component tab) { tab.SendMessage("OnClick"); }
 
 		// A list's row of that entry, scrolled to as a player does.
 		GameObject Row(CUIListView list, int index)
@@ -138,7 +138,7 @@ namespace Tests
 			CPlayer hero = PlayerHeros.Player;
 			int exp = hero.Status.EXP, potions = Count("exp_potion_1");
 			PopMyDetailInfo detail = Detail();
-			Check(detail.m_GrowUpToggle, detail.OnToggleReinforce);
+			Tab(detail.m_GrowUpToggle);
 			GrowUpSlot slot = detail.m_GrowUpList.m_ListView.GetItem(0).GetComponent<GrowUpSlot>();
 			slot.On_Click();
 			m_Host.Until(() => hero.Status.EXP != exp, "the growth");
@@ -191,7 +191,7 @@ namespace Tests
 			CSkill skill = hero.Skill.ActiveSkills.Values.First();
 			int level = skill.Level, books = Count(cost.Materials[0].Id);
 			PopMyDetailInfo detail = Detail();
-			Check(detail.m_SkillToggle, detail.OnToggleSkill);
+			Tab(detail.m_SkillToggle);
 			Frames();
 			detail.m_SkillInfo.OnClickSkillUp();
 			PopSkillUpgrade upgrade = Opened<PopSkillUpgrade>("the skill upgrade");
@@ -208,7 +208,7 @@ namespace Tests
 			int teamLevel = team.Level, gold = PlayerHeros.Gold;
 			detail.OnOpenTeamSetting();
 			PopMyInfoTeamSetting setting = Opened<PopMyInfoTeamSetting>("the team setting");
-			Check(setting.m_TeamSkillToggle, setting.OnToggleTeamskillList);
+			Tab(setting.m_TeamSkillToggle);
 			setting.m_SkillList.GetItem(0).GetComponent<TeamSkillCard>().OnClickCard();
 			Opened<PopTeamSkillInfo>("the team skill info").OnClickUpgrade();
 			Opened<PopSkillUpgrade>("the team skill upgrade", p => p != upgrade).OnClickUpgrade();
@@ -229,7 +229,7 @@ namespace Tests
 			var weapon = (EquipInvenItem)PlayerInventory.GetItemByUID(uid);
 			int stones = Count("upgrade_stone_1");
 			PopMyDetailInfo detail = Detail();
-			Check(detail.m_EquipToggle, detail.OnToggleEquip);
+			Tab(detail.m_EquipToggle);
 			Func<EquipInvenItem, PopEquipItemInfo> press = item =>	// the item's row in the tab's list
 			{
 				Press(Row(detail.m_EquipInfo.m_ListView, detail.m_EquipInfo.m_ItemList.IndexOf(item)), detail.m_EquipInfo.OnClickItem);
@@ -311,7 +311,7 @@ namespace Tests
 		public void CostumeTabListsTheCostumesTheHeroCanWear()
 		{
 			PopMyDetailInfo detail = Detail();
-			Check(detail.m_CostumeToggle, detail.OnToggleCostume);
+			Tab(detail.m_CostumeToggle);
 			Assert.True(detail.m_CostumeList.gameObject.activeSelf);
 			Assert.Equal(CostumeData.GetList(PlayerHeros.Player, false).Single().Id, detail.m_CostumeList.m_ListView.GetItem(0).GetComponent<CostumeCard>().m_info.Id);
 		}
@@ -333,10 +333,11 @@ namespace Tests
 			Lobby().OnBtnInven();
 			PopInvenItemList inven = Opened<PopInvenItemList>("the inventory");
 			Func<InvenItem, bool> soul = i => (i.GetStaticInfo() as MaterialInfo)?.SubType.EndsWith("Soulstone") == true;
-			foreach (var (tab, kind) in new (string, Func<InvenItem, bool>)[] { ("AllTab", i => true), ("SoulStoneTab", soul),
+			m_Host.Until(() => inven.m_itemList.GetItemCount() == PlayerInventory.InvenItemList.Count, "the first category, every item");
+			foreach (var (tab, kind) in new (string, Func<InvenItem, bool>)[] { ("SoulStoneTab", soul),
 				("MatItemTab", i => i is MaterialItem && !soul(i)), ("EquipmentTab", i => i is EquipInvenItem) })
 			{
-				Tab(inven, tab, inven.OnClickToggle);
+				Tab(inven.transform.Find(tab));
 				Assert.Equal(PlayerInventory.InvenItemList.Count(kind), inven.m_itemList.GetItemCount());
 			}
 
@@ -366,7 +367,7 @@ namespace Tests
 			Assert.Equal(1000 + weapon.GetPrice(), PlayerHeros.Gold);
 
 			// A stone sold from its row of the materials tab.
-			Tab(inven, "MatItemTab", inven.OnClickToggle);
+			Tab(inven.transform.Find("MatItemTab"));
 			InvenItem stone = PlayerInventory.GetItemByID("upgrade_stone_1");
 			Press(Slot(inven.m_itemList, stone), inven.m_itemList.OnClickItem);
 			int gold = PlayerHeros.Gold;
@@ -393,7 +394,7 @@ namespace Tests
 			SignInWith(a => { a.Gold = 5000; a.FreeCrystal = 20; });
 			Lobby().OnBtnShop();
 			PopShop shop = Opened<PopShop>("the shop");
-			Check(shop.m_togETC, shop.OnClickToggle);
+			Tab(shop.m_togETC);
 			m_Host.Until(() => shop.m_EtcList.m_ListView.GetItem(0)?.GetComponent<ShopProductCardETC>().m_Info != null, "the item shop's stock");
 			var card = shop.m_EtcList.m_ListView.GetItem(0).GetComponent<ShopProductCardETC>();
 			var slot = (ShopItemInfo)card.m_Info;
@@ -413,7 +414,7 @@ namespace Tests
 			Frames();
 			Assert.Equal(runes + stock * rune.Items[0].Amount, Count(rune.Items[0].Id));
 
-			Tab(shop, "GoldTab", shop.OnClickToggle);	// gold for crystals, a tab with no field
+			Tab(shop.transform.Find("GoldTab"));	// gold for crystals, a tab with no field
 			m_Host.Until(() => shop.m_goldList.m_ListView.GetItem(0)?.GetComponent<ShopProductCardGold>().m_Info != null, "the gold products");
 			int gold = PlayerHeros.Gold;
 			ProductInfo bag = ProductData.GetData(((ShopPropertyInfo)shop.m_goldList.m_ListView.GetItem(0).GetComponent<ShopProductCardGold>().m_Info).product_id);
@@ -442,8 +443,7 @@ namespace Tests
 				}
 			};
 			lobby.OnBtnShop();
-			PopShop shop = Opened<PopShop>("the shop");
-			Check(shop.m_togCrystal, shop.OnClickToggle);
+			PopShop shop = Opened<PopShop>("the shop");	// on its opening tab, the crystals
 			m_Host.Until(() => shop.m_crystalList.m_ListView.GetItem(0)?.GetComponent<ShopProductCardCrystal>().m_Info != null, "the crystal products");
 			shop.m_crystalList.m_ListView.GetItem(0).GetComponent<ShopProductCardCrystal>().OnClickBuy();
 			unpaid();
@@ -463,7 +463,6 @@ namespace Tests
 				Frames(25);	// the cards' double-tap guard
 				button();	// the shop opens on the package, whose card opens its confirm
 				PopShop shop = Opened<PopShop>("the packages");
-				Check(shop.m_togPackage, shop.OnClickToggle);
 				if (button == lobby.OnBtnPackage)
 					Opened<PopPriceConfirmMonthly>("the month package").OnOK();
 				else
@@ -488,7 +487,7 @@ namespace Tests
 			Lobby().OnBtnGacha();
 			PopGacha gacha = Opened<PopGacha>("the gacha");
 			int allies = PlayerAllyCharacterList.AllyCharacterList.Count, stones = PlayerInventory.InvenItemList.Count;
-			Check(gacha.m_togAlly, gacha.OnToggleChar);
+			m_Host.Until(() => gacha.CurType == "Ally", "the opening tab");
 			Action draw = () =>
 			{
 				gacha.OnClickOnce();
@@ -512,6 +511,9 @@ namespace Tests
 			PopTitleMsgBox offer = Opened<PopTitleMsgBox>("the crystal shop offer", b => b._msg.text != LM.Tr("KEY_1GachaAskCrystal"));
 			Assert.Equal(LM.Tr("KEY_Shop"), UI_Utill.GetComponentRecursively<UILabel>(offer._btnOk.gameObject).text);
 			Assert.Equal(10, PlayerHeros.Crystal);
+			offer.OnOK();
+			PopShop shop = Opened<PopShop>("the crystal shop");
+			m_Host.Until(() => shop.m_crystalList.m_ListView.GetItem(0)?.GetComponent<ShopProductCardCrystal>().m_Info != null, "the crystal products");
 		}
 
 		[Fact]
