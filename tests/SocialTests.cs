@@ -20,13 +20,8 @@ namespace Tests
 
 		static T Find<T>() where T : UnityEngine.Object { return UnityEngine.Object.FindObjectOfType<T>(); }
 
-		/// <summary>The screen's tab of that name turned on, as NGUI calls its handler.</summary>
-		static void Tab(Component screen, string name, Action handler)
-		{
-			UIToggle.current = screen.transform.Find(name).GetComponent<UIToggle>();
-			UIToggle.current.value = true;
-			try { handler(); } finally { UIToggle.current = null; }
-		}
+		/// <summary>The screen's tab of that name pressed: its toggle's own click runs its handler.</summary>
+		static void Tab(Component screen, string name) { screen.transform.Find(name).SendMessage("OnClick"); }
 
 		/// <summary>The message box the screen shows, closed.</summary>
 		void Refused(string what, string key)
@@ -68,7 +63,7 @@ namespace Tests
 			PopFriends friends = null;
 			m_Host.Until(() => (friends = Find<PopFriends>()) != null, "the friends screen");
 
-			Tab(friends, "SearchTab", friends.OnToggleSearchFriend);
+			Tab(friends, "SearchTab");
 			friends.m_SearchFriendLabel.text = "";
 			friends.OnClickSearchFriend();
 			Refused("no name", LM.Tr("KEY_InputNickName"));
@@ -84,18 +79,18 @@ namespace Tests
 			Profile(usn).OnFollow();
 			m_Host.Until(() => Find<PopOtherInfo>() == null && FriendManager.isFollow(usn), "the follow");
 
-			Tab(friends, "HelperTab", friends.OnToggleRecentHelper);
+			Tab(friends, "HelperTab");
 			m_Host.Until(() => friends.m_FriendList.friendList.Any(f => f.account.usn == usn), "the helpers list");
-			Tab(friends, "FollowerTab", friends.OnClickFollowerCheck);
+			Tab(friends, "FollowerTab");
 			m_Host.Until(() => friends.m_FriendList.friendList.Any(f => f.account.usn == usn && f.friend.is_follow), "the followers list");
 
-			Tab(friends, "FollowTab", friends.OnToggleMyFriend);
+			Tab(friends, "FollowTab");
 			m_Host.Until(() => friends.m_FriendList.friendList.Any(f => f.account.usn == usn), "the follow list");
 			Assert.Contains("(" + FriendManager.GetList(FriendListType.Follow).Count + "/", friends.m_lblFollow.text);
 			Profile(usn).OnUnfollow();
 			m_Host.Until(() => Find<PopOtherInfo>() == null && !FriendManager.isFollow(usn), "the unfollow");
 			Assert.DoesNotContain(friends.m_FriendList.friendList, f => f.account.usn == usn);
-			Tab(friends, "RecommendTab", friends.OnToggleRecommandFriend);
+			Tab(friends, "RecommendTab");
 			m_Host.Until(() => friends.m_FriendList.friendList.Any(f => f.account.usn == usn), "the recommended players");
 			friends.OnClosePopup();
 			m_Host.Until(() => Find<PopFriends>() == null, "the friends screen closed");
@@ -234,13 +229,13 @@ namespace Tests
 			PopIllustBook book = null;
 			m_Host.Until(() => (book = Find<PopIllustBook>()) != null && !AutoFade.isFading, "the illustrated book");
 			List<HeroBaseEquip> gear = HeroData.GetDataByJob(PlayerHeros.Player.Status.JOB).BaseEquipment;
-			Tab(book, "WeaponTab", book.OnToggleWeapon);
+			Tab(book, "WeaponTab");
 			m_Host.Until(() => UnityEngine.Object.FindObjectsOfType<EquipBookIcon>().Any(i => i.ItemInfo is WeaponInfo), "the weapons");
 			Assert.False(Owned(UnityEngine.Object.FindObjectsOfType<EquipBookIcon>().First(i => i.ItemInfo is WeaponInfo && gear.All(e => e.ItemId != i.ItemInfo.Id)).ItemInfo.Id));
-			Tab(book, "ArmorTab", book.OnToggleArmor);
+			Tab(book, "ArmorTab");
 			m_Host.Until(() => UnityEngine.Object.FindObjectsOfType<EquipBookIcon>().Any(i => i.ItemInfo is ArmorInfo), "the armors");
 			Assert.True(Owned(gear.First(e => e.Type == "Armor").ItemId));
-			Tab(book, "AllyTab", book.OnToggleAlly);
+			Tab(book, "AllyTab");
 			m_Host.Until(() => UnityEngine.Object.FindObjectsOfType<CharBookIcon>().Any(i => i.gameObject.activeInHierarchy), "the allies");
 			book.OnClosePopup();
 			m_Host.Until(() => Find<PopIllustBook>() == null && !AutoFade.isFading, "the book closed");

@@ -154,13 +154,8 @@ namespace Tests
 			map.m_WorldButtons.Single(b => b.FieldId == field.Id).OnBtnClick();
 			UnityEngine.Object.FindObjectOfType<PopOpenFieldDetail>().OnClickStart();
 			PopOpenFieldCharge charge = UnityEngine.Object.FindObjectOfType<PopOpenFieldCharge>();
-			Action<int> pick = i =>
-			{
-				charge.m_btnBags[i].SendMessage("OnClick");
-				UIToggle.current = charge.m_btnBags[i];
-				charge.OnClickToggle();
-				UIToggle.current = null;
-			};
+			UnityHost.Run(1);	// the popup's first frame: its toggles start
+			Action<int> pick = i => charge.m_btnBags[i].SendMessage("OnClick");	// the bag's toggle
 			pick(1);
 			Assert.Equal(Color.red, charge.m_lblCurMaterial.color);	// too few runes
 			var shown = UnityEngine.Object.FindObjectsOfType<PopTitleMsgBox>();
@@ -199,8 +194,8 @@ namespace Tests
 		}
 
 		/// <summary>
-		/// A new player's way to a quest: the quest popup from the field menu, its scenario tab and
-		/// chapter tab (or its event tab), the first scene, its quest's row; the detail, its start button's
+		/// A new player's way to a quest: the quest popup from the field menu, open on its scenario tab's
+		/// chapter (or its event tab pressed), the first scene, its quest's row; the detail, its start button's
 		/// guide tapped (the handler is the caller's).
 		/// </summary>
 		PopQuestDetail QuestDetail(bool isEvent, int row = 0)
@@ -208,15 +203,13 @@ namespace Tests
 			m_Host.FieldMenu().OnClickScenario();
 			PopQuest quests = null;
 			m_Host.Until(() => (quests = UnityEngine.Object.FindObjectOfType<PopQuest>()) != null && !AutoFade.isFading, "the quest popup");
-			Action<UIToggle, Action> tap = (tab, handler) => { tab.value = true; UIToggle.current = tab; handler(); UIToggle.current = null; };
+			m_Host.Until(() => quests.m_sceneList.m_ListView.GetItem(0)?.activeSelf == true, "the scenes");	// of the opening tab's chapter
 			if (isEvent)
-				tap(quests.m_EventTab, quests.OnClickTabEvent);
-			else
 			{
-				tap(quests.m_ScenarioTab, quests.OnClickTabScenario);
-				tap(quests.m_GridTab.GetComponentsInChildren<UIToggle>().First(t => t.value), quests.OnClickChapter);
+				quests.m_EventTab.SendMessage("OnClick");
+				string first = LocalizeManager.Translate(GameData_EX<QuestChapterData, QuestChapterInfo>.GetData("Event").Scenes[0].Name);
+				m_Host.Until(() => quests.m_sceneList.m_ListView.GetItem(0).GetComponent<SceneSlot>().m_lblName.text == first, "the event's scenes");
 			}
-			m_Host.Until(() => quests.m_sceneList.m_ListView.GetItem(0)?.activeSelf == true, "the scenes");
 			quests.m_sceneList.m_ListView.GetItem(0).SendMessage("OnClick");
 			m_Host.Until(() => quests.m_questList.GetItem(row)?.activeSelf == true, "the scene's quest");
 			quests.m_questList.GetItem(row).SendMessage("OnClick");
