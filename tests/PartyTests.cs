@@ -39,7 +39,8 @@ namespace Tests
 		/// <summary>
 		/// A new player (no ally to take along): its create is refused without the field's rune; with the
 		/// rune given, its party room opens; a friend invited and matched joins, both ready enter the party
-		/// dungeon, whose boss touched and beaten gives the party's result, back to the room and the Lobby.
+		/// dungeon, whose boss touched wipes the team out once; the retry panel's revive pays its crystals
+		/// at the players' turn, and the boss beaten gives the party's result, back to the room and the Lobby.
 		/// </summary>
 		[Fact]
 		public void PartyCreateJoinEnterClearAndLeave()
@@ -99,8 +100,8 @@ namespace Tests
 				m_Host.Until(() => party.GetPlayer(other[0]).status == (int)PartyPlayerStatus.READY, "the member's ready");
 				Assert.Null(Find<PartyFieldEnterTimer>());
 
-				lock (m_Host.Web.StateLock)	// a hero strong enough for the boss, for the field's making
-					SetLevel(m_Host.Web.FindByUsn(UserAccount.USN), 30);
+				lock (m_Host.Web.StateLock)	// a hero the boss wipes out once and that beats it after a revive, for the field's making
+					SetLevel(m_Host.Web.FindByUsn(UserAccount.USN), 3);
 				UnityHost.SceneLoader = Program.MakeScene;
 				room.OnBtnEnter();
 				m_Host.Until(() => DungeonScene.Instance != null && RandomTile.ms_Instance != null && PlayerControlManager.IsControl, "the party dungeon", 4000);
@@ -112,12 +113,20 @@ namespace Tests
 					SetLevel(m_Host.Web.FindByUsn(UserAccount.USN), level);
 			}
 
-			int turns = 0, taken = 0;
+			int turns = 0, taken = 0, crystal = PlayerHeros.Crystal;
 			EventManager.addEventListener(BattleManager.BEvents.NextHeroSelected, e => turns++);	// a member awaits its touch
 			PlayerHeros.Player.On_ColliderHit(RandomTile.ms_Instance.m_MapInfo.field_monsters.First().Monster.gameObject);	// the boss touched
 			while (true)
 			{
-				m_Host.Until(() => BattleManager.IsBattleEnd || (turns > taken && BattleManager.IsPlayerTurn), "a member's turn", 4000);
+				RetryPanelInPartyField retry = null;
+				m_Host.Until(() => BattleManager.IsBattleEnd || (retry = Find<RetryPanelInPartyField>()) != null || (turns > taken && BattleManager.IsPlayerTurn), "a member's turn or the wipe-out", 4000);
+				if (retry != null)
+				{
+					m_Host.Until(() => !BattleManager.IsPlayerTurn, "the monsters' turn");
+					retry.OnRetry();	// in the monsters' turn: sent at the players' turn
+					m_Host.Until(() => Find<RetryPanelInPartyField>() == null, "the retry panel closed");
+					continue;
+				}
 				taken = turns;
 				if (BattleManager.IsBattleEnd)
 					break;
@@ -125,6 +134,7 @@ namespace Tests
 				typeof(PlayerGroup).GetMethod("SelectTargetCell", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
 					.Invoke(BattleManager.instance.GetGroup<PlayerGroup>(), new object[] { cell });	// the touch on the cell
 			}
+			Assert.Equal(crystal - GameVarData.ALL_REVIVE_CRYSTAL_CHARGE, PlayerHeros.Crystal);	// one revive paid
 			Wait<PartyGameResult>("the party's result").OnClosePopup();
 			room = Wait<PartyRoomPanel>("the party room again");
 			Assert.Equal(0, PlayerInventory.GetRuneCount());	// paid at the entry

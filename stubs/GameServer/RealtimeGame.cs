@@ -834,6 +834,7 @@ namespace GameServer
 			all(PacketIds.ZSP_PLAYER_TURN_END, Ok("turn_tick", duel.Tick));
 			all(PacketIds.ZSP_MONSTER_TURN, Ok("turn_tick", duel.Tick, "turn_type", BattleTurnTypes.MONSTER_TURN.ToString()));
 			var team = players.SelectMany(x => new[] { Get(x).Hero }.Concat(Get(x).Allies)).ToList();
+			bool standing = team.Any(f => !f.IsDead);
 			foreach (Fighter m in duel.Monsters.Where(m => !m.IsDead))
 			{
 				var alive = team.Where(f => !f.IsDead).ToList();
@@ -845,10 +846,11 @@ namespace GameServer
 				players.ForEach(x => m_Server.SendProto(x, (DALSANEX_MESSAGE_TYPES)p.PacketType, PacketIds.ZSP_BASIC_ATTACK, hit));
 			}
 			all(PacketIds.ZSP_MONSTER_TURN_END, Ok("turn_tick", duel.Tick));
-			if (team.All(f => f.IsDead))
+			if (standing && team.All(f => f.IsDead))
 			{
-				all(PacketIds.ZSP_WIPEOUT, Ok("usn", duel.Dueler.USN, "object_id", Get(duel.Dueler).Hero.ObjectId));	// the duel waits for a revive or a give-up
-				return;
+				all(PacketIds.ZSP_WIPEOUT, Ok("usn", duel.Dueler.USN, "object_id", Get(duel.Dueler).Hero.ObjectId));
+				if (!InPartyDungeon(duel.Dueler))	// a solo duel waits for a revive or a give-up; a party's turns go on, its revive sent at its players' turn
+					return;
 			}
 			all(PacketIds.ZSP_MONSTER_ACTION_END, Ok("turn_tick", duel.Tick));
 		}
@@ -942,7 +944,7 @@ namespace GameServer
 			Reply(s, p, replyId, Ok("object_id", dead[0].ObjectId, "hp", dead[0].Hp, "plrs", plrs, "free_crystal", acc.FreeCrystal, "cash_crystal", acc.CashCrystal));
 			Reply(s, p, PacketIds.ZSP_STAT_UPDATE_CRYSTAL, Ok("free_crystal", acc.FreeCrystal, "cash_crystal", acc.CashCrystal));
 			Reply(s, p, all ? PacketIds.ZSP_REVIVE_ALL_EVENT : PacketIds.ZSP_REVIVE_EVENT, Ok("object_id", dead[0].ObjectId, "plrs", plrs));
-			if (all && me.Duel != null)	// a wiped-out duel goes on with the player's turn
+			if (all && me.Duel != null && !InPartyDungeon(s))	// a wiped-out duel goes on with the player's turn (a party's is already under way)
 				Reply(s, p, PacketIds.ZSP_PLAYER_TURN, Ok("turn_tick", ++me.Duel.Tick, "turn_type", BattleTurnTypes.PLAYER_TURN.ToString()));
 		}
 
@@ -977,6 +979,13 @@ namespace GameServer
 		{
 			foreach (RealtimeSession m in party.Members.Where(m => m != except).ToList())
 				Reply(m, p, id, data);
+		}
+
+		/// <summary>The player's party is in its dungeon (entered, not yet ended).</summary>
+		private bool InPartyDungeon(RealtimeSession s)
+		{
+			Party party = Get(s).Party;
+			return party != null && party.Status == 1;
 		}
 
 		/// <summary>The party field's step of the difficulty (its Step, from 1), or null.</summary>
