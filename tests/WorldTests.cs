@@ -285,8 +285,9 @@ namespace Tests
 		/// <summary>
 		/// A dungeon duel on the battle panel: the skill's icon with too little mana selects nothing,
 		/// a basic attack on an enemy cell hits its monster and earns mana and fury, the skill then costs its
-		/// gauge, the full fury's team skill button casts on a cell and hits every monster, the monsters'
-		/// turn hits the team, and the won duel pays gold and counts the quest.
+		/// gauge, the monsters' turn hits the team; with the last monster left one hit from its end, the full
+		/// fury's team skill button casts on a cell, hits every living monster, and its kill ends the duel,
+		/// which pays gold and counts the quest.
 		/// </summary>
 		[Fact]
 		public void DungeonDuelOnTheBattlePanel()
@@ -302,15 +303,18 @@ namespace Tests
 			Assert.Equal(skill.ID, icon.ID);	// the hero's first skill on the first button
 			icon.OnClickIcon();	// refused for mana: the touch below stays a basic attack
 
-			int gold = PlayerHeros.Gold, heroHp = hero.Stats.HP;
-			while (hero.Stats.Mana < skill.SkillInfo.NeedGauge)
+			int gold = PlayerHeros.Gold, heroHp = hero.Stats.HP, dealt = 0;
+			Action attack = () =>
 			{
 				BattleCell cell = LivingEnemyCell();
 				int hp = cell.Member.Actor.Stats.HP, mana = hero.Stats.Mana;
 				TouchCell(cell);
 				m_Host.Until(() => hero.Stats.Mana == mana + 1 && cell.Member.Actor.Stats.HP < hp, "the attack's hit and mana");
+				dealt = Math.Max(dealt, hp - cell.Member.Actor.Stats.HP);
 				Assert.True(NextTurn());
-			}
+			};
+			while (hero.Stats.Mana < skill.SkillInfo.NeedGauge)
+				attack();
 			Assert.True(hero.Stats.HP < heroHp, "the monsters hit the hero");
 			icon.OnClickIcon();
 			BattleCell target = LivingEnemyCell();
@@ -319,14 +323,15 @@ namespace Tests
 			m_Host.Until(() => hero.Stats.Mana == 0, "the skill's cost");
 			m_Host.Until(() => target.Member.Actor.Stats.HP < before || target.Member.IsDied, "the skill's hit");
 			Assert.True(NextTurn());
+			Func<List<BattleCell>> living = () => BattleManager.instance.GetCellList(BattleCell.TeamTypes.Enemy).Values.Where(c => c.Member != null && !c.Member.IsDied).ToList();
+			while (living().Count > 1 || LivingEnemyCell().Member.Actor.Stats.HP > dealt)	// the team skill hits harder than an attack
+				attack();
 			Assert.True(Group.MaxFury > 0 && Group.Fury == Group.MaxFury, "the attacks filled the fury");
 			BattlePanel.Instance.OnBtnTeamSKill();
-			var living = BattleManager.instance.GetCellList(BattleCell.TeamTypes.Enemy).Values.Where(c => c.Member != null && !c.Member.IsDied).ToDictionary(c => c.Member, c => c.Member.Actor.Stats.HP);
+			var hit = living().ToDictionary(c => c.Member, c => c.Member.Actor.Stats.HP);
 			TouchCell(LivingEnemyCell());
-			m_Host.Until(() => Group.Fury == 0 && living.All(m => m.Key.IsDied || m.Key.Actor.Stats.HP < m.Value), "the team skill's cost and its hit on every living monster");
-			do
-				TouchCell(LivingEnemyCell());	// the team skill left the hero its own action
-			while (NextTurn());
+			m_Host.Until(() => Group.Fury == 0 && hit.All(m => m.Key.IsDied || m.Key.Actor.Stats.HP < m.Value), "the team skill's cost and its hit on every living monster");
+			Assert.False(NextTurn());	// its kill ended the duel
 			m_Host.Until(() => PlayerHeros.Gold > gold, "the duel's gold");
 			m_Host.Until(() => QuestManager.m_progressQuestInfoFromG.GetObjective(0).count == 2, "the quest's count");	// both slimes of the duel
 

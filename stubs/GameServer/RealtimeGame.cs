@@ -768,7 +768,10 @@ namespace GameServer
 				SendMana(s, p, actor, -row.GetInt("NeedGauge"), ManaModTypes.SKILL);
 		}
 
-		/// <summary>The group's team skill (the client names none), at the account's level, hits every living monster for a full fury.</summary>
+		/// <summary>
+		/// The group's team skill (the client names none), at the account's level, hits every living monster
+		/// for a full fury; its kill of the last monster ends the duel (the client ends no turn after it).
+		/// </summary>
 		private void OnTeamSkill(RealtimeSession s, DalsanexPacket p)
 		{
 			var req = m_Server.ReadProto<ZP_CAST_TEAM_SKILL>(p);
@@ -790,7 +793,11 @@ namespace GameServer
 			}
 			m_Server.SendProto(s, (DALSANEX_MESSAGE_TYPES)p.PacketType, PacketIds.ZSP_CAST_TEAM_SKILL, reply);
 			if (reply.ReturnCode == 0)
+			{
 				SendFury(s, p, me, -100, FuryModTypes.TEAM_SKILL);
+				if (me.Duel.Monsters.All(m => m.IsDead))
+					EndDuel(me.Duel.Dueler, p, true);
+			}
 		}
 
 		/// <summary>
