@@ -132,8 +132,8 @@ namespace Tests
 		/// The open field from the Lobby's quest button: the field menu's open field, the world map's
 		/// field, its detail's start, then the bag: the large one the runes do not pay for is marked
 		/// and refused, the small one is bought with the field's runes and the field entered. A herb
-		/// dug with the hoe goes into the bag; the field menu's exit shows it in the result and takes
-		/// it home to the inventory, and the Lobby reopens the world map.
+		/// dug with the hoe and a won duel's gold go into the bag; the field menu's exit shows them in the
+		/// result and takes them home, and the Lobby reopens the world map.
 		/// </summary>
 		[Fact]
 		public void OpenFieldWithABag()
@@ -181,6 +181,13 @@ namespace Tests
 			Assert.Equal(0, PlayerInventory.GetMaterialCount(herb.Id));	// a new material
 			Touch(Hit(herb));
 			m_Host.Until(() => PlayerOpenFieldInventory.ItemList.Any(i => i.GetStaticInfo().Id == herb.Id) && PlayerInventory.GetItemByID("hoe") == null && PlayerControlManager.IsControl, "the herb in the bag");
+			int gold = PlayerHeros.Gold;
+			Duel(1);
+			do
+				TouchCell(LivingEnemyCell());
+			while (NextTurn());
+			m_Host.Until(() => !BattleManager.IsBattleMode && PlayerControlManager.IsControl && !AutoFade.isFading, "the field after the duel", 4000);
+			Assert.Equal(gold, PlayerHeros.Gold);	// not yet home
 
 			// The field menu's exit: the bag's finds go home, and the Lobby reopens the world map.
 			FieldMenuRow("KEY_ExitDungeon");
@@ -188,6 +195,10 @@ namespace Tests
 			PopOpenFieldExit exit = null;
 			m_Host.Until(() => (exit = Find<PopOpenFieldExit>()) != null && !AutoFade.isFading && exit.m_gridReward.GetComponentsInChildren<MaterialIcon>().Any(i => i.m_info.Id == herb.Id), "the field's result with the herb", 4000);
 			Assert.Equal(1, PlayerInventory.GetMaterialCount(herb.Id));
+			int gathered = int.Parse(exit.m_lblGold.text);
+			Assert.True(gathered > 0, "the duel's gold in the result");
+			lock (m_Host.Web.StateLock)
+				Assert.Equal(gold + gathered, m_Host.Web.FindByUsn(UserAccount.USN).Gold);
 			exit.OnClosePopup();
 			m_Host.Until(() => UnityEngine.Object.FindObjectOfType<PopRecommendShop>() != null || (SceneManager.GetActiveScene().name == "Lobby" && (map = UnityEngine.Object.FindObjectOfType<PopOpenField>()) != null), "the Lobby's world map", 4000);
 			if (UnityEngine.Object.FindObjectOfType<PopRecommendShop>() != null)	// the shop the game recommends at random on the way

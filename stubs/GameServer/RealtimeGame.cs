@@ -862,7 +862,10 @@ namespace GameServer
 			all(PacketIds.ZSP_MONSTER_ACTION_END, Ok("turn_tick", duel.Tick));
 		}
 
-		/// <summary>A win pays gold and exp by the monsters' levels, counts the day's wins and the quest's kill objectives.</summary>
+		/// <summary>
+		/// A win pays gold (in the open field into the bag) and exp by the monsters' levels, counts the day's
+		/// wins and the quest's kill objectives.
+		/// </summary>
 		private void EndDuel(RealtimeSession s, DalsanexPacket p, bool win)
 		{
 			Player me = Get(s);
@@ -896,7 +899,14 @@ namespace GameServer
 			{
 				var reply = new JsonData();
 				int levels = duel.Monsters.Sum(m => m.Level);
-				acc.Grant("Gold", "", "", 10 * levels, reply);
+				JsonData bag = acc.Bag != null && acc.Bag.GetBool("is_status") ? acc.Bag : null;
+				if (bag == null)
+					acc.Grant("Gold", "", "", 10 * levels, reply);
+				else	// in the open field the gold goes into the bag, taken home at the exit
+				{
+					bag["gold"] = bag.GetInt("gold") + 10 * levels;
+					Reply(s, p, PacketIds.ZSP_DROP_GOLD, Ok("object_id", duel.Monsters.Last().ObjectId, "gold", 10 * levels));
+				}
 				acc.Grant("AccountExp", "", "", 5 * levels, reply);
 				foreach (Fighter f in new[] { me.Hero }.Concat(me.Allies).Where(f => !f.IsDead))
 				{
