@@ -132,8 +132,8 @@ namespace Tests
 		/// The open field from the Lobby's quest button: the field menu's open field, the world map's
 		/// field, its detail's start, then the bag: the large one the runes do not pay for is marked
 		/// and refused, the small one is bought with the field's runes and the field entered. A herb
-		/// dug with the hoe goes into the bag; the field menu's exit shows it in the result and takes
-		/// it home to the inventory, and the Lobby reopens the world map.
+		/// dug with the hoe and a won duel's gold go into the bag; the field menu's exit shows them in the
+		/// result and takes them home, and the Lobby reopens the world map.
 		/// </summary>
 		[Fact]
 		public void OpenFieldWithABag()
@@ -176,6 +176,13 @@ namespace Tests
 			Assert.Equal(0, PlayerInventory.GetMaterialCount(herb.Id));	// a new material
 			Touch(Hit(herb));
 			m_Host.Until(() => PlayerOpenFieldInventory.ItemList.Any(i => i.GetStaticInfo().Id == herb.Id) && PlayerInventory.GetItemByID("hoe") == null && PlayerControlManager.IsControl, "the herb in the bag");
+			int gold = PlayerHeros.Gold;
+			Duel(1);
+			do
+				TouchCell(LivingEnemyCell());
+			while (NextTurn());
+			m_Host.Until(() => !BattleManager.IsBattleMode && PlayerControlManager.IsControl && !AutoFade.isFading, "the field after the duel", 4000);
+			Assert.Equal(gold, PlayerHeros.Gold);	// not yet home
 
 			// The field menu's exit: the bag's finds go home, and the Lobby reopens the world map.
 			FieldMenuRow("KEY_ExitDungeon");
@@ -183,6 +190,10 @@ namespace Tests
 			PopOpenFieldExit exit = null;
 			m_Host.Until(() => (exit = Find<PopOpenFieldExit>()) != null && !AutoFade.isFading && exit.m_gridReward.GetComponentsInChildren<MaterialIcon>().Any(i => i.m_info.Id == herb.Id), "the field's result with the herb", 4000);
 			Assert.Equal(1, PlayerInventory.GetMaterialCount(herb.Id));
+			int gathered = int.Parse(exit.m_lblGold.text);
+			Assert.True(gathered > 0, "the duel's gold in the result");
+			lock (m_Host.Web.StateLock)
+				Assert.Equal(gold + gathered, m_Host.Web.FindByUsn(UserAccount.USN).Gold);
 			exit.OnClosePopup();
 			m_Host.Until(() => UnityEngine.Object.FindObjectOfType<PopRecommendShop>() != null || (SceneManager.GetActiveScene().name == "Lobby" && (map = UnityEngine.Object.FindObjectOfType<PopOpenField>()) != null), "the Lobby's world map", 4000);
 			if (UnityEngine.Object.FindObjectOfType<PopRecommendShop>() != null)	// the shop the game recommends at random on the way
@@ -278,8 +289,9 @@ namespace Tests
 		/// <summary>
 		/// A dungeon duel on the battle panel: the skill's icon with too little mana selects nothing,
 		/// a basic attack on an enemy cell hits its monster and earns mana and fury, the skill then costs its
-		/// gauge, the full fury's team skill button casts on a cell and hits every monster, the monsters'
-		/// turn hits the team, and the won duel pays gold and counts the quest.
+		/// gauge, the monsters' turn hits the team; with the last monster left one hit from its end, the full
+		/// fury's team skill button casts on a cell, hits every living monster, and its kill ends the duel,
+		/// which pays gold and counts the quest.
 		/// </summary>
 		[Fact]
 		public void DungeonDuelOnTheBattlePanel()
@@ -295,15 +307,18 @@ namespace Tests
 			Assert.Equal(skill.ID, icon.ID);	// the hero's first skill on the first button
 			icon.OnClickIcon();	// refused for mana: the touch below stays a basic attack
 
-			int gold = PlayerHeros.Gold, heroHp = hero.Stats.HP;
-			while (hero.Stats.Mana < skill.SkillInfo.NeedGauge)
+			int gold = PlayerHeros.Gold, heroHp = hero.Stats.HP, dealt = 0;
+			Action attack = () =>
 			{
 				BattleCell cell = LivingEnemyCell();
 				int hp = cell.Member.Actor.Stats.HP, mana = hero.Stats.Mana;
 				TouchCell(cell);
 				m_Host.Until(() => hero.Stats.Mana == mana + 1 && cell.Member.Actor.Stats.HP < hp, "the attack's hit and mana");
+				dealt = Math.Max(dealt, hp - cell.Member.Actor.Stats.HP);
 				Assert.True(NextTurn());
-			}
+			};
+			while (hero.Stats.Mana < skill.SkillInfo.NeedGauge)
+				attack();
 			Assert.True(hero.Stats.HP < heroHp, "the monsters hit the hero");
 			icon.OnClickIcon();
 			BattleCell target = LivingEnemyCell();
@@ -312,14 +327,15 @@ namespace Tests
 			m_Host.Until(() => hero.Stats.Mana == 0, "the skill's cost");
 			m_Host.Until(() => target.Member.Actor.Stats.HP < before || target.Member.IsDied, "the skill's hit");
 			Assert.True(NextTurn());
+			Func<List<BattleCell>> living = () => BattleManager.instance.GetCellList(BattleCell.TeamTypes.Enemy).Values.Where(c => c.Member != null && !c.Member.IsDied).ToList();
+			while (living().Count > 1 || LivingEnemyCell().Member.Actor.Stats.HP > dealt)	// the team skill hits harder than an attack
+				attack();
 			Assert.True(Group.MaxFury > 0 && Group.Fury == Group.MaxFury, "the attacks filled the fury");
 			BattlePanel.Instance.OnBtnTeamSKill();
-			var living = BattleManager.instance.GetCellList(BattleCell.TeamTypes.Enemy).Values.Where(c => c.Member != null && !c.Member.IsDied).ToDictionary(c => c.Member, c => c.Member.Actor.Stats.HP);
+			var hit = living().ToDictionary(c => c.Member, c => c.Member.Actor.Stats.HP);
 			TouchCell(LivingEnemyCell());
-			m_Host.Until(() => Group.Fury == 0 && living.All(m => m.Key.IsDied || m.Key.Actor.Stats.HP < m.Value), "the team skill's cost and its hit on every living monster");
-			do
-				TouchCell(LivingEnemyCell());	// the team skill left the hero its own action
-			while (NextTurn());
+			m_Host.Until(() => Group.Fury == 0 && hit.All(m => m.Key.IsDied || m.Key.Actor.Stats.HP < m.Value), "the team skill's cost and its hit on every living monster");
+			Assert.False(NextTurn());	// its kill ended the duel
 			m_Host.Until(() => PlayerHeros.Gold > gold, "the duel's gold");
 			m_Host.Until(() => QuestManager.m_progressQuestInfoFromG.GetObjective(0).count == 2, "the quest's count");	// both slimes of the duel
 

@@ -768,7 +768,10 @@ namespace GameServer
 				SendMana(s, p, actor, -row.GetInt("NeedGauge"), ManaModTypes.SKILL);
 		}
 
-		/// <summary>The group's team skill (the client names none), at the account's level, hits every living monster for a full fury.</summary>
+		/// <summary>
+		/// The group's team skill (the client names none), at the account's level, hits every living monster
+		/// for a full fury; its kill of the last monster ends the duel (the client ends no turn after it).
+		/// </summary>
 		private void OnTeamSkill(RealtimeSession s, DalsanexPacket p)
 		{
 			var req = m_Server.ReadProto<ZP_CAST_TEAM_SKILL>(p);
@@ -790,7 +793,11 @@ namespace GameServer
 			}
 			m_Server.SendProto(s, (DALSANEX_MESSAGE_TYPES)p.PacketType, PacketIds.ZSP_CAST_TEAM_SKILL, reply);
 			if (reply.ReturnCode == 0)
+			{
 				SendFury(s, p, me, -100, FuryModTypes.TEAM_SKILL);
+				if (me.Duel.Monsters.All(m => m.IsDead))
+					EndDuel(me.Duel.Dueler, p, true);
+			}
 		}
 
 		/// <summary>
@@ -834,6 +841,7 @@ namespace GameServer
 			all(PacketIds.ZSP_PLAYER_TURN_END, Ok("turn_tick", duel.Tick));
 			all(PacketIds.ZSP_MONSTER_TURN, Ok("turn_tick", duel.Tick, "turn_type", BattleTurnTypes.MONSTER_TURN.ToString()));
 			var team = players.SelectMany(x => new[] { Get(x).Hero }.Concat(Get(x).Allies)).ToList();
+			bool standing = team.Any(f => !f.IsDead);
 			foreach (Fighter m in duel.Monsters.Where(m => !m.IsDead))
 			{
 				var alive = team.Where(f => !f.IsDead).ToList();
@@ -845,15 +853,19 @@ namespace GameServer
 				players.ForEach(x => m_Server.SendProto(x, (DALSANEX_MESSAGE_TYPES)p.PacketType, PacketIds.ZSP_BASIC_ATTACK, hit));
 			}
 			all(PacketIds.ZSP_MONSTER_TURN_END, Ok("turn_tick", duel.Tick));
-			if (team.All(f => f.IsDead))
+			if (standing && team.All(f => f.IsDead))
 			{
-				all(PacketIds.ZSP_WIPEOUT, Ok("usn", duel.Dueler.USN, "object_id", Get(duel.Dueler).Hero.ObjectId));	// the duel waits for a revive or a give-up
-				return;
+				all(PacketIds.ZSP_WIPEOUT, Ok("usn", duel.Dueler.USN, "object_id", Get(duel.Dueler).Hero.ObjectId));
+				if (!InPartyDungeon(duel.Dueler))	// a solo duel waits for a revive or a give-up; a party's turns go on, its revive sent at its players' turn
+					return;
 			}
 			all(PacketIds.ZSP_MONSTER_ACTION_END, Ok("turn_tick", duel.Tick));
 		}
 
-		/// <summary>A win pays gold and exp by the monsters' levels, counts the day's wins and the quest's kill objectives.</summary>
+		/// <summary>
+		/// A win pays gold (in the open field into the bag) and exp by the monsters' levels, counts the day's
+		/// wins and the quest's kill objectives.
+		/// </summary>
 		private void EndDuel(RealtimeSession s, DalsanexPacket p, bool win)
 		{
 			Player me = Get(s);
@@ -887,7 +899,14 @@ namespace GameServer
 			{
 				var reply = new JsonData();
 				int levels = duel.Monsters.Sum(m => m.Level);
-				acc.Grant("Gold", "", "", 10 * levels, reply);
+				JsonData bag = acc.Bag != null && acc.Bag.GetBool("is_status") ? acc.Bag : null;
+				if (bag == null)
+					acc.Grant("Gold", "", "", 10 * levels, reply);
+				else	// in the open field the gold goes into the bag, taken home at the exit
+				{
+					bag["gold"] = bag.GetInt("gold") + 10 * levels;
+					Reply(s, p, PacketIds.ZSP_DROP_GOLD, Ok("object_id", duel.Monsters.Last().ObjectId, "gold", 10 * levels));
+				}
 				acc.Grant("AccountExp", "", "", 5 * levels, reply);
 				foreach (Fighter f in new[] { me.Hero }.Concat(me.Allies).Where(f => !f.IsDead))
 				{
@@ -942,7 +961,7 @@ namespace GameServer
 			Reply(s, p, replyId, Ok("object_id", dead[0].ObjectId, "hp", dead[0].Hp, "plrs", plrs, "free_crystal", acc.FreeCrystal, "cash_crystal", acc.CashCrystal));
 			Reply(s, p, PacketIds.ZSP_STAT_UPDATE_CRYSTAL, Ok("free_crystal", acc.FreeCrystal, "cash_crystal", acc.CashCrystal));
 			Reply(s, p, all ? PacketIds.ZSP_REVIVE_ALL_EVENT : PacketIds.ZSP_REVIVE_EVENT, Ok("object_id", dead[0].ObjectId, "plrs", plrs));
-			if (all && me.Duel != null)	// a wiped-out duel goes on with the player's turn
+			if (all && me.Duel != null && !InPartyDungeon(s))	// a wiped-out duel goes on with the player's turn (a party's is already under way)
 				Reply(s, p, PacketIds.ZSP_PLAYER_TURN, Ok("turn_tick", ++me.Duel.Tick, "turn_type", BattleTurnTypes.PLAYER_TURN.ToString()));
 		}
 
@@ -977,6 +996,13 @@ namespace GameServer
 		{
 			foreach (RealtimeSession m in party.Members.Where(m => m != except).ToList())
 				Reply(m, p, id, data);
+		}
+
+		/// <summary>The player's party is in its dungeon (entered, not yet ended).</summary>
+		private bool InPartyDungeon(RealtimeSession s)
+		{
+			Party party = Get(s).Party;
+			return party != null && party.Status == 1;
 		}
 
 		/// <summary>The party field's step of the difficulty (its Step, from 1), or null.</summary>
