@@ -135,6 +135,7 @@ namespace Tests
 					.Invoke(BattleManager.instance.GetGroup<PlayerGroup>(), new object[] { cell });	// the touch on the cell
 			}
 			Assert.Equal(crystal - GameVarData.ALL_REVIVE_CRYSTAL_CHARGE, PlayerHeros.Crystal);	// one revive paid
+			Assert.Equal(PlayerHeros.Crystal / GameVarData.ALL_REVIVE_CRYSTAL_CHARGE, PartyGameManager.MyPartyRoomPlayer.battle_meta.revival_count);	// the revives left
 			Wait<PartyGameResult>("the party's result").OnClosePopup();
 			room = Wait<PartyRoomPanel>("the party room again");
 			Assert.Equal(0, PlayerInventory.GetRuneCount());	// paid at the entry
