@@ -236,7 +236,7 @@ namespace Tests
 			m_Host.Until(() => UnityEngine.Object.FindObjectOfType<PopRecommendShop>() != null || SceneManager.GetActiveScene().name == "Lobby", "the Lobby", 4000);
 			if (UnityEngine.Object.FindObjectOfType<PopRecommendShop>() != null)
 				UnityEngine.Object.FindObjectOfType<PopRecommendShop>().OnBtnClose();
-			m_Host.Until(() => DungeonScene.Instance == null && ContinuousBattleScene.Instance == null && SceneManager.GetActiveScene().name == "Lobby", "the Lobby", 4000);
+			m_Host.Until(() => DungeonScene.Instance == null && ContinuousBattleScene.Instance == null && SceneManager.GetActiveScene().name == "Lobby" && GameHost.InLobby(), "the Lobby", 4000);
 		}
 
 		/// <summary>The field's menu (the panel's option button), then its row of that label.</summary>
