@@ -960,7 +960,10 @@ namespace GameServer
 			JsonData plrs = WebApiServer.Arr(dead.Select(f => (object)WebApiServer.Obj("object_id", f.ObjectId, "hp", f.Hp, "max_hp", f.MaxHp, "is_died", false)));
 			Reply(s, p, replyId, Ok("object_id", dead[0].ObjectId, "hp", dead[0].Hp, "plrs", plrs, "free_crystal", acc.FreeCrystal, "cash_crystal", acc.CashCrystal));
 			Reply(s, p, PacketIds.ZSP_STAT_UPDATE_CRYSTAL, Ok("free_crystal", acc.FreeCrystal, "cash_crystal", acc.CashCrystal));
-			Reply(s, p, all ? PacketIds.ZSP_REVIVE_ALL_EVENT : PacketIds.ZSP_REVIVE_EVENT, Ok("object_id", dead[0].ObjectId, "plrs", plrs, "available_count", acc.Balance("Crystal") / Math.Max(1, cost)));	// the revives left
+			JsonData revived = Ok("object_id", dead[0].ObjectId, "plrs", plrs, "available_count", acc.Balance("Crystal") / Math.Max(1, cost));	// the revives left
+			Reply(s, p, all ? PacketIds.ZSP_REVIVE_ALL_EVENT : PacketIds.ZSP_REVIVE_EVENT, revived);
+			if (all && me.Party != null)
+				Tell(me.Party, s, p, PacketIds.ZSP_REVIVE_ALL_EVENT, revived);	// the members see it back
 			if (all && me.Duel != null && !InPartyDungeon(s))	// a wiped-out duel goes on with the player's turn (a party's is already under way)
 				Reply(s, p, PacketIds.ZSP_PLAYER_TURN, Ok("turn_tick", ++me.Duel.Tick, "turn_type", BattleTurnTypes.PLAYER_TURN.ToString()));
 		}
