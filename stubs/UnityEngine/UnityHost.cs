@@ -157,17 +157,10 @@ namespace UnityEngine
 						object v = BlankValue(go, f.Name, carried != null && ft != typeof(GameObject) ? FindType(carried) : ft, awake);
 						if (carried != null && v != null)
 							Hold((v as GameObject) ?? ((Component)v).gameObject, FindType(carried), awake);
-						if (named?.ValueKind == System.Text.Json.JsonValueKind.Object && v is Component inner)
-						{
-							SetFields(inner, named.Value, c);	// its own serialized values
-							foreach (var p in named.Value.EnumerateObject())
-								if (inner.GetType().GetField(p.Name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)?.GetValue(inner) is GameObject heldGo)
-									Hold(heldGo, FindType(p.Value.GetString()), awake);
-						}
+						if (named?.ValueKind == System.Text.Json.JsonValueKind.Object && v is Object obj)
+							Lay(obj, named.Value, c, awake);	// its own serialized values, widgets and children
 						f.SetValue(c, v);
 						Transform holder = (v as GameObject)?.transform ?? (v as Component)?.transform;	// a grid the script walks holds the layout's count of children
-						if (holder != null)
-							LayoutChildren(holder.gameObject, named, c, awake);	// the children its object holds
 						for (int i = 0, n = holder == null ? 0 : LayoutCount(script, t, f.Name); i < n; i++)
 							BlankChild(holder, f.Name + i);
 						if (holder != null && named?.ValueKind == System.Text.Json.JsonValueKind.False)
@@ -205,8 +198,9 @@ namespace UnityEngine
 		/// <summary>What the project writes down of a placeholder (Placeholders/NAME.json in the resources
 		/// folder, NAME a script or prefab): the count of an array or list field, or its elements (values,
 		/// or an object's field values and name); of an object field: the children its object holds (a count,
-		/// or "children"), the script it holds (or its fields' objects carry), or false: its object saved
-		/// inactive; and "script" for a prefab whose name is not the script it carries.</summary>
+		/// or "children"), the script it holds (or its fields' objects carry), its layout (values, widgets, fields'
+		/// objects, nested), or false: its object saved inactive; and "script" for a prefab whose name is not the
+		/// script it carries.</summary>
 		internal static string LayoutScript(string prefab) { return Layout(prefab)?.TryGetProperty("script", out var v) == true ? v.GetString() : null; }
 		/// <summary>The children a layout lists ("children": [{"name", "tag", "script", field: value ..., "children"}]): objects a script finds by walking children.</summary>
 		internal static void LayoutChildren(GameObject go, System.Text.Json.JsonElement? layout, Component owner, bool awake = false)
@@ -216,10 +210,20 @@ namespace UnityEngine
 			{
 				GameObject child = BlankChild(go.transform, c.GetProperty("name").GetString());
 				if (c.TryGetProperty("tag", out var tag)) child.tag = tag.GetString();
-				if (c.TryGetProperty("script", out var name))
-					SetFields(Hold(child, FindType(name.GetString()), awake), c, owner);
-				LayoutChildren(child, c, owner, awake);	// its own children
+				Lay(child, c, owner, awake);
 			}
+		}
+		// An object's layout: the values of its script (the one the data names on it, or the field's component), of a widget
+		// it holds besides, named by its type ("UIButton": {"onClick": ...}), and its children.
+		static void Lay(Object held, System.Text.Json.JsonElement layout, Component owner, bool awake)
+		{
+			GameObject go = (held as GameObject) ?? ((Component)held).gameObject;
+			Component comp = held as Component ?? (layout.TryGetProperty("script", out var name) ? Hold(go, FindType(name.GetString()), awake) : null);
+			if (comp != null) SetFields(comp, layout, owner, awake);
+			foreach (var p in layout.EnumerateObject())
+				if (p.Value.ValueKind == System.Text.Json.JsonValueKind.Object && comp?.GetType().GetField(p.Name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic) == null && FindType(p.Name) is Type widget)
+					SetFields(go.GetComponent(widget), p.Value, owner, awake);
+			LayoutChildren(go, layout, owner, awake);
 		}
 		// The script the data names on an object: it holds that one, and no other script of the project.
 		static Component Hold(GameObject go, Type script, bool awake)
@@ -227,9 +231,10 @@ namespace UnityEngine
 			go.m_Script = script;
 			return go.FindComponent(script) ?? AddBlank(go, script, awake);
 		}
-		// Serialized values the data gives: plain ones, and a list's serialized elements (a widget's handler:
-		// [{"mMethodName": ...}]) whose reference to a script is the owner, the script whose data names it.
-		static void SetFields(object target, System.Text.Json.JsonElement values, Component owner)
+		// Serialized values the data gives: plain ones, a list's serialized elements (a widget's handler:
+		// [{"mMethodName": ...}]) whose reference to a script is the owner, the script whose data names it,
+		// and of a field's object the script it holds or its layout.
+		static void SetFields(object target, System.Text.Json.JsonElement values, Component owner, bool awake = false)
 		{
 			foreach (var p in values.EnumerateObject())
 			{
@@ -246,6 +251,10 @@ namespace UnityEngine
 					}
 				else if (ft != null && (ft.IsPrimitive || ft.IsEnum || ft == typeof(string)))
 					f.SetValue(target, ft.IsEnum ? Enum.Parse(ft, p.Value.ToString()) : Convert.ChangeType(p.Value.ToString(), ft));
+				else if (f?.GetValue(target) is GameObject go && p.Value.ValueKind == System.Text.Json.JsonValueKind.String)
+					Hold(go, FindType(p.Value.GetString()), awake);
+				else if (f?.GetValue(target) is Object held && p.Value.ValueKind == System.Text.Json.JsonValueKind.Object)
+					Lay(held, p.Value, owner, awake);
 			}
 		}
 		/// <summary>A field's layout: a count, or a list of its elements' values (count: the list's).</summary>
