@@ -21,18 +21,6 @@ namespace Tests
 
 		static T Last<T>() where T : UnityEngine.Object { return UnityEngine.Object.FindObjectsOfType<T>().LastOrDefault(); }
 
-		static void Press(UIButton button, Action handler)
-		{
-			UIButton.current = button;
-			try { handler(); } finally { UIButton.current = null; }
-		}
-		static void Press(UIToggle toggle, bool value, Action handler)
-		{
-			toggle.value = value;
-			UIToggle.current = toggle;
-			try { handler(); } finally { UIToggle.current = null; }
-		}
-
 		// The Lobby's option button, then the menu's row of that label (scrolled to, as a player does).
 		PopMenu Menu(string key)
 		{
@@ -44,7 +32,7 @@ namespace Tests
 			for (int i = 0; row() == null && menu.m_ListView.SetFocus(i, true) != null; i++)
 				UnityHost.RunUntil(() => row() != null, 3);
 			Assert.NotNull(row());
-			Press(row().GetComponent<UIButton>(), menu.OnClickBtn);
+			row().SendMessage("OnClick");
 			return menu;
 		}
 
@@ -112,7 +100,9 @@ namespace Tests
 			Menu("KEY_GameOption");
 			PopGameOptionLobby option = Last<PopGameOptionLobby>();
 			Assert.NotNull(option);
-			Press(option._togNickName, false, option.OnToggleHideNickName);
+			UnityHost.Run(1);	// shown, its toggles set from the options
+			Assert.True(option._togNickName.value);
+			option._togNickName.SendMessage("OnClick");
 			option.OnClose();
 			m_Host.Until(() => Last<PopGameOptionLobby>() == null, "the option popup closed");
 

@@ -246,9 +246,7 @@ namespace Tests
 			PopMenu menu = Find<PopMenu>();
 			GameObject row = null;
 			m_Host.Until(() => (row = menu.m_ListView.CurList.Select(i => i.m_GameObject).FirstOrDefault(g => g.activeSelf && g.GetComponentInChildren<UILabel>().text == LM.Tr(key))) != null, "the menu's row " + key);
-			UIButton.current = row.GetComponent<UIButton>();
-			menu.OnClickBtn();
-			UIButton.current = null;
+			row.SendMessage("OnClick");
 		}
 
 		static PlayerGroup Group { get { return (PlayerGroup)BattleManager.instance.GetGroup<PlayerGroup>(); } }
