@@ -14,19 +14,6 @@ namespace Tests
 		readonly GameHost m_Host;
 		public StartTests(GameHost host) { m_Host = host; }
 
-		// A press as NGUI makes it: the pressed widget is current while its handler runs.
-		static void Press(UIButton button, Action handler)
-		{
-			UIButton.current = button;
-			try { handler(); } finally { UIButton.current = null; }
-		}
-		static void Press(UIToggle toggle, Action handler)
-		{
-			toggle.value = true;
-			UIToggle.current = toggle;
-			try { handler(); } finally { UIToggle.current = null; }
-		}
-
 		static T Find<T>() where T : UnityEngine.Object { return UnityEngine.Object.FindObjectsOfType<T>().LastOrDefault(); }
 
 		[Fact]
@@ -53,13 +40,13 @@ namespace Tests
 			Assert.Equal("Gunner", CreateScene.CreateActor.Status.CLASS);
 			page2.OnClickClassRight();
 			Assert.Equal("BlackKnight", CreateScene.CreateActor.Status.CLASS);
-			page2.m_toggleMale.value = true;
-			page2.OnClickToggleMale();
+			UnityHost.Run(1);	// the page shown
+			page2.m_toggleMale.SendMessage("OnClick");
 			page2.OnClickNext();
 			Create3Page page3 = Find<Create3Page>();
-			Press(page3.m_toggles[2], page3.OnClickToggleFace);
-			StyleIcon face = page3.m_itmList.GetComponentsInChildren<StyleIcon>().First(i => i.m_id == "face_02_m");
-			Press(face.GetComponent<UIButton>(), page3.OnClickItem);
+			UnityHost.Run(1);
+			page3.m_toggles[2].SendMessage("OnClick");	// the face tab
+			page3.m_itmList.GetComponentsInChildren<StyleIcon>().First(i => i.m_id == "face_02_m").SendMessage("OnClick");
 			Assert.Equal("face_02", CreateScene.CreateActor.Feature.FaceType);
 			page3.OnClickNext();
 			Find<PopCreateComplete>().OnClickComplete();
