@@ -206,6 +206,7 @@ namespace UnityEngine
 		internal static void LayoutChildren(GameObject go, System.Text.Json.JsonElement? layout, Component owner, bool awake = false)
 		{
 			if (layout?.ValueKind != System.Text.Json.JsonValueKind.Object || !layout.Value.TryGetProperty("children", out var list)) return;
+			if (list.GetArrayLength() == 0) go.m_Blank = false;	// none: it holds what its script adds (a grid it fills), no child looked up by name
 			foreach (var c in list.EnumerateArray())
 			{
 				GameObject child = BlankChild(go.transform, c.GetProperty("name").GetString());
