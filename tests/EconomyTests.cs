@@ -65,16 +65,6 @@ namespace Tests
 			m_Host.Until(() => UnityEngine.Object.FindObjectOfType<TResult>() == null && !AutoFade.isFading, "the result closed");
 		}
 
-		// A toggle checked (or cleared), its handler run as NGUI runs onChange.
-		static void Check(UIToggle toggle, Action handler, bool value = true)
-		{
-			toggle.value = value;
-			UIToggle previous = UIToggle.current;
-			UIToggle.current = toggle;
-			try { handler(); }
-			finally { UIToggle.current = previous; }
-		}
-
 		// Goods arranged on the server's account, loaded by the client as a returning player's sign-in loads them.
 		void SignInWith(Action<Account> arrange)
 		{
@@ -90,15 +80,6 @@ namespace Tests
 		}
 
 		static string Add(Account account, string type, string id, int count = 1) { return account.AddItem(type, id, count, null).GetString("item_id"); }
-
-		// A button pressed: NGUI sets UIButton.current to it while its onClick runs.
-		static void Press(GameObject button, Action handler)
-		{
-			UIButton previous = UIButton.current;
-			UIButton.current = button.GetComponent<UIButton>();
-			try { handler(); }
-			finally { UIButton.current = previous; }
-		}
 
 		// A tab pressed: its toggle's own click runs the handler the screen's data names on it.
 		static void Tab(Component tab) { tab.SendMessage("OnClick"); }
@@ -169,7 +150,7 @@ namespace Tests
 			int stones = Count("soul_a001");
 			PopMyDetailInfo detail = Detail();
 			GameObject row = Enumerable.Range(1, detail.m_HeroList.GetItemCount() - 1).Select(i => Row(detail.m_HeroList, i)).First(r => r.GetComponent<CharInvenIcon>().GetActor() == ally);
-			Press(row, detail.m_HeroList.OnClickItem);	// the ally in the detail's hero list
+			row.SendMessage("OnClick");	// the ally in the detail's hero list
 			Assert.Same(ally, detail.Actor);
 			detail.m_SimpleInfo.OnClickEvolve();
 			Opened<PopEvolutionConfirm>("the evolution confirm").OnClickOk();
@@ -232,7 +213,7 @@ namespace Tests
 			Tab(detail.m_EquipToggle);
 			Func<EquipInvenItem, PopEquipItemInfo> press = item =>	// the item's row in the tab's list
 			{
-				Press(Row(detail.m_EquipInfo.m_ListView, detail.m_EquipInfo.m_ItemList.IndexOf(item)), detail.m_EquipInfo.OnClickItem);
+				Row(detail.m_EquipInfo.m_ListView, detail.m_EquipInfo.m_ItemList.IndexOf(item)).SendMessage("OnClick");
 				return Opened<PopEquipItemInfo>("the item", p => p.m_item == item);
 			};
 			PopEquipItemInfo info = press(weapon);
@@ -298,7 +279,7 @@ namespace Tests
 			Assert.True(card(ally).m_togViewChar.gameObject.activeSelf);
 			foreach (CAlly seen in new[] { ally, hero })
 			{
-				Check(card(seen).m_togViewChar, card(seen).OnClickSetView);
+				card(seen).m_togViewChar.SendMessage("OnClick");
 				m_Host.Until(() => hero.VisualAllyId == seen.Status.CHARID && card(seen).m_togViewChar.value, "the character seen");
 				lock (m_Host.Web.StateLock)
 					Assert.Equal(seen.Status.CHARID, Server.Groups[PlayerHeros.Account.group_num].GetArray("monsters").ListData.Cast<JsonData>().Single(m => m.GetBool("is_viewer")).GetString("id"));
@@ -347,20 +328,20 @@ namespace Tests
 				Opened<PopTitleMsgBox>("the refusal").OnOK();
 				Assert.Equal(1000, PlayerHeros.Gold);
 			};
-			Press(Slot(inven.m_itemList, worn), inven.m_itemList.OnClickItem);
+			Slot(inven.m_itemList, worn).SendMessage("OnClick");
 			PopEquipItemInfo info = Opened<PopEquipItemInfo>("the worn armor");
 			info.OnClickSell();
 			refused();
 			Assert.Same(worn, PlayerInventory.GetItemByUID(worn.UID));
 			info.OnClosePopup();
-			Press(Slot(inven.m_itemList, weapon), inven.m_itemList.OnClickItem);
+			Slot(inven.m_itemList, weapon).SendMessage("OnClick");
 			info = Opened<PopEquipItemInfo>("the weapon", p => p.m_item == weapon);
-			Check(info.m_togLock, info.OnToggleLock);
+			info.m_togLock.SendMessage("OnClick");
 			m_Host.Until(() => weapon.is_lock, "the lock");
 			info.OnClickSell();
 			refused();
 			Assert.Same(weapon, PlayerInventory.GetItemByUID(weapon.UID));
-			Check(info.m_togLock, info.OnToggleLock, false);
+			info.m_togLock.SendMessage("OnClick");
 			m_Host.Until(() => !weapon.is_lock, "the unlock");
 			info.OnClickSell();
 			m_Host.Until(() => PlayerInventory.GetItemByUID(weapon.UID) == null, "the sale");
@@ -369,7 +350,7 @@ namespace Tests
 			// A stone sold from its row of the materials tab.
 			Tab(inven.transform.Find("MatItemTab"));
 			InvenItem stone = PlayerInventory.GetItemByID("upgrade_stone_1");
-			Press(Slot(inven.m_itemList, stone), inven.m_itemList.OnClickItem);
+			Slot(inven.m_itemList, stone).SendMessage("OnClick");
 			int gold = PlayerHeros.Gold;
 			Opened<PopSellMaterialItem>("the stone's sale").OnClickSell();
 			m_Host.Until(() => Count("upgrade_stone_1") == stones - 1, "the stone's sale");
@@ -378,7 +359,7 @@ namespace Tests
 			// Two skill books at the exchange, each for three stones and 500 gold.
 			inven.OnClickExchange();
 			PopExchangeShop exchange = Opened<PopExchangeShop>("the exchange");
-			Press(exchange.m_exchangeList.m_ListView.GetItem(0), exchange.OnClickSlot);
+			exchange.m_exchangeList.m_ListView.GetItem(0).SendMessage("OnClick");
 			exchange.OnClickPlus();
 			Frames();
 			gold = PlayerHeros.Gold;
@@ -534,11 +515,11 @@ namespace Tests
 			PopPost post = Opened<PopPost>("the mailbox");
 			Func<PostSlot> first = () => UI_Utill.GetComponentRecursively<PostSlot>(post.m_ListView.GetItem(0));
 			Assert.Equal("gift", first().m_noti.desc);
-			Press(first().gameObject, post.OnClickRecv);
+			first().SendMessage("OnClick");
 			m_Host.Until(() => PlayerHeros.Gold == gold + 500, "the gift");
 			Assert.Equal(bread + 3, Count("rye_bread"));
 
-			Press(first().gameObject, post.OnClickRecv);	// the bag is full: the sword stays in the mail
+			first().SendMessage("OnClick");	// the bag is full: the sword stays in the mail
 			Opened<PopTitleMsgBox>("the full bag's box").OnOK();
 			Assert.Equal("sword", first().m_noti.desc);
 			Assert.Equal(weapons, PlayerInventory.MakeWeaponList().Count);
@@ -561,7 +542,7 @@ namespace Tests
 			int bread = Count("rye_bread");
 			Transform button = null;
 			m_Host.Until(() => (button = lobby.m_npcProduceBtnGrid.transform.Find("CreateRyeBread")) != null && button.gameObject.activeSelf, "the baker's button");
-			Press(button.gameObject, lobby.OnBtnProduceItem);
+			button.SendMessage("OnClick");
 			Opened<PopItemGetList>("the received goods");
 			Assert.Equal(bread + 2, Count("rye_bread"));
 		}

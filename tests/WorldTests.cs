@@ -49,9 +49,7 @@ namespace Tests
 			m_Host.Until(() => UnityEngine.Object.FindObjectsOfType<PostSlot>().Any(p => p.m_noti != null), "the post box");
 			Assert.Single(UnityEngine.Object.FindObjectsOfType<PostSlot>(), p => p.m_noti != null && p.m_noti.desc == row.Title);
 			PostSlot slot = Assert.Single(UnityEngine.Object.FindObjectsOfType<PostSlot>(), p => p.m_noti != null && p.m_noti.desc == "Daily Attendance");
-			UIButton.current = slot.GetComponent<UIButton>();	// its receive button
-			Find<PopPost>().OnClickRecv();
-			UIButton.current = null;
+			slot.SendMessage("OnClick");	// its receive button
 			m_Host.Until(() => PlayerHeros.Gold == gold + 500, "the day's gold");
 		}
 
