@@ -134,8 +134,7 @@ namespace Tests
 
 				chat.m_SimpleChat.OnBtnOpenChat();	// the Lobby's one-line chat, touched
 				Assert.True(ChatDialog.IsOpened());
-				chat.m_ToggleAll.value = true;	// the tab of every line
-				chat.OnToggleAll();
+				chat.m_ToggleAll.SendMessage("OnClick");	// the tab of every line
 				Say(chat, "hello all");
 				Assert.Equal("hello all", Heard(peer).Message);
 				peer.Client.SendObject(DALSANEX_MESSAGE_TYPES.CHANNEL_PACKET, PacketIds.ZP_CHAT_EVENT,
@@ -208,9 +207,7 @@ namespace Tests
 			m_Host.Until(() => Slot(daily) != null && Slot(daily).m_btnReward.activeSelf, "the daily achievement's reward");
 			Assert.False(Slot(ally).m_btnReward.activeSelf);	// unfinished: no reward to take
 			int crystal = PlayerHeros.Crystal;
-			UIButton.current = Slot(daily).m_btnReward.GetComponent<UIButton>();
-			Find<PopAchievement>().OnClickReward();
-			UIButton.current = null;
+			Slot(daily).m_btnReward.SendMessage("OnClick");
 			m_Host.Until(() => PlayerHeros.Crystal == crystal + 10 && !Slot(daily).m_btnReward.activeSelf, "the reward taken");
 			Find<PopAchievement>().OnClosePopup();
 			m_Host.Until(() => Find<PopAchievement>() == null, "the achievements closed");
@@ -223,9 +220,7 @@ namespace Tests
 			m_Host.Until(() => guides.m_ListView.GetItem(index) != null, "the summon's row");
 			GameObject row = guides.m_ListView.GetItem(index);
 			Assert.Equal("summon", UI_Utill.findGameObjectRecursively(row, "LabelTitle").GetComponent<UILabel>().text);
-			UIButton.current = row.transform.Find("Button").GetComponent<UIButton>();
-			guides.OnClickBtn();
-			UIButton.current = null;
+			row.transform.Find("Button").SendMessage("OnClick");
 			PopIllustBook book = null;
 			m_Host.Until(() => (book = Find<PopIllustBook>()) != null && !AutoFade.isFading, "the illustrated book");
 			List<HeroBaseEquip> gear = HeroData.GetDataByJob(PlayerHeros.Player.Status.JOB).BaseEquipment;
