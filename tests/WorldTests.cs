@@ -40,7 +40,7 @@ namespace Tests
 				stamp.OnClose();
 				attend.OnClose();
 				PopAttendance daily = null;
-				m_Host.Until(() => (daily = Find<PopAttendance>()) != null, "the daily attendance after it");
+				m_Host.Until(() => (daily = Find<PopAttendance>()) != null && daily.m_gridReward.transform.childCount > 0, "the daily attendance's rewards after it");
 				daily.OnClose();
 				m_Host.Until(() => Find<PopAttendance>() == null && Find<PopAttendanceEvent>() == null, "the attendance closed");
 			}
