@@ -40,7 +40,7 @@ namespace Tests
 				stamp.OnClose();
 				attend.OnClose();
 				PopAttendance daily = null;
-				m_Host.Until(() => (daily = Find<PopAttendance>()) != null, "the daily attendance after it");
+				m_Host.Until(() => (daily = Find<PopAttendance>()) != null && daily.m_gridReward.transform.childCount > 0, "the daily attendance's rewards after it");
 				daily.OnClose();
 				m_Host.Until(() => Find<PopAttendance>() == null && Find<PopAttendanceEvent>() == null, "the attendance closed");
 			}
@@ -49,9 +49,7 @@ namespace Tests
 			m_Host.Until(() => UnityEngine.Object.FindObjectsOfType<PostSlot>().Any(p => p.m_noti != null), "the post box");
 			Assert.Single(UnityEngine.Object.FindObjectsOfType<PostSlot>(), p => p.m_noti != null && p.m_noti.desc == row.Title);
 			PostSlot slot = Assert.Single(UnityEngine.Object.FindObjectsOfType<PostSlot>(), p => p.m_noti != null && p.m_noti.desc == "Daily Attendance");
-			UIButton.current = slot.GetComponent<UIButton>();	// its receive button
-			Find<PopPost>().OnClickRecv();
-			UIButton.current = null;
+			slot.SendMessage("OnClick");	// its receive button
 			m_Host.Until(() => PlayerHeros.Gold == gold + 500, "the day's gold");
 		}
 
@@ -246,9 +244,7 @@ namespace Tests
 			PopMenu menu = Find<PopMenu>();
 			GameObject row = null;
 			m_Host.Until(() => (row = menu.m_ListView.CurList.Select(i => i.m_GameObject).FirstOrDefault(g => g.activeSelf && g.GetComponentInChildren<UILabel>().text == LM.Tr(key))) != null, "the menu's row " + key);
-			UIButton.current = row.GetComponent<UIButton>();
-			menu.OnClickBtn();
-			UIButton.current = null;
+			row.SendMessage("OnClick");
 		}
 
 		static PlayerGroup Group { get { return (PlayerGroup)BattleManager.instance.GetGroup<PlayerGroup>(); } }
