@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using ClientCommon;
+using Dalsanex.Net.Client;
 using Facebook.Unity;
 using GooglePlayGames;
 using TwitterKit.Unity;
@@ -66,6 +67,23 @@ namespace Tests
 			Assert.True(LobbyUIPanel.instance.m_btnNewbiePackage.activeSelf);
 			Assert.Equal(LM.Tr("KEY_PostRemainDayTime", 3), LobbyUIPanel.instance.m_btnNewbiePackage.GetComponentInChildren<UILabel>().text);
 			Assert.False(PlayerHeros.Account.month_card.is_apply);
+
+			// The account logged in again elsewhere: this client shows the duplicate login box and stays off, the other stays on.
+			var elsewhere = new Peer(usn, UserAccount.AuthToken, m_Host.Realtime.Port);
+			try
+			{
+				Assert.Equal(0, elsewhere.WaitFor(PacketIds.ZSP_LOGIN).ReturnCode);
+				GameServer.RealtimeSession other = m_Host.Realtime.FindSession(usn);
+				m_Host.Until(() => Last<PopTitleMsgBox>()?._msg.text == LM.Tr("KEY_DuplicateLogin"), "the duplicate login box");
+				var clock = System.Diagnostics.Stopwatch.StartNew();
+				m_Host.Until(() => clock.Elapsed.TotalSeconds > 2, "two seconds for a relogin", 20000);
+				Assert.Same(other, m_Host.Realtime.FindSession(usn));
+			}
+			finally
+			{
+				elsewhere.Client.Client.Shutdown("");
+				UI_Utill.Destroy<PopTitleMsgBox>();
+			}
 		}
 
 		[Fact]

@@ -124,12 +124,13 @@ namespace Tests
 			slot.On_Click();
 			m_Host.Until(() => hero.Status.EXP != exp, "the growth");
 
-			Assert.Equal(exp + 100, hero.Status.EXP);
+			Assert.Equal(1, PlayerHeros.Level);
+			Assert.Equal(LevelExpData.GetData(2).MinExp - 1, hero.Status.EXP);	// one exp short of passing the account's level
 			Assert.Equal(500, PlayerHeros.Gold);
 			Assert.Equal(potions - 1, Count("exp_potion_1"));
 			slot.On_Click();	// not enough gold: the slot sends nothing
 			Frames();
-			Assert.Equal(exp + 100, hero.Status.EXP);
+			Assert.Equal(LevelExpData.GetData(2).MinExp - 1, hero.Status.EXP);
 			Assert.Equal(potions - 1, Count("exp_potion_1"));
 			lock (m_Host.Web.StateLock)
 				Assert.Equal(500, Server.Gold);

@@ -115,16 +115,22 @@ namespace Tests
 
 			int turns = 0, taken = 0, crystal = PlayerHeros.Crystal;
 			EventManager.addEventListener(BattleManager.BEvents.NextHeroSelected, e => turns++);	// a member awaits its touch
+			int playerTurns = 0, monsterTurns = 0, n;
+			Func<bool> tally = () =>	// the turns the client is sent, update by update
+			{
+				playerTurns += WebSocket.lobbyClient.IncomingUserMsgStats.TryGetValue(PacketIds.ZSP_PLAYER_TURN, out n) ? n : 0;
+				monsterTurns += WebSocket.lobbyClient.IncomingUserMsgStats.TryGetValue(PacketIds.ZSP_MONSTER_TURN, out n) ? n : 0;
+				return false;
+			};
 			PlayerHeros.Player.On_ColliderHit(RandomTile.ms_Instance.m_MapInfo.field_monsters.First().Monster.gameObject);	// the boss touched
 			while (true)
 			{
 				RetryPanelInPartyField retry = null;
-				m_Host.Until(() => BattleManager.IsBattleEnd || (retry = Find<RetryPanelInPartyField>()) != null || (turns > taken && BattleManager.IsPlayerTurn), "a member's turn or the wipe-out", 4000);
+				m_Host.Until(() => tally() || BattleManager.IsBattleEnd || (retry = Find<RetryPanelInPartyField>()) != null || (turns > taken && BattleManager.IsPlayerTurn), "a member's turn or the wipe-out", 4000);
 				if (retry != null)
 				{
-					m_Host.Until(() => !BattleManager.IsPlayerTurn, "the monsters' turn");
-					retry.OnRetry();	// in the monsters' turn: sent at the players' turn
-					m_Host.Until(() => Find<RetryPanelInPartyField>() == null, "the retry panel closed");
+					retry.OnRetry();	// pressed as its panel shows
+					m_Host.Until(() => tally() || Find<RetryPanelInPartyField>() == null, "the retry panel closed");
 					continue;
 				}
 				taken = turns;
@@ -134,6 +140,7 @@ namespace Tests
 				typeof(PlayerGroup).GetMethod("SelectTargetCell", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
 					.Invoke(BattleManager.instance.GetGroup<PlayerGroup>(), new object[] { cell });	// the touch on the cell
 			}
+			Assert.Equal(playerTurns - 1, monsterTurns);	// one monsters' turn a players' turn, the revive's too
 			Assert.Equal(crystal - GameVarData.ALL_REVIVE_CRYSTAL_CHARGE, PlayerHeros.Crystal);	// one revive paid
 			Assert.Equal(PlayerHeros.Crystal / GameVarData.ALL_REVIVE_CRYSTAL_CHARGE, PartyGameManager.MyPartyRoomPlayer.battle_meta.revival_count);	// the revives left
 			Wait<PartyGameResult>("the party's result").OnClosePopup();

@@ -44,7 +44,7 @@ namespace GameServer
 			public int Tick = 1, Challenge, MaxChallenge;
 			public bool HelpAsked;
 			public RealtimeSession Dueler, Helper;	// the helper a friend who took the call for help
-			public HashSet<RealtimeSession> Ended = new HashSet<RealtimeSession>();	// the players who ended this turn
+			public HashSet<RealtimeSession> Ended = new HashSet<RealtimeSession>();	// the players who ended this players' turn, until the next
 			public HashSet<RealtimeSession> MonstersPlayed = new HashSet<RealtimeSession>();	// the players who played this turn's monsters out
 		}
 
@@ -801,10 +801,10 @@ namespace GameServer
 		}
 
 		/// <summary>
-		/// A player's turn ends; once every player of the duel ended it, a won duel ends, otherwise each
-		/// living monster hits a living member of either player (or the team is wiped out), and the
-		/// players' turn comes back once every player played the monsters' turn out (its end of the
-		/// monsters' turn), so no client is sent the next turn while it still plays the last one.
+		/// A player's turn ends (once a players' turn); once every player of the duel ended it, a won duel
+		/// ends, otherwise each living monster hits a living member of either player (or the team is wiped
+		/// out), and the players' turn comes back once every player played the monsters' turn out (its end
+		/// of the monsters' turn), so no client is sent the next turn while it still plays the last one.
 		/// </summary>
 		private void OnAttackEnd(RealtimeSession s, DalsanexPacket p, JsonData d)
 		{
@@ -822,16 +822,15 @@ namespace GameServer
 				if (players.Any(x => !duel.MonstersPlayed.Contains(x)))
 					return;
 				duel.MonstersPlayed.Clear();
+				duel.Ended.Clear();
 				duel.Tick++;
 				players.ForEach(x => Reply(x, p, PacketIds.ZSP_PLAYER_TURN, Ok("turn_tick", duel.Tick, "turn_type", BattleTurnTypes.PLAYER_TURN.ToString())));
 				return;
 			}
 			foreach (RealtimeSession x in players)
 				Reply(x, p, PacketIds.ZSP_ATTACK_END, Ok("object_id", me.Hero.ObjectId, "turn_type", d.GetInt("turn_type")));
-			duel.Ended.Add(s);
-			if (players.Any(x => !duel.Ended.Contains(x)))
-				return;
-			duel.Ended.Clear();
+			if (!duel.Ended.Add(s) || players.Any(x => !duel.Ended.Contains(x)))
+				return;	// a player's second end of one players' turn ends no other
 			if (duel.Monsters.All(m => m.IsDead))
 			{
 				EndDuel(duel.Dueler, p, true);
@@ -965,7 +964,10 @@ namespace GameServer
 			if (all && me.Party != null)
 				Tell(me.Party, s, p, PacketIds.ZSP_REVIVE_ALL_EVENT, revived);	// the members see it back
 			if (all && me.Duel != null && !InPartyDungeon(s))	// a wiped-out duel goes on with the player's turn (a party's is already under way)
+			{
+				me.Duel.Ended.Clear();
 				Reply(s, p, PacketIds.ZSP_PLAYER_TURN, Ok("turn_tick", ++me.Duel.Tick, "turn_type", BattleTurnTypes.PLAYER_TURN.ToString()));
+			}
 		}
 
 		#endregion

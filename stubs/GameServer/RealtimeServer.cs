@@ -235,7 +235,7 @@ namespace GameServer
 
 		/// <summary>
 		/// Login needs a USN and its auth token; a USN already logged in elsewhere is dropped with
-		/// DUPLICATE_LOGIN. The first-logon flag echoes the client's, so a re-login after a drop
+		/// DUPLICATE_LOGIN and app_exit, so it stays off. The first-logon flag echoes the client's, so a re-login after a drop
 		/// completes its keep-alive.
 		/// </summary>
 		private void OnSystemMessage(RealtimeSession session, NetIncomingMessage msg)
@@ -255,7 +255,7 @@ namespace GameServer
 				{
 					RealtimeSession old = FindSession(session.USN);
 					if (old != null && old != session)
-						Disconnect(old, ByeTypes.DUPLICATE_LOGIN, false, "logged in elsewhere");
+						Disconnect(old, ByeTypes.DUPLICATE_LOGIN, true, "logged in elsewhere");
 				}
 				session.IsLoggedIn = error == 0;
 				Log(string.Format("[RealtimeServer] login {0} ({1}) first={2} -> {3}", session.USN, session.Name, firstLogin, error));

@@ -171,7 +171,7 @@ namespace GameServer
 				return Obj("account", acc.ToJson());
 			});
 
-			// Exp materials: GrowExp each, EXP_GROW_CHARGE_CONST gold per exp.
+			// Exp materials: GrowExp each, EXP_GROW_CHARGE_CONST gold per exp; the account's level caps the actor's.
 			Func<WebRequest, JsonData, object> grow = (r, actor) =>
 			{
 				Account acc = Player(r);
@@ -187,7 +187,8 @@ namespace GameServer
 				var reply = new JsonData();
 				acc.UseMaterial(item.GetString("id"), num, reply);
 				acc.Pay("Gold", gold);
-				acc.AddActorExp(actor, row.GetInt("GrowExp") * num);
+				JsonData top = Tables.Rows("level_exp_lists").FirstOrDefault(l => l.GetInt("Level") == acc.Level);	// growth stops one exp short of passing the account's level
+				acc.AddActorExp(actor, Math.Min(row.GetInt("GrowExp") * num, top == null ? int.MaxValue : Math.Max(0, top.GetInt("Exp") - 1 - actor.GetInt("exp"))));
 				return ActorReply(acc, actor, reply);
 			};
 			Route("/grow/useExpCharacter", r => grow(r, Player(r).Character));
