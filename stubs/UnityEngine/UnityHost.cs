@@ -168,6 +168,8 @@ namespace UnityEngine
 					}
 				}
 			s_Wiring.Remove(script);
+			if (Layout(script.Name) is System.Text.Json.JsonElement own)
+				LayWidgets(go, c, own, c, awake);	// a widget the script's own data names beside it, its handler the script's
 			if (awake && go.activeInHierarchy) AwakeComponent(c);
 			return c;
 		}
@@ -221,10 +223,15 @@ namespace UnityEngine
 			GameObject go = (held as GameObject) ?? ((Component)held).gameObject;
 			Component comp = held as Component ?? (layout.TryGetProperty("script", out var name) ? Hold(go, FindType(name.GetString()), awake) : null);
 			if (comp != null) SetFields(comp, layout, owner, awake);
+			LayWidgets(go, comp, layout, owner, awake);
+			LayoutChildren(go, layout, owner, awake);
+		}
+		// The widgets the layout names beside the object's script by their type.
+		static void LayWidgets(GameObject go, Component comp, System.Text.Json.JsonElement layout, Component owner, bool awake)
+		{
 			foreach (var p in layout.EnumerateObject())
 				if (p.Value.ValueKind == System.Text.Json.JsonValueKind.Object && comp?.GetType().GetField(p.Name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic) == null && FindType(p.Name) is Type widget)
 					SetFields(go.GetComponent(widget), p.Value, owner, awake);
-			LayoutChildren(go, layout, owner, awake);
 		}
 		// The script the data names on an object: it holds that one, and no other script of the project.
 		static Component Hold(GameObject go, Type script, bool awake)
