@@ -1039,7 +1039,7 @@ namespace GameServer
 				Reply(s, p, PacketIds.ZSP_CREATE_PARTY, Fail(ErrorCodes.ERR_PARTY_CREATE_MATERIAL_LACK));
 				return;
 			}
-			var party = new Party { Id = m_NextId++, FieldId = d.GetString("party_field_id"), Difficulty = d.GetInt("difficulty"), PublicType = d.GetInt("public_party") == 1 ? 0 : 2,
+			var party = new Party { Id = m_NextId++, FieldId = d.GetString("party_field_id"), Difficulty = d.GetInt("difficulty"), PublicType = d.GetInt("public_party"),
 				MinLevel = d.GetInt("min_level"), MaxLevel = d.GetInt("max_level") };
 			party.Members.Add(s);
 			party.Meta[s] = d.GetObject("meta");
@@ -1101,7 +1101,7 @@ namespace GameServer
 				Reply(s, p, PacketIds.ZSP_UPDATE_PARTY, Fail(party == null ? ErrorCodes.ERR_PARTY_UPDATE_FAILED : ErrorCodes.ERR_PARTY_UPDATE_NO_LEADER));
 				return;
 			}
-			party.PublicType = d.GetInt("public_party") == 1 ? 0 : 2;
+			party.PublicType = d.GetInt("public_party");
 			party.Difficulty = d.GetInt("difficulty");
 			party.MinLevel = d.GetInt("min_level");
 			party.MaxLevel = d.GetInt("max_level");
@@ -1135,7 +1135,7 @@ namespace GameServer
 			}
 			me.Matching = d.GetString("party_field_id") + "/" + d.GetInt("difficulty");
 			Reply(s, p, PacketIds.ZSP_PARTY_REG_MATCHING, Ok());
-			Party party = m_Parties.FirstOrDefault(x => x.PublicType == 0 && x.Status == 0 && x.Members.Count < 4 && x.FieldId == d.GetString("party_field_id") && x.Difficulty == d.GetInt("difficulty"));
+			Party party = m_Parties.FirstOrDefault(x => x.PublicType == 1 && x.Status == 0 && x.Members.Count < 4 && x.FieldId == d.GetString("party_field_id") && x.Difficulty == d.GetInt("difficulty"));
 			if (party != null)
 				JoinParty(s, p, party, d, PacketIds.ZSP_PARTY_MATCHING);
 		}
