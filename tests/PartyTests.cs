@@ -38,9 +38,11 @@ namespace Tests
 
 		/// <summary>
 		/// A new player (no ally to take along): its create is refused without the field's rune; with the
-		/// rune given, its party room opens; a friend invited and matched joins, both ready enter the party
-		/// dungeon, whose boss touched wipes the team out once; the retry panel's revive pays its crystals
-		/// at the players' turn, and the boss beaten gives the party's result, back to the room and the Lobby.
+		/// rune given, its party room opens, whose team skill tab picks the party's team skill; a friend
+		/// invited and matched joins and sees it; the room's setting closes the room, an untouched one keeps
+		/// it closed; both ready enter the party dungeon, whose boss touched wipes the team out once; the
+		/// retry panel's revive pays its crystals at the players' turn, and the boss beaten gives the party's
+		/// result, back to the room and the Lobby.
 		/// </summary>
 		[Fact]
 		public void PartyCreateJoinEnterClearAndLeave()
@@ -50,8 +52,15 @@ namespace Tests
 			CreateDialog().OnBtnCreate();	// no rune: refused before any request
 			Find<PopTitleMsgBox>().OnOK();
 			Assert.False(PartyGameManager.IsPartyGame);
-			lock (m_Host.Web.StateLock)
-				m_Host.Web.FindByUsn(UserAccount.USN).AddItem("Material", "event_rune", 1, null);
+			string teamSkill;
+			lock (m_Host.Web.StateLock)	// the rune; the teams without their team skill, picked in the room
+			{
+				GameServer.Account acc = m_Host.Web.FindByUsn(UserAccount.USN);
+				acc.AddItem("Material", "event_rune", 1, null);
+				teamSkill = acc.Groups[100].GetString("team_skill");
+				foreach (JsonData group in acc.Groups.Values)
+					group["team_skill"] = "";
+			}
 			m_Host.Start();	// the next sign-in reads the account again
 			m_Host.Until(() => LoginScene.Instance != null, "the Login scene");
 			m_Host.SignIn();
@@ -60,6 +69,16 @@ namespace Tests
 			PartyRoomPanel room = Wait<PartyRoomPanel>("the party room");
 			PartyRoomData party = PartyGameManager.PartyRoomData;
 			Assert.Equal(UserAccount.USN, party.leader_usn);
+			m_Host.Until(() => !WaitPrgs.isShow(), "the room's own requests");
+			room.OnBtnTeamskillSetting();	// its tab opened, the skill's card pressed, its OK
+			PartyTeamSettingDialog setting = Wait<PartyTeamSettingDialog>("the team setting");
+			UnityHost.Run(1);	// shown
+			UnityEngine.Object.FindObjectsOfType<TeamSkillCard>().First(c => c.m_teamSkill?.Id == teamSkill).SendMessage("OnClick");
+			setting.OnBtnOK();
+			m_Host.Until(() => Find<PartyTeamSettingDialog>() == null, "the team skill sent");
+			lock (m_Host.Web.StateLock)	// the teams' own back, for the next sign-in
+				foreach (JsonData group in m_Host.Web.FindByUsn(UserAccount.USN).Groups.Values)
+					group["team_skill"] = teamSkill;
 
 			string[] other = m_Host.OtherPlayer();
 			lock (m_Host.Web.StateLock)	// a friend, each following the other, at the party's level
@@ -89,8 +108,22 @@ namespace Tests
 				matching["difficulty"] = 1;
 				matching["level"] = GameVarData.PARTY_OPEN_RANK_LEVEL;
 				peer.Client.SendPartyMsg(PacketIds.ZP_PARTY_REG_MATCHING, matching);
-				Assert.Equal(party.party_id, peer.WaitFor(PacketIds.ZSP_PARTY_MATCHING).Data.GetObject("party").GetInt("party_id"));
+				JsonData matched = peer.WaitFor(PacketIds.ZSP_PARTY_MATCHING).Data.GetObject("party");
+				Assert.Equal(party.party_id, matched.GetInt("party_id"));
+				Assert.Equal(teamSkill, ((JsonData)matched.GetArray("players")[0]).GetObject("meta").GetObject("team_skill").GetString("team_skill_id"));	// the leader's
 				m_Host.Until(() => party.GetPlayer(other[0])?.PlayerActor != null, "the member in the room");
+				foreach (bool press in new[] { true, false })	// the room's edit: closed by its toggle, then kept closed untouched
+				{
+					room.OnBtnRoomSetting();
+					PartyDungeonCreateDialog edit = Wait<PartyDungeonCreateDialog>("the room's setting");
+					UnityHost.Run(1);	// shown
+					Assert.NotEqual(press, edit.m_CloseRoomToggle.value);	// the room as it is
+					if (press)
+						edit.m_CloseRoomToggle.SendMessage("OnClick");
+					edit.OnBtnCreate();
+					m_Host.Until(() => Find<PartyDungeonCreateDialog>() == null, "the room's update");
+					Assert.Equal(2, peer.WaitFor(PacketIds.ZSP_PARTY_EVENT_UPDATE).Data.GetObject("party").GetInt("public_type"));
+				}
 
 				room.OnBtnEnter();	// the member is not ready: asked, and cancelled
 				Find<PopTitleMsgBox>().OnCancel();
