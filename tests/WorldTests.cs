@@ -299,9 +299,9 @@ namespace Tests
 			Duel(1);
 			CActor hero = PlayerHeros.Player;
 			CSkill skill = hero.Skill.GetActiveSkill(1);
-			BattleSkillIcon icon = BattlePanel.Instance.m_SkillBtns[0].SkillIcon;
-			Assert.Equal(skill.ID, icon.ID);	// the hero's first skill on the first button
-			icon.OnClickIcon();	// refused for mana: the touch below stays a basic attack
+			BattleSkillButton button = BattlePanel.Instance.m_SkillBtns[0];
+			Assert.Equal(skill.ID, button.SkillIcon.ID);	// the hero's first skill on the first button
+			button.SendMessage("OnClick");	// refused for mana: the touch below stays a basic attack
 
 			int gold = PlayerHeros.Gold, heroHp = hero.Stats.HP, dealt = 0;
 			Action attack = () =>
@@ -316,7 +316,7 @@ namespace Tests
 			while (hero.Stats.Mana < skill.SkillInfo.NeedGauge)
 				attack();
 			Assert.True(hero.Stats.HP < heroHp, "the monsters hit the hero");
-			icon.OnClickIcon();
+			button.SendMessage("OnClick");	// its click reaches its icon
 			BattleCell target = LivingEnemyCell();
 			int before = target.Member.Actor.Stats.HP;
 			TouchCell(target);
