@@ -100,11 +100,16 @@ namespace Tests
 			Menu("KEY_GameOption");
 			PopGameOptionLobby option = Last<PopGameOptionLobby>();
 			Assert.NotNull(option);
-			UnityHost.Run(1);	// shown, its toggles set from the options
+			UnityHost.Run(1);	// shown, its toggles and sliders set from the options
 			Assert.True(option._togNickName.value);
 			option._togNickName.SendMessage("OnClick");
+			option._bgmSlider.value = 0.25f;	// its drag
+			option._toghigh.SendMessage("OnClick");	// the qualities are one choice
+			Assert.Equal(new[] { true, false, false }, new[] { option._toghigh.value, option._togMid.value, option._togLow.value });
+			option._togMid.SendMessage("OnClick");	// back to the one the options hold
 			option.OnClose();
 			m_Host.Until(() => Last<PopGameOptionLobby>() == null, "the option popup closed");
+			Assert.Equal(0.25f, ExtendPlayerPrefs.GetFloat("bgm_vol"));	// the music's volume kept
 
 			PopGameOptionLobby.showNickName = true;
 			PopGameOptionLobby.LoadGameOption();	// as the next start reads it

@@ -81,6 +81,8 @@ namespace Tests
 
 			Tab(friends, "HelperTab");
 			m_Host.Until(() => friends.m_FriendList.friendList.Any(f => f.account.usn == usn), "the helpers list");
+			Tab(friends, "PartyHelperTab");
+			m_Host.Until(() => FriendManager.GetList(FriendListType.Helper_Party).Any(f => f.account.usn == usn), "the party helpers list");
 			Tab(friends, "FollowerTab");
 			m_Host.Until(() => friends.m_FriendList.friendList.Any(f => f.account.usn == usn && f.friend.is_follow), "the followers list");
 
