@@ -191,7 +191,7 @@ namespace Tests
 			detail.OnOpenTeamSetting();
 			PopMyInfoTeamSetting setting = Opened<PopMyInfoTeamSetting>("the team setting");
 			Tab(setting.m_TeamSkillToggle);
-			setting.m_SkillList.GetItem(0).GetComponent<TeamSkillCard>().OnClickCard();
+			setting.m_SkillList.GetItem(0).SendMessage("OnClick");	// the card by its own click
 			Opened<PopTeamSkillInfo>("the team skill info").OnClickUpgrade();
 			Opened<PopSkillUpgrade>("the team skill upgrade", p => p != upgrade).OnClickUpgrade();
 			m_Host.Until(() => team.Level == teamLevel + 1, "the team skill upgrade");
