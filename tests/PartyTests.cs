@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using ClientCommon;
 using Dalsanex.Net.Client;
@@ -148,11 +149,11 @@ namespace Tests
 
 			int turns = 0, taken = 0, crystal = PlayerHeros.Crystal;
 			EventManager.addEventListener(BattleManager.BEvents.NextHeroSelected, e => turns++);	// a member awaits its touch
-			int playerTurns = 0, monsterTurns = 0, n;
+			int playerTurns = 0, monsterTurns = 0;
 			Func<bool> tally = () =>	// the turns the client is sent, update by update
 			{
-				playerTurns += WebSocket.lobbyClient.IncomingUserMsgStats.TryGetValue(PacketIds.ZSP_PLAYER_TURN, out n) ? n : 0;
-				monsterTurns += WebSocket.lobbyClient.IncomingUserMsgStats.TryGetValue(PacketIds.ZSP_MONSTER_TURN, out n) ? n : 0;
+				playerTurns += WebSocket.lobbyClient.IncomingUserMsgStats.GetValueOrDefault(PacketIds.ZSP_PLAYER_TURN);
+				monsterTurns += WebSocket.lobbyClient.IncomingUserMsgStats.GetValueOrDefault(PacketIds.ZSP_MONSTER_TURN);
 				return false;
 			};
 			PlayerHeros.Player.On_ColliderHit(RandomTile.ms_Instance.m_MapInfo.field_monsters.First().Monster.gameObject);	// the boss touched

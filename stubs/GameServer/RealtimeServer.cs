@@ -235,8 +235,8 @@ namespace GameServer
 
 		/// <summary>
 		/// Login needs a USN and its auth token; a USN already logged in elsewhere is dropped with
-		/// DUPLICATE_LOGIN and app_exit, so it stays off. The first-logon flag echoes the client's, so a re-login after a drop
-		/// completes its keep-alive.
+		/// DUPLICATE_LOGIN and app_exit, so it stays off. The first-logon flag echoes the client's, so a
+		/// re-login after a drop completes its keep-alive.
 		/// </summary>
 		private void OnSystemMessage(RealtimeSession session, NetIncomingMessage msg)
 		{
