@@ -122,7 +122,7 @@ namespace Tests
 					if (press)
 						edit.m_CloseRoomToggle.SendMessage("OnClick");
 					edit.OnBtnCreate();
-					m_Host.Until(() => Find<PartyDungeonCreateDialog>() == null, "the room's update");
+					m_Host.Until(() => Find<PartyDungeonCreateDialog>() == null && party.public_type == 2, "the room's update");	// its event too, which may come a frame after the reply
 					Assert.Equal(2, peer.WaitFor(PacketIds.ZSP_PARTY_EVENT_UPDATE).Data.GetObject("party").GetInt("public_type"));
 				}
 
