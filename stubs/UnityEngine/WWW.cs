@@ -70,9 +70,11 @@ namespace UnityEngine
 
 		public WWW(string url) : this(url, null, (Dictionary<string, string>)null) { }
 		public WWW(string url, WWWForm form) : this(url, form.data, form.headers) { }
-		public WWW(string url, byte[] postData, Dictionary<string, string> headers)
+		public WWW(string url, byte[] postData, Dictionary<string, string> headers) : this(url, postData, headers, -1) { }
+		WWW(string url, byte[] postData, Dictionary<string, string> headers, int cacheVersion)
 		{
 			this.url = url;
+			m_CacheVersion = cacheVersion;	// before the fetch starts, which reads it as it ends
 			Interlocked.Increment(ref s_InFlight);
 			Task.Run(() => Fetch(url, postData, headers));
 		}
@@ -97,8 +99,8 @@ namespace UnityEngine
 		public override bool keepWaiting { get { return !m_Done; } }
 		public void Dispose() { }
 
-		public static WWW LoadFromCacheOrDownload(string url, int version) { return new WWW(url, null, (Dictionary<string, string>)null) { m_CacheVersion = version }; }
-		int m_CacheVersion = -1;	// a download kept in the cache under this version once it succeeds
+		public static WWW LoadFromCacheOrDownload(string url, int version) { return new WWW(url, null, null, version); }
+		readonly int m_CacheVersion;	// a download kept in the cache under this version once it succeeds (-1: not kept)
 
 		async Task Fetch(string url, byte[] postData, Dictionary<string, string> headers)
 		{
