@@ -269,6 +269,7 @@ namespace Dalsanex.Net.Client
             if (m_bAppExit)
                 throw new NetException("app exit!!!");
 
+            m_bClosed = false;
             m_Connection = m_Client.Connect(Host, Port);
             m_ConnStatus = NetConnectionStatus.InitiatedConnect;
         }
