@@ -765,7 +765,7 @@ namespace Dalsanex.Net.Client
         {
             NetOutgoingMessage msg = m_Client.CreateMessage();
             msg.Write((byte)1);
-            msg.Write(buf.PeekDataBuffer());
+            msg.Write(buf.PeekDataBuffer(), 0, buf.LengthBytes);
             NetSendMessage(msg, NetDeliveryMethod.ReliableOrdered, 10);
         }
 

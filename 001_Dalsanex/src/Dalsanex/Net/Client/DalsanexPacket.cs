@@ -86,7 +86,7 @@ namespace Dalsanex.Net.Client
 		{
 			NetBuffer header = new NetBuffer();
 			PacketHeader.Serialize(header);
-			return header.PeekDataBuffer();
+			return header.PeekBytes(header.LengthBytes);
 		}
 
 		public void Deserialize(NetBuffer rd)
