@@ -377,10 +377,11 @@ public class AccountInfo {
 
         #region Handmade
 
-        // Entries are appended, never cleared, so calling SetData twice with gachas present adds
-        // duplicates; GetTicketGachaInfo then returns the first match.
+        // When gachas is present the list is replaced, so GetTicketGachaInfo sees only the
+        // latest entries.
         if (data.ContainsKey("gachas"))
         {
+            gachas.Clear();
             var gachaData = data.GetObject("gachas");
             for (int i = 0; i < gachaData.Count; i++)
             {
