@@ -190,6 +190,13 @@ public class AccountLinkDialog : A2X_PopupBase
             string lbl = LocalizeManager.Translate("KEY_AccountLinking");
             msgBox.SetOkButtonLabel(lbl);
         }
+        else
+        {
+            "OnCheckPlatform - Failed".LogWarning();
+            ShowFailedPopupMsg(rcode);
+
+            WaitPrgs.hide();
+        }
     }
 
     void REQ_ChangePlatform()
