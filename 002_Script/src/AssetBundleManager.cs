@@ -104,7 +104,7 @@ public class AssetBundleManager : MonoSingleton<AssetBundleManager>
 			assetNames[i] = assetNames[i].Substring(assetNames[i].LastIndexOf("/") + 1).ToLower();
 			assetNames[i] = assetNames[i].Substring(0, assetNames[i].LastIndexOf("."));
 
-			if (findPrefabAssetBundleNames.ContainsKey(assetNames[i]))
+			if (findPrefabAssetBundleNames.ContainsKey(assetNames[i]) && findPrefabAssetBundleNames[assetNames[i]].BundleName != bundleName)
 			{
 				string fieName = name.Substring(name.LastIndexOf(".") + 1).ToLower();
 				A2X.LogError("already contain asset: " + assetNames[i] + " in " + bundleName + "  " + fieName);
@@ -115,7 +115,7 @@ public class AssetBundleManager : MonoSingleton<AssetBundleManager>
 			}
 			else
 			{
-				findPrefabAssetBundleNames.Add(assetNames[i], cont);
+				findPrefabAssetBundleNames[assetNames[i]] = cont;
 			}
 		}
 		
@@ -159,7 +159,7 @@ public class AssetBundleManager : MonoSingleton<AssetBundleManager>
 
 				assetData = assetBundle.ThisAssetBundle.LoadAsset<T>(assetName);
 				
-				if (cache)
+				if (cache && assetData != null && assetBundle.GetObject(assetName) == null)
 				{
 					assetBundle.AddObject(assetName, assetData);
 				}
@@ -189,7 +189,7 @@ public class AssetBundleManager : MonoSingleton<AssetBundleManager>
 			{
 				A2X.Log("load : " + assetName);
 				assetData = assetBundle.ThisAssetBundle.LoadAsset<T>(assetName);
-				if (cache)
+				if (cache && assetData != null && assetBundle.GetObject(assetName) == null)
 				{
 					assetBundle.AddObject(assetName, assetData);
 				}
@@ -331,6 +331,7 @@ public class AssetBundleManager : MonoSingleton<AssetBundleManager>
         }
 
         assetBundles.Clear();
+        findPrefabAssetBundleNames.Clear();
         bundleControls = null;
 
     }
