@@ -453,7 +453,7 @@ public class AudioLive : MonoSingleton<AudioLive>
     /// </summary>
     public static void PlayFxMusic(AudioClip audioClip, bool loop = false)
     {
-        instance.fxMusicSource.PlayOneShot(audioClip, fxVolume);
+        instance.fxMusicSource.PlayOneShot(audioClip, 1f);
     }
 
     public static void StopFxMusic()
@@ -471,7 +471,7 @@ public class AudioLive : MonoSingleton<AudioLive>
         if (q)
             instance.playOneShotSounds.Enqueue(audioClipName);
         else
-            instance.fxMusicSource.PlayOneShot(instance.GetAudioClip(audioClipName), fxVolume);
+            instance.fxMusicSource.PlayOneShot(instance.GetAudioClip(audioClipName), 1f);
 
     }
     /// <summary>
@@ -488,7 +488,7 @@ public class AudioLive : MonoSingleton<AudioLive>
             instance.playOneShotSounds.Enqueue(clipName);
         }
         else
-            instance.fxMusicSource.PlayOneShot(audioClip, fxVolume);
+            instance.fxMusicSource.PlayOneShot(audioClip, 1f);
     }
 
     /// <summary>
@@ -513,11 +513,11 @@ public class AudioLive : MonoSingleton<AudioLive>
                 // A different clip always plays, without resetting elapsed.
                 if (curClip != prevClip)
                 {
-                    fxMusicSource.PlayOneShot(instance.GetAudioClip(curClip), fxVolume);
+                    fxMusicSource.PlayOneShot(instance.GetAudioClip(curClip), 1f);
                 }
                 else if (timer - elapsed >= 0.075f)
                 {
-                    fxMusicSource.PlayOneShot(instance.GetAudioClip(curClip), fxVolume);
+                    fxMusicSource.PlayOneShot(instance.GetAudioClip(curClip), 1f);
                     elapsed = timer;
                 }
 
@@ -549,7 +549,7 @@ public class AudioLive : MonoSingleton<AudioLive>
         else
         {
             // Overlapping lines play on top of whatever the source is playing.
-            instance.fxVoiceSource.PlayOneShot(audioClip, voiceVolume);
+            instance.fxVoiceSource.PlayOneShot(audioClip, 1f);
         }
     }
 
