@@ -14,7 +14,7 @@ public class BattleGainItemUnit_Item : BattleGainItemUnit {
         if ( value == 1 ) {
             SetValue( m_Count );
         } else {
-            StartCoroutine( ValueIncAnimation( value ) );
+            StartCoroutine( ValueIncAnimation( m_Count ) );
         }
 
         TweenScale scaling = m_Icon.GetComponent<TweenScale>();
