@@ -179,7 +179,7 @@ public class BattleHP_Boss : BattleHP
             int frameSkillCount = monsterEnemyInfo.FrameSkills.Count;
 
             //규칙기술 턴
-            var i = (turnCount - 1) % frameSkillCount + 1;
+            var i = frameSkillCount > 0 ? (turnCount - 1) % frameSkillCount + 1 : 0;
             var skillIndex = Mathf.Max(0, i - 1);
 
             // 선행 없는 프레임 기술들을 표시합니다. ex: 직선 3연타와 선행기술:아무 것도 없는 경우. 1, 2, 3턴에 모두 표시
@@ -187,7 +187,7 @@ public class BattleHP_Boss : BattleHP
             Dictionary<string,int> turns = new Dictionary<string, int>();
             // Walks each frame slot once, starting at the current slot and wrapping around. Each
             // skill keeps the smallest distance in turns at which it appears.
-            while(true)
+            while(frameSkillCount > 0)
             {
                 var skill = monsterEnemyInfo.FrameSkills[skillIndex];
                 var skillId = skill.SkillId;
