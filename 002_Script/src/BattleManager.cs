@@ -1940,25 +1940,22 @@ public class BattleManager : MonoBehaviour
 
 	private IEnumerator ProcessIntrudeWaitUsers()
 	{
-		Dictionary<int, JsonData> backup = new Dictionary<int, JsonData>();
-		// Intruders whose ready packet has not arrived are kept in backup and put back afterwards.
-		// Only ready intruders enter, one per frame.
-		foreach (JsonData intrudeData in m_IntrudeUsers.Values)
+		// Intruders whose ready packet has not arrived stay waiting. Only ready intruders enter, one
+		// per frame; a copy is walked, as packets can change the dictionary during the yields.
+		foreach (JsonData intrudeData in new List<JsonData>(m_IntrudeUsers.Values))
 		{
-			if (!intrudeData.ContainsKey("ready_data"))
+			int intrudeObjectId = intrudeData.GetInt("object_id");
+			if (!m_IntrudeUsers.ContainsKey(intrudeObjectId))
 			{
-				backup.Add(intrudeData.GetInt("object_id"), intrudeData);
 				continue;
 			}
+			if (!intrudeData.ContainsKey("ready_data"))
+			{
+				continue;
+			}
+			m_IntrudeUsers.Remove(intrudeObjectId);
 			EnterIntrudeUser(intrudeData);
 			yield return null;
-		}
-		// The dictionary is rebuilt rather than changed in place because the foreach above was
-		// enumerating it.
-		m_IntrudeUsers.Clear();
-		foreach (KeyValuePair<int, JsonData> kvp in backup)
-		{
-			m_IntrudeUsers.Add(kvp.Key, kvp.Value);
 		}
 	}
 
