@@ -672,11 +672,11 @@ public class BattlePanel : A2X_UI_Base
         SetSkillIcon(memberSkill, member.Actor);
 
         string attr = member.Actor.Status.ATTR;
-        // The result of CalcAttribute is not stored, so the background still uses the actor's own
-        // ATTR.
+        // With an attribute-changing effect active, the background uses the attribute from
+        // CalcAttribute instead of the actor's own ATTR.
         if (member.Actor.StateEffect.IsUsedEffect(SkillEffectTypes.Attr.ToString()))
         {
-            CActor.CalcAttribute(attr, "weak");
+            attr = CActor.CalcAttribute(attr, "weak");
         }
 
         m_CharaterAttrBG.spriteName = GetAttrBGName(attr);
