@@ -904,10 +904,14 @@ public class CActorModel : MonoBehaviour
 
     public void AttachCostumeAsync(string id, System.Action asyncOnLoad)
     {
-        // asyncOnLoad is never called. A null result makes AttachCostume throw.
+        // asyncOnLoad is called after the costume is attached. A null result makes AttachCostume throw.
         ResourceDB.CreateInstanceAsync(id, (obj) =>
         {
             AttachCostume(obj);
+            if (null != asyncOnLoad)
+            {
+                asyncOnLoad();
+            }
         });
     }
 
