@@ -506,6 +506,8 @@ public class CAlly : CActor
       if (allyInfo == null)
       {
         A2X.LogError("error UnEquipItem : " + Status.ID);
+        if (onLoad != null)
+          onLoad();
         return null;
       }
       List<HeroBaseEquip> baseEquips = allyInfo.BaseEquipment;
@@ -516,11 +518,15 @@ public class CAlly : CActor
         HeroBaseEquip baseEquip = baseEquips[i];
         if (StringExtension.ParseEnum<ItemTypes>(baseEquip.Type) == ItemTypes.Weapon)
         {
-          ChangeWeapon(baseEquip.ItemId);
+          ChangeWeaponAsync(baseEquip.ItemId, onLoad);
+          onLoad = null;
           break;
         }
       }
     }
+
+    if (onLoad != null)
+      onLoad();
 
     return outItem;
   }
@@ -585,7 +591,7 @@ public class CAlly : CActor
 
     m_EquipmentItems[slot] = enItem;
 
-    ChangeItem(enItem.GetStaticInfo() as EquipItemBase);
+    ChangeItemAsync(enItem.GetStaticInfo() as EquipItemBase, onLoad);
     return replacedItem;
   }
 
@@ -608,7 +614,11 @@ public class CAlly : CActor
     }
   }
 
-  public virtual void ChangeArmorAsync(EquipItemBase info, System.Action onLoad) { }
+  public virtual void ChangeArmorAsync(EquipItemBase info, System.Action onLoad)
+  {
+    if (onLoad != null)
+      onLoad();
+  }
 
   public virtual void ChangeWeaponAsync(string weaponId, System.Action onLoad)
   {
