@@ -444,6 +444,15 @@ public class CHero : CAlly
             OldItem = m_EquipmentItems[slot];
         m_EquipmentItems[slot] = null;
 
+        if (slot != EquipSlot.Weapon)
+            Feature.ArmorIds[slot] = string.Empty;
+
+        var bodySlot = ConvertEquipSlotToMeshSlot(slot);
+        if (slot == EquipSlot.Armor_Helmet)
+            ActorModel.SwitchHelmet(false, Feature.HairColor);
+        if (Feature.CostumeID.IsNullOrEmpty())
+            ActorModel.DestroyedEquipment(bodySlot);
+
         EquipBaseModelAsync(slot, onLoad);
         return OldItem;
     }
@@ -517,10 +526,13 @@ public class CHero : CAlly
         var genderPostFix = GetGenderPostFix();
 
         // Completion is counted across the face and hair loads, and onLoad runs when the count
-        // reaches 2. If either FaceType or HairStyle is empty, that load is skipped, the count
-        // stops at 1, and onLoad never runs. The armour below is applied synchronously and is not
-        // part of the count.
-        var nLoadCount = 0;
+        // reaches 2. An empty FaceType or HairStyle skips that load, so it is counted up front.
+        // The armour below is applied synchronously and is not part of the count.
+        var nLoadCount = (string.IsNullOrEmpty(Feature.FaceType) ? 1 : 0) + (string.IsNullOrEmpty(Feature.HairStyle) ? 1 : 0);
+        if (onLoad == null)
+            onLoad = () => { };
+        if (nLoadCount == 2)
+            onLoad();
 
         if (!string.IsNullOrEmpty(Feature.FaceType))
         {
@@ -568,18 +580,10 @@ public class CHero : CAlly
     }
     public override void ChangeWeaponAsync(string weaponId, Action onLoad)
     {
-        // UnEquipItemAsync already passes onLoad to the base model load, and onLoad is also called
-        // here. A caller can therefore see it twice: once now, and again when the base weapon
-        // finishes loading.
+        // UnEquipItemAsync hands onLoad to the base weapon load, which calls it once.
         if (string.IsNullOrEmpty(weaponId))
         {
             UnEquipItemAsync(EquipSlot.Weapon, onLoad);
-            if (onLoad != null)
-            {
-                onLoad();
-                onLoad = null;
-            }
-               
             return;
         }
 
@@ -646,7 +650,11 @@ public class CHero : CAlly
 
         // 코스튬을 착용중이면 아머를 교체하지 않는다.
         if (!Feature.CostumeID.IsNullOrEmpty())
+        {
+            if (onLoad != null)
+                onLoad();
             return;
+        }
         MeshSlot bodySlot = ConvertEquipSlotToMeshSlot(slot);
         string strArmorPath = info.Model + GetGenderPostFix();
 
