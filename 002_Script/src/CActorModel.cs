@@ -92,8 +92,8 @@ public class CActorModel : MonoBehaviour
             obj.transform.parent = parent.transform;
         }
 
-        // Only the rotation is reset. Position and scale stay as ResourceDB.CreateInstance
-        // produced them, and under a new parent they keep their world position.
+        // The local position and rotation are reset to place the model on its parent.
+        obj.transform.localPosition = Vector3.zero;
         obj.transform.localRotation = Quaternion.identity;
         CActorModel actor = obj.AddComponent<CActorModel>();
         // Awake has already scanned the dummies during AddComponent. The scan is repeated here
@@ -892,6 +892,7 @@ public class CActorModel : MonoBehaviour
                 obj.transform.parent = parent.transform;
             }
 
+            obj.transform.localPosition = Vector3.zero;
             obj.transform.localRotation = Quaternion.identity;
             CActorModel actor = obj.AddComponent<CActorModel>();
             actor.m_Dummys.FindDummysInObject(actor.transform);

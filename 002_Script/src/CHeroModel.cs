@@ -56,8 +56,9 @@ public class CHeroModel : CActorModel
                 go.transform.parent = parent.transform;
             }
     
-            // The instance is created at the origin, so after parenting only the local rotation is
-            // reset and the world position is kept.
+            // The instance is created at the origin, so after parenting the local position and
+            // rotation are reset to place it on the parent.
+            go.transform.localPosition = Vector3.zero;
             go.transform.localRotation = Quaternion.identity;
 
             go.AddComponent<CHeroModel>();
@@ -92,6 +93,7 @@ public class CHeroModel : CActorModel
             go.transform.parent = parent.transform;
         }
 
+        go.transform.localPosition = Vector3.zero;
         go.transform.localRotation = Quaternion.identity;
 
         return go.AddComponent<CHeroModel>();
