@@ -54,22 +54,26 @@ public class CMonster : CActor
         }
         else
         {
-            min = 0;
-
             int frameSkillCount = monsterInfo.FrameSkills.Count;
+            min = frameSkillCount > 0 ? 0 : int.MaxValue;
             // Maps a 1-based turn onto the frame cycle; with 3 frames, turn 5 gives frameTurn 2
-            // and index 1. No frames divides by zero.
-            int frameTurn = (currentTurn - 1) % frameSkillCount + 1;
+            // and index 1.
+            int frameTurn = frameSkillCount > 0 ? (currentTurn - 1) % frameSkillCount + 1 : 0;
             int frameIndex = Mathf.Max(0, frameTurn - 1);
 
-            // Counts the BasicAttack frames from the current position. It never ends if every
-            // frame is BasicAttack.
-            while (true)
+            // Counts the BasicAttack frames from the current position. If every frame is
+            // BasicAttack, min becomes int.MaxValue after one full cycle.
+            while (frameSkillCount > 0)
             {
                 EnemyFrameSkillInfo frame = monsterInfo.FrameSkills[frameIndex];
                 if (frame.SkillId == "BasicAttack")
                 {
                     min++;
+                    if (min >= frameSkillCount)
+                    {
+                        min = int.MaxValue;
+                        break;
+                    }
                     frameIndex++;
                     if (frameIndex >= frameSkillCount)
                     {
