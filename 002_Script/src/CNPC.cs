@@ -234,6 +234,8 @@ public class CNPC : CActor {
 		switch (sequence) {
 		case PCameraStep.Reset:
 			SequenceNPC.State_PCamera_Reset();
+			if (On_StepCompleted != null)
+				On_StepCompleted();
 			break;
 		case PCameraStep.Step1:
 			SequenceNPC.StartCoroutine(SequenceNPC.State_PCamera_Step1(On_StepCompleted, isAnim));
