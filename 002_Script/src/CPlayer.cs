@@ -356,7 +356,8 @@ public class CPlayer : CHero
             }, "MoveToNpc" );
 
             // NPC 충돌제외 NPC 와 박아서 이상하게 됨
-            m_hitColliderTags.Add("NPC");
+            if (!m_hitColliderTags.Contains("NPC"))
+                m_hitColliderTags.Add("NPC");
         }
     }
 
@@ -397,8 +398,8 @@ public class CPlayer : CHero
 
     public virtual void MoveToTouch(GameObject targetObject, System.Action callBack = null, float fArriveMinDist = -1)
     {
-		// The position is read before the null check below, so a null targetObject fails here.
-		Vector3 target = targetObject.transform.position;
+		// A null targetObject keeps the current position as the path target.
+		Vector3 target = targetObject != null ? targetObject.transform.position : Position;
 
         m_fArriveMinDist = fArriveMinDist;
 
