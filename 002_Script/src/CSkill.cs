@@ -144,6 +144,7 @@ public class CSkill
         m_Level = level;
         m_Info = GameData_EX<SkillData, SkillInfo>.GetData(skillId);
         m_LevelEffect = m_Info.GetLevelEffect(level);
+        m_MainScope = string.Empty;
 
         // Reactive skills carry no visual info. For the others, a missing entry falls back to the
         // basic blade attack visuals.
@@ -171,6 +172,7 @@ public class CSkill
 
         m_Info = GameData_EX<SkillData, SkillInfo>.GetData(id);
         m_LevelEffect = m_Info.GetLevelEffect(level);
+        m_MainScope = string.Empty;
 
         // This overload checks the skill type for Passive, not the activation type, and can use a
         // visual ID that differs from the skill ID.
@@ -188,6 +190,7 @@ public class CSkill
     public void UpdateLevelEffect()
     {
         m_LevelEffect = m_Info.GetLevelEffect(Level);
+        m_MainScope = string.Empty;
     }
 
     public bool IsLastSkill()
