@@ -154,6 +154,10 @@ public class CStats
     foreach (CStat stat in Stats.Values)
       newStats[stat.Type] = stat.Value;
 
+    newStats.HP = HP;
+    newStats.Mana = Mana;
+    newStats.MaxMana = MaxMana;
+
     return newStats;
   }
 }
