@@ -86,7 +86,7 @@ public class CharDefault
         // otherwise.
         if(appearanceObj.ContainsKey("weapon"))
         {
-            if (appearanceObj.GetObject("weapon").ContainsKey("id"))
+            if (appearanceObj.GetValue("weapon") is JsonData && appearanceObj.GetObject("weapon").ContainsKey("id"))
             {
                 charDefault.Weapon = appearanceObj.GetObject("weapon").GetString("id");
                 charDefault.WeaponLv = appearanceObj.GetObject("weapon").GetInt("level");
