@@ -57,6 +57,7 @@ public class CharIconQuestDetail : CharIcon
 
     void OnDragEnd()
     {
+        m_DragMoveVal = 0f;
         m_DraggingEnd = false;
     }
 }
