@@ -75,6 +75,7 @@ public partial class ChatDialog : MonoBehaviour
 
 	void OnDestroy()
 	{
+		WebSocket.On_ChangeChannelName -= UpdateChannelName;
 		_instance = null;
 	}
 	
