@@ -61,6 +61,8 @@ public class CreatePreLoading : MonoBehaviour, LoadingInterface {
 	public static void Clear()
 	{
 		ms_RateFunctions.Clear();
+		itemList.Clear();
+		m_nLoadCount = 0;
 
 		if( ms_PreLoadingParent != null )
 		{
@@ -82,8 +84,6 @@ public class CreatePreLoading : MonoBehaviour, LoadingInterface {
 		
 			CreateCharData.HeroInfo hInfo =  CreateCharData.GetList()[i];
 			
-			// The list is static and never cleared here, so calling this again adds duplicates and
-			// inflates the count.
 			itemList.Add( hInfo.CreateWeaponInfo.Model );
 			for(int j = 0; j < hInfo.CreateArmorInfo.Count; j++){
 				ArmorInfo armor = hInfo.CreateArmorInfo[j];
