@@ -99,9 +99,12 @@ public class CreateScene : Scene {
         // is never shown.
         CreateActor.gameObject.SetActive( false );
         instance.m_2Page.m_modelFrame3D.gameObject.SetActive( false );
-        // The callback reads the static CreateActor, so if another sample is requested before it
-        // runs, it acts on the newer hero.
-        OtherPlayerManager.MakeCharacterAsync( (COtherHero)CreateActor, delegate() {
+        // The callback reads the static CreateActor, so it does nothing if another sample was
+        // requested before it runs.
+        COtherHero builtActor = (COtherHero)CreateActor;
+        OtherPlayerManager.MakeCharacterAsync( builtActor, delegate() {
+            if ( !object.ReferenceEquals( CreateActor, builtActor ) )
+                return;
             ((COtherHero)CreateActor).WeaponLv = 10;
             ((COtherHero)CreateActor).WeaponID = CreateActor.Feature.WeaponId;
             CreateActor.gameObject.SetActive( true );
