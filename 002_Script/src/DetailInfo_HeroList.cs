@@ -38,12 +38,12 @@ public class DetailInfo_HeroList : CUIListViewMono
 
 	public void SetFocus(CActor actor)
 	{
-		// Ally index is shifted by one because row 0 belongs to the hero; an actor not in the list
+		// Ally index is shifted by one when row 0 belongs to the hero; an actor not in the list
 		// leaves focus unchanged.
 		for (int idx = 0; idx < m_HeroList.Count; ++idx) {
 			if(m_HeroList[idx] == actor)
 			{
-                SetFocus(idx + 1);
+                SetFocus(m_Hero != null ? idx + 1 : idx);
 				return;
 			}
 		}
@@ -52,15 +52,15 @@ public class DetailInfo_HeroList : CUIListViewMono
     protected override void UpdateList(int idx, GameObject listObj)
     {
         CharInvenIcon icon = listObj.GetComponent<CharInvenIcon>();
-        // Row 0 always shows m_Hero, even if it is null; GetItemCount only adds that row when a
-        // hero is set.
-        if (idx == 0)
+        // Row 0 shows m_Hero only when one is set, matching GetItemCount which only adds that row
+        // for a hero.
+        if (m_Hero != null && idx == 0)
         {
             icon.SetActor(m_Hero);
         }
         else
         {
-            CAlly ally = m_HeroList[idx - 1];
+            CAlly ally = m_HeroList[m_Hero != null ? idx - 1 : idx];
             icon.SetActor(ally);
         }
 
