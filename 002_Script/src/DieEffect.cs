@@ -47,9 +47,9 @@ public class DieEffect : MonoBehaviour
 				mat[i].SetColor("_Color",new Color(color[i].r,color[i].g,color[i].b,color[i].a));
 				mat[i].SetColor("_RimColor",new Color(outline[i].r,outline[i].g,outline[i].b,outline[i].a));
 			}
-			// Only the first material is tested; with no matching materials this index throws and
-			// the callback never runs.
-			if(color[0].a <= 0f){
+			// The fade is complete once the full duration has passed, even with no matching
+			// materials.
+			if(timer >= et){
 				
 
 				// The callback is cleared after one call so a later ToDie without one cannot fire
