@@ -236,6 +236,7 @@ public class DropItemIcon : MonoBehaviour
 	/// </summary>
 	public void Skip()
 	{
+		DelayedCall.removeDelayCallByTag(this);
 		OnIncEvent();
 		Destroy(gameObject);
 	}
