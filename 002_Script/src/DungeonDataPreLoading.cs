@@ -88,8 +88,8 @@ public class DungeonDataPreLoading : MonoBehaviour, LoadingInterface
 	}
 
 	/// <summary>
-	/// The total counts both items and monsters, but items of type Rift, Monster or an unhandled
-	/// type are skipped, so the object rate may never reach 1.
+	/// The total counts both items and monsters; items of type Rift, Monster or an unhandled
+	/// type are skipped and removed from the total by CollectItem.
 	/// </summary>
 	static private int CalcObjectCount()
 	{
@@ -246,6 +246,7 @@ public class DungeonDataPreLoading : MonoBehaviour, LoadingInterface
 			int itemObjectId = aItem.GetInt("object_id");
 			FieldObjectTypes objType = (FieldObjectTypes)aItem.GetInt("type");
 			GameObject gameObject = null;
+			ObjectCount--; // 생성되지 않는 아이템은 총 갯수에서 빠진다.
 			
 			if(objType == FieldObjectTypes.Rift) // 균열 넘어가자 
 				continue;
@@ -301,6 +302,7 @@ public class DungeonDataPreLoading : MonoBehaviour, LoadingInterface
 			if(gameObject == null) continue;
 			
 			ms_DungeonObject.Add(itemObjectId, gameObject);
+			ObjectCount++;
 			yield return null;
 		}		
 	}	
@@ -354,13 +356,14 @@ public class DungeonDataPreLoading : MonoBehaviour, LoadingInterface
 		// Effects are created in batches of 20 per frame, for example 45 ids take two batched
 		// frames and then five single frames.
 		int count = 20;
-		while(ms_effectIDs.Count > count)
+		int index = 0;
+		while(ms_effectIDs.Count - index > count)
 		{												
 			for(int i=0 ; i < count ; i ++)
 			{
-				// Always takes the head and removes it, so the batch loop consumes the list from
-				// the front.
-				string head = ms_effectIDs[0];
+				// Takes the next id in order, so the batch loop walks the list from the front and
+				// keeps it whole.
+				string head = ms_effectIDs[index];
 
 				if(ms_BattleEffects.ContainsKey(head) == false)
 				{
@@ -368,15 +371,16 @@ public class DungeonDataPreLoading : MonoBehaviour, LoadingInterface
 					ms_BattleEffects.Add(head , effect);										
 				}
 					
-				ms_effectIDs.RemoveAt(0);
+				index++;
 			}
 			
 			yield return null;
 		}
 		
 		// 나머지는 마저 생성해준다.
-		foreach( string head in ms_effectIDs )
+		for( ; index < ms_effectIDs.Count ; index++ )
 		{
+			string head = ms_effectIDs[index];
 			if(ms_BattleEffects.ContainsKey(head) == false)
 			{
 				GameObject effect = ResourceDB.CreateInstance(head, ms_PreLoadingParent);
