@@ -50,7 +50,12 @@ namespace Tests
 		{
 			m_Host.Start(newDevice: true);
 			m_Host.SignIn();
-			CreateDialog().OnBtnCreate();	// no rune: refused before any request
+			PartyDungeonCreateDialog create = CreateDialog();
+			create.m_DifficultyUI.m_DifficultRightButton.SendMessage("OnClick");	// the field's two steps: up to the top, and back
+			Assert.True(create.m_DifficultyUI.m_DifficultLeftButton.isEnabled, "the left arrow enabled at the top step");
+			create.m_DifficultyUI.m_DifficultLeftButton.SendMessage("OnClick");
+			Assert.Equal(1, create.m_DifficultyUI.Difficulty);
+			create.OnBtnCreate();	// no rune: refused before any request
 			Find<PopTitleMsgBox>().OnOK();
 			Assert.False(PartyGameManager.IsPartyGame);
 			string teamSkill;

@@ -53,8 +53,8 @@ public class DungeonDifficultyUI : MonoBehaviour {
     }
 
     /// <summary>
-    /// At a bound only that side's button is disabled, and the other is not re-enabled here; e.g.
-    /// with a max of 1, the value 1 disables only the left button.
+    /// At a bound that side's button is disabled, and the other is enabled if a step that way is
+    /// possible; e.g. with a max of 1, the value 1 disables both buttons.
     /// </summary>
     public void SetDifficulty(int difficulty)
     {
@@ -62,11 +62,13 @@ public class DungeonDifficultyUI : MonoBehaviour {
         {
             difficulty = 1;
             SetEnableDifficultButton(m_DifficultLeftButton, false);
+            SetEnableDifficultButton(m_DifficultRightButton, m_MaxDifficulty > 1);
         }
         else if (difficulty >= m_MaxDifficulty)
         {
             difficulty = m_MaxDifficulty;
             SetEnableDifficultButton(m_DifficultRightButton, false);
+            SetEnableDifficultButton(m_DifficultLeftButton, true);
         }
         else
         {
