@@ -148,11 +148,11 @@ public class DungeonPanel : A2X_UI_Base
                         }
 					});
 				}
-				else if (QuestManager.m_progressQuestInfo.quest_id == "QS_0004")
+				else if (QuestManager.m_progressQuestInfo != null && QuestManager.m_progressQuestInfo.quest_id == "QS_0004")
 				{
 					TutorialManager.TutorialStart("intrusion", true);
                 }
-                else if (QuestManager.m_progressQuestInfo.quest_id == "QS_0007")
+                else if (QuestManager.m_progressQuestInfo != null && QuestManager.m_progressQuestInfo.quest_id == "QS_0007")
 				{
 					TutorialManager.TutorialStart("attribute", true);
                 }
