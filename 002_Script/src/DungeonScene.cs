@@ -484,8 +484,9 @@ public class DungeonScene : Scene //동적맵 씬
 			// the item locally. m_HitObject must still hold the dug item when this reply arrives.
 			if (rcode == 2201)
 			{
-				Collider coll = m_HitObject.GetComponent<Collider>();
-				coll.enabled = true;
+				Collider coll = m_HitObject.GetComponentInChildren<Collider>();
+				if (coll != null)
+					coll.enabled = true;
 			}
 			else
 			{
