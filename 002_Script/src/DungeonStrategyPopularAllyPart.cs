@@ -151,7 +151,7 @@ public class DungeonStrategyPopularAllyPart : MonoBehaviour
             {
                 if (rcode == 0 )
                 {
-                    m_RankDatas.Add(difficulty, data);
+                    m_RankDatas[difficulty] = data;
 
                     // A late reply is cached but drawn only if its difficulty is still the one
                     // selected.
