@@ -195,7 +195,10 @@ public class ElNotifyPanel : A2X_UI_Base
         int helpCount = PlayerHeros.Account.daily_reset.helps;
         // With no helps left today, the request is not shown.
         if(helpCount <= 0)
+        {
+            RequestManager.RemoveFirstRequest();
             return false;
+        }
 
         SetCurrentWindow(m_RequestHelpWindow);
         // The guide is paused while a request is open; OnBtnRequestCancel resumes it once the
