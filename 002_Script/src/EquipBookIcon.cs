@@ -23,6 +23,10 @@ public class EquipBookIcon : EquipIcon
     public override void SetData(EquipItemBase info, string Quality = "Normal") 
     {
         base.SetData(info, Quality);
+        if (info == null)
+        {
+            return;
+        }
 		
         if( m_iconRoot != null )
         {
