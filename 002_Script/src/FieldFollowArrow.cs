@@ -54,7 +54,7 @@ public class FieldFollowArrow<T> : HasParent<int, T> where T:FieldFollowArrow<T>
 			isBack = pos.z < 0;
 			pos.z = 0;
 			if(isBack)
-				pos = pos * -1;
+				pos = new Vector3(1f - pos.x, 1f - pos.y, 0);
 
 			//카메라가 원근으로 하면 z값 있으나, viewport look-at 면에 평행이동된다.
 			//뷰포트 0.5,0.5,0이므로 화면에 보이는경우는 아래처럼 체크할 수 있다.
