@@ -34,22 +34,25 @@ public class FlowString : MonoBehaviour {
 	}
 
     Vector3 orgPos = Vector3.zero;
+    private bool m_flowing = false;
     public void SetData(string msg)
     {
         m_label.text = msg;
 
         UIWidget w = m_label.gameObject.GetComponent<UIWidget>();
 
-        if( w.width > m_panel.finalClipRegion.z )
+        if( w.width > m_panel.finalClipRegion.z && !m_flowing )
         {
             // Rest position is captured before the first scroll starts.
             orgPos = w.transform.localPosition;
+            m_flowing = true;
             FlowLeft();
         }
     }
 
     void OnEnable()
     {
+        m_flowing = false;
         if( m_label.text.IsNullOrEmpty() )
         {
             return;
@@ -63,6 +66,7 @@ public class FlowString : MonoBehaviour {
             // shifted spot. Zero means "not captured yet".
             if( orgPos == Vector3.zero )
                 orgPos = w.transform.localPosition;
+            m_flowing = true;
             
             FlowLeft();
         }
