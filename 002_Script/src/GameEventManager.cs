@@ -563,13 +563,12 @@ public class GameEventManager : MonoSingleton<GameEventManager>
     }
 
     /// <summary>
-    /// GachaId only filters while the cache is being built. ReqData builds it with no id, so
-    /// afterwards every step-up entry is returned whatever id is passed.
+    /// The cache always holds every step-up entry. A non-empty GachaId filters the returned list.
     /// </summary>
     public static List<GachaStepUpMeta> GetGachaStepUpInfo(string GachaId = null)
     {
         if (m_productGachaStepUpInfoCache != null)
-            return m_productGachaStepUpInfoCache;
+            return FilterStepUp(m_productGachaStepUpInfoCache, GachaId);
 
         m_productGachaStepUpInfoCache = new List<GachaStepUpMeta>();
 
@@ -593,17 +592,18 @@ public class GameEventManager : MonoSingleton<GameEventManager>
 
                 stepUpInfo.parent = i;
 
-                if(GachaId.IsNullOrEmpty())
-                    m_productGachaStepUpInfoCache.Add(stepUpInfo);
-                else
-                {
-                    if(stepUpInfo.GachaId == GachaId)
-                        m_productGachaStepUpInfoCache.Add(stepUpInfo);
-                }
+                m_productGachaStepUpInfoCache.Add(stepUpInfo);
             }
         }
 
-        return m_productGachaStepUpInfoCache;
+        return FilterStepUp(m_productGachaStepUpInfoCache, GachaId);
+    }
+
+    private static List<GachaStepUpMeta> FilterStepUp(List<GachaStepUpMeta> list, string GachaId)
+    {
+        if (GachaId.IsNullOrEmpty())
+            return list;
+        return list.FindAll(m => m.GachaId == GachaId);
     }
 
     public static List<GachaRateUpMeta> GetGachaRateUpInfo()
