@@ -121,8 +121,12 @@ namespace Tests
 			PopMyDetailInfo detail = Detail();
 			Tab(detail.m_GrowUpToggle);
 			GrowUpSlot slot = detail.m_GrowUpList.m_ListView.GetItem(0).GetComponent<GrowUpSlot>();
+			slot.On_Click();	// three quick taps: the first one's grow alone is sent
+			slot.On_Click();
 			slot.On_Click();
 			m_Host.Until(() => hero.Status.EXP != exp, "the growth");
+			Frames();	// any other reply
+			Assert.Null(UnityEngine.Object.FindObjectOfType<PopTitleMsgBox>());	// no second grow sent, to be refused for gold
 
 			Assert.Equal(1, PlayerHeros.Level);
 			Assert.Equal(LevelExpData.GetData(2).MinExp - 1, hero.Status.EXP);	// one exp short of passing the account's level
@@ -133,7 +137,10 @@ namespace Tests
 			Assert.Equal(LevelExpData.GetData(2).MinExp - 1, hero.Status.EXP);
 			Assert.Equal(potions - 1, Count("exp_potion_1"));
 			lock (m_Host.Web.StateLock)
+			{
 				Assert.Equal(500, Server.Gold);
+				Assert.Equal(potions - 1, Server.MaterialCount("exp_potion_1"));
+			}
 		}
 
 		[Fact]

@@ -20,7 +20,7 @@ public class GrowUpSlot : MonoBehaviour
 
     /// <summary>
     /// Shared by all slots, so only one slot can run a grow request or long-press loop at a time;
-    /// it is cleared when the server reply arrives or the request fails.
+    /// it is cleared when the server reply arrives, the request fails or the slot is destroyed.
     /// </summary>
     static GrowUpSlot InProgressSlot = null;
 
@@ -38,7 +38,8 @@ public class GrowUpSlot : MonoBehaviour
 
     void OnDestroy()
     {
-
+        if (InProgressSlot == this)
+            InProgressSlot = null;
     }
 
     public void SetData(MaterialInfo info)
@@ -179,7 +180,6 @@ public class GrowUpSlot : MonoBehaviour
         if (InProgressSlot != null)
         {
             InProgressSlot.On_UnClick();
-            InProgressSlot = null;
 
             A2X.LogError("On_Click 이미 돌고 있는 슬롯 있음");
             return;
@@ -259,7 +259,6 @@ public class GrowUpSlot : MonoBehaviour
         if (InProgressSlot != null)
         {
             InProgressSlot.On_UnClick();
-            InProgressSlot = null;
 
             A2X.LogError("On_LongClick 이미 돌고 있는 슬롯 있음");
             return;
@@ -444,8 +443,10 @@ public class GrowUpSlot : MonoBehaviour
             StartReinforce(m_nUseCount);
             m_nUseCount = 0;
         }
-
-        InProgressSlot = null;  //클릭 처리 종료.
+        else
+        {
+            InProgressSlot = null;  //클릭 처리 종료.
+        }
     }
 
 
@@ -555,9 +556,9 @@ public class GrowUpSlot : MonoBehaviour
         {
             if ( rcode != 0 )
             {
-                // On failure every item comes back, but only one item's gold is returned.
+                // On failure every item comes back, along with any gold charged locally.
                 item.Count += nCount;
-                PlayerHeros.Gold += m_paymentGold;
+                PlayerHeros.Gold += (int)(startGold - PlayerHeros.Gold);
 
                 myDetail.m_SimpleInfo.UpdatePrgs(0, true);
                 InProgressSlot = null;
