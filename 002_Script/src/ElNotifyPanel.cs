@@ -380,9 +380,14 @@ public class ElNotifyPanel : A2X_UI_Base
         WaitPrgs.show(true, false);
         ClientNet.webSocket.REQ_Accpet_Help(ClientNet.webSocket.EnterFieldServerKey, ClientNet.webSocket.EnterFieldId, string.Empty, DungeonScene.ms_MapInfo.Id, (rcode, data) =>
         {
+            WaitPrgs.hide();
+            if (rcode != 0)
+            {
+                DungeonScene.Instance.LeaveDungeon();
+                return;
+            }
             DungeonScene.Instance.ReloadMapData(data);
             ClientNet.webSocket.REQ_FieldPlayerSpawn(PlayerHeros.Player.Position);
-            WaitPrgs.hide();
         });
     }
 

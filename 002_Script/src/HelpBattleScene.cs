@@ -258,6 +258,17 @@ public class HelpBattleScene : Scene
 
     void ReturnToDungeon_Step2( int rcode, jsonData data )
     {
+        if (rcode != (int)ErrorCodeClient.EC_NoError)
+        {
+            PopTitleMsgBox.Pop(
+                string.Empty,
+                LocalizeManager.GetErrorString( rcode ),
+                PopTitleMsgBox.MT_OK,
+                (o) => { ReturnToLobby(); },
+                null
+             );
+            return;
+        }
         // The map data and the return flag are set before the dungeon scene loads, so that scene
         // can tell it is a return from help.
         RandomTile.ms_MapDataJson = data;
