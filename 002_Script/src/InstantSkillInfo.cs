@@ -28,7 +28,7 @@ public class InstantSkillInfo : A2X_PopupBase
 
         // With no parent given, depth comes from the nearest A2X_UI_Base above the tapped element.
         // If none is found, depth is left unchanged.
-        if (parent == null)
+        if (parent == null && clickedUi != null)
         {
             A2X_UI_Base p = UI_Utill.GetComponentToParent<A2X_UI_Base>(clickedUi.gameObject);
             if (p != null)
