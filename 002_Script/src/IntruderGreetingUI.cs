@@ -24,6 +24,7 @@ public class IntruderGreetingUI : MonoBehaviour
 		
 			m_IsAnimation = true;
 			this.gameObject.SetActive(true);
+			m_TweenPos.ResetToBeginning();
 			Show();
 		}
 	}
