@@ -59,7 +59,7 @@ public class InvenItem
             return ItemBase.GetPrice(((EquipInvenItem)this).Quality, GetStaticInfo().SalePrice);
         }
 
-        return m_Info.SalePrice;
+        return GetStaticInfo().SalePrice;
     }
 
 	public override string ToString() {
