@@ -288,7 +288,10 @@ public class LobbyScene : Scene
         bool isLobbyEnterRecv = false;
         ClientNet.webServer.REQ_LobbyEnter((rcode, data) => {
             if (rcode != 0)
+            {
+                isLobbyEnterRecv = true;
                 return;
+            }
 
             if (data.ContainsKey("account"))
                 PlayerHeros.Account.SetData(data.GetObject("account"));
@@ -348,7 +351,7 @@ public class LobbyScene : Scene
         AudioLive.UnloadClip("bgm_Login");
 
         // Same wait as on first entry: the rest of the reload needs the account data and the
-        // free-field info, and a failed lobby-enter reply leaves this loop waiting.
+        // free-field info; a failed lobby-enter reply also sets its flag.
         while (true)
         {
             if (false == isLobbyEnterRecv || false == isRecvFF)
@@ -390,7 +393,10 @@ public class LobbyScene : Scene
         bool isLobbyEnterRecv = false;
         ClientNet.webServer.REQ_LobbyEnter((rcode, data) => {
             if (rcode != 0)
+            {
+                isLobbyEnterRecv = true;
                 return;
+            }
 
             if (data.ContainsKey("account"))
                 PlayerHeros.Account.SetData(data.GetObject("account"));
@@ -478,7 +484,7 @@ public class LobbyScene : Scene
         AudioLive.UnloadClip("bgm_Login");
 
         // Waits until both the lobby-enter reply and the free-field info have arrived; a non-zero
-        // rcode from REQ_LobbyEnter never sets its flag, so this loop keeps waiting.
+        // rcode from REQ_LobbyEnter also sets its flag, so the setup can still finish.
         while (true)
         {
                 if (false == isLobbyEnterRecv || false == isRecvFF)
