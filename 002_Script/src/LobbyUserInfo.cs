@@ -12,7 +12,13 @@ public class LobbyUserInfo : MonoBehaviour
         m_IDLabel.text = PlayerHeros.Player.Status.NAME.ToString();
 
         ExpModifier(PlayerHeros.EXP);
+        PlayerHeros.ExpModifier -= ExpModifier;
         PlayerHeros.ExpModifier += ExpModifier;
+    }
+
+    private void OnDestroy()
+    {
+        PlayerHeros.ExpModifier -= ExpModifier;
     }
 
     public void ExpModifier(int exp)
