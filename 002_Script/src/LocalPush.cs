@@ -141,24 +141,24 @@ class LocalPush
 		}
 
         // Added to next_free_sec in the three draw reminders below; the night check uses
-        // next_free_sec without it.
+        // next_free_sec with it.
         int secondPay = 18000;
 
 		AccountInfo.FreeGacha gachaInfo = null;
 
         // Gacha
         gachaInfo = PlayerHeros.Account.GetFreeGachaInfo("Ally");
-        if (gachaInfo != null && gachaInfo.next_free_sec > 0 && isNightPush(gachaInfo.next_free_sec) == false)
+        if (gachaInfo != null && gachaInfo.next_free_sec > 0 && isNightPush(gachaInfo.next_free_sec + secondPay) == false)
         {
             LocalPush.SendNotification(201, gachaInfo.next_free_sec + secondPay, msgTitle, LM.Tr("KEY_FreeGachaMsgAlly"));
         }
         gachaInfo = PlayerHeros.Account.GetFreeGachaInfo("Weapon");
-        if (gachaInfo != null && gachaInfo.next_free_sec > 0 && isNightPush(gachaInfo.next_free_sec) == false)
+        if (gachaInfo != null && gachaInfo.next_free_sec > 0 && isNightPush(gachaInfo.next_free_sec + secondPay) == false)
         {
             LocalPush.SendNotification(202, gachaInfo.next_free_sec + secondPay, msgTitle, LM.Tr("KEY_FreeGachaMsgWeapon"));
         }
         gachaInfo = PlayerHeros.Account.GetFreeGachaInfo("Armor");
-        if (gachaInfo != null && gachaInfo.next_free_sec > 0 && isNightPush(gachaInfo.next_free_sec) == false)
+        if (gachaInfo != null && gachaInfo.next_free_sec > 0 && isNightPush(gachaInfo.next_free_sec + secondPay) == false)
         {
             LocalPush.SendNotification(203, gachaInfo.next_free_sec + secondPay, msgTitle, LM.Tr("KEY_FreeGachaMsgArmor"));
         }
