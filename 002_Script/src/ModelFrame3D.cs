@@ -33,6 +33,8 @@ public static float TextureRate = 1f;
 	// 원래 LayerMask
 	private int m_orgLayerMask = -1;
 
+	private RenderTexture m_renderTexture;
+
 	[ContextMenu("Test")]
 	public virtual void Test()
 	{
@@ -58,6 +60,14 @@ public static float TextureRate = 1f;
 	void OnDestroy()
 	{
 		Restore();
+		if (m_renderTexture != null)
+		{
+			if (m_cam != null)
+				m_cam.targetTexture = null;
+			m_renderTexture.Release();
+			Destroy(m_renderTexture);
+			m_renderTexture = null;
+		}
 		if (m_camRoot == null || m_cam == null)
 		{
 			A2X.LogError("m_camRoot == null || m_cam == null");
@@ -92,6 +102,7 @@ public static float TextureRate = 1f;
 			if (m_orgLayerMask != -1)
 			{
 				UI_Utill.ChangeLayerMask(m_model, m_orgLayerMask);
+				m_orgLayerMask = -1;
 			}
 
 		m_model = null;
@@ -121,6 +132,7 @@ public static float TextureRate = 1f;
 		{
 			RenderTexture TargetTexture     = new RenderTexture(w, h, 24);
 			TargetTexture.name = "ModelFrame3D";
+			m_renderTexture = TargetTexture;
 
 			m_profileTexture.mainTexture = TargetTexture;
 
@@ -180,7 +192,8 @@ public static float TextureRate = 1f;
 		if (changeLayer)
 		{
 		// 더이상 카메라 클리핑 면에서 벗어나지 않도록 레이어 마스크 변경
-		m_orgLayerMask = UI_Utill.GetLayerMask(m_model);
+		if (m_orgLayerMask == -1)
+			m_orgLayerMask = UI_Utill.GetLayerMask(m_model);
 		UI_Utill.ChangeLayerMask(m_model, "UI_3D_Obj");
 		}
 		else

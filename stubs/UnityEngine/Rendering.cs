@@ -121,6 +121,7 @@ namespace UnityEngine
 	public class RenderTexture : Texture
 	{
 		public RenderTexture(int width, int height, int depth) { this.width = width; this.height = height; }
+		public void Release() { }
 	}
 }
 
