@@ -182,7 +182,7 @@ public class MonsterGroup : BattleGroup
             else
             {
                 string skillId = attacker.m_CurrentAttack.ID;
-                // Non-rampage monsters reaching this branch are assumed to have a boss HP bar.
+                // Non-rampage monsters may have a boss HP bar that tracks skills by id.
                 BattleHP_Boss battleHP_Boss = battleHP as BattleHP_Boss;
 
                 MonsterEnemyInfo mInfo = GameData_EX<MonsterEnemyData, MonsterEnemyInfo>.GetData(attacker.Status.ID);
@@ -190,19 +190,26 @@ public class MonsterGroup : BattleGroup
                 {
                     CMonActiveSkill skill = attacker.m_CurrentAttack as CMonActiveSkill;
                     skill.ResetRepeatCount();
-                    battleHP_Boss.SetSkillTurnCount(skillId, skill.CurrentTurn);
+                    if (battleHP_Boss != null)
+                        battleHP_Boss.SetSkillTurnCount(skillId, skill.CurrentTurn);
+                    else
+                        battleHP.SetSkillTurnCount(skill.CurrentTurn);
                 }
                 // 프레임기법
                 else if (mInfo.FrameSkills.Find(skill => skill.SkillId == skillId) != null)
                 {
                     int next_turn_count = lattack.GetCurrentSkillTurn(skillId, current_turn_count + 1);
-                    battleHP_Boss.SetSkillTurnCount(skillId, next_turn_count + 1);
+                    if (battleHP_Boss != null)
+                        battleHP_Boss.SetSkillTurnCount(skillId, next_turn_count + 1);
+                    else
+                        battleHP.SetSkillTurnCount(next_turn_count + 1);
                 }
                 // 조건 기법 : 조건형일땐 다음 턴 정보를 알려주지 않음
                 else if (mInfo.TermsSkills.Find(skill => skill.SkillId == skillId) != null)
                 {
                     // Conditional skills have no known next turn, so their icon is removed.
-                    battleHP_Boss.RemoveSkillIcon(skillId);
+                    if (battleHP_Boss != null)
+                        battleHP_Boss.RemoveSkillIcon(skillId);
                 }
             }
         }
