@@ -10,6 +10,7 @@ public class OtherPlayerManager : MonoSingleton<OtherPlayerManager>
 	GameObject m_OtherPlayerGroup            = null;
 	Dictionary<string, OtherPlayer> m_OtherPlayers = new Dictionary<string, OtherPlayer>();
 	readonly List<OtherPlayer> m_SpawnWaitOthers = new List<OtherPlayer>();
+	bool m_IsLobbyUserLoading = false;
 
 	static bool isShowOther = true;
 
@@ -73,7 +74,7 @@ public class OtherPlayerManager : MonoSingleton<OtherPlayerManager>
 
 			if ( otherPlayer.last_move_time > fMoveTime )
 			{
-				A2X.Log( "plr=" + otherPlayer.Actor.Status.NAME + " ignore last_move_time=" + otherPlayer.last_move_time + " moveTime=" + fMoveTime );
+				A2X.Log( "plr=" + ( otherPlayer.Actor != null ? otherPlayer.Actor.Status.NAME : otherPlayer.usn ) + " ignore last_move_time=" + otherPlayer.last_move_time + " moveTime=" + fMoveTime );
 				return;
 			}
 			otherPlayer.MoveType = MovingTypes.MOVING_TARGET;
@@ -160,6 +161,7 @@ public class OtherPlayerManager : MonoSingleton<OtherPlayerManager>
 
 		// Stops pending load coroutines so none of them adds a player after the clear.
 		StopAllCoroutines();
+		m_IsLobbyUserLoading = false;
 		CreateOtherPlayerParent();
 		m_OtherPlayers.Clear();
 	}
@@ -180,6 +182,7 @@ public class OtherPlayerManager : MonoSingleton<OtherPlayerManager>
 		}
 
 		StopAllCoroutines();
+		m_IsLobbyUserLoading = false;
 		m_OtherPlayers.Clear();
 		LobbyUserLoadingInfo.LoadingUserInfoList.Clear();
 		CreateOtherPlayerParent();
@@ -811,6 +814,10 @@ public class OtherPlayerManager : MonoSingleton<OtherPlayerManager>
 
 	IEnumerator GetLobbyUserSequence( List<string> usn_list )
 	{
+		while ( m_IsLobbyUserLoading )
+			yield return null;
+		m_IsLobbyUserLoading = true;
+
 		UISlider slider = NGUIScene.AddChild("Prefabs/In_Asset/NGUI/_BaseObj/VoiceProgressBar").GetComponent<UISlider>();
 		UILabel  sliderLabel = slider.GetComponentInChildren<UILabel>();
 		slider.gameObject.AddComponent<UIPanel>().depth = 0;
@@ -902,6 +909,7 @@ public class OtherPlayerManager : MonoSingleton<OtherPlayerManager>
 		// The list is cleared once loading ends. LobbyOthersLoading waits for this list to empty
 		// before it starts its own loading.
 		LobbyUserLoadingInfo.LoadingUserInfoList.Clear();
+		m_IsLobbyUserLoading = false;
 		timeCheck.Print("load end lobby user!!");
 		yield return null;
 	}
@@ -1522,7 +1530,7 @@ public class OtherPlayerManager : MonoSingleton<OtherPlayerManager>
 	/// <summary>
 	/// Rebuilds the dictionary from the given list, matching by object id. Matched entries keep
 	/// their existing actors, and unmatched ones get new actors. Entries left in cur_list are
-	/// removed from the dictionary without their actors being destroyed here.
+	/// removed from the dictionary and their actors and labels are destroyed.
 	/// </summary>
 	public void ReloadFieldPlayer( fastJSON.JsonData data )
 	{
@@ -1567,6 +1575,19 @@ public class OtherPlayerManager : MonoSingleton<OtherPlayerManager>
 
 			// Add throws if two users in the data share a usn.
 			m_OtherPlayers.Add(op.usn, op);
+		}
+
+		foreach (FieldOtherPlayer leftOp in cur_list)
+		{
+			if (leftOp == null || leftOp.Actor == null)
+				continue;
+
+			if ( Tomb.Find(leftOp.Actor) != null )
+			{
+				Tomb.Remove( leftOp.Actor );
+			}
+			Label_Nickname.Remove( leftOp.Actor );
+			Destroy( leftOp.Actor.gameObject );
 		}
 	}
 }
