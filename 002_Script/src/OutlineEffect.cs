@@ -70,6 +70,7 @@ public class OutlineEffect : MonoBehaviour
 			for(int i = 0; i < mat.Count; i++){
 				mat[i].SetColor("_RimColor",new Color(s_color.r,s_color.g,s_color.b,s_color.a));
 			}
+			mat.Clear();
 		}
 	}
 }
