@@ -105,7 +105,8 @@ public class PartyAllySelectDialog : UnityEngine.MonoBehaviour
 
     private void OnClickIcon(CActor clickActor)
     {
-        // Only visible rows are searched, so an ally whose row is not on screen is not selected.
+        // Only visible rows are searched for the marker; OnUpdateItem places it when the row is drawn.
+        m_SelectAlly = clickActor;
         foreach (var item in m_ListView.CurList)
         {
             if (item.m_GameObject == null || item.m_GameObject.activeSelf == false)
