@@ -281,8 +281,7 @@ public class PartyGameManager : MonoSingleton<PartyGameManager>
         PartyFieldInfo finfo = PartyFieldData.GetData(m_PartyRoomData.party_field_id);
         PartyFieldInfo.FieldStep stepInfo = finfo.GetStep(m_PartyRoomData.difficulty);
 
-        // Each returned entry is matched back to a member by usn, so every usn in the reply must
-        // still be in the room.
+        // Each returned entry is matched back to a member by usn.
         ClientNet.webServer.REQ_ItemCount(usns, stepInfo.EntryItem.Id, (rcode2, data2) =>
         {
             if (rcode2 == 0)
@@ -302,8 +301,8 @@ public class PartyGameManager : MonoSingleton<PartyGameManager>
 
     /// <summary>
     /// Shows the entry-item warning when count is below the step's required amount. Example: with
-    /// an amount of 2, a count of 1 adds the tag and a count of 2 adds nothing. The usn must belong
-    /// to a member whose actor is already set.
+    /// an amount of 2, a count of 1 adds the tag and a count of 2 adds nothing. A usn of no member
+    /// (one who left meanwhile) is ignored; a member's actor must already be set.
     /// </summary>
     public void CheckEntryItemCount(string usn, int count)
     {
@@ -316,6 +315,8 @@ public class PartyGameManager : MonoSingleton<PartyGameManager>
         }
 
         PartyGamePlayer player = m_PartyRoomData.GetPlayer(usn);
+        if (player == null)
+            return;
         PartyRuneWarningTag.Create(player.PlayerActor);
     }
 
@@ -513,6 +514,9 @@ public class PartyGameManager : MonoSingleton<PartyGameManager>
         string newLeader_usn = player.GetString("usn");
 
         PartyGamePlayer newLeader = m_PartyRoomData.GetPlayer(newLeader_usn);
+        bool wasMyLeader = m_MyPartyGamePlayer != null && m_MyPartyGamePlayer.is_leader;
+        foreach (PartyGamePlayer p in m_PartyRoomData.players)
+            p.is_leader = false;
         newLeader.is_leader = true;
 
         PartyRoomData.leader_name = newLeader.nick_name;
@@ -526,6 +530,10 @@ public class PartyGameManager : MonoSingleton<PartyGameManager>
         if (newLeader.usn == UserAccount.USN && PartyRoomPanel.Instance)
         {
             PartyRoomPanel.Instance.SetLeader(true);
+        }
+        else if (wasMyLeader && PartyRoomPanel.Instance)
+        {
+            PartyRoomPanel.Instance.SetLeader(false);
         }
     }
 
@@ -609,8 +617,8 @@ public class PartyGameManager : MonoSingleton<PartyGameManager>
 
     /// <summary>
     /// Actors are created and bound to members synchronously, before any yield. Lookups by usn see
-    /// them right away. The heavier model build then runs one character at a time. Every returned
-    /// usn must match a member.
+    /// them right away. The heavier model build then runs one character at a time. A returned
+    /// usn that matches no member (one who left meanwhile) is dropped.
     /// </summary>
     IEnumerator CreatePlayers(JsonData data)
     {
@@ -622,6 +630,11 @@ public class PartyGameManager : MonoSingleton<PartyGameManager>
             COtherHero other = OtherPlayerManager.CreateOtherHero(player);
             other.transform.parent = transform;
             PartyGamePlayer partyPlayer = m_PartyRoomData.GetPlayer(other.Status.USN);
+            if (partyPlayer == null)
+            {
+                UnityEngine.Object.Destroy(other.gameObject);
+                continue;
+            }
             partyPlayer.PlayerActor = other;
             others.Add(other);
         }
