@@ -124,6 +124,8 @@ public class PartyMemberList : MonoBehaviour
 
             var otherPlayer = MonoSingleton<OtherPlayerManager>.instance.FindOtherPlayer(player.usn) as FieldOtherPlayer;
             var slot = GetSlot(player.usn);
+            if (slot == null)
+                continue;
 
             // After a battle, a member whose field actor is missing is shown as loading.
             if (fieldState == Dalsanex.Net.Constants.FieldState.BATTLE_END)
