@@ -712,7 +712,11 @@ public class PlayerControlManager : MonoSingleton<PlayerControlManager>
         if(direct)
         {
             if (MonoSingleton<PlayerControlManager>.instance.m_BattleCameraAnimtaionCoroutine != null)
+            {
                 MonoSingleton<PlayerControlManager>.instance.StopCoroutine(MonoSingleton<PlayerControlManager>.instance.m_BattleCameraAnimtaionCoroutine);
+                MonoSingleton<PlayerControlManager>.instance.m_BattleCameraAnimtaionCoroutine = null;
+                WaitPrgs.hide();
+            }
 
             // type must name a child of CamDummy; B_Camera and S_Camera are both placed on it.
             Transform pos = camDummy.transform.FindChild(type);
