@@ -1954,9 +1954,9 @@ public class PlayerGroup : BattleGroup
                 {
                     BattleCell.ShowTypes showType = BattleCell.ShowTypes.Buff;
                     float alpha = 0;
-                    // Any cell that holds a member, alive or dead, is drawn as Disable while
-                    // hovered. Only an empty cell is drawn as Buff.
-                    if (selectCell.Member != null)
+                    // Any cell that is empty or holds a living member is drawn as Disable while
+                    // hovered. Only a cell with a dead member is drawn as Buff.
+                    if (selectCell.Member == null || selectCell.Member.IsDied == false)
                     {
                         showType = BattleCell.ShowTypes.Disable;
                         alpha = BattleCell.UnusableAlpha;
