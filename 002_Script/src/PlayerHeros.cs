@@ -380,7 +380,14 @@ public class PlayerHeros : MonoSingleton<PlayerHeros>
 			recvPacket = false;
 			ClientNet.webServer.REQ_ItemList(type, page, (int rcode, JsonData data) =>
 			{
-				var items = data.GetObject("list");
+				var items = (data != null && data.ContainsKey("list")) ? data.GetObject("list") : null;
+				if(items == null)
+				{
+					A2X.LogError("REQ_ItemList " + type + " rcode : " + rcode);
+					page_max = 0;
+					recvPacket = true;
+					return;
+				}
 				var listCount = items.Count;
 				for(var i = 0; i < listCount; ++i)
 				{
