@@ -209,8 +209,8 @@ public class PlayerInventory : MonoSingleton<PlayerInventory> {
 
     public static bool IsOwnedItem(string subType, string id)
     {
-        // Only the armor list is checked for null here; the weapon and accessory lists are read as
-        // they stand.
+        // The armor list is checked for null here; the weapon and accessory lists are checked
+        // where they are read.
         if (OwnedArmorList == null) return false;
 
         if (subType == ItemTypes.Armor.ToString())
@@ -221,13 +221,13 @@ public class PlayerInventory : MonoSingleton<PlayerInventory> {
         }
         else if (subType == ItemTypes.Weapon.ToString())
         {
-            if (OwnedWeaponList.Contains(id)) return true;
+            if (OwnedWeaponList != null && OwnedWeaponList.Contains(id)) return true;
 
             if (PlayerInventory.GetItemByID(id) != null) return true;
         }
         else if (subType == ItemTypes.Accessory.ToString())
         {
-            if (OwnedAccessoryList.Contains(id)) return true;
+            if (OwnedAccessoryList != null && OwnedAccessoryList.Contains(id)) return true;
 
             if (PlayerInventory.GetItemByID(id) != null) return true;
         }
@@ -638,9 +638,9 @@ public class PlayerInventory : MonoSingleton<PlayerInventory> {
 	public static void Sort(string sort, List<InvenItem> lst = null)
 	{
 		if ( lst == null ) lst = InvenItemList;
-		// An unknown sort key gives a null comparison, which makes List.Sort use the default
-		// comparer.
-		lst.Sort(GetSortFunc(sort));
+		// An unknown sort key gives a null comparison and leaves the list in its order.
+		Comparison<InvenItem> comparison = GetSortFunc(sort);
+		if (comparison != null) lst.Sort(comparison);
 	}
 
 
