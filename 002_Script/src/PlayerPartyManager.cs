@@ -112,9 +112,9 @@ public class PlayerPartyManager : MonoSingleton<PlayerPartyManager>
 
 		if (loop)
 		{
-			if (index <= min)
+			if (index < min)
 				CurParty = max;
-			if (index >= max)
+			if (index > max)
 				CurParty = min;
 		}
 		else
