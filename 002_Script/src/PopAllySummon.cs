@@ -49,9 +49,9 @@ public class PopAllySummon : A2X_Full_Popup
 	// 업그레이드 실행.
 	public void OnClickUpgrade()
 	{
-		// The summon sequence runs only when the icon holds no ally info; otherwise the click does
+		// The summon sequence runs only when the icon holds ally info; otherwise the click does
 		// nothing.
-		if( m_icon.GetAllyInfo() == null )
+		if( m_icon.GetAllyInfo() != null )
 		{
 			// Fades this popup out over 0.8 seconds during the effect; the OK handler fades it
 			// back in before closing.
