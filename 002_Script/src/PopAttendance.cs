@@ -130,6 +130,12 @@ public class PopAttendance : A2X_PopupBase
         m_recvData = recvData;
 
         m_sInfo = EventAttendData.GetData(m_Info.AttendId);
+        if (m_sInfo == null)
+        {
+            A2X.LogError("출석 이벤트 데이터 없음: " + m_Info.AttendId);
+            Destroy(gameObject);
+            return;
+        }
 
         m_lblTitle.text = m_sInfo.Title;
 
