@@ -180,7 +180,7 @@ public class PopAttendanceEvent : A2X_PopupBase
 		m_List.Clear();
 		// Only the first card is used. A null server card lists every reward with no state, so
 		// none is stamped.
-		var r_cardEvent = m_recvData.cards[0];
+		var r_cardEvent = m_recvData.cards.Count > 0 ? m_recvData.cards[0] : null;
 		var card = m_sInfo.Cards[0];
 		for (int i = 0; i < card.Rewards.Count; i++)
 		{

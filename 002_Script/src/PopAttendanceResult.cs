@@ -22,7 +22,7 @@ public class PopAttendanceResult : A2X_PopupBase
 	public static PopAttendanceResult Pop(GameEventManager.DailyAttendMeta meta, RecvEvData recvData)
 	{
 		var sInfo = EventAttendData.GetData(meta.AttendId);
-		var r_cardEvent = recvData.cards[0];
+		var r_cardEvent = recvData.cards.Count > 0 ? recvData.cards[0] : null;
 
 		bool startpop = false;
 
