@@ -758,9 +758,10 @@ public class PopDebug : A2X_PopupBase
 		A2X.Log("Click " + lbl.text);
 		string method = lbl.text;
 		// Buttons are matched by checking whether the label contains a Func id, since toggle
-		// buttons show " On" or " Off" after their id. The first id found wins, so no id may be a
-		// substring of an earlier one. If nothing matches, func is null and the next line throws.
-		Func func = m_btnFuncList.Find((im) => { return method.Contains(im.id); });
+		// buttons show " On" or " Off" after their id. An exact id match, with or without that
+		// suffix, is preferred over a substring match. If nothing matches, func is null and the next line throws.
+		Func func = m_btnFuncList.Find((im) => { return method == im.id || method == im.id + " On" || method == im.id + " Off"; })
+			?? m_btnFuncList.Find((im) => { return method.Contains(im.id); });
 		// A toggle value of -1 marks a plain button. For a toggle, the flip happens before the
 		// handler runs, so isOn() inside the handler already sees the new state.
 		if (func.toggle != -1)
