@@ -540,7 +540,7 @@ public class PopExchangeShop : A2X_Full_Popup
         {
             float diffTime = Time.time - time;
             int incCount = GetIncCount(diffTime);
-            if (!isInc) incCount = -incCount;
+            if (!isInc) incCount = -Mathf.Min(incCount, m_nCount - 1);
 
             SetCount(m_nCount + incCount);
 
@@ -550,15 +550,15 @@ public class PopExchangeShop : A2X_Full_Popup
             {
                 MaterialItem fromInvenItem = PlayerInventory.GetItemByID(m_matInfoSelected.GiveMaterials[i].Id) as MaterialItem;
 
-                // These breaks leave only the inner for loop, not the while loop; the coroutine
-                // keeps ticking until released or until SetCount rejects a count.
+                // A missing item only leaves the inner for loop; reaching a material's limit or the
+                // floor of 1 ends the coroutine.
                 if (fromInvenItem == null) break;
 
                 int maxCount = fromInvenItem.Count / m_matInfoSelected.GiveMaterials[i].Amount;
 
                 if (m_nCount >= maxCount || m_nCount <= 1)
                 {
-                    break;
+                    yield break;
                 }
             }
 
