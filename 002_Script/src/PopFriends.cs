@@ -282,6 +282,7 @@ public class PopFriends : A2X_PopupBase
         UI_Tweener.TweenAlpha(m_OverlapMessage.gameObject, 1.0f, 1.0f, 0.0f, () =>
         {
             m_OverlapMessage.gameObject.SetActive(false);
+            m_OverlapMessage.alpha = 1.0f;
         });
     }
 
