@@ -1165,8 +1165,8 @@ public class PopGacha : A2X_Full_Popup
 		JsonData recvData2 = null;
 
 		// This second request reloads the step-up progress after a successful pull, so the next
-		// price shown uses the new stage. If it fails, the coroutine ends here before any reveal,
-		// even though the pull itself succeeded.
+		// price shown uses the new stage. If it fails, the previous step list is kept and the
+		// reveal still plays, since the pull itself succeeded.
 		ClientNet.webServer.REQ_ShopGachaStep((rcode1, data1)=>{
 
 			recvCode2 = rcode1;
@@ -1176,22 +1176,20 @@ public class PopGacha : A2X_Full_Popup
 		while(recvCode2 == -1)
 			yield return null;
 		
-		if(recvCode2 != 0)
+		if(recvCode2 == 0)
 		{
-			yield break;
-		}
-
-		//천장 데이타 매핑
-		GachaStepList.Clear();
-		JsonData jdGachaStep = recvData2.GetObject("gacha_step");
-		for(int i=0; i<jdGachaStep.Count; ++i)
-		{
-			JsonData jd = (JsonData)jdGachaStep[i];
-			
-			GachaStep step = new GachaStep();
-			jd.FillObject(step);
-			
-			GachaStepList.Add(step);
+			//천장 데이타 매핑
+			GachaStepList.Clear();
+			JsonData jdGachaStep = recvData2.GetObject("gacha_step");
+			for(int i=0; i<jdGachaStep.Count; ++i)
+			{
+				JsonData jd = (JsonData)jdGachaStep[i];
+				
+				GachaStep step = new GachaStep();
+				jd.FillObject(step);
+				
+				GachaStepList.Add(step);
+			}
 		}
 		
 		//Get Gacha Array
