@@ -136,9 +136,9 @@ public class PopItemGetList : A2X_PopupBase
             if (free_crystal != 0)
             {
                 BaseIcon icon = AddIcon(iconList, "crystal", free_crystal); // 보너스 보석
-                // AddIcon returns null when the count is zero or less, so a negative free crystal
-                // delta never reaches this line.
-                if (m_addFreeCrystalRibbon == true)
+                // AddIcon returns null when the count is zero or less, so the ribbon is added
+                // only when an icon was made.
+                if (m_addFreeCrystalRibbon == true && icon != null)
                     BaseIcon.AddRibbone(icon.gameObject, "bonus");
             }
 
