@@ -315,10 +315,10 @@ namespace Tests
 		public void InventoryTabsLockSaleAndTrade()
 		{
 			string uid = null;
-			SignInWith(a => { a.Gold = 1000; uid = Add(a, "Weapon", "w_archer_1"); Add(a, "Material", "upgrade_stone_1", 7); });
+			SignInWith(a => { a.Gold = 1400; uid = Add(a, "Weapon", "w_archer_1"); Add(a, "Material", "upgrade_stone_1", 9); });	// 400 gold and two stones for the upgrade
 			var weapon = (EquipInvenItem)PlayerInventory.GetItemByUID(uid);
 			EquipInvenItem worn = PlayerHeros.Player.GetEquipedItem(EquipSlot.Armor_Body);
-			int stones = Count("upgrade_stone_1"), books = Count("skill_book_1");
+			int books = Count("skill_book_1");
 			Lobby().OnBtnInven();
 			PopInvenItemList inven = Opened<PopInvenItemList>("the inventory");
 			Func<InvenItem, bool> soul = i => (i.GetStaticInfo() as MaterialInfo)?.SubType.EndsWith("Soulstone") == true;
@@ -329,6 +329,17 @@ namespace Tests
 				Tab(inven.transform.Find(tab));
 				Assert.Equal(PlayerInventory.InvenItemList.Count(kind), inven.m_itemList.GetItemCount());
 			}
+
+			// The weapon upgraded from its icon here, with no hero detail open: the forge's result opens.
+			Slot(inven.m_itemList, weapon).SendMessage("OnClick");
+			Opened<PopEquipItemInfo>("the weapon", p => p.m_item == weapon).OnClickReinforce();
+			PopItemReinforce reinforce = Opened<PopItemReinforce>("the upgrade");
+			reinforce.OnClickUpgrade();
+			m_Host.Until(() => weapon.ItemLv == 2, "the upgrade");
+			ResultAfterClip<PopItemReinforceResult>(() => ForgeScene.Instance?.m_Animator);
+			reinforce.OnClosePopup();
+			m_Host.Until(() => reinforce == null && !AutoFade.isFading, "the upgrade closed");
+			int stones = Count("upgrade_stone_1");
 
 			// A worn or a locked item is not sold (its sale button greyed; pressed anyway, the sale is refused and the item kept).
 			Action refused = () =>

@@ -36,6 +36,8 @@ public class PopItemReinforce : A2X_Full_Popup
     {
         ClientNet.webServer.REQ_ItemCheckUpgrade(itm.UID, (int rcode, JsonData data)=>
             {
+                if (rcode != 0)
+                    return;
                 A2X_Full_Popup.AddFullUI<PopItemReinforce>("Prefabs/In_Asset/NGUI/PartyManager/PopItemReinforce", (pop) =>
                 {
                     ForgeScene.ExistCheckAndAction(()=>
@@ -209,7 +211,8 @@ public class PopItemReinforce : A2X_Full_Popup
                     // and values 1, 2 and 3 get distinct log lines.
                     int lvGap = (afterLv - beforeLv);
 
-                    PopMyDetailInfo.m_Instance.m_EquipInfo.Refresh(false);
+                    if (PopMyDetailInfo.m_Instance)
+                        PopMyDetailInfo.m_Instance.m_EquipInfo.Refresh(false);
 
                     UI_Tweener.TweenAlpha(gameObject, 0.8f, 1, 0);
                     
