@@ -54,6 +54,8 @@ public class PopMyDetailInfo : A2X_Full_Popup
         System.Action on_Open = () =>
         {
             m_Instance.DisableOtherDialog();
+            if (m_Instance.m_DetailInfoActor != null)
+                m_Instance.m_DetailInfoActor.SetActive(false);
             // Clearing the actor first makes SetActor take its first-show path and rebuild the
             // hero list for the new actor.
             m_Instance.m_DetailInfoActor = null;
