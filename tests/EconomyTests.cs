@@ -268,6 +268,13 @@ namespace Tests
 			PopMyDetailInfo detail = Detail();
 			detail.OnOpenTeamSetting();
 			PopMyInfoTeamSetting setting = Opened<PopMyInfoTeamSetting>("the team setting");
+			setting.OnClickNextTeam();
+			m_Host.Until(() => PlayerHeros.partyGroup.Index != PlayerHeros.Account.group_num && !WaitPrgs.isShow(), "the next team");
+			// The ally's card in the list opens its detail, the team chosen saved first; back in the same setting, a second change.
+			Enumerable.Range(0, setting.m_TeamList.GetItemCount()).Select(i => Row(setting.m_TeamList, i)).First(r => r.GetComponent<IllustIcon>().GetActor() == ally).SendMessage("OnClick");
+			m_Host.Until(() => detail.Actor == ally && !AutoFade.isFading, "the ally's detail");
+			detail.OnOpenTeamSetting();
+			m_Host.Until(() => setting.gameObject.activeInHierarchy && !AutoFade.isFading, "the team setting again");
 			setting.OnClickAutoSetUpTeam();
 			setting.OnClosePopup();	// the team is sent as it leaves
 			m_Host.Until(() => PlayerHeros.partyGroup.Members.Contains(ally), "the team change");

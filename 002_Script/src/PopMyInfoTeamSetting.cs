@@ -557,13 +557,13 @@ public class PopMyInfoTeamSetting : A2X_Full_Popup
 
 		ClientNet.webServer.REQ_GroupChange(group, (rcode, json) =>
 		{
-			// Local state changes only on OK. After this, the live group and the sent group share
-			// one Members array.
+			// Local state changes only on OK. After this, the live group holds its own copy of the
+			// sent Members array.
 			if (rcode == (int)Errors.OK)
 			{
 				PlayerHeros.Account.group_num = group.Index;
 
-				PlayerHeros.partyGroup.Members = group.Members;
+				PlayerHeros.partyGroup.Members = (CAlly[])group.Members.Clone();
 
 				PlayerHeros.Player.SetAllyModel(group.viewer_id, false);
 
