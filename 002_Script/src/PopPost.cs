@@ -85,6 +85,7 @@ public class PopPost : A2X_PopupBase {
 		fastJSON.JsonData lastRecv = null;
 
 		bool isRecv = false;
+		bool isFail = false;
 
 		while( true )
 		{
@@ -92,6 +93,8 @@ public class PopPost : A2X_PopupBase {
 
 			ClientNet.webServer.REQ_MailList(page, m_limit, delegate(int rcode, fastJSON.JsonData data){
 				if(rcode != 0) {
+					isFail = true;
+					isRecv = true;
 					return;
 				}
 
@@ -115,6 +118,11 @@ public class PopPost : A2X_PopupBase {
 
 			while( ! isRecv )
 				yield return null;	// 수신완료될때까지 대기
+
+			if( isFail ) {
+				WaitPrgs.hide();
+				yield break;
+			}
 
 
 			// 마지막 채우기가 끝났으면, 다 가져왔으면
@@ -430,18 +438,22 @@ public class PopPost : A2X_PopupBase {
 		List<fastJSON.JsonData> recvList = new List<fastJSON.JsonData>();
 
 		bool isRecv = false;
+		bool isFail = false;
 
 		while(true)
 		{
 			isRecv = false;
 
-			// Only a successful reply sets isRecv. Until then the loop below keeps waiting and
+			// Any reply sets isRecv. Until then the loop below keeps waiting and
 			// sends no further request.
 			ClientNet.webServer.REQ_MailReceiveAll(offset, m_limit, delegate(int rcode, fastJSON.JsonData data) 
 			{
 				// 없으면 나감
-				if(rcode != 0) 
+				if(rcode != 0) {
+					isFail = true;
+					isRecv = true;
 					return;
+				}
 
 
 				// The next offset comes from the server, not from offset + m_limit. Claimed mails
@@ -455,6 +467,9 @@ public class PopPost : A2X_PopupBase {
 
 			while( ! isRecv)
 				yield return null;	// 수신완료될때까지 대기
+
+			if( isFail )
+				break;
 
 			// 마지막 채우기
 			fastJSON.JsonData lastRecv = recvList[recvList.Count-1];
@@ -471,6 +486,8 @@ public class PopPost : A2X_PopupBase {
 		WaitPrgs.hide();
 
 		// 가져온 아이템리스트와 개수출력  및 획득금출력.
+		if( recvList.Count == 0 )
+			yield break;
 		yield return StartCoroutine(RecvAll(recvList));
 	}
 
