@@ -192,6 +192,7 @@ public class PopQuest : A2X_Full_Popup
             return;
 
         // The event tab has no chapter selection, so the remembered chapter is cleared.
+        var prevChapter = lastChapter;
         lastChapter = string.Empty;
         m_ScenarioTab.gameObject.GetComponent<BoxCollider>().enabled = true;
         m_EventTab.gameObject.GetComponent<BoxCollider>().enabled = false;
@@ -214,7 +215,7 @@ public class PopQuest : A2X_Full_Popup
             var data = GameData_EX<QuestChapterData, QuestChapterInfo>.GetData("Event");
             ShowSceneList();
             m_sceneList.setData(data);
-            if (lastChapter == "Event" && !lastScene.IsNullOrEmpty())
+            if (prevChapter == "Event" && !lastScene.IsNullOrEmpty())
             {
                 SetQuestList(data, lastScene);
             }
