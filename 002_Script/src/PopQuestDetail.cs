@@ -640,11 +640,14 @@ public class PopQuestDetail : A2X_PopupBase
 		m_lblSkillName.text = info.GetLvInfo().Name;
 		m_skillIcon.SetSkill(info);
 		
-		// The start button is re-enabled here whenever the team qualifies, which also overrides
-		// the disable applied in SetData for too few entry items.
+		// The start button is re-enabled here only when the team qualifies and enough entry
+		// items are held.
 		if( RequireTeamInfo.isPlayableGroup(m_info.RequireTeam, curParty))
 		{
-			UI_Utill.ButtonEnable(m_btnStart,true,new Color32(205,185,105,255));
+			if( HasEntryItems() )
+				UI_Utill.ButtonEnable(m_btnStart,true,new Color32(205,185,105,255));
+			else
+				UI_Utill.ButtonEnable(m_btnStart,false,Color.gray);
 			m_sprCantQuest.gameObject.SetActive(false);
 		}
 		else
@@ -660,6 +663,14 @@ public class PopQuestDetail : A2X_PopupBase
 		}
 		
 		
+	}
+
+	private bool HasEntryItems()
+	{
+		if(StringExtension.IsNullOrEmpty(m_info.EntryItem.Id)) return true;
+		MaterialItem matItem = (MaterialItem)PlayerInventory.GetItemByID(m_info.EntryItem.Id);
+		int curMatCount = matItem != null ? matItem.Count : 0;
+		return curMatCount >= m_info.EntryItem.Amount;
 	}
 
 	class MonInfo
