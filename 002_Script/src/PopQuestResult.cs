@@ -215,7 +215,7 @@ public class PopQuestResult : PopResultBase
         List<RewardInfo> lst = null;
         // Must run before m_progressQuestInfo is replaced. success_count is still the pre-clear
         // value here, so the first-reward choice depends on that order.
-        if (pqInfo.success_count == 1)
+        if (pqInfo.success_count == 0)
         {
             lst = qInfo.FirstRewards;
         }
