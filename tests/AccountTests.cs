@@ -227,8 +227,8 @@ namespace Tests
 
 				m_Host.Web.Block = null;
 				foreach (PopTitleMsgBox box in boxes)
-					box.OnOK();		// on the Login scene: the social sign-in is cleared, sending resumes
-				Assert.False(WebServer.isServerStop);
+					box.OnClosePopup();	// the back key, an OK-only box's OK: on the Login scene the social sign-in is cleared, sending resumes
+				Assert.False(WebServer.isServerStop, "sending still stopped: the box's OK did not run");
 				m_Host.UntilLobby(LoginScene.Instance.m_LoginPanel.OnClick_TouchScreen, "the Lobby");
 			}
 			finally { m_Host.Web.Block = null; WebServer.isServerStop = false; }

@@ -304,7 +304,11 @@ public class PopTitleMsgBox : A2X_PopupBase
 		if(!_btnClose.gameObject.activeSelf)
 			return;
 
-		if(MT_OK_CANCEL == _type || MT_OK == _type)
+		if(MT_OK == _type)
+		{
+			OnOK();
+		}
+		else if(MT_OK_CANCEL == _type)
 		{
 			OnCancel();
 		}
