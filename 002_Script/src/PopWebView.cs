@@ -130,7 +130,8 @@ public class PopWebView : A2X_PopupBase
 		if(message.path == "close")
 		{
 			OnClosePopup();
-			// Cleared after closing so OnDestroy skips destroying the view.
+			// Destroyed and cleared here so OnDestroy does not destroy the view again.
+			Destroy(m_webView);
 			m_webView = null;
 		}
 		
