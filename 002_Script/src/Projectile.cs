@@ -62,8 +62,8 @@ public class Projectile : MonoBehaviour {
 
         from = attacker.GetDummy("body").position;
 
-        // When keyInfo is null this line throws, since the log above does not return.
-        string dummy = keyInfo.Dummy;
+        // When keyInfo is null the shot aims at the target's body dummy instead.
+        string dummy = keyInfo != null ? keyInfo.Dummy : "body";
 
         CreateInstance(attacker, targetCell, dummy);
 
