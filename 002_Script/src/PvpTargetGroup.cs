@@ -214,8 +214,8 @@ public class PvpTargetGroup : BattleGroup {
             else
             {
                 var skillId = attacker.m_CurrentAttack.ID;
-                // Non-boss monsters here are expected to have a BattleHP_Boss bar. Any other bar
-                // type gives null for the calls below.
+                // Non-boss monsters may have a BattleHP_Boss bar or a plain bar. A plain bar takes
+                // a single counter.
                 var bossHp = hp as BattleHP_Boss;
 
                 var mInfo = GameData_EX<MonsterEnemyData, MonsterEnemyInfo>.GetData(attacker.Status.ID);
@@ -225,18 +225,25 @@ public class PvpTargetGroup : BattleGroup {
                     var skill = attacker.m_CurrentAttack as CMonActiveSkill;
                     skill.ResetRepeatCount();
 
-                    bossHp.SetSkillTurnCount(skillId, skill.CurrentTurn);
+                    if (bossHp != null)
+                        bossHp.SetSkillTurnCount(skillId, skill.CurrentTurn);
+                    else
+                        hp.SetSkillTurnCount(skill.CurrentTurn);
                 }
                 else if (mInfo.FrameSkills.Find(skill => skill.SkillId == skillId) != null)
                 {
                     int skillturn = mon.GetCurrentSkillTurn(skillId, battleTurn + 1);
-                    bossHp.SetSkillTurnCount(skillId, skillturn + 1);
+                    if (bossHp != null)
+                        bossHp.SetSkillTurnCount(skillId, skillturn + 1);
+                    else
+                        hp.SetSkillTurnCount(skillturn + 1);
                 }
                 else if (mInfo.TermsSkills.Find(skill => skill.SkillId == skillId) != null)
                 {
                     // A terms skill has no turn counter, so its icon is removed once it has been
                     // used.
-                    bossHp.RemoveSkillIcon(skillId);
+                    if (bossHp != null)
+                        bossHp.RemoveSkillIcon(skillId);
                 }
             }
         }
