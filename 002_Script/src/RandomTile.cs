@@ -517,6 +517,8 @@ public class RandomTile : MonoBehaviour
 	public void RespawnMob(JsonData aMob)
 	{
 		FieldMonsterData monData = CreateMob(aMob);
+		if (monData == null)
+			return;
 	
 		Vector3 pos = Utils.JsonToVector3(aMob.GetObject("pos"));
 		pos = ActorMoveController.CalibratePositionOnNavMesh(pos);
@@ -555,8 +557,12 @@ public class RandomTile : MonoBehaviour
 	public void RespawnItem(JsonData aData)
 	{
 		FieldItemDropData itemData = CreateFieldItemDropData(aData);
+		if (!m_ItemDummy.ContainsKey(itemData.index))
+			return;
 		Transform itemDummy = m_ItemDummy[itemData.index];
 		GameObject obj = CreateItemObject( itemData.type);
+		if (obj == null)
+			return;
 		itemData.go = obj;
 
 		Transform objTr = itemDummy;
@@ -802,10 +808,14 @@ public class RandomTile : MonoBehaviour
 			FieldItemDropData itemBB = OrigList.Find( item => item.index == nIndex );
 			if ( itemBB == null )
 			{
+				if ( !m_ItemDummy.ContainsKey(nIndex) )
+					continue;
 				itemBB = CreateFieldItemDropData(aData);
 				
 				//박스, 재료를 불러와서 이동.
 				GameObject obj = CreateItemObject(itemBB.type);
+				if ( obj == null )
+					continue;
 				
 				Transform itemDummy = m_ItemDummy[nIndex];
 				Transform objTr = itemDummy;
@@ -852,6 +862,8 @@ public class RandomTile : MonoBehaviour
 			{
 				//없으면 새로 만든다.				
 				monster = CreateMob(aMob);
+				if ( monster == null )
+					continue;
 			}
 			else
 			{
