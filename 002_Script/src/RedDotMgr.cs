@@ -749,8 +749,8 @@ public class RedDotMgr : MonoSingleton<RedDotMgr>
         if (i == GameData<MaterialData, MaterialInfo>.InfoList.Count)
             return false;
 
-        // In deck mode this tests equipability, while full-party mode tests for an ally below max
-        // level.
+        // In deck mode this tests the party members, while full-party mode tests every ally, for
+        // one below max level.
         if (deck)
         {//덱에 있는 아군수만큼 검사한다.
             for (i = 0; i < PlayerHeros.partyGroup.Members.Length; ++i)
@@ -759,7 +759,7 @@ public class RedDotMgr : MonoSingleton<RedDotMgr>
                 if (alCh == null)
                     continue;
 
-                if (IsCanEquip(alCh))
+                if (!LevelExpData.isMaxLv(alCh.Status.LV))
                     return true;
             }
         }
