@@ -68,6 +68,8 @@ public class SkillInfoBase : MonoBehaviour
 		// label is hidden so the card shows as a normal skill.
 		m_teamSkillInfo = skillInfo;
 		var data = skillInfo.GetLevelEffect(lv);
+		m_lblTitle.gameObject.SetActive(true);
+		m_lblDesc.gameObject.SetActive(true);
 		m_lblTitle.text = data.Name;
 		m_lblDesc.text = data.Desc;
 
