@@ -158,6 +158,7 @@ public class SliderImageList : MonoBehaviour
 
         m_Prev = prev;
         m_Curr = curr;
+        m_Next = null;
 
         float value = 0;
         while (true)
@@ -189,6 +190,7 @@ public class SliderImageList : MonoBehaviour
 
         m_Next = next;
         m_Curr = curr;
+        m_Prev = null;
 
         float value = 0;
         while (true)
