@@ -66,6 +66,8 @@ public class SocialAuth_GooglePlay : MonoBehaviour, SocialAuthInterface
         A2X.Log("★★SocialAuth_GooglePlay - LogOut");
 
         PlayGamesPlatform.Instance.SignOut();
+
+        if (onResult != null) onResult(0, "Logout Success");
     }
 
     public void Login(Action<int, object> onResult)
