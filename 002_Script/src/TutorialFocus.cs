@@ -30,6 +30,7 @@ public class TutorialFocus : A2X_UI_Base
     private GameObject m_Original = null;
     private UIButton m_OriginalBtn = null;
     private Transform m_OriginalParent = null;
+    private Dictionary<UILabel, float> m_DescBaseX = new Dictionary<UILabel, float>();
 
     /// <summary>
     /// Cleared in OnDestroy, so the next Get() builds a fresh overlay from the prefab.
@@ -80,6 +81,7 @@ public class TutorialFocus : A2X_UI_Base
             }
             m_Original = null;
             m_OriginalBtn = null;
+            m_OriginalParent = null;
         }
     }
 
@@ -120,7 +122,7 @@ public class TutorialFocus : A2X_UI_Base
 
         // A long press only returns the target to its parent. The hooks and m_Original stay in
         // place until a normal click.
-        if (m_Original)
+        if (m_Original && m_OriginalParent != null)
         {
             m_Original.transform.parent = m_OriginalParent;
         }
@@ -137,6 +139,7 @@ public class TutorialFocus : A2X_UI_Base
     /// </summary>
     public void SetFocusOld(GameObject kObj,float yOffset = 0)
     {
+        m_3dFocusTarget = null;
         m_Original = kObj;
 
         var pos = UI_Utill.GetCenter(m_Original);
@@ -215,6 +218,7 @@ public class TutorialFocus : A2X_UI_Base
     /// </summary>
     public void SetFocus(GameObject kObj, float yOffset = 0)
     {
+        m_3dFocusTarget = null;
         m_Original = kObj;
 
         var pos = UI_Utill.GetCenter(m_Original);
@@ -275,6 +279,7 @@ public class TutorialFocus : A2X_UI_Base
     /// </summary>
     public void SetFocus(Vector3 nguiPos, float yOffset = 0)
     {
+        m_3dFocusTarget = null;
         gameObject.SetActive(true);
 
         SetDimmed(false);
@@ -296,6 +301,8 @@ public class TutorialFocus : A2X_UI_Base
     /// </summary>
     public UIPanel SetFocus(UIWidget wg)
     {
+        m_3dFocusTarget = null;
+        m_Original = wg.gameObject;
         gameObject.SetActive(true);
 
         SetDimmed(true);
@@ -462,7 +469,14 @@ public class TutorialFocus : A2X_UI_Base
                 float limitL = newPos.x - descX - protect;
 
 
+                float baseX;
+                if (!m_DescBaseX.TryGetValue(lbl, out baseX))
+                {
+                    baseX = lbl.transform.localPosition.x;
+                    m_DescBaseX[lbl] = baseX;
+                }
                 Vector3 localPos = lbl.transform.localPosition;
+                localPos.x = baseX;
 
                 if (limitR > SIDE)
                 {
