@@ -1076,8 +1076,9 @@ public class TutorialManager : MonoSingleton<TutorialManager>
                 }
                 else
                 {
-                    // If no quest NPC exists, the whole tutorial ends here. curType is not reset
+                    // If no quest NPC exists, the whole tutorial ends here. curType is reset
                     // and nothing is saved.
+                    TutorialManager.curType = 0;
                     yield break;
                 }
             }
