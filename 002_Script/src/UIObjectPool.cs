@@ -166,8 +166,8 @@ public class UIObjectPoolPanel<LIST_CLASS, LIST_UI> : MonoBehaviour where LIST_U
 		int getCount = m_ObjectList.Count;
 		int nRange = m_UIObjectPool.CutRange;
 		// Items left below the last row. With 50 items, last index 45 and CutRange 10 this gives
-		// 5, so 5 rows move.
-		int nLast = m_ObjectListTarget.Count - m_ObjectList[getCount - 1].m_Idx;
+		// 4, so 4 rows move.
+		int nLast = m_ObjectListTarget.Count - m_ObjectList[getCount - 1].m_Idx - 1;
 
 		if (nLast < m_UIObjectPool.CutRange)
 		{
