@@ -146,8 +146,8 @@ public class UI_Tweener : UnityEngine.Object
         TweenPosition tween = UITweener.Begin<TweenPosition>(_go, duration);
         tween.method = method;
         // The object is moved to from before reading it back, so the tween starts exactly there.
-        go.transform.position = from;
-        tween.from = go.transform.position;
+        go.transform.localPosition = from;
+        tween.from = go.transform.localPosition;
         tween.to = to;
 
         _OnTweenEnd = OnEnd;
