@@ -189,7 +189,7 @@ public class UserGoodsInfo : MonoBehaviour
 
     /// <summary>
     /// Stops live gold updates and buffers the values; PopGoldAction applies them later. Live
-    /// updates resume when the count-up in CountingGold ends.
+    /// updates resume in PopGoldAction, or when the count-up in CountingGold ends.
     /// </summary>
     public void PushGoldAction(int nGold)
     {
@@ -207,8 +207,14 @@ public class UserGoodsInfo : MonoBehaviour
 
         if (m_GoldAction.Count > 0)
         {
-            SetGold(m_GoldAction.Dequeue());
+            int nGold = m_GoldAction.Dequeue();
+            SetGold(nGold);
+            // A rise subscribes again when the count-up in CountingGold ends.
+            if (nGold > prevGold) return;
         }
+
+        PlayerHeros.GoldModifier -= SetGold;
+        PlayerHeros.GoldModifier += SetGold;
     }
 
     public void SetGold(int nGold)
