@@ -96,7 +96,10 @@ public class WaitPrgs : MonoBehaviour
     public static void Clear()
     {
         _popCount = 0;
-        _instance.FadeOut();
+        if (_instance != null)
+        {
+            _instance.FadeOut();
+        }
         _popCount = 0;
         ms_showDimmed = false;
         ms_showRotate = false;
