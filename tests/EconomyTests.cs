@@ -121,8 +121,12 @@ namespace Tests
 			PopMyDetailInfo detail = Detail();
 			Tab(detail.m_GrowUpToggle);
 			GrowUpSlot slot = detail.m_GrowUpList.m_ListView.GetItem(0).GetComponent<GrowUpSlot>();
+			slot.On_Click();	// three quick taps: the first one's grow alone is sent
+			slot.On_Click();
 			slot.On_Click();
 			m_Host.Until(() => hero.Status.EXP != exp, "the growth");
+			Frames();	// any other reply
+			Assert.Null(UnityEngine.Object.FindObjectOfType<PopTitleMsgBox>());	// no second grow sent, to be refused for gold
 
 			Assert.Equal(1, PlayerHeros.Level);
 			Assert.Equal(LevelExpData.GetData(2).MinExp - 1, hero.Status.EXP);	// one exp short of passing the account's level
@@ -133,7 +137,10 @@ namespace Tests
 			Assert.Equal(LevelExpData.GetData(2).MinExp - 1, hero.Status.EXP);
 			Assert.Equal(potions - 1, Count("exp_potion_1"));
 			lock (m_Host.Web.StateLock)
+			{
 				Assert.Equal(500, Server.Gold);
+				Assert.Equal(potions - 1, Server.MaterialCount("exp_potion_1"));
+			}
 		}
 
 		[Fact]
@@ -261,6 +268,13 @@ namespace Tests
 			PopMyDetailInfo detail = Detail();
 			detail.OnOpenTeamSetting();
 			PopMyInfoTeamSetting setting = Opened<PopMyInfoTeamSetting>("the team setting");
+			setting.OnClickNextTeam();
+			m_Host.Until(() => PlayerHeros.partyGroup.Index != PlayerHeros.Account.group_num && !WaitPrgs.isShow(), "the next team");
+			// The ally's card in the list opens its detail, the team chosen saved first; back in the same setting, a second change.
+			Enumerable.Range(0, setting.m_TeamList.GetItemCount()).Select(i => Row(setting.m_TeamList, i)).First(r => r.GetComponent<IllustIcon>().GetActor() == ally).SendMessage("OnClick");
+			m_Host.Until(() => detail.Actor == ally && !AutoFade.isFading, "the ally's detail");
+			detail.OnOpenTeamSetting();
+			m_Host.Until(() => setting.gameObject.activeInHierarchy && !AutoFade.isFading, "the team setting again");
 			setting.OnClickAutoSetUpTeam();
 			setting.OnClosePopup();	// the team is sent as it leaves
 			m_Host.Until(() => PlayerHeros.partyGroup.Members.Contains(ally), "the team change");
@@ -308,10 +322,10 @@ namespace Tests
 		public void InventoryTabsLockSaleAndTrade()
 		{
 			string uid = null;
-			SignInWith(a => { a.Gold = 1000; uid = Add(a, "Weapon", "w_archer_1"); Add(a, "Material", "upgrade_stone_1", 7); });
+			SignInWith(a => { a.Gold = 1400; uid = Add(a, "Weapon", "w_archer_1"); Add(a, "Material", "upgrade_stone_1", 9); });	// 400 gold and two stones for the upgrade
 			var weapon = (EquipInvenItem)PlayerInventory.GetItemByUID(uid);
 			EquipInvenItem worn = PlayerHeros.Player.GetEquipedItem(EquipSlot.Armor_Body);
-			int stones = Count("upgrade_stone_1"), books = Count("skill_book_1");
+			int books = Count("skill_book_1");
 			Lobby().OnBtnInven();
 			PopInvenItemList inven = Opened<PopInvenItemList>("the inventory");
 			Func<InvenItem, bool> soul = i => (i.GetStaticInfo() as MaterialInfo)?.SubType.EndsWith("Soulstone") == true;
@@ -322,6 +336,17 @@ namespace Tests
 				Tab(inven.transform.Find(tab));
 				Assert.Equal(PlayerInventory.InvenItemList.Count(kind), inven.m_itemList.GetItemCount());
 			}
+
+			// The weapon upgraded from its icon here, with no hero detail open: the forge's result opens.
+			Slot(inven.m_itemList, weapon).SendMessage("OnClick");
+			Opened<PopEquipItemInfo>("the weapon", p => p.m_item == weapon).OnClickReinforce();
+			PopItemReinforce reinforce = Opened<PopItemReinforce>("the upgrade");
+			reinforce.OnClickUpgrade();
+			m_Host.Until(() => weapon.ItemLv == 2, "the upgrade");
+			ResultAfterClip<PopItemReinforceResult>(() => ForgeScene.Instance?.m_Animator);
+			reinforce.OnClosePopup();
+			m_Host.Until(() => reinforce == null && !AutoFade.isFading, "the upgrade closed");
+			int stones = Count("upgrade_stone_1");
 
 			// A worn or a locked item is not sold (its sale button greyed; pressed anyway, the sale is refused and the item kept).
 			Action refused = () =>

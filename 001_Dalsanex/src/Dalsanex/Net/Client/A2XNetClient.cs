@@ -269,6 +269,7 @@ namespace Dalsanex.Net.Client
             if (m_bAppExit)
                 throw new NetException("app exit!!!");
 
+            m_bClosed = false;
             m_Connection = m_Client.Connect(Host, Port);
             m_ConnStatus = NetConnectionStatus.InitiatedConnect;
         }
@@ -764,7 +765,7 @@ namespace Dalsanex.Net.Client
         {
             NetOutgoingMessage msg = m_Client.CreateMessage();
             msg.Write((byte)1);
-            msg.Write(buf.PeekDataBuffer());
+            msg.Write(buf.PeekDataBuffer(), 0, buf.LengthBytes);
             NetSendMessage(msg, NetDeliveryMethod.ReliableOrdered, 10);
         }
 
