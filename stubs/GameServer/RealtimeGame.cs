@@ -1092,7 +1092,7 @@ namespace GameServer
 			}
 			Tell(party, s, p, PacketIds.ZSP_PARTY_EVENT_LEAVE, Ok("usn", s.USN, "party", PartyJson(party)));
 			if (wasLeader)
-				Tell(party, s, p, PacketIds.ZSP_PARTY_EVENT_CHANGE_LEADER, Ok("leader_usn", party.Members[0].USN, "party", PartyJson(party)));
+				Tell(party, s, p, PacketIds.ZSP_PARTY_EVENT_CHANGE_LEADER, Ok("plr", PlayerJson(party, party.Members[0]), "party", PartyJson(party)));
 		}
 
 		private void OnUpdateParty(RealtimeSession s, DalsanexPacket p, JsonData d)
