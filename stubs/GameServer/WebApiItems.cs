@@ -80,6 +80,8 @@ namespace GameServer
 				Account acc = Player(r);
 				JsonData item = Item(acc, r.Str("item_id"));
 				JsonData row = UpgradeRow(item);
+				if (item.GetInt("reinforce_count") >= item.GetInt("max_reinforce_count"))
+					throw new ApiError(ApiError.InvalidRequest, "no upgrades left");
 				JsonData table = Tables.Row(Account.TableOf(item.GetString("type")), item.GetString("id"));
 				int grade = table == null ? 1 : table.GetInt("Grade");
 				JsonData byGrade = Costs(row, "Grades").FirstOrDefault(g => g.GetInt("Grade") == grade) ?? Costs(row, "Grades").FirstOrDefault();
@@ -412,7 +414,7 @@ namespace GameServer
 			if (item.GetString("type") == "Material")
 				throw new ApiError(ApiError.InvalidRequest, "not equipment");
 			JsonData row = Tables.Rows("item_upgrade_lists").FirstOrDefault(u => u.GetInt("Level") == item.GetInt("level") + 1);
-			if (row == null || item.GetInt("reinforce_count") >= item.GetInt("max_reinforce_count"))
+			if (row == null)
 				throw new ApiError(ApiError.InvalidRequest, "highest level");
 			return row;
 		}
