@@ -36,7 +36,7 @@ namespace Tests
 			Realtime.CheckToken = Web.CheckToken;
 
 			UnityHost.Reset();
-			UnityHost.ResourcesFolder = Path.Combine(repo, "002_Script", "Resources");
+			UnityHost.ResourcesFolder = Path.Combine(repo, "Script", "Resources");
 			UnityHost.DataFolder = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
 			UnityHost.BlankPrefabs = true;
 			UnityHost.Paced = false;

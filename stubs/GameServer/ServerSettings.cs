@@ -25,7 +25,7 @@ namespace GameServer
 			RealtimePort = 18200;
 			ServerName = "GameServer";
 			WebPort = 18080;
-			GameDataDir = "002_Script/Resources/GameData";
+			GameDataDir = "Script/Resources/GameData";
 			GameDataNumber = 1;
 			StoreUrl = "http://127.0.0.1/store";
 			ServiceType = "DEV";
