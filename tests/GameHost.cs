@@ -69,6 +69,7 @@ namespace Tests
 			PlayerInventory.Clear();
 			PlayerAllyCharacterList.Clear();
 			PlayerPartyManager.Clear();
+			WaitPrgs.Clear();	// nor a wait indicator left by the last run's screen
 			UnityHost.LoadScene("Splash");
 		}
 
