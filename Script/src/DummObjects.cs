@@ -16,9 +16,9 @@ public class DummObjects
     public override string ToString()
     {
         string str = string.Empty;
-        foreach (var VARIABLE in dummyObjects)
+        foreach (var pair in dummyObjects)
         {
-            str = str + VARIABLE.Key + " - " + VARIABLE.Value + "\n";
+            str = str + pair.Key + " - " + pair.Value + "\n";
         }
 
 

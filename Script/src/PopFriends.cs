@@ -21,10 +21,10 @@ public class PopFriends : A2X_PopupBase
     {
         // Unlike the other popups, under is dereferenced without a null check when the popup is
         // created.
-        var foo = A2X_UI_Base.AddUI<PopFriends>("Prefabs/In_Asset/NGUI/Lobby/PopFriends", false);
-        if (foo != null)
+        var popup = A2X_UI_Base.AddUI<PopFriends>("Prefabs/In_Asset/NGUI/Lobby/PopFriends", false);
+        if (popup != null)
         {
-            UI_Utill.SetPanelDepthUp(under.gameObject, foo.gameObject);
+            UI_Utill.SetPanelDepthUp(under.gameObject, popup.gameObject);
         }
     }
 
