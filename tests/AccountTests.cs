@@ -125,9 +125,16 @@ namespace Tests
 			option._toghigh.SendMessage("OnClick");	// the qualities are one choice
 			Assert.Equal(new[] { true, false, false }, new[] { option._toghigh.value, option._togMid.value, option._togLow.value });
 			option._togMid.SendMessage("OnClick");	// back to the one the options hold
+			option.OnClickBgm();	// the music muted
 			option.OnClose();
 			m_Host.Until(() => Last<PopGameOptionLobby>() == null, "the option popup closed");
 			Assert.Equal(0.25f, ExtendPlayerPrefs.GetFloat("bgm_vol"));	// the music's volume kept
+			Menu("KEY_GameOption");
+			UnityHost.Run(1);
+			Assert.True(AudioLive.muteBgm);	// opened again, the music stays muted
+			Last<PopGameOptionLobby>().OnClickBgm();
+			Last<PopGameOptionLobby>().OnClose();
+			m_Host.Until(() => Last<PopGameOptionLobby>() == null, "the option popup closed");
 
 			PopGameOptionLobby.showNickName = true;
 			PopGameOptionLobby.LoadGameOption();	// as the next start reads it

@@ -170,6 +170,7 @@ namespace Tests
 				{
 					retry.OnRetry();	// pressed as its panel shows
 					m_Host.Until(() => tally() || Find<RetryPanelInPartyField>() == null, "the retry panel closed");
+					Assert.DoesNotContain(PlayerHeros.CrystalModifier?.GetInvocationList() ?? new Delegate[0], h => h.Target is RetryPanel);	// nor its crystal label's update
 					continue;
 				}
 				taken = turns;

@@ -1,3 +1,4 @@
+using System;
 using System.Linq;
 using ClientCommon;
 using UnityEngine;
@@ -92,6 +93,50 @@ namespace Tests
 				Assert.Equal("face_02", account.Character.GetObject("appearance").GetString("face_type"));
 				Assert.Contains(TutorialManager.MainTutorialCompleteID.ToString(), account.Option.GetString("tutorial"));
 			}
+		}
+
+		/// <summary>
+		/// After the Login's cache clear, a touch with no network offers a retry that goes on once the
+		/// network is back; the bundle download with no network stops, the bundles not counted as loaded,
+		/// and the next touch downloads them.
+		/// </summary>
+		[Fact]
+		public void LoadingWithoutTheNetworkIsRetried()
+		{
+			Func<string, PopTitleMsgBox> box = key => UnityEngine.Object.FindObjectsOfType<PopTitleMsgBox>().FirstOrDefault(b => b._msg.text.StartsWith(LM.Tr(key)));
+			m_Host.SignIn();
+			m_Host.Start();
+			m_Host.Until(() => LoginScene.Instance != null && !AutoFade.isFading, "the Login scene");
+			LoginScene.Instance.m_LoginPanel.OnBtnCacheClear();
+			Find<PopTitleMsgBox>().OnOK();
+			Find<PopTitleMsgBox>().OnOK();	// both confirmations
+			try
+			{
+				Application.internetReachability = NetworkReachability.NotReachable;
+				LoginScene.Instance.m_LoginPanel.OnClick_TouchScreen();
+				m_Host.Until(() => box("KEY_NetworkMsg_RetryConnect") != null, "the retry prompt");
+				Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
+				box("KEY_NetworkMsg_RetryConnect").OnOK();
+				m_Host.Until(() => box("KEY_Download_Warning") != null, "the download prompt");
+
+				Application.internetReachability = NetworkReachability.NotReachable;
+				box("KEY_Download_Warning").OnOK();
+				m_Host.Until(() => box("KEY_PatchTimeOut") != null, "the time-out");
+				UnityHost.Run(10);
+				Assert.False(ResourceDB.IsLoadedAssets);
+				Assert.Equal("", ExtendPlayerPrefs.GetString("v_file", ""));
+			}
+			finally
+			{
+				Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
+			}
+			m_Host.Until(() =>
+			{
+				box("KEY_PatchTimeOut")?.OnOK();
+				return LoginScene.Instance != null && box("KEY_PatchTimeOut") == null && !AutoFade.isFading;
+			}, "back to Login");
+			m_Host.SignIn();
+			Assert.True(ResourceDB.IsLoadedAssets);
 		}
 	}
 }

@@ -138,6 +138,7 @@ public class BattleMember
 		{
 			BattleCell cell = GetBattleCell();
 			cell.Show(BattleCell.ShowTypes.Select);
+			cell.SetAlpha(BattleCell.UsableAlpha);
 		}
 	}
 }

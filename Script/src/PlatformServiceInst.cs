@@ -162,6 +162,7 @@ public class PlatformServiceInst
             return;
         }
 
+        _facebookLinkerInstance = SocialAuth_FB.InitInstance();
         _facebookLinkerInstance.Init();
     }
 

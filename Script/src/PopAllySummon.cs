@@ -134,7 +134,7 @@ public class PopAllySummon : A2X_Full_Popup
 		var matItem = SoulStoneData.GetMaterial(itm);
 
 		// 타이틀
-		var mtrlIcon = MaterialIcon.CreateById(matItem.Id, m_GridMaterialList.transform);
+		var mtrlIcon = MaterialIcon.Create(SoulStoneData.GetMaterialInfo(itm), m_GridMaterialList.transform);
 		mtrlIcon.GetComponent<UIButton>().enabled = true;
 
 

@@ -104,19 +104,19 @@ public class PopGameOptionLobby : A2X_PopupBase
 
 	public void Init()
 	{
-		// Setup waits a short delay; until DelayInit runs, the click and slider handlers return
-		// early, so slider values set up by the prefab or by DelayInit do not overwrite the stored
-		// volumes.
+		// Setup waits a short delay; until DelayInit has set the sliders, the click and slider
+		// handlers return early, so slider values set up by the prefab or by DelayInit do not
+		// overwrite the stored volumes.
 		DelayedCall.delayCall(0.01f, DelayInit);
 	}
 
 	void DelayInit()
 	{
-		_isInited = true;
-
 		_bgmSlider.value = AudioLive.bgmVolume;
 		_sfxSlider.value = AudioLive.fxVolume;
 		_sfxVoice.value = AudioLive.voiceVolume;
+
+		_isInited = true;
 
 		int bundleControlBuild = ExtendPlayerPrefs.GetInt("BundleControlBuild", 0);
 		string version = string.Format("{0}_{1}_{2}", EditedBuildOption.ApkBuildDate, GameSetting.ApkBuildNumber, bundleControlBuild);

@@ -97,6 +97,7 @@ public class QuestManager : MonoSingleton<QuestManager>
                 {
                     if (rcode != 0)
                     {
+                        isRecv = true;
                         return;
                     }
 
@@ -122,8 +123,8 @@ public class QuestManager : MonoSingleton<QuestManager>
                     isRecv = true;
                 }, false);
 
-            // Requests are sent one scene at a time. If a response carries a nonzero rcode, isRecv
-            // is never set, the coroutine waits here forever and onRecv is never called.
+            // Requests are sent one scene at a time. A scene whose response carries a nonzero rcode
+            // gets no entry.
             while (!isRecv)
                 yield return null;
         }
@@ -941,9 +942,8 @@ public class QuestManager : MonoSingleton<QuestManager>
         List<GuideInfo> list = GetActionList(questOnly);
         if (list.Count == 0)
             return null;
-        // Unity's int Random.Range excludes its upper bound, so passing Count - 1 means the last
-        // entry is never picked; with a single entry the range is (0, 0) and index 0 is returned.
-        return list[UnityEngine.Random.RandomRange(0, list.Count - 1)];
+        // Unity's int Random.Range excludes its upper bound, so every entry can be picked.
+        return list[UnityEngine.Random.RandomRange(0, list.Count)];
     }
 
     Coroutine m_coAutoQ;
@@ -986,9 +986,8 @@ public class QuestManager : MonoSingleton<QuestManager>
         if (list.Count == 0)
             yield break;
 
-        // Same bound rule as GetRandomAction: the last guide in the list is never chosen, and a
-        // one-item list always yields index 0.
-        GuideInfo info = list[UnityEngine.Random.RandomRange(0, list.Count - 1)];
+        // Same bound rule as GetRandomAction: any guide in the list can be chosen.
+        GuideInfo info = list[UnityEngine.Random.RandomRange(0, list.Count)];
         if (info == null)
         {
             A2X.Log("GetRandomAction() == null");

@@ -384,8 +384,8 @@ public class ResourceDB : MonoSingleton<ResourceDB>
 	{
 		bool bGetBundleNumber = false;
 
-		// The flag is set only when rcode is 0. Any other result leaves this coroutine waiting
-		// forever, and InitAssetAndDownload waits with it.
+		// The flag is set only when rcode is 0. Any other result stops the load and offers a
+		// retry.
 		ClientNet.webServer.REQ_GetServerData((rcode, data) => 
 			{
 				if (rcode == 0)
@@ -395,6 +395,12 @@ public class ResourceDB : MonoSingleton<ResourceDB>
 					Client_game_data_crc = data.GetString("game_data_crc");
 					WebServer.ClientStaticDataUrl = data.GetString("game_data_cdn");
 					bGetBundleNumber = true;
+				}
+				else
+				{
+					StopAllCoroutines();
+					retry_count = 0;
+					StartCoroutine(NetworkNotReachable());
 				}
 			}
 		);
@@ -426,6 +432,8 @@ public class ResourceDB : MonoSingleton<ResourceDB>
 		if (ClientNet.IsInternetReachability == true)
 		{
 			retry_count = 0;
+			// The stopped load left its start flag set.
+			startDowndLoad = false;
 			ResourceDB.Download();
 		}
 		else
@@ -1083,8 +1091,8 @@ public class ResourceDB : MonoSingleton<ResourceDB>
 						}).ShowCloseButn(false);
 				}));
 			
-			// wwwError is set by DownloadOrLoadAssetBundle on a request error. One failure stops
-			// the whole batch and sends the player back to Login.
+			// wwwError is set by DownloadOrLoadAssetBundle on a request error or with no network.
+			// One failure stops the whole batch and sends the player back to Login.
 			if (wwwError != string.Empty)
 			{
 				string msg = LM.Tr("KEY_PatchTimeOut");
@@ -1243,6 +1251,7 @@ public class ResourceDB : MonoSingleton<ResourceDB>
 						timeOutProcess();
 					});
 				retryMsgBox.ShowCloseButn(false);
+				wwwError = msg;
 				yield break;
 			}
 			// Local file URLs are read directly. Remote ones go through Unity's versioned cache,

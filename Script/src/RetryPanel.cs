@@ -58,7 +58,7 @@ public class RetryPanel : MonoBehaviour
 		SetCrystalValueColor (PlayerHeros.Crystal);
 	}
 
-	void OnDestroy()
+	protected virtual void OnDestroy()
 	{
 		PlayerHeros.CrystalModifier -= SetCrystalValueColor;
 	}

@@ -48,8 +48,9 @@ public class RetryPanelInPartyField : RetryPanel
     /// <summary>
     /// Undoes the grayscale started in Start, however the panel is closed.
     /// </summary>
-    private void OnDestroy()
+    protected override void OnDestroy()
     {
+        base.OnDestroy();
         PostEffectMgr.PostEffectGrayscaleOff();
     }
 

@@ -53,11 +53,11 @@ public class TeamSettingFriendList : CUIListViewMono
         {
             if(PopMyInfoTeamSetting.m_refQuestInfo.RequireTeam.isPlayableActor(ally) == false)
             {
-                icon.SetCanUse(true);
+                icon.SetCanUse(false);
             }
             else
             {
-                icon.SetCanUse(false);
+                icon.SetCanUse(true);
             }
         }
 

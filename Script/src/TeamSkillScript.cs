@@ -628,6 +628,7 @@ public class TeamSkillScript : MonoBehaviour
                     && cell.IsShow == false)
                 {
                     cell.Show(BattleCell.ShowTypes.Select);
+                    cell.SetAlpha(BattleCell.UsableAlpha);
                 }
             }
 

@@ -2176,8 +2176,7 @@ public class TutorialManager : MonoSingleton<TutorialManager>
                 yield break;
             }
 
-            // This scrolls the scene list using the quest-list index.
-            uiBase.m_sceneList.m_ListView.SetFocus(rowIndex, false);
+            uiBase.m_questList.m_ListView.SetFocus(rowIndex, false);
             yield return StartCoroutine(TutorialManager.WaitSeconds(1.2f));
 
             // 최종보스 첫퀘.

@@ -112,7 +112,7 @@ namespace GameServer
 			On(PacketIds.ZP_DUEL_LEAVE, (s, p, d) => { EndDuel(s, p, false); Reply(s, p, PacketIds.ZSP_DUEL_LEAVE, Ok("leave_type", d.GetInt("leave_type"))); });
 			On(PacketIds.ZP_REVIVE, OnRevive);
 			On(PacketIds.ZP_REVIVE_ALL, OnRevive);
-			On(PacketIds.ZP_PLAYER_OPTION, (s, p, d) => Reply(s, p, PacketIds.ZSP_BATTLE_SPEED, Ok("battle_speed", d.ContainsKey("battle_speed") ? d.GetFloat("battle_speed") : 1f)));
+			On(PacketIds.ZP_PLAYER_OPTION, OnPlayerOption);
 			m_Server.Register(PacketIds.ZP_MOVE_TARGET, (s, p) => Locked(() => OnMove(s, p, PacketIds.ZSP_MOVE_TARGET)));
 			m_Server.Register(PacketIds.ZP_MOVE_STOP, (s, p) => Locked(() => OnMove(s, p, PacketIds.ZSP_MOVE_STOP)));
 			m_Server.Register(PacketIds.ZP_BASIC_ATTACK, (s, p) => Locked(() => OnAttack(s, p)));
@@ -613,6 +613,15 @@ namespace GameServer
 					Skills = row == null ? new Dictionary<string, int>() : row.GetArray("ActiveSkills").ListData.Cast<JsonData>().Where(k => k.GetInt("Grade") <= grade).ToDictionary(k => k.GetString("SkillId"), k => k.GetInt("SkillLevel")) });
 			}
 			return duel;
+		}
+
+		// The player's option packet carries one option: the intrude refusal is kept, the battle speed answered.
+		private void OnPlayerOption(RealtimeSession s, DalsanexPacket p, JsonData d)
+		{
+			if (d.ContainsKey("is_intrude_deny") && Account(s) != null)
+				Account(s).Option["is_intrude_deny"] = d.GetBool("is_intrude_deny");
+			if (d.ContainsKey("battle_speed"))
+				Reply(s, p, PacketIds.ZSP_BATTLE_SPEED, Ok("battle_speed", d.GetFloat("battle_speed")));
 		}
 
 		/// <summary>

@@ -36,6 +36,11 @@ namespace Lidgren.Network
 		public long UniqueIdentifier { get; private set; }
 		public NetPeerStatistics Statistics { get; private set; }
 
+		public Socket Socket
+		{
+			get { return m_Socket; }
+		}
+
 		/// <summary>The bound local port once started.</summary>
 		public int Port
 		{
@@ -118,13 +123,13 @@ namespace Lidgren.Network
 			}
 		}
 
-		/// <summary>Queued as UnconnectedData for this peer's own ReadMessage, if that type is enabled.</summary>
+		/// <summary>Queued as UnconnectedData from this peer's own socket for its ReadMessage, if that type is enabled.</summary>
 		public void SendUnconnectedToSelf(NetOutgoingMessage msg)
 		{
 			if (!Configuration.IsMessageTypeEnabled(NetIncomingMessageType.UnconnectedData))
 				return;
 			byte[] data = msg.PeekDataBuffer();
-			m_Received.Enqueue(new NetIncomingMessage(NetIncomingMessageType.UnconnectedData, data, 0, data.Length));
+			m_Received.Enqueue(new NetIncomingMessage(NetIncomingMessageType.UnconnectedData, data, 0, data.Length) { SenderEndPoint = (IPEndPoint)m_Socket.LocalEndPoint });
 		}
 
 		internal void Disconnect(NetConnection conn, string reason)

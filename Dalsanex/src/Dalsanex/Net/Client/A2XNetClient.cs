@@ -594,6 +594,11 @@ namespace Dalsanex.Net.Client
                 break;
                     
                 case NetIncomingMessageType.UnconnectedData:
+                    // Only this client's own loopback packets come unconnected; another sender's
+                    // are dropped.
+                    if (!m_Client.Socket.LocalEndPoint.Equals(msg.SenderEndPoint))
+                        break;
+                    goto case NetIncomingMessageType.Data;
                 case NetIncomingMessageType.Data:
                 {
                     // The leading byte selects the route, and the position is rewound because each
